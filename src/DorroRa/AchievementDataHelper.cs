@@ -1,0 +1,114 @@
+using Config.Game.AchievementRewardTable;
+using DorroRa.Service;
+using Newtonsoft.Json.Linq;
+using Repository;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+namespace DorroRa
+{
+	public static class AchievementDataHelper
+	{
+		public static IEnumerable<int> GetAchievementRewardFor(ItemId rewardId)
+		{
+			// Returns every achievement whose car rewards include the item. This is lazy, so the
+			// table is read at enumeration.
+			return AchievementRewardTable.records.list.Where(r => r.car_reward.Any(i => i == (int)rewardId))
+				.Select(r => r.type);
+		}
+		
+		public static AchievementReward GetAchievementConfig(int achievementId)
+		{
+			return AchievementRewardTable.find(achievementId);
+		}
+
+		public static Repository.AchievementReward GetAchievementReward(int achievementId)
+		{
+			var context = GameDataHelper.GetActiveContext();
+			if (context == null)
+				return null;
+
+			var descriptor = GetAchievementConfig(achievementId);
+			if (descriptor != null)
+				return context.find_achievement(descriptor);
+
+			return null;
+		}
+
+		public static System.Tuple<AchievementConditionType, int, int> GetUnlockCondition(int transportId)
+		{
+			var descriptor =  AchievementRewardTable.find(transportId);
+
+			if (descriptor != null)
+			{
+				var nStmt = descriptor.condition.FirstOrDefault();
+				if (nStmt != null)
+				{
+					// Both ints come from value 0, so the second and third entries are always
+					// equal.
+					return System.Tuple.Create<AchievementConditionType, int, int>(
+						(AchievementConditionType)nStmt.type,
+						Mathf.RoundToInt(nStmt.get_value(0)),
+						Mathf.RoundToInt(nStmt.get_value(0)));
+				}
+			}
+
+			return null;
+		}
+
+		public static int GetCurrentValue(int achievementId)
+		{
+			var reward = GetAchievementReward(achievementId);
+			return reward == null ? 0 : (int)reward.current;
+		}
+
+		public static int GetGoalValue(int achievementId)
+		{
+			var reward = GetAchievementReward(achievementId);
+			return reward == null ? 0 : (int)reward.goal;
+		}
+
+		public static bool IsAchieved(int achievementId)
+		{
+			var reward = GetAchievementReward(achievementId);
+			return reward != null && reward.is_achieved;
+		}
+
+		public static bool IsRewardReceived(int achievementId)
+		{
+			// Throws when there is no context or no record. Counts as received only when every
+			// rewarded transport is owned, and true if the reward list is empty.
+			var result = GetAchievementReward(achievementId).descriptor().car_reward.All(GameDataHelper.HasTransport);
+
+			return result;
+		}
+
+		public static Repository.AchievementReward SetCurrentValue(int achievementId, int value)
+		{
+			var reward = GetAchievementReward(achievementId);
+			if (reward != null)
+			{
+				reward.current = value;
+				reward.on_revision();
+				
+				Repository.Data.save();
+				
+				return reward;
+			}
+
+			return null;
+		}
+		
+		public static float GetProgress(int achievementId)
+		{
+			var reward = GetAchievementReward(achievementId);
+			if (reward != null)
+			{
+				return reward.progress;
+			}
+
+			return 0.0f;
+		}
+	}
+}

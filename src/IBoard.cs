@@ -1,0 +1,9 @@
+/// <summary>
+/// Read and write of a text value.
+/// </summary>
+interface IBoard
+{
+	void SetText(string str);
+
+	string GetText();
+}

@@ -1,0 +1,49 @@
+using DorroRa.InGame;
+using System;
+using UnityEngine;
+
+namespace Momo
+{
+    public class Skill_Rocket : SkillFunction
+    {
+        public Skill_Rocket(Stage stage, int targetCount) : base(stage, targetCount)
+        {
+        }
+
+        protected override bool ExistTarget()
+        {
+            // The predicate is true for blocks that cannot become a booster.
+            ShuffledBlocks(baseHold => { return !baseHold.isEnableChangeToBoostItem; });
+            return ReservedTargetBlocks.Count > 0;
+        }
+
+        protected override void Execute()
+        {
+            DorroRa.Logger.Log($"[SkillFunction/Skill_Rocket]Executed");
+            // Still signal the end, so whatever waits for OnSkillApplyEnd is released.
+            if (ReservedTargetBlocks.Count <= 0)
+            {
+                NotiCenter.Instance.Notify(NotiCenter.eNotification.OnSkillApplyEnd);
+                return;
+            }
+
+            LinkedStage.ActivateSkillRay(LinkedStage.InGameUI.Transports.RootObject.transform.position, ReservedTargetBlocks, onAction =>
+            {
+                ReservedTargetBlocks.ForEach(baseHold =>
+                {
+                    // Rechecked because this callback runs after the ray, not at reservation.
+                    if (baseHold.HasJewel())
+                    {
+                        AudioController.Play(AudioNames.InGame.BlockChangeSkillExecuted);
+                        LinkedStage.EquipRocketBoost(baseHold.jewel);
+                        LinkedStage.AttachTransportBoosterItemEffect(baseHold, onAction);
+                    }
+                });
+
+                // Queue a match pass after the boosters are placed, then signal the end.
+                LinkedStage.AddLast(new Stage.Match());
+                NotiCenter.Instance.Notify(NotiCenter.eNotification.OnSkillApplyEnd);
+            });
+        }
+    }
+}

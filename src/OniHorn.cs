@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds no members to Armor; all behaviour is inherited unchanged.
+/// </summary>
+public class OniHorn : Armor
+{
+
+}

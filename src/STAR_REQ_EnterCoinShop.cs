@@ -1,0 +1,73 @@
+using XDR;
+
+/// <summary>
+/// Request with no payload, so only the ID header is sent unless the message is nested.
+/// </summary>
+public sealed class STAR_REQ_EnterCoinShop : IMessage
+{
+	public const int nMsgID = 262638362;
+
+	private bool bSubMessageFlag;
+
+	public STAR_REQ_EnterCoinShop()
+	{
+		this.bSubMessageFlag = false;
+	}
+
+	override public int GetID()
+	{
+		return STAR_REQ_EnterCoinShop.nMsgID;
+	}
+
+	override public string GetName()
+	{
+		return "STAR_REQ_EnterCoinShop";
+	}
+
+	/// <summary>
+	/// Returns zero as a sub-message, or the ID's size otherwise.
+	/// </summary>
+	override public int GetLength()
+	{
+		int num = 0;
+		if (!this.bSubMessageFlag)
+		{
+			num += Translator.Serializer.GetIntLength((int)nMsgID);
+		}
+		return num;
+	}
+
+	override public void Save(System.IO.BinaryWriter stream)
+	{
+		if (!this.bSubMessageFlag)
+		{
+			stream.Write(System.Net.IPAddress.HostToNetworkOrder((int)nMsgID));
+		}
+	}
+
+	/// <summary>
+	/// A mismatched ID throws XDRException.
+	/// </summary>
+	override public void Load(System.IO.BinaryReader stream)
+	{
+		int num;
+		if (!this.bSubMessageFlag)
+		{
+			num = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
+			if (num != nMsgID)
+			{
+				throw new XDRException("STAR_REQ_EnterCoinShop.Load() - Invalid message identifier");
+			}
+		}
+	}
+
+	override public void SetSubMessageFlag(bool bSubMessageFlag)
+	{
+		this.bSubMessageFlag = bSubMessageFlag;
+	}
+
+	override public bool GetSubMessageFlag()
+	{
+		return this.bSubMessageFlag;
+	}
+}

@@ -1,0 +1,128 @@
+using System;
+using System.Collections.Generic;
+using XDR;
+
+/// <summary>
+/// Response holding two product lists, each written as its own count followed by its nested
+/// messages. The coin list is always first.
+/// </summary>
+public sealed class STAR_RES_EnterCoinShop : IMessage
+{
+	public const int nMsgID = 252390122;
+
+	public List<STAR_ST_CoinProduct> coinProductList = new List<STAR_ST_CoinProduct>();
+
+	public List<STAR_ST_CoinPackageProduct> coinPackageProductList = new List<STAR_ST_CoinPackageProduct>();
+
+	private bool bSubMessageFlag;
+
+	public STAR_RES_EnterCoinShop()
+	{
+		this.bSubMessageFlag = false;
+	}
+
+	override public int GetID()
+	{
+		return STAR_RES_EnterCoinShop.nMsgID;
+	}
+
+	override public string GetName()
+	{
+		return "STAR_RES_EnterCoinShop";
+	}
+
+	/// <summary>
+	/// Each list contributes 4 bytes for its count, even when empty, so two empty lists plus the
+	/// header give 4 plus 4 plus the ID size.
+	/// </summary>
+	override public int GetLength()
+	{
+		int num = 0;
+		if (!this.bSubMessageFlag)
+		{
+			num += Translator.Serializer.GetIntLength((int)nMsgID);
+		}
+		num += 4;
+		List<STAR_ST_CoinProduct>.Enumerator enumerator = this.coinProductList.GetEnumerator();
+		while (enumerator.MoveNext())
+		{
+			STAR_ST_CoinProduct current = enumerator.Current;
+			num += Translator.Serializer.GetMessageLength(current);
+		}
+		// This second 4 is the count for the package list.
+		num += 4;
+		List<STAR_ST_CoinPackageProduct>.Enumerator enumerator2 = this.coinPackageProductList.GetEnumerator();
+		while (enumerator2.MoveNext())
+		{
+			STAR_ST_CoinPackageProduct current2 = enumerator2.Current;
+			num += Translator.Serializer.GetMessageLength(current2);
+		}
+		return num;
+	}
+
+	override public void Save(System.IO.BinaryWriter stream)
+	{
+		if (!this.bSubMessageFlag)
+		{
+			stream.Write(System.Net.IPAddress.HostToNetworkOrder((int)nMsgID));
+		}
+		// The order must match Load exactly: coin count, coin items, package count, package items.
+		stream.Write(System.Net.IPAddress.HostToNetworkOrder(this.coinProductList.Count));
+		List<STAR_ST_CoinProduct>.Enumerator enumerator = this.coinProductList.GetEnumerator();
+		while (enumerator.MoveNext())
+		{
+			STAR_ST_CoinProduct current = enumerator.Current;
+			Translator.Serializer.SaveMessage(stream, current);
+		}
+		stream.Write(System.Net.IPAddress.HostToNetworkOrder(this.coinPackageProductList.Count));
+		List<STAR_ST_CoinPackageProduct>.Enumerator enumerator2 = this.coinPackageProductList.GetEnumerator();
+		while (enumerator2.MoveNext())
+		{
+			STAR_ST_CoinPackageProduct current2 = enumerator2.Current;
+			Translator.Serializer.SaveMessage(stream, current2);
+		}
+	}
+
+	override public void Load(System.IO.BinaryReader stream)
+	{
+		if (!this.bSubMessageFlag)
+		{
+			int num = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
+			if (num != nMsgID)
+			{
+				throw new XDRException("STAR_RES_EnterCoinShop.Load() - Invalid message identifier");
+			}
+		}
+		// Each list is cleared just before its own count is read, so stale items never mix with
+		// new ones.
+		this.coinProductList.Clear();
+		int num2 = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
+		for (int i = 0; i < num2; i++)
+		{
+			// A new object per element keeps list entries from sharing state.
+			STAR_ST_CoinProduct sTAR_ST_CoinProduct = new STAR_ST_CoinProduct();
+			Translator.Serializer.LoadMessage(stream, sTAR_ST_CoinProduct);
+			this.coinProductList.Add(sTAR_ST_CoinProduct);
+		}
+		this.coinPackageProductList.Clear();
+		// The package count is read only after every coin product, so a short coin list misaligns
+		// everything that follows it.
+		int num3 = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
+		for (int j = 0; j < num3; j++)
+		{
+			STAR_ST_CoinPackageProduct sTAR_ST_CoinPackageProduct = new STAR_ST_CoinPackageProduct();
+			Translator.Serializer.LoadMessage(stream, sTAR_ST_CoinPackageProduct);
+			this.coinPackageProductList.Add(sTAR_ST_CoinPackageProduct);
+		}
+	}
+
+	override public void SetSubMessageFlag(bool bSubMessageFlag)
+	{
+		this.bSubMessageFlag = bSubMessageFlag;
+	}
+
+	override public bool GetSubMessageFlag()
+	{
+		return this.bSubMessageFlag;
+	}
+}

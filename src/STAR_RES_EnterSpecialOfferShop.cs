@@ -1,0 +1,100 @@
+using System;
+using System.Collections.Generic;
+using XDR;
+
+/// <summary>
+/// Response with one list of special-offer products, written as a count followed by nested
+/// messages.
+/// </summary>
+public sealed class STAR_RES_EnterSpecialOfferShop : IMessage
+{
+	public const int nMsgID = 183337482;
+
+	public List<STAR_ST_SpecialOfferProduct> packageProductList = new List<STAR_ST_SpecialOfferProduct>();
+
+	private bool bSubMessageFlag;
+
+	public STAR_RES_EnterSpecialOfferShop()
+	{
+		this.bSubMessageFlag = false;
+	}
+
+	override public int GetID()
+	{
+		return STAR_RES_EnterSpecialOfferShop.nMsgID;
+	}
+
+	override public string GetName()
+	{
+		return "STAR_RES_EnterSpecialOfferShop";
+	}
+
+	/// <summary>
+	/// The 4 is the Int32 count, and each product adds its nested message length.
+	/// </summary>
+	override public int GetLength()
+	{
+		int num = 0;
+		if (!this.bSubMessageFlag)
+		{
+			num += Translator.Serializer.GetIntLength((int)nMsgID);
+		}
+		num += 4;
+		List<STAR_ST_SpecialOfferProduct>.Enumerator enumerator = this.packageProductList.GetEnumerator();
+		while (enumerator.MoveNext())
+		{
+			STAR_ST_SpecialOfferProduct current = enumerator.Current;
+			num += Translator.Serializer.GetMessageLength(current);
+		}
+		return num;
+	}
+
+	override public void Save(System.IO.BinaryWriter stream)
+	{
+		if (!this.bSubMessageFlag)
+		{
+			stream.Write(System.Net.IPAddress.HostToNetworkOrder((int)nMsgID));
+		}
+		// The count is written big-endian before the items, because Load reads it first to size
+		// the loop.
+		stream.Write(System.Net.IPAddress.HostToNetworkOrder(this.packageProductList.Count));
+		List<STAR_ST_SpecialOfferProduct>.Enumerator enumerator = this.packageProductList.GetEnumerator();
+		while (enumerator.MoveNext())
+		{
+			STAR_ST_SpecialOfferProduct current = enumerator.Current;
+			Translator.Serializer.SaveMessage(stream, current);
+		}
+	}
+
+	override public void Load(System.IO.BinaryReader stream)
+	{
+		if (!this.bSubMessageFlag)
+		{
+			int num = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
+			if (num != nMsgID)
+			{
+				throw new XDRException("STAR_RES_EnterSpecialOfferShop.Load() - Invalid message identifier");
+			}
+		}
+		// The list is cleared before decoding so that reuse does not keep old products.
+		this.packageProductList.Clear();
+		int num2 = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
+		for (int i = 0; i < num2; i++)
+		{
+			// A fresh object for each element, filled in place by LoadMessage.
+			STAR_ST_SpecialOfferProduct sTAR_ST_SpecialOfferProduct = new STAR_ST_SpecialOfferProduct();
+			Translator.Serializer.LoadMessage(stream, sTAR_ST_SpecialOfferProduct);
+			this.packageProductList.Add(sTAR_ST_SpecialOfferProduct);
+		}
+	}
+
+	override public void SetSubMessageFlag(bool bSubMessageFlag)
+	{
+		this.bSubMessageFlag = bSubMessageFlag;
+	}
+
+	override public bool GetSubMessageFlag()
+	{
+		return this.bSubMessageFlag;
+	}
+}

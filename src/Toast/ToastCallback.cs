@@ -1,0 +1,5 @@
+namespace Toast
+{
+    // [define callback]
+    public delegate void ToastCallback<TResult>(ToastResult result, TResult value);
+}

@@ -1,0 +1,11 @@
+/// <summary>
+/// Unknown is 0.
+/// </summary>
+public enum eBoostCategory
+{
+	Unknown,
+	TurnPlus,
+	BombTimeLimitPlus,
+	SpecialBlock,
+	PlusStar
+}
