@@ -1,4 +1,5 @@
 using XDR;
+using Translator = XDR.Translator;
 
 /// <summary>
 /// Request with no payload, so only the ID header is sent unless the message is nested.

@@ -1,4 +1,5 @@
 using XDR;
+using Translator = XDR.Translator;
 
 /// <summary>
 /// Request carrying one integer, stageNo, after the optional ID header.

@@ -1,4 +1,5 @@
 using XDR;
+using Translator = XDR.Translator;
 
 /// <summary>
 /// Request with no fields, so the payload is empty and only the ID header may be sent.

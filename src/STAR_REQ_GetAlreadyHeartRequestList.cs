@@ -1,4 +1,5 @@
 using XDR;
+using Translator = XDR.Translator;
 
 /// <summary>
 /// Request with no payload, so the whole message is just the optional ID header.

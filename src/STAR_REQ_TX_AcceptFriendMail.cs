@@ -1,5 +1,6 @@
 using System;
 using XDR;
+using Translator = XDR.Translator;
 
 /// <summary>
 /// Request to accept one friend mail, named by its sequence number. When framed as a top-level

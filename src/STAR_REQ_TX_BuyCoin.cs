@@ -1,5 +1,6 @@
 using System;
 using XDR;
+using Translator = XDR.Translator;
 
 /// <summary>
 /// Purchase request written as a UTF-8 productId followed by the productSeq integer, in that order.

@@ -1,5 +1,6 @@
 using System;
 using XDR;
+using Translator = XDR.Translator;
 
 /// <summary>
 /// Purchase request for a special-offer product, carrying only the productId as a UTF-8 string.

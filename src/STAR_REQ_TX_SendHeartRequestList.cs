@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using XDR;
+using Translator = XDR.Translator;
 
 /// <summary>
 /// Request to send heart requests to the listed friend numbers, written as a count followed by

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using XDR;
+using Translator = XDR.Translator;
 
 /// <summary>
 /// Response holding two product lists, each written as its own count followed by its nested

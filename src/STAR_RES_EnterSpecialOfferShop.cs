@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using XDR;
+using Translator = XDR.Translator;
 
 /// <summary>
 /// Response with one list of special-offer products, written as a count followed by nested

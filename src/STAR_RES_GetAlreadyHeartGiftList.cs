@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using XDR;
+using Translator = XDR.Translator;
 
 /// <summary>
 /// Response listing friend numbers as a count followed by UTF-8 strings.

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using XDR;
+using Translator = XDR.Translator;
 
 /// <summary>
 /// Response listing friend numbers as UTF-8 strings, sent as a count followed by each string.

@@ -1,4 +1,5 @@
 using XDR;
+using Translator = XDR.Translator;
 
 /// <summary>
 /// Response carrying the accepted mail as a nested message, written after the optional ID header.

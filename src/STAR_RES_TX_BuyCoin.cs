@@ -1,5 +1,6 @@
 using System;
 using XDR;
+using Translator = XDR.Translator;
 
 /// <summary>
 /// Response with only the purchased productId as a UTF-8 string after the optional ID header.
