@@ -1,5 +1,5 @@
 using UnityEngine;
-using Momo.Skill;
+using static Momo.Skill;
 
 public partial class Stage : MonoBehaviour
 {

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using Momo.ConstantValues;
+using static Momo.ConstantValues;
 
 /// <summary>
 /// Hooked to animation events. Each OnSoundN plays SoundKeyN, so one clip can fire up to four

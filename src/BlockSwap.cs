@@ -109,11 +109,11 @@ public class BlockSwap : Mission
             if (sets[i].count == 0) continue;
             {
                 for (int j = 0; j < unsprungCategories.Count; ++j) {
-                    if ((unsprungCategories[j] & lhs) != HyperCategory.none) {
+                    if ((unsprungCategories[j] & lhs) != HyperCategory.Normal) {
                         // j-- makes up for the removal so the next element is not skipped.
                         unsprungCategories.RemoveAt(j--);
                     }
-                    else if ((unsprungCategories[j] & rhs) != HyperCategory.none) {
+                    else if ((unsprungCategories[j] & rhs) != HyperCategory.Normal) {
                         unsprungCategories.RemoveAt(j--);
                     }
                 }

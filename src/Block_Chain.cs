@@ -1,4 +1,4 @@
-using Momo.ConstantValues;
+using static Momo.ConstantValues;
 using UnityEngine;
 
 /// <summary>

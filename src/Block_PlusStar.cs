@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Momo.ConstantValues;
+using static Momo.ConstantValues;
 using UnityEngine;
 
 /// <summary>

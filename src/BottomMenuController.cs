@@ -8,11 +8,11 @@ using MiniJSON;
 using UniRx;
 using Momo.UI;
 using Momo;
-using Momo.ConstantValues;
+using static Momo.ConstantValues;
 using DorroRa.Service;
 using DorroRa.Scene;
 using Objects = Momo.Objects;
-using Logger = Momo.Logger;
+using Logger = global::Logger;
 using DorroRa.DebugExtensions;
 using DorroRa.Network;
 

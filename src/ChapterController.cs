@@ -5,7 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Momo;
-using Momo.ConstantValues;
+using static Momo.ConstantValues;
 using DorroRa;
 using DorroRa.Data;
 using DorroRa.Scene;

@@ -1,6 +1,6 @@
 using Momo;
 using UnityEngine;
-using Momo.ConstantValues;
+using static Momo.ConstantValues;
 
 public partial class Stage
 {

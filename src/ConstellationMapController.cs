@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using ConstantValues;
+using static Momo.ConstantValues;
 using DorroRa;
 using DorroRa.Data;
 using UnityEngine;

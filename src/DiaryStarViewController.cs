@@ -1,6 +1,6 @@
 using Momo;
 using DorroRa;
-using DorroRa.Config.Game;
+using static DorroRa.Config.Game;
 using DorroRa.Network;
 using DorroRa.Scene;
 using DorroRa.Service;

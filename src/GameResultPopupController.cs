@@ -1,10 +1,9 @@
 using UnityEngine;
-using DorroRa.ConstantValues;
+using static Momo.ConstantValues;
 using System;
 using Momo;
 using Momo.UidData;
-using Momo.Achievement;
-using Momo.Achievement.User;
+using static Momo.Achievement;
 using DorroRa;
 using HSPAccountData;
 using HSPStageData;
@@ -49,7 +48,7 @@ public class GameResultPopupController : PopupController
         // Test users cannot close; the log tag still reads OnRetryBtn.
         if(UserStatus.TEST == Singleton<UserManager>.Instance.UserStatus)
         {
-            DorroRa.Logger.LogWarning("[StageNetwork/OnRetryBtn]Not Available On Test Mode");
+            Logger.LogWarning("[StageNetwork/OnRetryBtn]Not Available On Test Mode");
             return;
         }
 
@@ -94,13 +93,13 @@ public class GameResultPopupController : PopupController
     {
         if (UserStatus.TEST == Singleton<UserManager>.Instance.UserStatus)
         {
-            DorroRa.Logger.LogWarning("[StageNetwork/OnRetryBtn]Not Available On Test Mode");
+            Logger.LogWarning("[StageNetwork/OnRetryBtn]Not Available On Test Mode");
             return;
         }
 
         if (UserStatus.TEST == Singleton<UserManager>.Instance.UserStatus)
         {
-            DorroRa.Logger.LogWarning("[StageNetwork/OnRetryBtn]Not Available On Test Mode");
+            Logger.LogWarning("[StageNetwork/OnRetryBtn]Not Available On Test Mode");
             return;
         }
 

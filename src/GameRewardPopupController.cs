@@ -1,12 +1,11 @@
 using UnityEngine;
 using Momo;
-using DorroRa.ConstantValues;
+using static Momo.ConstantValues;
 using DorroRa;
 using DorroRa.Service;
-using DorroRa.Exception;
 using DorroRa.Packet;
 using Momo.CsvData;
-using Momo.Achievement;
+using static Momo.Achievement;
 using Momo.UidData;
 using DorroRa.Scene;
 

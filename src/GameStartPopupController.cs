@@ -480,7 +480,7 @@ public class GameStartPopupController : PopupController
 			{
 				if (SceneController.Common != null)
 				{
-					SceneController.Common.OpenHeartShop(null);
+					SceneController.Common.OpenHeartShop();
 				}
 			});
 			return;
@@ -530,7 +530,7 @@ public class GameStartPopupController : PopupController
 					{
 						CommonSceneHandler handler = Singleton<SceneController>.Instance.GetSceneHandler<CommonSceneHandler>("Common");
 						if (handler != null)
-							handler.OpenHeartShop(null);
+							handler.OpenHeartShop();
 					});
 					break;
 				default:
@@ -585,7 +585,7 @@ public class GameStartPopupController : PopupController
 							{
 								CommonSceneHandler handler = Singleton<SceneController>.Instance.GetSceneHandler<CommonSceneHandler>("Common");
 								if (handler != null)
-									handler.OpenHeartShop(null);
+									handler.OpenHeartShop();
 							});
 							break;
 						default:

@@ -1,6 +1,6 @@
 using Momo;
 using DorroRa;
-using DorroRa.Scene.SceneController.Common;
+using static DorroRa.Scene.SceneController;
 using UniRx;
 using DorroRa.Service;
 using DorroRa.UI;

@@ -1,4 +1,4 @@
-using DorroRa.Config.Game;
+using static DorroRa.Config.Game;
 using System.Collections.Generic;
 using System.Linq;
 using System;

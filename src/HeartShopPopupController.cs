@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using Momo;
-using Momo.ConstantValues;
+using static Momo.ConstantValues;
 using DorroRa.UI;
 using DorroRa;
 using DorroRa.Network;

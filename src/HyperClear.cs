@@ -3,7 +3,7 @@ using System.Collections;
 using UnityEngine;
 using System.Collections.Generic;
 
-using Momo.ConstantValues;
+using static Momo.ConstantValues;
 
 public class HyperClear : Mission
 {

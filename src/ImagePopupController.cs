@@ -1,6 +1,6 @@
 using System;
 using System.Threading.Tasks;
-using Momo.ConstantValues;
+using static Momo.ConstantValues;
 using DorroRa;
 using DorroRa.Service;
 using UnityEngine;

@@ -1,9 +1,9 @@
 using System.Collections.Generic;
-using MomoExtension;
+using static Momo.MomoExtension;
 using UnityEngine;
 using UnityEngine.UI;
 using Momo;
-using ConstantValues;
+using static Momo.ConstantValues;
 using DorroRa.Data;
 
 /// <summary>

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Momo;
-using Momo.ConstantValues;
+using static Momo.ConstantValues;
 
 using UnityEngine;
 /// <summary>

@@ -1,6 +1,6 @@
 using UnityEngine;
 using Momo;
-using Momo.ConstantValues;
+using static Momo.ConstantValues;
 
 
 public class Jewelry : StageObjectAttachment_Fixture

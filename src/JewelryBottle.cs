@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using Momo;
-using Momo.ConstantValues;
+using static Momo.ConstantValues;
 
 
 public class JewelryBottle : StageObjectAttachment_Fixture

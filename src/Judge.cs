@@ -354,7 +354,7 @@ public partial class Stage : MonoBehaviour
             {
                 Sequence sequence = _setOfSequences[i];
                 stage.PlayRemoveBlockSound(sequence.blocks);
-                if (sequence.hyperCategory != HyperCategory.None)
+                if (sequence.hyperCategory != HyperCategory.Normal)
                 {
                     stage.ShowMergingBlocksToHyper(sequence);
                 }

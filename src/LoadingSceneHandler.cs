@@ -5,7 +5,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Momo.ConstantValues;
+using static Momo.ConstantValues;
 using UnityEngine;
 
 

@@ -1,8 +1,8 @@
 using DorroRa;
-using DorroRa.Config;
+using static DorroRa.Config;
 using DorroRa.Data;
 using DorroRa.Network;
-using DorroRa.Repository;
+using static DorroRa.Repository;
 using DorroRa.Scene;
 using DorroRa.Service;
 using DorroRa.Service.Contents;

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 using Momo;
-using Momo.ConstantValues;
+using static Momo.ConstantValues;
 using System;
 
 /// <summary>

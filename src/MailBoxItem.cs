@@ -7,8 +7,7 @@ using DorroRa.Network.Contents;
 using DorroRa.Scene;
 using DorroRa.Service;
 using DorroRa.Service.Contents;
-using DorroRa.Repository;
-using DorroRa.Repository.JsonData;
+using static DorroRa.Repository;
 using System.Collections.Generic;
 using UniRx;
 using UnityEngine;
@@ -99,7 +98,7 @@ public class MailboxItem : MonoBehaviour
     /// The mail type decides the layout: gift category mails use the gift view and all others use
     /// the friend view.
     /// </summary>
-    public void UpdateData(Mail mail)
+    public void UpdateData(Repository.Mail mail)
     {
         mailId = mail.id;
 
@@ -114,7 +113,7 @@ public class MailboxItem : MonoBehaviour
         }
     }
 
-    public void UpdateDataGiftType(Mail mail)
+    public void UpdateDataGiftType(Repository.Mail mail)
     {
         isGifts = true;
         facebookFriendSlot.gameObject.SetActive(false);
@@ -163,7 +162,7 @@ public class MailboxItem : MonoBehaviour
         SetButtonType();
     }
 
-    public void UpdateDataFriendType(Mail mail)
+    public void UpdateDataFriendType(Repository.Mail mail)
     {
         isGifts = false;
         attachedItemId = (ItemId)(mail.item_type);

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 using Momo;
-using Momo.ConstantValues;
+using static Momo.ConstantValues;
 using System;
 
 public class MainBoss : Boss

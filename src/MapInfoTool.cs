@@ -9,7 +9,7 @@ using System.Text;
 using UnityEngine;
 using CardTalkData = Momo.CardTalkData;
 using ConstantValues = Momo.ConstantValues;
-using Logger = Momo.Logger;
+using Logger = global::Logger;
 using Random = UnityEngine.Random;
 
 public class MapInfoTool : MonoBehaviour

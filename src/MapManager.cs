@@ -100,7 +100,7 @@ public class MapManager {
             }
         }
         catch (IOException e) {
-            Momo.Logger.Log(e.Message + "\n Cannot open file.");
+            Logger.Log(e.Message + "\n Cannot open file.");
             return;
         }
 
@@ -137,7 +137,7 @@ public class MapManager {
             int maxCount = br.ReadInt32();
             // The range is inclusive, so 7 event maps starting at 20023 give a max of 20029.
             _eventMaxLevel = _eventMinLevel + maxCount - 1;
-            Momo.Logger.Log("EVENT_MIN_LEVEL = " + EVENT_MIN_LEVEL + ", EVENT_MAX_LEVEL = " + EVENT_MAX_LEVEL);
+            Logger.Log("EVENT_MIN_LEVEL = " + EVENT_MIN_LEVEL + ", EVENT_MAX_LEVEL = " + EVENT_MAX_LEVEL);
             
             for (int i = 0; i < maxCount; ++i) {
                 int version = br.ReadInt32();
@@ -145,7 +145,7 @@ public class MapManager {
             }
         }
         catch (IOException e) {
-            Momo.Logger.Log(e.Message + "\n Cannot open file.");
+            Logger.Log(e.Message + "\n Cannot open file.");
             return;
         }
 
@@ -199,7 +199,7 @@ public class MapManager {
         // Index is zero-based here, so it must be below the count; a negative index passes this
         // check and fails later when the list is indexed.
         if (mode == GameMode.None || maxCount <= index) {
-            Momo.Logger.LogError("GetStage : Index is out of range. count = " + maxCount + " index = " + index);
+            Logger.LogError("GetStage : Index is out of range. count = " + maxCount + " index = " + index);
             return null;
         }
 
@@ -244,17 +244,17 @@ public class MapManager {
 				    stageInfo = (Dictionary<string, object>)objStage;
 			    }
             } else {
-			    Momo.Logger.LogError("[MapManager]not found map data, mapdata_" + (index + 1) + ".bytes is not found.");
+			    Logger.LogError("[MapManager]not found map data, mapdata_" + (index + 1) + ".bytes is not found.");
 			    return null;
 		    }
         } catch (IOException e) {
-            Momo.Logger.Log(e.Message + "\n Cannot read from file.");
+            Logger.Log(e.Message + "\n Cannot read from file.");
             return null;
         }
 
 		// 조회한 스테이지와 파일이 맞는지 확인
         if (index != fileIndex) {
-            Momo.Logger.LogError("GetStage : Index is wrong. ( index = " + index + ", file = " + fileIndex + " )");
+            Logger.LogError("GetStage : Index is wrong. ( index = " + index + ", file = " + fileIndex + " )");
             return null;
         }
 
@@ -277,7 +277,7 @@ public class MapManager {
 
         // Files newer than the listed version are accepted; only older ones are rejected.
         if (fileVersion < version) {
-            Momo.Logger.LogError("GetStage : Version is wrong. ( version = " + version + ", file = " + fileVersion + " )");
+            Logger.LogError("GetStage : Version is wrong. ( version = " + version + ", file = " + fileVersion + " )");
             return null;
         } 
 
@@ -335,7 +335,7 @@ public class MapManager {
 
         Dictionary<string, object> stageInfo = GetStage(index);
         if (stageInfo == null) {
-            Momo.Logger.Log("Map file is wrong : Map index = " + index);
+            Logger.Log("Map file is wrong : Map index = " + index);
             return null;
         }
 
@@ -344,7 +344,7 @@ public class MapManager {
             return missions;
         }
         else {
-            Momo.Logger.Log("Can't find clear condition file.");
+            Logger.Log("Can't find clear condition file.");
             return null;
         }
     }
@@ -361,7 +361,7 @@ public class MapManager {
 
         Dictionary<string, object> stageInfo = GetStage(index);
         if (stageInfo == null) {
-            Momo.Logger.Log("Map Index is wrong : Map index = " + index);
+            Logger.Log("Map Index is wrong : Map index = " + index);
         }
         else {
             object tutorialInfo;
@@ -369,7 +369,7 @@ public class MapManager {
                 tutorialIndex = (int)(long)tutorialInfo;
             }
             else {
-                Momo.Logger.Log("Can't find tutorialIndex.");
+                Logger.Log("Can't find tutorialIndex.");
             }
         }
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using DorroRa;
 using DorroRa.Scene;
-using DorroRa.StageMode;
+using static DorroRa.StageMode;
 using UnityEngine;
 
 /// <summary>

@@ -1,7 +1,7 @@
 using System;
 using Facebook.Unity;
 using DorroRa.Scene;
-using DorroRa.StageMode;
+using static DorroRa.StageMode;
 using UnityEngine;
 
 /// <summary>

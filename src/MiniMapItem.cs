@@ -1,6 +1,6 @@
-using Momo.ConstantValues;
+using static Momo.ConstantValues;
 using DorroRa;
-using DorroRa.Config.Game;
+using static DorroRa.Config.Game;
 using DorroRa.Scene;
 using UnityEngine;
 

@@ -103,14 +103,14 @@ public class MissionTable : MonoBehaviour {
                 case MissionType.TornadoClear: conditionType = typeof(TornadoClear); break;
             }
             if (conditionType == null) {
-                Momo.Logger.LogError("Condition is wrong : " + type);
+                Logger.LogError("Condition is wrong : " + type);
                 return null;
             }
             // The mission is a component on this object, so RemoveMission destroys the component,
             // not the object.
             mission = gameObject.AddComponent(conditionType) as Mission;
             if (mission == null) {
-                Momo.Logger.LogError("AddComponent is Failed  : " + conditionType);
+                Logger.LogError("AddComponent is Failed  : " + conditionType);
                 return null;
             }
             this._missionInfoList.Add(new MissionInfo(type) { MissionObject = mission });
@@ -134,7 +134,7 @@ public class MissionTable : MonoBehaviour {
                 if (AddMission(clearCondition.Item1))
                     ReadMission(clearCondition.Item1, clearCondition.Item2);
                 else
-                    Momo.Logger.LogWarning("[ClearCondition]Bypassed setting grade point");
+                    Logger.LogWarning("[ClearCondition]Bypassed setting grade point");
             }
         }
     }
@@ -147,7 +147,7 @@ public class MissionTable : MonoBehaviour {
             if (AddMission(clearCondition.Item1))
                 ReadMission(clearCondition.Item1, clearCondition.Item2);
             else
-                Momo.Logger.LogWarning("[ClearCondition]Bypassed setting grade point");
+                Logger.LogWarning("[ClearCondition]Bypassed setting grade point");
         }
     }
 
@@ -161,7 +161,7 @@ public class MissionTable : MonoBehaviour {
                 _missionInfoList.Add(mission);
         }
         if (_missionInfoList.Count == 0) {
-            Momo.Logger.LogError("empty condition");
+            Logger.LogError("empty condition");
             return false;
         }
 

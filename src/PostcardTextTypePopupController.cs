@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Assertions;
 using Momo;
-using DorroRa.Config.Game;
+using static DorroRa.Config.Game;
 
 public class PostcardTextTypePopupController : PostcardPopupController
 {

@@ -3,7 +3,7 @@ using System.Collections;
 using System;
 using System.Threading.Tasks;
 using UniRx;
-using Momo.ConstantValues;
+using static Momo.ConstantValues;
 
 /// <summary>
 /// Base for per-scene handlers: owns the delayed network loading popup, back-key handling,
@@ -200,7 +200,7 @@ public abstract class SceneHandler : SceneBase
 		}
 	}
 
-	public virtual void OnFinishNetworkLoading(bool forcedFinishLoading)
+	public virtual void OnFinishNetworkLoading(bool forcedFinishLoading = false)
 	{
 		Logger.LogWarning("[SceneHandler] OnFinishNetworkLoading");
 		// Immediate close force option.

@@ -8,7 +8,7 @@ using Momo;
 using DorroRa;
 using DorroRa.UI;
 using DorroRa.Network;
-using DorroRa.Repository;
+using static DorroRa.Repository;
 using DorroRa.Scene;
 using DorroRa.Service;
 using DorroRa.Service.Contents;

@@ -31,7 +31,7 @@ public class SoundTrackItem : MonoBehaviour
     [SerializeField]
     private GameObject checkBackground;
 
-    private SoundTrackId mSoundTrackId;
+    private DorroRa.SoundTrackId mSoundTrackId;
 
     void Start()
     {
@@ -43,7 +43,7 @@ public class SoundTrackItem : MonoBehaviour
         checkButton.onPress.Clear();
     }
 
-    public void UpdateData(SoundTrackId soundTrackId)
+    public void UpdateData(DorroRa.SoundTrackId soundTrackId)
     {
         mSoundTrackId = soundTrackId;
 

@@ -3,11 +3,11 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Momo;
-using Momo.NotiCenter;
+using static Momo.NotiCenter;
 using DorroRa;
 using Opencoding.Console;
 using Newtonsoft.Json;
-using Momo.Achievement;
+using static Momo.Achievement;
 
 
 public partial class Stage : MonoBehaviour

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 using Momo;
-using Momo.ConstantValues;
+using static Momo.ConstantValues;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Linq;

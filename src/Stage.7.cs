@@ -1,5 +1,5 @@
 using Momo;
-using Momo.ConstantValues;
+using static Momo.ConstantValues;
 using DorroRa;
 using DorroRa.InGame;
 using DorroRa.Network;

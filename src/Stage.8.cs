@@ -1,5 +1,4 @@
 using System;
-using Component.Interactive;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 using I2.Loc;

@@ -43,7 +43,7 @@ public partial class Stage : MonoBehaviour
 			// ordinary ones are hidden.
 			for (int j = 0; j < jewelsToMerge.Count; j++)
 			{
-				if (jewelsToMerge[j].hyperCategory != HyperCategory.None)
+				if (jewelsToMerge[j].hyperCategory != HyperCategory.Normal)
 				{
 					jewelsToMerge[j].transform.position = jewelsToMergePositions[j];
 					jewelsToMerge[j].sprite.SetAlpha(1f);

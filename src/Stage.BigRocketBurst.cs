@@ -150,7 +150,7 @@ public partial class Stage : MonoBehaviour
 
         void AddBreakBlocks(ref HashSet<BaseHold> list, Stage stage, BaseHold bursthold, HyperCategory rocketHyper)
 {
-            LPDirection[] dirs = Momo.Sequence.GetDirections(rocketHyper);
+            LPDirection[] dirs = Sequence.GetDirections(rocketHyper);
 
             bool drawingTile = bursthold.IsActiveColorTile;
             BaseHold temp = null;

@@ -43,7 +43,7 @@ public partial class Stage : MonoBehaviour
 
                         if (jewel.hyperCategory == HyperCategory.I)
                             _rainbow.Add(jewel);
-                        else if (jewel.hyperCategory != HyperCategory.None)
+                        else if (jewel.hyperCategory != HyperCategory.Normal)
                             _hyper.Add(jewel);
                     }
                 }

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Momo.ConstantValues;
+using static Momo.ConstantValues;
 
 public class StageData
 {

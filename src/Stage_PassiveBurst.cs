@@ -477,11 +477,11 @@ public partial class Stage : MonoBehaviour
 			var clip = targetHold.PlayMomoEffect(Momo.PrefabNames.RainbowPointRayPop, null, null);
             targetEffectList.Add(clip);
 
-			if (typeToHyperize != Momo.HyperCategory.None)
+			if (typeToHyperize != HyperCategory.Normal)
 			{
 	            // Only jewels that already have some equipment are switched to the requested hyper
 	            // type. Jewels with no equipment stay as they are.
-	            if (targetHold.jewel.equipment != HyperCategory.None)
+	            if (targetHold.jewel.equipment != HyperCategory.Normal)
 	                targetHold.jewel.EquipHyper(typeToHyperize, false);
 			}
 
@@ -804,13 +804,13 @@ public partial class Stage : MonoBehaviour
         {
             switch (category)
             {
-                case Momo.HyperCategory.FourAsc:
+                case HyperCategory.FourAsc:
                     // Diagonal rockets are turned 60 degrees about the z axis: negative for
                     // ascending and positive for descending.
                     return Quaternion.AngleAxis(-60f, Vector3.forward);
-                case Momo.HyperCategory.FourDsc:
+                case HyperCategory.FourDsc:
                     return Quaternion.AngleAxis(60f, Vector3.forward);
-                case Momo.HyperCategory.FourVrt:
+                case HyperCategory.FourVrt:
                     return Quaternion.identity;
                 default:
                     return Quaternion.identity;
@@ -926,7 +926,7 @@ public partial class Stage : MonoBehaviour
 
 				switch (rocketJewel.hyperCategory)
 				{
-					case Momo.HyperCategory.FourAsc:
+					case HyperCategory.FourAsc:
 						// Each end of the rocket moves out to the farthest target along its own
 						// diagonal. A vertical rocket only stretches along y.
 						if (target.x > headDestination.x) headDestination.x = target.x;
@@ -934,13 +934,13 @@ public partial class Stage : MonoBehaviour
 						if (target.x < tailDestination.x) tailDestination.x = target.x;
 						if (target.y < tailDestination.y) tailDestination.y = target.y;
 						break;
-					case Momo.HyperCategory.FourDsc:
+					case HyperCategory.FourDsc:
 						if (target.x < headDestination.x) headDestination.x = target.x;
 						if (target.y > headDestination.y) headDestination.y = target.y;
 						if (target.x > tailDestination.x) tailDestination.x = target.x;
 						if (target.y < tailDestination.y) tailDestination.y = target.y;
 						break;
-					case Momo.HyperCategory.FourVrt:
+					case HyperCategory.FourVrt:
 						if (target.y > headDestination.y) headDestination.y = target.y;
 						if (target.y < tailDestination.y) tailDestination.y = target.y;
 						break;
@@ -975,15 +975,15 @@ public partial class Stage : MonoBehaviour
         {
 			switch (hyperCategory)
             {
-                case Momo.HyperCategory.FourAsc:
+                case HyperCategory.FourAsc:
                     headDirection = LPDirection.NorthEast;
                     tailDirection = LPDirection.SouthWest;
                     break;
-                case Momo.HyperCategory.FourDsc:
+                case HyperCategory.FourDsc:
                     headDirection = LPDirection.NorthWest;
                     tailDirection = LPDirection.SouthEast;
                     break;
-                case Momo.HyperCategory.FourVrt:
+                case HyperCategory.FourVrt:
                     headDirection = LPDirection.North;
                     tailDirection = LPDirection.South;
                     break;

@@ -6,15 +6,6 @@ using DorroRa.Util;
 using Momo;
 
 /// <summary>
-/// Persisted by integer value, so new shapes must be appended at the end.
-/// </summary>
-public enum eStarShape
-{
-	eStarSlate,
-	eStarMoon
-};
-
-/// <summary>
 /// One star node of a constellation, linked to its neighbours by NextNodeID and PreviousNodeID.
 /// </summary>
 public class StarInfoData

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Jewel;
+using static Jewel;
 
 public class UIMapToolSetting_MisteryBox : MonoBehaviour
 {

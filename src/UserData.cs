@@ -10,7 +10,7 @@ using Momo;
 using UniRx;
 using DorroRa;
 using DorroRa.Network;
-using DorroRa.Repository;
+using static DorroRa.Repository;
 using DorroRa.Scene;
 using DorroRa.Service;
 using UnityEngine;

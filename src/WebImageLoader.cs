@@ -4,7 +4,7 @@
 using System;
 using System.Collections;
 using System.IO;
-using Momo.ConstantValues;
+using static Momo.ConstantValues;
 using UnityEngine;
 
 [RequireComponent(typeof(UITexture))]

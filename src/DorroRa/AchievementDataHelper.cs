@@ -1,7 +1,8 @@
-using Config.Game.AchievementRewardTable;
+using static DorroRa.Config.Game.AchievementRewardTable;
+using static DorroRa.Config.Game;
 using DorroRa.Service;
 using Newtonsoft.Json.Linq;
-using Repository;
+using static DorroRa.Repository;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -18,7 +19,7 @@ namespace DorroRa
 				.Select(r => r.type);
 		}
 		
-		public static AchievementReward GetAchievementConfig(int achievementId)
+		public static AchievementRewardTable.AchievementReward GetAchievementConfig(int achievementId)
 		{
 			return AchievementRewardTable.find(achievementId);
 		}

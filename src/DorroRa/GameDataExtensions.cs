@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
-using Config.Game;
+using static DorroRa.Config.Game;
 using Momo.DebugSupport;
-using static Repository;
+using static DorroRa.Repository;
 using UnityEngine;
 
 namespace DorroRa

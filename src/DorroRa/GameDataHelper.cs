@@ -1,11 +1,12 @@
-using Config;
-using Config.Game.CarTable;
-using Config.Game.StarboxTable;
-using Config.Game.ZoneTable;
+using static DorroRa.Config;
+using static DorroRa.Config.Game;
+using static DorroRa.Config.Game.CarTable;
+using static DorroRa.Config.Game.StarboxTable;
+using static DorroRa.Config.Game.ZoneTable;
 using DorroRa.Data;
 using DorroRa.Service;
 using Newtonsoft.Json.Linq;
-using Repository;
+using static DorroRa.Repository;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -174,7 +175,7 @@ namespace DorroRa
 		/// </summary>
 		/// <param name="stageNo">스테이지 번호</param>
 		/// <returns>지역 설정 정보</returns>
-		public static Zone GetZoneConfigOf(int stageNo)
+		public static ZoneTable.Zone GetZoneConfigOf(int stageNo)
 		{
 			// Linear scan over every zone and stage; returns the first zone that holds the stage.
 			var stageId = StageDataHelper.StageNoToStageId(stageNo);

@@ -1,10 +1,10 @@
-using Config;
-using Config.Game.GoodsTable;
-using Config.Game.ZoneTable;
+using static DorroRa.Config;
+using static DorroRa.Config.Game.GoodsTable;
+using static DorroRa.Config.Game.ZoneTable;
 using DorroRa.Data;
 using DorroRa.Service;
 using Newtonsoft.Json.Linq;
-using Repository;
+using static DorroRa.Repository;
 using System;
 using UnityEngine;
 using System.Linq;
@@ -12,7 +12,7 @@ using System.Collections.Generic;
 
 namespace DorroRa
 {
-	using CarTable = Config.Game.CarTable.CarTable;
+	using CarTable = Config.Game.CarTable;
 
 	public static class GoodsDataHelper
 	{

@@ -4,7 +4,7 @@ using UnityEngine;
 using Momo;
 using DorroRa.Service;
 using DorroRa.GameServices;
-using Momo.ConstantValues;
+using static Momo.ConstantValues;
 using DorroRa.Extensions;
 
 namespace DorroRa
@@ -44,7 +44,7 @@ namespace DorroRa
         {
             // Never returns null: an unknown item type gets a new zero-count record added to the
             // active context, so even lookups grow the item list.
-            var ctx = Extensions.GameDataHelper.GetActiveContext();
+            var ctx = GameDataHelper.GetActiveContext();
             foreach (var data in ctx.items)
             {
                 if (data.type == (int)itemId)

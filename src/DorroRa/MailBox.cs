@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UniRx;
 using UnityEngine;
 
-using Repository;
+using static DorroRa.Repository;
 
 namespace DorroRa
 {

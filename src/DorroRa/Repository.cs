@@ -6,7 +6,7 @@ using LiteDB;
 using Newtonsoft.Json;
 using UnityEngine;
 using DorroRa;
-using DorroRa.Config.Game;
+using static DorroRa.Config.Game;
 
 using DataRepo = DorroRa.Repository.Data;
 

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
-using Config.Game;
+using static DorroRa.Config.Game;
 using Momo.DebugSupport;
-using static Repository;
+using static DorroRa.Repository;
 using UnityEngine;
 
 namespace DorroRa
@@ -138,7 +138,7 @@ namespace DorroRa
 
         public static void UpdateCheckStageStoryState(int stageNo)
         {
-            var ctx = Extensions.GameDataHelper.GetActiveContext();
+            var ctx = GameDataHelper.GetActiveContext();
             var stageData = ctx.find_stage(stageNo);
             if (stageData != null)
             {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Config.Game;
+using static DorroRa.Config.Game;
 using Momo.DebugSupport;
 
 namespace DorroRa

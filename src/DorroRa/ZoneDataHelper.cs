@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using DorroRa.Util;
-using Config.Game;
+using static DorroRa.Config.Game;
 using DorroRa.Data;
 using UnityEngine;
 using Momo;

@@ -747,7 +747,7 @@ namespace Momo
 
             // Without user data, such as in test scenes, the fail closes straight away with no
             // server call.
-            if(Singleton<DorroRa.UserManager>.Instance.userData == null)
+            if(Singleton<UserManager>.Instance.userData == null)
             {
                 NotiCenter.Instance.Notify(NotiCenter.eNotification.OnClosePopup, eInGamePopupType.MissionFail);
                 return;
@@ -755,7 +755,7 @@ namespace Momo
 
             // A fail caused by no movable blocks never offers a continue and closes as a mission
             // fail.
-            if (continueReason == StageContinueReason.NoMoreMove)
+            if (continueReason == StageContinueReason.NoMoves)
             {
                 Logger.LogError("[StageJudge]It is not available continue because of no more block to move");
                 NotiCenter.Instance.Notify(NotiCenter.eNotification.OnClosePopup, eInGamePopupType.MissionFail);

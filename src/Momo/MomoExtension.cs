@@ -236,7 +236,7 @@ namespace Momo
         /// Blue reads Red, Pink reads Violet, Red reads Pink), so the case label and the constant
         /// name do not match.
         /// </summary>
-        public static Color ScorePopupColor(Category category)
+        public static Color ScorePopupColor(this Category category)
         {
             switch(category)
             {
@@ -275,7 +275,7 @@ namespace Momo
         /// Outline colors follow the same case-to-constant pairing as ScorePopupColor, but the
         /// default here is the white outline instead of the clear value.
         /// </summary>
-        public static Color ScorePopupOutlineColor(Category category)
+        public static Color ScorePopupOutlineColor(this Category category)
         {
             switch(category)
             {
@@ -311,7 +311,7 @@ namespace Momo
         /// Uses the same case-to-constant pairing as the score colors, taken from the plain block
         /// constants.
         /// </summary>
-        public static Color BlockColor(Category category)
+        public static Color BlockColor(this Category category)
         {
             switch(category)
             {
@@ -347,7 +347,7 @@ namespace Momo
         /// Yellow, Brown and Green use inline hex values here; the other categories reuse the
         /// BlockColor constants.
         /// </summary>
-        public static Color HyperBlockFxColor(Category category)
+        public static Color HyperBlockFxColor(this Category category)
         {
             switch(category)
             {
@@ -570,7 +570,7 @@ namespace Momo
         /// Every failure path calls onComplete with null, so callers get exactly one callback in
         /// every case.
         /// </summary>
-        public static async void InstTransport(Transform anchor, string path, string layer, Action<TransportController> onComplete)
+        public static async void InstTransport(this Transform anchor, string path, string layer, Action<TransportController> onComplete)
         {
             //anchor에 path의 프리팹을 인스턴스함 해당이름의 오브젝트인지 체크함.
 
@@ -655,7 +655,7 @@ namespace Momo
         /// FourAsc tilts -60 degrees and FourDsc tilts +60 degrees on Z, both from the shared
         /// vertical sprite; every other type gets no rotation.
         /// </summary>
-        public static Quaternion GetHyperRotation(HyperCategory hyperCategory)
+        public static Quaternion GetHyperRotation(this HyperCategory hyperCategory)
         {
             switch (hyperCategory)
             {

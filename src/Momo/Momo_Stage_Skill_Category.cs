@@ -25,7 +25,7 @@ namespace Momo
         /// </summary>
         private Action _notiActionCancler = null;
         
-        public SkillFunction(Momo.Stage stage, int targetCount)
+        public SkillFunction(Stage stage, int targetCount)
         {
             this.LinkedStage = stage;
             this.TargetCount = targetCount;
@@ -141,7 +141,7 @@ namespace Momo
         Queue<BaseHold> targetBlockQueue = new Queue<BaseHold>();
         List<MomoEffectBase> targetEffectList = new List<MomoEffectBase>();
 
-        public Skill_RemoveBlocks(Momo.Stage stage, int targetCount) : base(stage, targetCount)
+        public Skill_RemoveBlocks(Stage stage, int targetCount) : base(stage, targetCount)
         {
         }
         protected override bool ExistTarget()
@@ -248,7 +248,7 @@ namespace Momo
     {
         private FixtureCategory fixtureCategory;
 
-        public Skill_RemoveFixtureCategoryBlocks(Momo.Stage stage, int targetCount, FixtureCategory category) : base(stage, targetCount)
+        public Skill_RemoveFixtureCategoryBlocks(Stage stage, int targetCount, FixtureCategory category) : base(stage, targetCount)
         {
             this.fixtureCategory = category;
         }
@@ -275,7 +275,7 @@ namespace Momo
     {
         private Equipment equipment;
 
-        public Skill_RemoveSpecialEquipmentBlocks(Momo.Stage stage, int targetCount, Equipment equip) : base(stage, targetCount)
+        public Skill_RemoveSpecialEquipmentBlocks(Stage stage, int targetCount, Equipment equip) : base(stage, targetCount)
         {
             this.equipment = equip;
         }
@@ -304,7 +304,7 @@ namespace Momo
         /// The bonus rate is applied when the skill is built, not when it runs. The target count is
         /// 0 because no blocks are chosen.
         /// </summary>
-        public Skill_BONUS_SCORE_RATE(Momo.Stage stage, double bonusRate) : base(stage, 0)
+        public Skill_BONUS_SCORE_RATE(Stage stage, double bonusRate) : base(stage, 0)
         {
             this.LinkedStage.InGameUI.SetTransportScoreBonus(bonusRate);
         }

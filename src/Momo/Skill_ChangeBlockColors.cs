@@ -20,7 +20,7 @@ namespace Momo
 
         protected override void Execute()
         {
-            DorroRa.Logger.Log($"[SkillFunction/Skill_ChangeBlockColors]Executed");
+            Logger.Log($"[SkillFunction/Skill_ChangeBlockColors]Executed");
             // Still signal the end, so whatever waits for OnSkillApplyEnd is not left hanging.
             if (ReservedTargetBlocks.Count <= 0)
             {

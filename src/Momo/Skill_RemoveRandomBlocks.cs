@@ -20,7 +20,7 @@ namespace Momo
 
         protected override void Execute()
         {
-            DorroRa.Logger.Log($"[SkillFunction/Skill_RemoveRandomBlocks]Executed");
+            Logger.Log($"[SkillFunction/Skill_RemoveRandomBlocks]Executed");
             base.Execute();
         }
     }

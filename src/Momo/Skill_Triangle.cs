@@ -19,7 +19,7 @@ namespace Momo
 
         protected override void Execute()
         {
-            DorroRa.Logger.Log($"[SkillFunction/Skill_Triangle]Executed");
+            Logger.Log($"[SkillFunction/Skill_Triangle]Executed");
             // Still signal the end, so whatever waits for OnSkillApplyEnd is released.
             if (ReservedTargetBlocks.Count <= 0)
             {

@@ -19,7 +19,7 @@ namespace Momo
 
         protected override void Execute()
         {
-            DorroRa.Logger.Log($"[SkillFunction/Skill_TurnPlus]Executed");
+            Logger.Log($"[SkillFunction/Skill_TurnPlus]Executed");
             // TargetCount goes into the boost info, not into picking blocks.
             BoostInfo boostInfo = new BoostInfo(eBoostCategory.TurnPlus, eBoostType.TurnPlus, TargetCount, true);
             LinkedStage.controls.EquipBoost(LinkedStage, boostInfo);

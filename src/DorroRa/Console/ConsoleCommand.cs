@@ -11,12 +11,11 @@ using DorroRa.InGame;
 using DorroRa.Scene;
 using DorroRa.Service;
 using DorroRa.Service.Contents;
-using DorroRa.Service.Network;
-using Repository;
+using static DorroRa.Repository;
 
 using static CSharpExtension;
-using static Config.Game.ZoneTable;
-using static Repository.GameDataExtensions;
+using static DorroRa.Config.Game.ZoneTable;
+using static DorroRa.GameDataExtensions;
 
 namespace DorroRa.Console
 {

@@ -1,4 +1,4 @@
-using Config.Game.GoodsTable;
+using static DorroRa.Config.Game.GoodsTable;
 using System.Collections.Generic;
 
 namespace DorroRa.Data

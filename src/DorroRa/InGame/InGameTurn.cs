@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using Momo;
-using Momo.ConstantValues;
+using static Momo.ConstantValues;
 using Momo.Extensions;
 using Momo.GameDesign;
 using UniRx;

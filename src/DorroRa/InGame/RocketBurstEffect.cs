@@ -2,7 +2,7 @@ using System;
 namespace DorroRa.InGame{
     using Momo;
     using DorroRa;
-    using ConstantValues;
+    using static Momo.ConstantValues;
     using UnityEngine;
 
     /// <summary>

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Momo;
 using System;
-using ConstantValues;
+using static Momo.ConstantValues;
 
 namespace DorroRa.InGame {
     public class SpecialBlockBurstEffect : MomoEffect_UnityAnimation {

@@ -1,6 +1,6 @@
 using System;
 using Momo;
-using Momo.ConstantValues;
+using static Momo.ConstantValues;
 using UnityEngine;
 
 namespace DorroRa.InGame

@@ -16,7 +16,7 @@ namespace DorroRa.Network
 		public OnRetryFailed OnRetryFailed;
 		public OnNetworkError OnNetworkError;
 
-		Dispatcher				_dispatcher 			= new Dispatcher();		// Network Job Dispatcher
+		global::Dispatcher				_dispatcher 			= new global::Dispatcher();		// Network Job Dispatcher
 		List<SceneHandler>	linkedSceneHandlerList	= new List<SceneHandler>();
 
 		string                  commonURL;
@@ -48,7 +48,7 @@ namespace DorroRa.Network
 		[SerializeField] string healthURL;
 
 		public bool ServerConnected { get; private set; }
-		public Dispatcher dispatcher {
+		public global::Dispatcher dispatcher {
 			get { return _dispatcher; }
 		}
 

@@ -4,8 +4,8 @@ using System.Collections.Generic;
 using System.Linq;
 using UniRx;
 using UnityEngine;
-using Momo.ConstantValues;
-using Momo.Achievement;
+using static Momo.ConstantValues;
+using static Momo.Achievement;
 using System.Threading.Tasks;
 using DorroRa.Service.Contents;
 

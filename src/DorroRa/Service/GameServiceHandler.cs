@@ -1,11 +1,11 @@
 using BONOBO;
-using Config;
-using Config.Game;
-using Momo.ConstantValues;
+using static DorroRa.Config;
+using static DorroRa.Config.Game;
+using static Momo.ConstantValues;
 using DorroRa.Data;
 using DorroRa.Network;
 using DorroRa.Service.Contents;
-using Repository;
+using static DorroRa.Repository;
 using System;
 using System.Collections.Generic;
 using System.Linq;

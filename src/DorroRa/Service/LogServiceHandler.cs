@@ -56,7 +56,7 @@ namespace DorroRa.Service
             // Player data is saved before logs are written, so a failing log write never blocks
             // the save.
             Repository.Data.save();
-            using (LiteDBImpl ldb = Singleton<DorroRa.Database.Impl.DatabaseService>.Instance["LogDB"])
+            using (LiteDBImpl ldb = Singleton<DatabaseService>.Instance["LogDB"])
             {
                 LiteDatabase db = ldb.Open();
                 if (db != null)

@@ -1,7 +1,7 @@
 using UnityEngine;
 using DorroRa.Data;
 using Newtonsoft.Json;
-using Repository;
+using static DorroRa.Repository;
 using UnityEngine.Profiling;
 using DorroRa.Database.Definition;
 

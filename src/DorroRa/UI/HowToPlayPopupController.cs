@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System;
 using Momo;
-using Momo.ConstantValues;
+using static Momo.ConstantValues;
 using UnityEngine;
 using UniRx;
 

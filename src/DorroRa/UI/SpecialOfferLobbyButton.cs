@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using UniRx;
 
-using Momo.ConstantValues;
+using static Momo.ConstantValues;
 
 namespace DorroRa.UI
 {

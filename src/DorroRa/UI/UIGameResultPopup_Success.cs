@@ -1,9 +1,8 @@
 using System;
 using UnityEngine;
-using Momo.DorroRa;
 using Momo;
 using System.Collections;
-using Momo.Achievement;
+using static Momo.Achievement;
 using System.Collections.Generic;
 using Momo.UidData;
 using DorroRa.Service;

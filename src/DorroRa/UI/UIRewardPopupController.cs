@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using DorroRa;
 using DorroRa.Data;
-using DorroRa.Logger;
+using static Logger;
 using UnityEngine;
 
 namespace DorroRa.UI

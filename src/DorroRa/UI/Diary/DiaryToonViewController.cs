@@ -1,11 +1,11 @@
-using Config;
-using Config.Game;
+using static DorroRa.Config;
+using static DorroRa.Config.Game;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Momo;
-using Momo.ConstantValues;
+using static Momo.ConstantValues;
 using DorroRa.Network;
 using UnityEngine;
 

@@ -1,0 +1,43 @@
+// The start: does the host's part of the Unity player and no more. It registers a builder for each scene
+// that the game loads, builds the first scene, runs frames, and between frames reads typed lines from
+// standard input that stand for the device.
+using System;
+using UnityEngine;
+
+namespace Player
+{
+	public static class Program
+	{
+		public static int Main(string[] args)
+		{
+			string first = args.Length > 0 ? args[0] : "CorpLogo";
+			Scenes.Register();
+			if (Scenes.Count == 0)
+				Console.WriteLine("player: no scene is registered yet");
+			else
+				UnityEngine.SceneManagement.SceneManager.LoadScene(first);
+			EngineHost.Step();
+			var device = new Device();
+			string line;
+			while ((line = Console.ReadLine()) != null)
+			{
+				line = line.Trim();
+				if (line.Length == 0 || line.StartsWith("#"))
+					continue;
+				if (line == "quit")
+					break;
+				try
+				{
+					device.Run(line);
+				}
+				catch (Exception e)
+				{
+					Console.WriteLine("player: " + e.Message);
+				}
+				EngineHost.Step();
+			}
+			EngineHost.Quit();
+			return 0;
+		}
+	}
+}

@@ -1,0 +1,15 @@
+namespace DorroRa
+{
+	/// <summary>
+	/// Where a collection reward stands; Reward is the active state, ready to be taken.
+	/// </summary>
+	public enum ItemRewardState
+	{
+		Invalid = -1,
+		Disable = 0,
+		Active = 1,
+		Reward = Active,
+		Taken = 2,
+		Completed = 3
+	}
+}
