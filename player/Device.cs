@@ -1,6 +1,9 @@
-// The typed lines of the start, which stand for the device: wait SECONDS, quit (see README).
+// The typed lines of the start, which stand for the device (see README): click NAME, drag NAME1 NAME2,
+// type NAME TEXT, back, wait SECONDS, dump, console LINE, quit.
 using System;
 using System.Globalization;
+using System.Linq;
+using System.Text;
 using UnityEngine;
 
 namespace Player
@@ -16,10 +19,98 @@ namespace Player
 				case "wait":
 					EngineHost.RunSeconds(float.Parse(rest, CultureInfo.InvariantCulture));
 					break;
+				case "click":
+					var target = Find(rest);
+					UICamera.HostClick(target);
+					target.GetComponent<tk2dUIItem>()?.SimulateClick();
+					break;
+				case "drag":
+					string[] names = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+					Drag(Find(names[0]), Find(names[1]));
+					break;
+				case "type":
+					string[] parts = rest.Split(' ', 2);
+					UIInput.HostType(Find(parts[0]), parts.Length > 1 ? parts[1] : "");
+					break;
+				case "back":
+					Input.HostKey(KeyCode.Escape);
+					EngineHost.Step();
+					break;
+				case "dump":
+					Console.Write(Dump());
+					break;
+				case "console":
+					Console.WriteLine(Consoles.Run(rest));
+					break;
 				default:
 					Console.WriteLine("player: unknown line: " + line);
 					break;
 			}
+		}
+
+		static GameObject Find(string name)
+		{
+			var go = GameObject.Find(name);
+			if (go == null)
+				throw new ArgumentException("no active object named " + name);
+			return go;
+		}
+
+		// Pointer down on the first object's screen position, moved to and released on the second's, a frame a step.
+		static void Drag(GameObject from, GameObject to)
+		{
+			Vector3 a = ScreenOf(from), b = ScreenOf(to);
+			Input.HostPointer(a, true);
+			EngineHost.Step();
+			for (int i = 1; i <= 4; i++)
+			{
+				Input.HostPointer(Vector3.Lerp(a, b, i / 4f), true);
+				EngineHost.Step();
+			}
+			Input.HostPointer(b, false);
+			EngineHost.Step();
+		}
+
+		static Vector3 ScreenOf(GameObject go)
+		{
+			var cameras = UnityEngine.Object.FindObjectsOfType<Camera>().Where(c => c.enabled).ToList();
+			var camera = cameras.FirstOrDefault(c => (c.cullingMask & (1 << go.layer)) != 0 && c.cullingMask != -1)
+				?? Camera.main ?? cameras.FirstOrDefault();
+			return camera != null ? camera.WorldToScreenPoint(go.transform.position) : go.transform.position;
+		}
+
+		// The stand-in's screen: the loaded scenes, then the active objects in hierarchy order, each with the text of
+		// its label and a mark on what can be clicked.
+		public static string Dump()
+		{
+			var text = new StringBuilder();
+			text.Append("scenes:");
+			for (int i = 0; i < UnityEngine.SceneManagement.SceneManager.sceneCount; i++)
+				text.Append(' ').Append(UnityEngine.SceneManagement.SceneManager.GetSceneAt(i).name);
+			text.AppendLine();
+			foreach (var root in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).OrderBy(t => t.name))
+				Dump(root, 0, text);
+			Board.Dump(text);
+			return text.ToString();
+		}
+
+		static void Dump(Transform t, int depth, StringBuilder text)
+		{
+			var go = t.gameObject;
+			if (!go.activeInHierarchy)
+				return;
+			string label = go.GetComponent<UILabel>()?.text ?? go.GetComponent<tk2dTextMesh>()?.text ?? go.GetComponent<UIInput>()?.value;
+			bool clickable = go.GetComponent<UIButton>() != null || go.GetComponent<UIToggle>() != null || go.GetComponent<UIEventListener>() != null
+				|| go.GetComponent<tk2dUIItem>() != null;
+			if (label != null || clickable || depth == 0)
+			{
+				text.Append(' ', depth * 2).Append(clickable ? "[" + go.name + "]" : go.name);
+				if (!string.IsNullOrEmpty(label))
+					text.Append(": ").Append(label.Replace("\n", "\\n"));
+				text.AppendLine();
+			}
+			foreach (Transform child in t)
+				Dump(child, depth + 1, text);
 		}
 	}
 }

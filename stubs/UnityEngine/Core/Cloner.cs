@@ -27,6 +27,34 @@ namespace UnityEngine
 			}
 		}
 
+		// Unity's serializer never leaves a serialized field of a [Serializable] class, list, array or string null;
+		// the fields of such a class neither.
+		internal static void InitSerializedDefaults(object target, int depth)
+		{
+			if (depth > 4) return;
+			var type = target.GetType();
+			var fields = target is Object ? CopyableFields(type) : type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			foreach (var f in fields)
+			{
+				if (!IsSerialized(f) || f.GetValue(target) != null) continue;
+				var ft = f.FieldType;
+				object value = null;
+				if (ft == typeof(string)) value = "";
+				else if (ft.IsArray && ft.GetArrayRank() == 1) value = Array.CreateInstance(ft.GetElementType(), 0);
+				else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(ft);
+				else if (IsSerializableClass(ft))
+				{
+					value = Activator.CreateInstance(ft, true);
+					InitSerializedDefaults(value, depth + 1);
+				}
+				if (value != null) f.SetValue(target, value);
+			}
+		}
+
+		internal static bool IsSerializableClass(Type t) =>
+			t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
+			&& t.IsDefined(typeof(SerializableAttribute), false) && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
+
 		internal static bool IsSerialized(FieldInfo f) =>
 			!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), false));
 

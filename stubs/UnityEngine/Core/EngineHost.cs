@@ -140,6 +140,7 @@ namespace UnityEngine
 			PrefabComponentNames.Clear();
 			while (mainThreadQueue.TryDequeue(out _)) { }
 			Time.Reset();
+			Input.Reset(); Screen.Reset(); SystemInfo.Reset();
 			FrameStep = 1f / 30f;
 			HasQuit = false;
 			hierarchyVersion++;
@@ -160,6 +161,8 @@ namespace UnityEngine
 		public static void Step()
 		{
 			if (HasQuit) return;
+			if (!(System.Threading.SynchronizationContext.Current is MainLoopContext))
+				System.Threading.SynchronizationContext.SetSynchronizationContext(new MainLoopContext());
 			Time.frameCount++;
 			Time.unscaledDeltaTime = FrameStep;
 			Time.deltaTime = FrameStep * Time.timeScale;
@@ -195,6 +198,13 @@ namespace UnityEngine
 		static readonly ConcurrentQueue<Action> mainThreadQueue = new ConcurrentQueue<Action>();
 		// Runs an action on the loop's thread at the start of the next frame.
 		internal static void RunOnMainThread(Action a) => mainThreadQueue.Enqueue(a);
+
+		// Unity's single-thread context: an await resumes on the player loop, at the next frame start.
+		sealed class MainLoopContext : System.Threading.SynchronizationContext
+		{
+			public override void Post(System.Threading.SendOrPostCallback d, object state) => RunOnMainThread(() => d(state));
+			public override System.Threading.SynchronizationContext CreateCopy() => this;
+		}
 		static readonly List<AsyncOperation> pendingOps = new List<AsyncOperation>();
 		// Completes the operation at the next frame start (after its onApply runs).
 		internal static void CompleteNextFrame(AsyncOperation op) => pendingOps.Add(op);

@@ -76,6 +76,7 @@ namespace UnityEngine
 				foreach (var rt in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
 					if (rt != null && !rt.IsAbstract && GetComponent(rt) == null) AddComponent(rt);
 			var c = (Component)Activator.CreateInstance(componentType, true);
+			Cloner.InitSerializedDefaults(c, 0);
 			c.gameObjectInternal = this;
 			components.Add(c);
 			if (!isAsset) EngineHost.ComponentAdded(c);

@@ -200,15 +200,22 @@ namespace UnityEngine
 			return go;
 		}
 
-		// Each serialized field of a GameObject or component type that is null gets a blank child object.
-		static void FillFields(GameObject go, Component c)
+		// Each serialized field of a GameObject or component type that is null gets a blank child object, in the
+		// component and in its serialized [Serializable] class fields, as a prefab wired in the editor would have it.
+		static void FillFields(GameObject go, object target, int depth = 0)
 		{
-			foreach (var f in Cloner.CopyableFields(c.GetType()))
+			var fields = target is Object ? Cloner.CopyableFields(target.GetType()) : target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			foreach (var f in fields)
 			{
 				if (!Cloner.IsSerialized(f) || f.FieldType.IsAbstract && f.FieldType != typeof(Component)) continue;
+				if (depth < 2 && Cloner.IsSerializableClass(f.FieldType) && f.GetValue(target) is object inner)
+				{
+					FillFields(go, inner, depth + 1);
+					continue;
+				}
 				bool isGo = f.FieldType == typeof(GameObject);
 				if (!isGo && !typeof(Component).IsAssignableFrom(f.FieldType)) continue;
-				if (f.GetValue(c) is Object existing && existing) continue;
+				if (f.GetValue(target) is Object existing && existing) continue;
 				try
 				{
 					var child = new GameObject(f.Name, true);
@@ -217,7 +224,7 @@ namespace UnityEngine
 					if (isGo) value = child;
 					else if (f.FieldType == typeof(Transform) || f.FieldType == typeof(Component)) value = child.transform;
 					else value = child.AddComponent(f.FieldType);
-					f.SetValue(c, value);
+					f.SetValue(target, value);
 				}
 				catch (Exception e) { Debug.LogException(e); }
 			}

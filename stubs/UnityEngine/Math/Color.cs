@@ -37,48 +37,10 @@ namespace UnityEngine
 		public static Color clear => new Color(0f, 0f, 0f, 0f);
 
 		public float grayscale => 0.299f * r + 0.587f * g + 0.114f * b;
-		public float maxColorComponent => Math.Max(Math.Max(r, g), b);
-		public Color linear => new Color(Mathf.GammaToLinearSpace(r), Mathf.GammaToLinearSpace(g), Mathf.GammaToLinearSpace(b), a);
-		public Color gamma => new Color(Mathf.LinearToGammaSpace(r), Mathf.LinearToGammaSpace(g), Mathf.LinearToGammaSpace(b), a);
 
 		public static Color Lerp(Color x, Color y, float t) => LerpUnclamped(x, y, Mathf.Clamp01(t));
 		public static Color LerpUnclamped(Color x, Color y, float t) =>
 			new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t);
-
-		public static void RGBToHSV(Color rgb, out float H, out float S, out float V)
-		{
-			float max = rgb.maxColorComponent, min = Math.Min(Math.Min(rgb.r, rgb.g), rgb.b), d = max - min;
-			V = max;
-			S = max > 0f ? d / max : 0f;
-			if (d <= 0f) { H = 0f; return; }
-			float h;
-			if (max == rgb.r) h = (rgb.g - rgb.b) / d;
-			else if (max == rgb.g) h = 2f + (rgb.b - rgb.r) / d;
-			else h = 4f + (rgb.r - rgb.g) / d;
-			h /= 6f;
-			if (h < 0f) h += 1f;
-			H = h;
-		}
-		public static Color HSVToRGB(float H, float S, float V) => HSVToRGB(H, S, V, true);
-		public static Color HSVToRGB(float H, float S, float V, bool hdr)
-		{
-			if (S == 0f) return new Color(V, V, V, 1f);
-			float h = (H - (float)Math.Floor(H)) * 6f;
-			int i = (int)Math.Floor(h);
-			float f = h - i, p = V * (1f - S), q = V * (1f - S * f), t = V * (1f - S * (1f - f));
-			Color c;
-			switch (i)
-			{
-				case 0: c = new Color(V, t, p); break;
-				case 1: c = new Color(q, V, p); break;
-				case 2: c = new Color(p, V, t); break;
-				case 3: c = new Color(p, q, V); break;
-				case 4: c = new Color(t, p, V); break;
-				default: c = new Color(V, p, q); break;
-			}
-			if (!hdr) { c.r = Mathf.Clamp01(c.r); c.g = Mathf.Clamp01(c.g); c.b = Mathf.Clamp01(c.b); }
-			return c;
-		}
 
 		public static Color operator +(Color x, Color y) => new Color(x.r + y.r, x.g + y.g, x.b + y.b, x.a + y.a);
 		public static Color operator -(Color x, Color y) => new Color(x.r - y.r, x.g - y.g, x.b - y.b, x.a - y.a);

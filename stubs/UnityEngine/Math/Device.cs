@@ -29,12 +29,6 @@ namespace UnityEngine
 		public static bool fullScreen { get; set; } = true;
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
 		public static Resolution currentResolution => new Resolution { width = w, height = h, refreshRate = 60 };
-		public static Resolution[] resolutions => new[] { currentResolution };
-		public static Rect safeArea => new Rect(0f, 0f, w, h);
-		public static bool autorotateToPortrait { get; set; } = true;
-		public static bool autorotateToPortraitUpsideDown { get; set; } = true;
-		public static bool autorotateToLandscapeLeft { get; set; } = true;
-		public static bool autorotateToLandscapeRight { get; set; } = true;
 
 		// Setting a fixed orientation turns the screen to it (width and height swap as needed);
 		// AutoRotation reports the orientation that the screen's shape gives.
@@ -60,7 +54,6 @@ namespace UnityEngine
 		internal static void Reset() { w = 720; h = 1280; forced = ScreenOrientation.AutoRotation; sleepTimeout = SleepTimeout.SystemSetting; fullScreen = true; }
 	}
 
-	public enum DeviceType { Unknown = 0, Handheld = 1, Console = 2, Desktop = 3 }
 
 	public sealed class SystemInfo
 	{
@@ -85,23 +78,12 @@ namespace UnityEngine
 		}
 		public static string deviceName => Environment.MachineName;
 		public static string deviceModel => "PC";
-		public static DeviceType deviceType => DeviceType.Desktop;
 		public static string operatingSystem => RuntimeInformation.OSDescription + (Environment.Is64BitOperatingSystem ? " 64bit" : "");
-		public static OperatingSystemFamily operatingSystemFamily =>
-			RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? OperatingSystemFamily.Windows
-			: RuntimeInformation.IsOSPlatform(OSPlatform.OSX) ? OperatingSystemFamily.MacOSX
-			: RuntimeInformation.IsOSPlatform(OSPlatform.Linux) ? OperatingSystemFamily.Linux : OperatingSystemFamily.Other;
 		public static int systemMemorySize => (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024));
-		public static int processorCount => Environment.ProcessorCount;
-		public static string processorType => RuntimeInformation.ProcessArchitecture.ToString();
-		public static int graphicsMemorySize => 0;
-		public static string graphicsDeviceName => "Null Device";
-		public static bool supportsVibration => false;
 
 		internal static void Reset() => deviceId = null;
 	}
 
-	public enum OperatingSystemFamily { Other = 0, MacOSX = 1, Windows = 2, Linux = 3 }
 
 	public class AndroidJavaClass : IDisposable
 	{
@@ -109,10 +91,6 @@ namespace UnityEngine
 		readonly string className;
 		public void CallStatic(string methodName, params object[] args) { }
 		public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) => default(ReturnType);
-		public void Call(string methodName, params object[] args) { }
-		public ReturnType Call<ReturnType>(string methodName, params object[] args) => default(ReturnType);
-		public FieldType GetStatic<FieldType>(string fieldName) => default(FieldType);
-		public void SetStatic<FieldType>(string fieldName, FieldType val) { }
 		public void Dispose() { }
 		public override string ToString() => className;
 	}

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): Rect (x/y/width/height with min/max edges),
-// Bounds (axis-aligned box by center and extents: Encapsulate, Contains, Intersects, IntersectRay)
+// Bounds (axis-aligned box by center and extents: Encapsulate, Contains, Intersects)
 // and Ray (origin and normalised direction).
 using System;
 using System.Globalization;
@@ -38,8 +38,6 @@ namespace UnityEngine
 		public bool Contains(Vector3 point, bool allowInverse) => Contains(point);
 		public bool Overlaps(Rect other) => other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
 		public bool Overlaps(Rect other, bool allowInverse) => Overlaps(other);
-		public static Vector2 NormalizedToPoint(Rect r, Vector2 n) => new Vector2(Mathf.Lerp(r.x, r.xMax, n.x), Mathf.Lerp(r.y, r.yMax, n.y));
-		public static Vector2 PointToNormalized(Rect r, Vector2 p) => new Vector2(Mathf.InverseLerp(r.x, r.xMax, p.x), Mathf.InverseLerp(r.y, r.yMax, p.y));
 
 		public static bool operator ==(Rect a, Rect b) => a.x == b.x && a.y == b.y && a.width == b.width && a.height == b.height;
 		public static bool operator !=(Rect a, Rect b) => !(a == b);
@@ -80,29 +78,6 @@ namespace UnityEngine
 		}
 		public Vector3 ClosestPoint(Vector3 p) => Vector3.Max(min, Vector3.Min(max, p));
 		public float SqrDistance(Vector3 p) => (ClosestPoint(p) - p).sqrMagnitude;
-		public bool IntersectRay(Ray ray) => IntersectRay(ray, out _);
-		public bool IntersectRay(Ray ray, out float distance)
-		{
-			// Slab test; distance is 0 when the origin is inside.
-			float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
-			Vector3 lo = min, hi = max, o = ray.origin, d = ray.direction;
-			for (int i = 0; i < 3; i++)
-			{
-				if (Math.Abs(d[i]) < 1e-12f)
-				{
-					if (o[i] < lo[i] || o[i] > hi[i]) { distance = 0f; return false; }
-					continue;
-				}
-				float t1 = (lo[i] - o[i]) / d[i], t2 = (hi[i] - o[i]) / d[i];
-				if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
-				tmin = Math.Max(tmin, t1); tmax = Math.Min(tmax, t2);
-				if (tmin > tmax) { distance = 0f; return false; }
-			}
-			if (tmax < 0f) { distance = 0f; return false; }
-			distance = Math.Max(tmin, 0f);
-			return true;
-		}
-
 		public static bool operator ==(Bounds a, Bounds b) => a.center == b.center && a.extents == b.extents;
 		public static bool operator !=(Bounds a, Bounds b) => !(a == b);
 		public bool Equals(Bounds other) => center.Equals(other.center) && extents.Equals(other.extents);

@@ -16,13 +16,17 @@ namespace UnityEngine
 		static readonly object gate = new object();
 		static readonly Queue<HostEvent> queue = new Queue<HostEvent>();
 		static bool appliedThisFrame;
-		static int lastEndFrame = -1;
+		static bool endedThisFrame;
 		static Vector3 pointer, pointerLastFrame;
 		static bool pressed, pressedDown, pressedUp;
 		static readonly HashSet<KeyCode> keysHeld = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
 		internal static KeyCode frameKey = KeyCode.None;
 
-		static Input() { EngineHost.FrameEnded += EndFrame; }
+		static Input()
+		{
+			EngineHost.FrameStarted += () => { lock (gate) endedThisFrame = false; };
+			EngineHost.FrameEnded += EndFrame;
+		}
 
 		// ---- host API (the start program and tests) ----
 		public static void HostPointer(Vector3 screenPos, bool down) => Feed(new HostEvent { pos = screenPos, down = down });
@@ -50,14 +54,14 @@ namespace UnityEngine
 			pointer = e.pos;
 		}
 
-		// Called once at the end of every frame (the player loop's FrameEnded); a second call in
-		// the same frame does nothing.
+		// Called at the end of every frame (subscribed to the player loop's FrameEnded); a second
+		// call before the next frame starts does nothing.
 		internal static void EndFrame()
 		{
 			lock (gate)
 			{
-				if (lastEndFrame == Time.frameCount) return;
-				lastEndFrame = Time.frameCount;
+				if (endedThisFrame) return;
+				endedThisFrame = true;
 				pressedDown = pressedUp = false;
 				pointerLastFrame = pointer;
 				keysDown.Clear();
@@ -75,7 +79,7 @@ namespace UnityEngine
 			lock (gate)
 			{
 				queue.Clear();
-				appliedThisFrame = false; lastEndFrame = -1;
+				appliedThisFrame = false; endedThisFrame = false;
 				pointer = pointerLastFrame = Vector3.zero;
 				pressed = pressedDown = pressedUp = false;
 				keysHeld.Clear(); keysDown.Clear(); keysUp.Clear();
@@ -89,9 +93,6 @@ namespace UnityEngine
 		public static bool mousePresent => true;
 		public static bool touchSupported => true;
 		public static bool multiTouchEnabled { get; set; } = true;
-		public static bool simulateMouseWithTouches { get; set; } = true;
-		public static Vector2 mouseScrollDelta => Vector2.zero;
-		public static string inputString { get { lock (gate) return keysDown.Count == 0 ? "" : CharsOf(keysDown); } }
 
 		public static bool GetMouseButton(int button) { lock (gate) return button == 0 && (pressed || pressedDown); }
 		public static bool GetMouseButtonDown(int button) { lock (gate) return button == 0 && pressedDown; }
@@ -100,18 +101,9 @@ namespace UnityEngine
 		public static bool GetKey(KeyCode key) { lock (gate) return keysHeld.Contains(key) || MouseKey(key, pressed); }
 		public static bool GetKeyDown(KeyCode key) { lock (gate) return keysDown.Contains(key) || MouseKey(key, pressedDown); }
 		public static bool GetKeyUp(KeyCode key) { lock (gate) return keysUp.Contains(key) || MouseKey(key, pressedUp); }
-		public static bool GetKey(string name) => GetKey(KeyOf(name));
-		public static bool GetKeyDown(string name) => GetKeyDown(KeyOf(name));
-		public static bool GetKeyUp(string name) => GetKeyUp(KeyOf(name));
 		public static bool anyKey { get { lock (gate) return keysHeld.Count > 0 || pressed; } }
 		public static bool anyKeyDown { get { lock (gate) return keysDown.Count > 0 || pressedDown; } }
 		static bool MouseKey(KeyCode key, bool state) => key == KeyCode.Mouse0 && state;
-
-		public static float GetAxis(string axisName) => 0f;
-		public static float GetAxisRaw(string axisName) => 0f;
-		public static bool GetButton(string buttonName) => buttonName == "Fire1" && GetMouseButton(0);
-		public static bool GetButtonDown(string buttonName) => buttonName == "Fire1" && GetMouseButtonDown(0);
-		public static bool GetButtonUp(string buttonName) => buttonName == "Fire1" && GetMouseButtonUp(0);
 
 		// The pointer is also one touch while pressed and on the frame of its release.
 		public static int touchCount { get { lock (gate) return pressed || pressedUp ? 1 : 0; } }
@@ -124,43 +116,11 @@ namespace UnityEngine
 					: pointer != pointerLastFrame ? TouchPhase.Moved : TouchPhase.Stationary;
 				Vector2 pos = pointer, last = pointerLastFrame;
 				return new Touch { fingerId = 0, position = pos, rawPosition = pos, deltaPosition = pos - last,
-					deltaTime = Time.deltaTime, tapCount = 1, phase = phase, type = TouchType.Direct, pressure = 1f, maximumPossiblePressure = 1f };
+					deltaTime = Time.deltaTime, tapCount = 1, phase = phase };
 			}
 		}
 		public static Touch[] touches => touchCount == 0 ? new Touch[0] : new[] { GetTouch(0) };
-
-		static KeyCode KeyOf(string name)
-		{
-			if (string.IsNullOrEmpty(name)) throw new ArgumentException("Input Key named: " + name + " is unknown");
-			switch (name.ToLowerInvariant())
-			{
-				case "escape": return KeyCode.Escape;
-				case "space": return KeyCode.Space;
-				case "backspace": return KeyCode.Backspace;
-				case "tab": return KeyCode.Tab;
-				case "return": case "enter": return KeyCode.Return;
-				case "delete": return KeyCode.Delete;
-				case "up": return KeyCode.UpArrow;
-				case "down": return KeyCode.DownArrow;
-				case "left": return KeyCode.LeftArrow;
-				case "right": return KeyCode.RightArrow;
-				case "mouse 0": return KeyCode.Mouse0;
-			}
-			if (name.Length == 1) return (KeyCode)char.ToLowerInvariant(name[0]);
-			throw new ArgumentException("Input Key named: " + name + " is unknown");
-		}
-		static string CharsOf(IEnumerable<KeyCode> keys)
-		{
-			var s = new System.Text.StringBuilder();
-			foreach (var k in keys)
-				if ((int)k >= 32 && (int)k < 127) s.Append((char)k);
-				else if (k == KeyCode.Backspace) s.Append('\b');
-				else if (k == KeyCode.Return) s.Append('\n');
-			return s.ToString();
-		}
 	}
-
-	public enum TouchType { Direct = 0, Indirect = 1, Stylus = 2 }
 
 	public struct Touch
 	{
@@ -171,9 +131,6 @@ namespace UnityEngine
 		public float deltaTime { get; set; }
 		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
-		public TouchType type { get; set; }
-		public float pressure { get; set; }
-		public float maximumPossiblePressure { get; set; }
 	}
 
 	public enum EventType { MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, Repaint = 7, Layout = 8, Ignore = 11, Used = 12 }
@@ -216,8 +173,6 @@ namespace UnityEngine
 	{
 		static string copyBuffer = "";
 		public static string systemCopyBuffer { get => copyBuffer; set => copyBuffer = value ?? ""; }
-		public static int hotControl { get; set; }
-		public static int keyboardControl { get; set; }
 	}
 
 	[Serializable]

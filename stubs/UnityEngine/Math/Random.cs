@@ -40,7 +40,6 @@ namespace UnityEngine
 			}
 		}
 
-		[Obsolete("Deprecated. Use InitState() function or Random.state property instead.")]
 		public static int seed { get => (int)x; set => InitState(value); }
 
 		public static State state
@@ -71,37 +70,5 @@ namespace UnityEngine
 			return min - (int)(NextUInt() % (uint)((long)min - max));
 		}
 
-		public static Vector2 insideUnitCircle
-		{
-			get
-			{
-				float angle = Range(0f, Mathf.PI * 2f), r = Mathf.Sqrt(value);
-				return new Vector2(r * Mathf.Cos(angle), r * Mathf.Sin(angle));
-			}
-		}
-		public static Vector3 onUnitSphere
-		{
-			get
-			{
-				float zz = Range(-1f, 1f), angle = Range(0f, Mathf.PI * 2f), r = Mathf.Sqrt(1f - zz * zz);
-				return new Vector3(r * Mathf.Cos(angle), r * Mathf.Sin(angle), zz);
-			}
-		}
-		public static Vector3 insideUnitSphere => onUnitSphere * (float)Math.Pow(value, 1.0 / 3.0);
-		public static Quaternion rotation
-		{
-			get
-			{
-				var q = new Quaternion(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f));
-				return q.normalized;
-			}
-		}
-		public static Color ColorHSV() => ColorHSV(0f, 1f, 0f, 1f, 0f, 1f, 1f, 1f);
-		public static Color ColorHSV(float hueMin, float hueMax, float saturationMin, float saturationMax, float valueMin, float valueMax, float alphaMin, float alphaMax)
-		{
-			Color c = Color.HSVToRGB(Mathf.Lerp(hueMin, hueMax, value), Mathf.Lerp(saturationMin, saturationMax, value), Mathf.Lerp(valueMin, valueMax, value), true);
-			c.a = Mathf.Lerp(alphaMin, alphaMax, value);
-			return c;
-		}
 	}
 }
