@@ -17,7 +17,7 @@ namespace Player
 			switch (words[0])
 			{
 				case "wait":
-					EngineHost.RunSeconds(float.Parse(rest, CultureInfo.InvariantCulture));
+					Wait(float.Parse(rest, CultureInfo.InvariantCulture));
 					break;
 				case "click":
 					var target = Find(rest);
@@ -45,6 +45,21 @@ namespace Player
 				default:
 					Console.WriteLine("player: unknown line: " + line);
 					break;
+			}
+		}
+
+		// Frames at the device's pace: a frame takes its step of real time, so that the server's answers arrive
+		// within the game's own timeouts as they would on a device.
+		public static void Wait(float seconds)
+		{
+			var clock = System.Diagnostics.Stopwatch.StartNew();
+			int frames = (int)Math.Ceiling(seconds / EngineHost.FrameStep - 1e-4);
+			for (int i = 1; i <= frames && !EngineHost.HasQuit; i++)
+			{
+				EngineHost.Step();
+				int ahead = (int)(i * EngineHost.FrameStep * 1000 - clock.ElapsedMilliseconds);
+				if (ahead > 0)
+					System.Threading.Thread.Sleep(ahead);
 			}
 		}
 
@@ -88,7 +103,7 @@ namespace Player
 			for (int i = 0; i < UnityEngine.SceneManagement.SceneManager.sceneCount; i++)
 				text.Append(' ').Append(UnityEngine.SceneManagement.SceneManager.GetSceneAt(i).name);
 			text.AppendLine();
-			foreach (var root in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).OrderBy(t => t.name))
+			foreach (var root in UnityEngine.Object.FindObjectsOfType<GameObject>().Select(g => g.transform).Where(t => t.parent == null).OrderBy(t => t.name))
 				Dump(root, 0, text);
 			Board.Dump(text);
 			return text.ToString();

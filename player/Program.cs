@@ -11,6 +11,8 @@ namespace Player
 		public static int Main(string[] args)
 		{
 			string first = args.Length > 0 ? args[0] : "CorpLogo";
+			// The game's log at its debug level, as a development build writes it.
+			Logger.Level = 3;
 			Scenes.Register();
 			if (Scenes.Count == 0)
 				Console.WriteLine("player: no scene is registered yet");

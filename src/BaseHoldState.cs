@@ -6,6 +6,9 @@ public enum BaseHoldState
 {
 	None = -1,
 	Normal = 0,
+	// Other names of a plain cell: the default state, and a cell ready to take part in a shuffle.
+	Default = Normal,
+	READY = Normal,
 	Entrance = 1,
 	BombEntrance = 2,
 	WormholeEntrance = 4,

@@ -12,7 +12,6 @@ using static Momo.ConstantValues;
 using DorroRa.Service;
 using DorroRa.Scene;
 using Objects = Momo.Objects;
-using Logger = global::Logger;
 using DorroRa.DebugExtensions;
 using DorroRa.Network;
 

@@ -157,10 +157,8 @@ public class ChapterInfoData
 		if (dict.TryGetValue("craterTexture", out value))
 			this.CraterTexture		= (string)value;
 
-		// Presence is tested on one key and the value read from another, and WriteChapter writes
-		// only "chapterTitlePos".
-		if (dict.ContainsKey("chapterTitlePosition"))
-			this.ChapterTitlePosition = (Vector3)(dict["chapterTitlePos"]);
+		if (dict.ContainsKey("chapterTitlePos"))
+			this.ChapterTitlePosition = ((string)dict["chapterTitlePos"]).Vector3FromString();
 		else
 			this.ChapterTitlePosition = Vector3.zero;
 

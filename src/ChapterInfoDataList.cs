@@ -3,6 +3,7 @@ using Momo;
 using DorroRa;
 using UnityEngine;
 using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using MiniJSON;
 using DorroRa.Util;
@@ -233,10 +234,22 @@ public class ChapterInfoDataList : CSVParser
         }
     }
 
+    /// <summary>
+    /// The editor's save: writes every entry, in id order, to the Resources file that Read() loads.
+    /// </summary>
     public Dictionary<string, object> Write()
     {
         Dictionary<string, object> dict = new Dictionary<string, object>();
+        List<object> list = new List<object>();
+        foreach (int id in _chapterDataMap.Keys.OrderBy(k => k))
+        {
+            list.Add(_chapterDataMap[id].WriteChapter());
+        }
+        dict["chapters"] = list;
 
+        string filePath = PathHelper.AssetPathByResourcePath(ConstantValues.Path.MapDataLobbyPath + ".txt");
+        PathHelper.CreateDirectoryIfNotExist(Path.GetDirectoryName(filePath));
+        File.WriteAllText(filePath, Json.Serialize(dict));
 
         return dict;
     }

@@ -146,7 +146,7 @@ public class CollectionItem : MonoBehaviour
         {
             transportTextures[i].gameObject.SetActive(false);
             int TransportId = collectionData.TransportList[i];
-            TransportInventoryData item = Singleton<UserManager>.Instance.GetTransportDataByIndex(TransportId);
+            var item = Singleton<UserManager>.Instance.GetTransportDataByIndex(TransportId);
             TransportInfo transport = item.ToTransportInfo();
 
             transportNames[i].text = string.Format("[{0}]{1}", Momo.ConstantValues.Colors.MountTitleColor, Name.TransportName(TransportId));

@@ -3,6 +3,7 @@ using Momo;
 using DorroRa;
 using UnityEngine;
 using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using MiniJSON;
 using DorroRa.Util;
@@ -234,10 +235,22 @@ public class ConstellationInfoDataList : CSVParser
 		return StageClearGrade.NotCleared;
 	}
 
+    /// <summary>
+    /// The editor's save: writes every entry, in id order, to the Resources file that Read() loads.
+    /// </summary>
     public Dictionary<string, object> Write()
     {
         Dictionary<string, object> dict = new Dictionary<string, object>();
+        List<object> list = new List<object>();
+        foreach (int id in _constellationDataMap.Keys.OrderBy(k => k))
+        {
+            list.Add(_constellationDataMap[id].WriteConstellation());
+        }
+        dict["constellations"] = list;
 
+        string filePath = PathHelper.AssetPathByResourcePath(ConstantValues.Path.MapDataConstellationPath + ".txt");
+        PathHelper.CreateDirectoryIfNotExist(Path.GetDirectoryName(filePath));
+        File.WriteAllText(filePath, Json.Serialize(dict));
 
         return dict;
     }

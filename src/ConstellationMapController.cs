@@ -344,7 +344,7 @@ public class ConstellationMapController : Singleton<ConstellationMapController> 
 						
 						// Only non-small stars write their new position back to StarData. Small
 						// stars move visually only.
-						if (_selectObject.StarType != eStarType.eSmallerStar) {
+						if (_selectObject.StarType != eStarType.eStarType_SmallerStarObject) {
 								_selectObject.StarData.Position = _selectCurrentPosition;
 						}
 

@@ -240,7 +240,7 @@ public class Conveyor : MonoBehaviour
 
         bool bBreak = false;
         // first, this------------------------
-        if (_basehold.baseState != Constants.BaseState.Normal)
+        if (_basehold.baseState != BaseHoldState.Normal)
         {
             bBreak = true;
         }
@@ -251,7 +251,7 @@ public class Conveyor : MonoBehaviour
             bh = GetPrevBaseHold();
             while (bh && !cellPath.Contains(bh))
             {
-                if (bh.baseState != Constants.BaseState.Normal)
+                if (bh.baseState != BaseHoldState.Normal)
                 {
                     bBreak = true;
                     break;
@@ -265,7 +265,7 @@ public class Conveyor : MonoBehaviour
             bh = GetNextBaseHold();
             while (bh && !cellPath.Contains(bh))
             {
-                if (bh.baseState != Constants.BaseState.Normal)
+                if (bh.baseState != BaseHoldState.Normal)
                 {
                     bBreak = true;
                     break;
@@ -511,7 +511,7 @@ public class Conveyor : MonoBehaviour
 
         }
 
-        if (_basehold.fixtureCategory != Constants.FixtureCategory.None)
+        if (_basehold.fixtureCategory != FixtureCategory.None)
         {
             _basehold.AnimSmokeEffect();
         }

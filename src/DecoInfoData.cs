@@ -43,6 +43,7 @@ public class DecoInfoData
 
 	public enum eDecoType
 	{
+		eUnknown = -1,
 		eNormal = 0,
 		eBackground,
 		eCenterground,

@@ -287,7 +287,7 @@ public class FacebookFriendSlot : MonoBehaviour
                                  (int)facebookInfo.TransportId,
                                  MomoFriendFace.mainTexture);
                          },
-                         prefabPath: "Prefabs/UI/Popup/"
+                         path: "Prefabs/UI/Popup/"
                          );
                     }
                 });

@@ -31,7 +31,7 @@ public class FacebookLoginPopupController : PopupController
             popup.onLoggedIn = (isSuccess) => taskCompletion.SetResult(isSuccess);
             popup.showLoginSuccessPopup = showLoginSuccessPopup;
             popup.showLoginFailPopup = showLoginFailPopup;
-        }, prefab: "Prefabs/UI/Popup/");
+        }, path: "Prefabs/UI/Popup/");
 
         return await taskCompletion.Task;
     }
@@ -48,7 +48,7 @@ public class FacebookLoginPopupController : PopupController
         // isOpenAlways skips the reward check and the saved-preference gate below.
         if (isOpenAlways)
         {
-            PopupManager.Instance.OpenPopup<FacebookLoginPopupController>("FacebookLoginPopup", prefab: "Prefabs/UI/Popup/");
+            PopupManager.Instance.OpenPopup<FacebookLoginPopupController>("FacebookLoginPopup", path: "Prefabs/UI/Popup/");
             return true;
         }
 

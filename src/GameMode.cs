@@ -8,5 +8,8 @@ public enum GameMode
 	Bonus,
 	Event,
 	Tutorial,
+	TimeAttack,
+	Dash,
+	Arcade,
 	MAX
 }

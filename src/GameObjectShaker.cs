@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using UnityEngine;
-using Logger = Opencoding.Console.Logger;
 
 
 public class GameObjectShaker : MonoBehaviour

@@ -8,6 +8,7 @@ using DorroRa;
 using HSPAccountData;
 using HSPStageData;
 using DorroRa.Scene;
+using UserStatus = eUserStatus;
 
 /// <summary>
 /// Base for result popups: shared close and retry flow, blocked for test users.

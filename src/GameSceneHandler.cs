@@ -145,7 +145,7 @@ public class GameSceneHandler : SceneHandler
         }
 
         // Back is ignored while the clear bonus sequence is playing.
-        if (this.stage.IsProgressPassive(System.Type.GetType("Stage.ClearBonusShow")))
+        if (this.stage.IsProgressPassive(System.Type.GetType("Stage+ClearBonusShow")))
         {
             return;
         }

@@ -1,3 +1,4 @@
+using System;
 using Momo;
 using DorroRa;
 using static DorroRa.Scene.SceneController;
@@ -220,7 +221,7 @@ public class GameStartPopupItem : MonoBehaviour
             // stage, stays shown as locked while its lobby tutorial is still pending.
             if ((Singleton<UserManager>.Instance.userData.CurrentStageNo < stageLevel) && (Singleton<UserManager>.Instance.userData.GetItemUnLockLevel(itemId) == stageLevel))
             {
-                needTutorial = TutorialController.IsTutorial(itemId, TutorialType.ClearStage_InLobby, null, null);
+                needTutorial = Common.TutorialController.IsTutorial(itemId, TutorialType.ClearStage_InLobby, null, null);
                 if (needTutorial)
                 {
                     bLock = true;

@@ -104,7 +104,7 @@ public class GaragePopupController : PopupController
         AudioController.Play(AudioNames.Lobby.XButton_SceneSwitch);
 
         // The garage view and the base close run only when the transition callback fires.
-        var onLobby = SceneController.Common.TransitionScene((int)SceneType.Lobby, () =>
+        var onLobby = SceneController.Common.TransitionScene((int)DorroRa.SceneType.Lobby, () =>
         {
             garageViewController.OnClose();
             base.OnClosePopup();

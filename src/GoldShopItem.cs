@@ -119,7 +119,7 @@ public class GoldShopItem : MonoBehaviour
 
         if (null != this.ReceivedItemAnimation)
         {
-            this.ReceivedItemAnimation.Bind(ItemId.Coin, goodsInfo.Count);
+            this.ReceivedItemAnimation.Bind(DorroRa.ItemId.Coin, goodsInfo.Count);
         }
 
         // 버튼 활성화.

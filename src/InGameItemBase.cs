@@ -31,7 +31,7 @@ public partial class Stage : MonoBehaviour
                 OnRequest();
                 // The callback runs the item only on confirmation; a refusal goes through OnCancel
                 // so the selection state is torn down.
-                stage.RequestUseItem(ItemType, (confirmed) =>
+                stage.UseItemWhenOnStage(itemType: ItemType, onConfirmed: (confirmed) =>
                 {
                     if (confirmed)
                     {
@@ -253,7 +253,7 @@ public partial class Stage : MonoBehaviour
                     if (neibals[i] != null && neibals[i].jewel != null)
                     {
                         UnityEngine.Vector3 dir = neibals[i].jewel.transform.position - selectedBlock.transform.position;
-                        neibals[i].jewel.KnockbackEffect(dir.normalized, 10, wait: 0.2f);
+                        neibals[i].jewel.KnockbackEffect(dir.normalized, 10, time: 0.2f);
                     }
                 }
             }
@@ -311,7 +311,7 @@ public partial class Stage : MonoBehaviour
         public override void OnCancel(Stage stage)
         {
             stage.HideBaseHoldSelectionMarker(_selectedBlock);
-            stage.HideBaseHoldMarker(markingblockList, 0f, pIsUseColor: true, pOverrideColor: Momo.ConstantValues.SpriteSortingOrder.Curtain);
+            stage.HideBaseHoldMarker(markingblockList, 0f, revertJewelDrawingOrder: true, order: Momo.ConstantValues.SpriteSortingOrder.Curtain);
             base.OnCancel(stage);
         }
 
@@ -386,7 +386,7 @@ public partial class Stage : MonoBehaviour
                 }
 
                 stage.HideBaseHoldSelectionMarker(_selectedBlock);
-                stage.HideBaseHoldMarker(markingblockList, 0f, pIsUseColor: true, pOverrideColor: Momo.ConstantValues.SpriteSortingOrder.Curtain);
+                stage.HideBaseHoldMarker(markingblockList, 0f, revertJewelDrawingOrder: true, order: Momo.ConstantValues.SpriteSortingOrder.Curtain);
             }
 
             if (selectedBlock.isBreakable)

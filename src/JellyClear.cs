@@ -91,7 +91,7 @@ public class JellyClear : Mission
 
     public override bool IsMissionBlock(BaseHold block)
     {
-        return block != null && block.ContainObject(Jelly) && TotalObjectiveCount > 0;
+        return block != null && block.ContainObject(Momo.PrefabNames.Jelly) && TotalObjectiveCount > 0;
     }
 
     /// <summary>
@@ -101,6 +101,6 @@ public class JellyClear : Mission
     public override Func<BaseHold, bool> GetIsMissionBlockFunc()
     {
         bool hasJelly = TotalObjectiveCount > 0;
-        return bh => bh != null && bh.ContainObject(Jelly) && hasJelly;
+        return bh => bh != null && bh.ContainObject(Momo.PrefabNames.Jelly) && hasJelly;
     }
 }

@@ -274,7 +274,7 @@ public class Jewel : StageObject
         }
     }
 
-    public void Hide(bool hide)
+    public void Hide(bool hide = true)
     {
         if (sprite == null) return;
         // Returns at once when the sprite already matches the request, so the hyper image and bomb
@@ -1229,7 +1229,7 @@ public class Jewel : StageObject
         movement = Movement.None;
         this.PlaySpriteAnimator();
         // Every landed jewel is added to judge.falledBlockInThisTurn.
-        Stage._stage.judge.falledBlockInThisTurn.Add(this);
+        StageObject._stage.judge.falledBlockInThisTurn.Add(this);
         if (jewelAnimator != null)
             jewelAnimator.Land();
     }
@@ -2231,7 +2231,7 @@ public class Jewel : StageObject
         // When the outcome placed a fixture on the hold (lava, ice or stone), the fixture plays
         // its own appearance. Otherwise the outcome lives on the jewel, as a hyper or Baram, and
         // the jewel plays the box-opening animation.
-        if (bh.fixtureCategory == FixtureTypes.None)
+        if (bh.fixtureCategory == FixtureCategory.None)
         {
             if (random == EMisteryBox.Tornado)
             {

@@ -87,7 +87,7 @@ public class JewelryBottle : StageObjectAttachment_Fixture
                         return true;
                     }
                     // Only Basic 
-                    else if (HoldFixtureState.Basic != baseHold.fixtureCategory)
+                    else if (FixtureCategory.None != baseHold.fixtureCategory)
                     {
                         return true;
                     }

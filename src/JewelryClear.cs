@@ -139,6 +139,6 @@ public class JewelryClear : Mission
 
     public override bool IsMissionBlock(BaseHold block)
     {
-        return block != null && block.ContainObject(Jewelry) && TotalObjectiveCount > 0;
+        return block != null && block.ContainObject(Momo.PrefabNames.Jewelry) && TotalObjectiveCount > 0;
     }
 }

@@ -518,7 +518,7 @@ public class LobbySceneHandler : SceneHandler
             }
             catch (Exception e)
             {
-                Logger.LogException(e);
+                Logger.LogError(e.ToString());
                 if (null != onAction)
                 {
                     onAction(false);
@@ -534,7 +534,7 @@ public class LobbySceneHandler : SceneHandler
     public async Task InitializeLobbyScene()
     {
         {
-            var result = await GameService.Instance.Request<DataSync>("SyncAll", new DataSync
+            var result = await MPServiceFacade.Network.Request<DataSync>("SyncAll", new DataSync
             {
                 ForceToServer = false
             });
@@ -1277,7 +1277,7 @@ public class LobbySceneHandler : SceneHandler
         // marked as checked before the MovePlanet tutorial check.
         if (UserManager.Instance.userData.CurrentZoneNo == 1 && UserManager.Instance.IsNextZoneUnlockable(2))
         {
-            Stage stage = GameDataExtensions.GetStageData(Data.player, 10001);
+            Repository.Stage stage = GameDataExtensions.GetStageData(Data.player, 10001);
 
             if (stage.descriptor().has_story()
                && !stage.is_checked_story
@@ -1481,7 +1481,7 @@ public class LobbySceneHandler : SceneHandler
 
     public void OpenStartPopup(int zoneNo, int stageNo, Action onNext = null)
     {
-        Stage stageData = GameDataExtensions.GetStageData(Data.player, stageNo);
+        Repository.Stage stageData = GameDataExtensions.GetStageData(Data.player, stageNo);
         // The story plays only for an uncleared stage whose story has not been checked yet. The
         // start popup opens once the cutscene ends, and the story markers are refreshed to reflect
         // the new checked state.
@@ -1534,7 +1534,7 @@ public class LobbySceneHandler : SceneHandler
         // Bonus stage numbers begin at 10001 for chapter 1; for example, chapter 3 gives 10001 + 3
         // - 1 = 10003.
         int stageLevel = 10001 + chapterLevel - 1;
-        Stage stageData = GameDataExtensions.GetStageData(Data.player, stageLevel);
+        Repository.Stage stageData = GameDataExtensions.GetStageData(Data.player, stageLevel);
         if (stageData == null) { Logger.LogError("[LobbySceneHandler/OpenBonusStage]FAILED"); return; }
 
         onOpen?.Invoke();
@@ -1665,7 +1665,7 @@ public class LobbySceneHandler : SceneHandler
         OpenSpecialOffer2Popup(null, null, null);
     }
 
-    public async void OpenSpecialOffer1Popup(PurchasableItemsResult? itemList, Action onClosed, Action onBind)
+    public async void OpenSpecialOffer1Popup(PurchasableItemsResult? itemList, Action onClosed, Action onBind = null)
     {
         if (itemList.HasValue == false)
         {
@@ -1703,7 +1703,7 @@ public class LobbySceneHandler : SceneHandler
             }, onClosed);
     }
 
-    public async void OpenSpecialOffer2Popup(PurchasableItemsResult? itemList, Action onClosed, Action onBind)
+    public async void OpenSpecialOffer2Popup(PurchasableItemsResult? itemList, Action onClosed, Action onBind = null)
     {
         if (itemList.HasValue == false)
         {

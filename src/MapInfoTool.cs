@@ -7,9 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using UnityEngine;
-using CardTalkData = Momo.CardTalkData;
 using ConstantValues = Momo.ConstantValues;
-using Logger = global::Logger;
 using Random = UnityEngine.Random;
 
 public class MapInfoTool : MonoBehaviour

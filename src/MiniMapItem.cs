@@ -1,4 +1,4 @@
-using static Momo.ConstantValues;
+using ConstantValues = Momo.ConstantValues;
 using DorroRa;
 using static DorroRa.Config.Game;
 using DorroRa.Scene;

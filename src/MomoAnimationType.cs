@@ -18,5 +18,7 @@ public enum MomoAnimationType
 	InGame_Jump,
 	InGame_Laugh04,
 	OutGame_Rideon,
-	OutGame_Popup
+	OutGame_Popup,
+	Dance_Pop_Win,
+	Dance_Pop_Lose
 }

@@ -92,14 +92,14 @@ public class OutGameTutorialController
 		return IsTutorial(tutorialId, type, onFinished, onBeforPlay);
 	}
 
-	public bool IsTutorial(int clearLevel, TutorialType type, Action onFinished,
+	public bool IsTutorial(int clearLevel, TutorialType type, Action onFinished = null,
 		Action<TutorialID, Action> onBeforPlay = null)
 	{
 		TutorialID tutorialId = GetTutorialIdByClearLevel(clearLevel, type);
 		return IsTutorial(tutorialId, type, onFinished, onBeforPlay);
 	}
 
-	public bool IsTutorial(TutorialID tutorialID, TutorialType type, Action onFinished,
+	public bool IsTutorial(TutorialID tutorialID, TutorialType type, Action onFinished = null,
 		Action<TutorialID, Action> onBeforPlay = null)
 	{
 		bool isBehaviourCleared = clearIds.Contains(tutorialID);

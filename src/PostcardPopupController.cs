@@ -18,7 +18,7 @@ public class PostcardPopupController : PopupController
         okButton.Initialized(OnClosePopup);
     }
 
-    public virtual void Bind(DorroRa.Config.Game.PostcardTable.Postcard postcard, System.Action onClosed)
+    public virtual void Bind(DorroRa.Config.Game.PostcardTable.Postcard postcard, System.Action onClosed = null)
     {
         isLast = false;
         onClosedEvent = onClosed;

@@ -4,6 +4,7 @@ using System.Linq;
 using Momo;
 using DorroRa;
 using DorroRa.Scene;
+using DorroRa.UI;
 
 public class ProfilePopupController : PopupController
 {

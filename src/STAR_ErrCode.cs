@@ -10,11 +10,20 @@ public enum STAR_ErrCode
 	/// </summary>
 	ERR_FAILED = 201392128,
 	ANS_COMMON_FATAL_ERROR = 201392128,
+	/// <summary>
+	/// The client's own code for a request that failed on its way, set on a synthetic header.
+	/// </summary>
+	ERR_SERVER_INTERNAL_ERROR = ANS_COMMON_FATAL_ERROR,
 	ERR_INVALID_MESSAGE = 201392129,
 	ERR_FAIL_LOCK_USER = 201392130,
 	ERR_FAIL_FIND_USER = 201392131,
 	ERR_EXPIRED_SESSION = 201392132,
 	ERR_INVALID_SESSION = 201392133,
+	/// <summary>
+	/// The session the request names is not logged in: the invalid-session code (0x0C010005).
+	/// NetworkService answers it by replaying the login.
+	/// </summary>
+	ERR_NOT_LOGINED_ACCOUNT = ERR_INVALID_SESSION,
 	ERR_INVALID_TX_ID = 201392134,
 	ERR_INVALID_TOKEN = 201392135,
 	ERR_UNDER_MAINTENANCE = 201392136,

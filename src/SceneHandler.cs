@@ -310,7 +310,7 @@ public abstract class SceneHandler : SceneBase
 
 		if (agreement >= DorroRa.Service.PushAgreement.CommonPush)
 		{
-			DorroRa.Service.Inventory inventory = DorroRa.Service.GameService.Inventory;
+			DorroRa.ItemInventory inventory = DorroRa.Service.GameService.Inventory;
 			int itemCount = inventory[DorroRa.ItemId.Heart].Count;
 			// Nothing is scheduled while hearts are full or while a limited-time heart effect is
 			// active.

@@ -55,7 +55,7 @@ public class ScorePopup : MonoBehaviour {
 
     public static GameObject Show(string scoreText, Vector3 position, Color textColor, Color outlineColor) {
         // Initialize must be called before Show, or s_flyweights is null.
-        GameObject scoreObject = s_flyweights.Acquire("ScorePopup") as GameObject;
+        GameObject scoreObject = (GameObject)s_flyweights.Acquire("ScorePopup");
 
         var sp = scoreObject.GetComponent<ScorePopup>();
         sp.transform.position = position + s_popupOffset; // 보정

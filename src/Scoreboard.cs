@@ -368,7 +368,7 @@ public class Scoreboard : MonoBehaviour {
     }
 
     //Mission UI.
-    public void UpdateUI(MissionType missionType, int category, int addCount) {
+    public void UpdateUI(MissionType missionType, int category, int addCount = 1) {
         var mission = GetMission(missionType);
         if (mission != null) {
             mission.UpdateUI(category, addCount);

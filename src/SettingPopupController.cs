@@ -9,7 +9,7 @@ using Momo.MPUI;
 /// <summary>
 /// 설정 팝업
 /// </summary>
-public class SettingPopupController : Momo.PopupController
+public class SettingPopupController : PopupController
 {
     public SettingUIFunctions.UIObjects UI;
     public GameObject FacebookButtonObject;

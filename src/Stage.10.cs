@@ -656,7 +656,7 @@ public partial class Stage : MonoBehaviour
       if ( missionBlock )
         return 4;
 
-      if ( block.fixtureCategory != Fixture.None || block.HasAttachment )
+      if ( block.fixtureCategory != FixtureCategory.None || block.HasAttachment )
       {
         return 3;
       }

@@ -16,5 +16,7 @@ public partial class Stage : UnityEngine.MonoBehaviour
         CHECK_BOMB_ACTION = 6,
         CHECK_OVERFLOW_MAGICPOT = 7,
         MAX = 7,
+        // Not a phase: the turn end hands over to the clear check.
+        CHECK_CLEAR = 8,
     }
 }

@@ -519,7 +519,7 @@ public partial class Stage : MonoBehaviour
 	/// <param name="combinationType">콤비네이션 블럭 종류</param>
 	/// <param name="lhs">좌측/기본 블럭</param>
 	/// <param name="rhs">우측/선택 블럭</param>
-	public void NotifyHyperCombination(HyperCategory combinationType, Jewel lhs, Jewel rhs)
+	public void NotifyHyperCombination(HyperCategory combinationType, Jewel lhs, Jewel rhs = null)
 	{
 		var position = lhs.transform.position;
 		if (null != rhs)

@@ -1007,6 +1007,29 @@ public partial class Stage : MonoBehaviour
     }
 
     #region Request
+    // The normal and bonus requests send the reports that Stage.Network builds.
+    void RequestNormalStageClear() => SendStageClearInfo();
+
+    void RequestBonusStageClear() => SendBonusStageClearInfo();
+
+    void RequestNormalStageFail(bool isGiveup) => SendFailStageInfo(isGiveup);
+
+    void RequestBonusStageFail(bool isGiveup) => SendBonusStageFailInfo(isGiveup);
+
+    void RequestNormalStageGiveUp() => SendQuitStageInfo();
+
+    void RequestBonusStageGiveUp() => SendBonusStageQuitInfo();
+
+    /// <summary>
+    /// The continue popup was closed with a product to buy.
+    /// </summary>
+    void OnContinue(long productId) => RequestBuyContinue(productId);
+
+    /// <summary>
+    /// A stage quit from the pause menu goes back to the lobby once the server has it.
+    /// </summary>
+    void HandleStageQuitResponse() => ReturnToLobby();
+
     void RequestEventStageClear()
     {
         Logger.LogWarning("[StageNetwork]It needs to restore RequestEventStageClear()");
@@ -1022,7 +1045,7 @@ public partial class Stage : MonoBehaviour
         Logger.LogWarning("[StageNetwork]It needs to restore RequestEventStageGiveUp()");
     }
 
-    void HandleStageFailResponse(bool forceEnterLobby, List<StageScoreRanking> rankerList = null)
+    void HandleStageFailResponse(bool forceEnterLobby = false, List<StageScoreRanking> rankerList = null)
     {
         Logger.Log("HandleStageFailResponse");
 

@@ -280,7 +280,7 @@ public partial class Stage : MonoBehaviour
     }
 
     public void ShowRocketBurst(Jewel rocketJewel, Category category, HyperCategory HyperCategory,
-        BaseHold[] baseHoldToBreakFromHead, BaseHold[] baseHoldToBreakFromTail, bool useItem)
+        BaseHold[] baseHoldToBreakFromHead, BaseHold[] baseHoldToBreakFromTail, bool useItem = false)
     {
         _passiveListToAddImmediately.Add(new RocketBurst(this, rocketJewel, category, HyperCategory, baseHoldToBreakFromHead, baseHoldToBreakFromTail, useItem));
     }

@@ -253,6 +253,9 @@ public partial class Stage : MonoBehaviour
 		CommonSceneHandler.PlayBgm(AudioNames.BGM.InGame);
 	}
 
+	// The handlers LinkSoundEvent registers, made once.
+	private System.Action<NotiCenter.eNotification, object[]> cfl, cfm, cfn;
+
 	private void LinkSoundEvent()
 	{
 		NotiCenter.Instance.RegisterReceiver(NotiCenter.eNotification.OnComboCount, OnPlayComboSound);
@@ -270,11 +273,11 @@ public partial class Stage : MonoBehaviour
 		NotiCenter.Instance.RegisterReceiver(NotiCenter.eNotification.OnNoMatch, (cfl != null) ? cfl : (cfl = delegate
 		{
 		}));
-		NotiCenter.Instance.RegisterReceiver(NotiCenter.eNotification.OnShuffle, (cfm != null) ? cfm : (cfm = delegate
+		NotiCenter.Instance.RegisterReceiver(NotiCenter.eNotification.OnRefreshBlocks, (cfm != null) ? cfm : (cfm = delegate
 		{
 			AudioController.Play(AudioNames.InGame.ShuffleAfterNoMatch);
 		}));
-		NotiCenter.Instance.RegisterReceiver(NotiCenter.eNotification.OnBlockReturn, (cfn != null) ? cfn : (cfn = delegate
+		NotiCenter.Instance.RegisterReceiver(NotiCenter.eNotification.OnBlockSwapRollBack, (cfn != null) ? cfn : (cfn = delegate
 		{
 			AudioController.Play(AudioNames.InGame.Return);
 		}));

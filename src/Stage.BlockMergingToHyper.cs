@@ -3,7 +3,6 @@ using UnityEngine;
 using Momo;
 using System;
 using CustomTool;
-using Logger = CustomTool.Logger;
 
 public partial class Stage : MonoBehaviour
 {

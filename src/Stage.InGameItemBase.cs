@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using Momo;
 
 public partial class Stage : MonoBehaviour
 {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System;
+using System.Linq;
 using Momo;
 using Momo.Log;
 using DorroRa;
@@ -134,9 +135,9 @@ public partial class Stage : MonoBehaviour
                 
                 if(continueBoosts.Count > 0)
                 {
-                    // The merged boosts are equipped together, and OnContinue runs as the
-                    // callback.
-                    _controls.EquipBoost(this, continueBoosts.Values.ToArray(), OnContinue);
+                    // The merged boosts are equipped together, each with the booster effect on
+                    // its cell.
+                    _controls.EquipBoost(this, continueBoosts.Values.ToArray(), AttachBoosterItemEffectOn);
                 }
             }
             else

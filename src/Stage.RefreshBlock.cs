@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Momo;
-using Logger = CustomTool.Logger;
 
 public partial class Stage : MonoBehaviour
 {
@@ -571,7 +570,7 @@ public partial class Stage : MonoBehaviour
             bool result = false;
             BaseHoldSequence bs = null;
             Category c = Category.None;
-            if (s.judge.QueryForBaseHoldSequence(clear: false))
+            if (s.judge.QueryForBaseHoldSequence(ignoreJewel: false))
             {
                 while(s.judge.setOfBaseHoldSequences.Count > 0)
                 {

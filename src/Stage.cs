@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using InGameItemInfo = DorroRa.Service.Contents.InGameItemTable.ItemInfo;
 
 public partial class Stage : MonoBehaviour
 {
@@ -333,10 +332,10 @@ public partial class Stage : MonoBehaviour
         {
             for (int y = 0; y < _baseholds[x].Length; ++y)
             {
-                // Only cells whose state is On are candidates. Within them, hyper pieces come
+                // Only plain (Normal) cells are candidates. Within them, hyper pieces come
                 // first, then plain or event or bomb-turn pieces, then chameleons, and bombs or
                 // mystery pieces last. A random pick is made from the first non-empty group.
-                if (_baseholds[x][y].baseState == Category.On)
+                if (_baseholds[x][y].baseState == BaseHoldState.Normal)
                 {
                     BaseHold baseHold = _baseholds[x][y];
 

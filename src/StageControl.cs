@@ -76,7 +76,9 @@ public class StageControl : MonoBehaviour
     {
         instance = this;
 
-        if (UserManager.LoginStatus.Login == Singleton<UserManager>.Instance.UserStatus)
+        // The scene started on its own (no player came in through the lobby) brings its own popup
+        // manager and audio.
+        if (eUserStatus.eUserStatus_NONE == Singleton<UserManager>.Instance.UserStatus)
         {
             var popupManagerObject = new GameObject("PopupManager");
             var popupManager = popupManagerObject.AddComponent<PopupManager>();
@@ -343,13 +345,17 @@ public class StageControl : MonoBehaviour
 	/// already in use, the call cancels it instead of starting another. onActivated always runs
 	/// before the activation notice.
 	/// </summary>
-	public void UseItem(ItemId itemID, System.Action onActivated, System.Action onRequested, System.Action onFinished, bool test = false)
+	/// <summary>
+	/// ignoreCancelFromBusyStage (tutorial and map tool) uses the item even while the board is
+	/// falling or a rainbow burst plays, and without asking the server.
+	/// </summary>
+	public void UseItem(ItemId itemID, System.Action onActivated, System.Action onActivationCallback = null, System.Action onFinalized = null, bool ignoreCancelFromBusyStage = false)
 	{
-		if (_stage.HasEvent(typeof(Stage.Fall)))
+		if (!ignoreCancelFromBusyStage && _stage.HasEvent(typeof(Stage.Fall)))
 		{
 			return;
 		}
-		if (_stage.IsProgressPassive(typeof(Stage.RainbowBurst)))
+		if (!ignoreCancelFromBusyStage && _stage.IsProgressPassive(typeof(Stage.RainbowBurst)))
 		{
 			return;
 		}
@@ -366,13 +372,13 @@ public class StageControl : MonoBehaviour
 		switch (itemID)
 		{
 			case ItemId.InGameRayGun:
-				_stage.ActivateMomoPunch(onRequested, onFinished, test);
+				_stage.ActivateMomoPunch(onActivationCallback, onFinalized, ignoreCancelFromBusyStage);
 				break;
 			case ItemId.InGameTransporter:
-				_stage.ActivateDanmaArms(onRequested, onFinished, test);
+				_stage.ActivateDanmaArms(onActivationCallback, onFinalized, ignoreCancelFromBusyStage);
 				break;
 			case ItemId.InGameMagicBomb:
-				_stage.ActivateSamBomb(onRequested, onFinished, test);
+				_stage.ActivateSamBomb(onActivationCallback, onFinalized, ignoreCancelFromBusyStage);
 				break;
 		}
 	}
@@ -483,9 +489,10 @@ public class StageControl : MonoBehaviour
 
 	public void SetBackground()
 	{
-        // Chapter themes are read only for a logged-in player outside the map tool. Otherwise the
-        // last stored chapter info and image name are used.
-        if (MapInfoTool.instance == null && UserManager.LoginStatus.Login == Singleton<UserManager>.Instance.UserStatus)
+        // Chapter themes are read here only when the scene started on its own, outside the map
+        // tool; from the lobby, ReadyToInGame has set them. The stored chapter info and image name
+        // are then used.
+        if (MapInfoTool.instance == null && eUserStatus.eUserStatus_NONE == Singleton<UserManager>.Instance.UserStatus)
         {
             var v = new ChapterInfoDataList();
             v.Read();

@@ -292,7 +292,7 @@ public partial class Stage : MonoBehaviour
 			Notify(stage, rainbowBall.jewel, HyperCategory.I);
 
 			burstEffect.Play(
-				onEventCalled: ( eventValue ) =>
+				_onEvent: ( eventValue ) =>
 				{
 					_stage.Shake("RainbowBallBurst");
 					
@@ -344,7 +344,7 @@ public partial class Stage : MonoBehaviour
 												        }
 											        });
 				},
-				onEffectCompleted: () =>
+				_onComplete: () =>
 				{
 					rainbowBall.jewel.Hide(true);
 					
@@ -418,7 +418,7 @@ public partial class Stage : MonoBehaviour
 
                     AudioController.Play(AudioNames.InGame.SFX_Block_RainbowMove);
 
-                    rayEffect.Play(end_play_sec: -1f, callback_complete: () =>
+                    rayEffect.Play(_duration: -1f, _onComplete: () =>
                     {
                         _stage.flyweights.Release(rayEffect.gameObject);
                     });
@@ -479,9 +479,9 @@ public partial class Stage : MonoBehaviour
 
 			if (typeToHyperize != HyperCategory.Normal)
 			{
-	            // Only jewels that already have some equipment are switched to the requested hyper
-	            // type. Jewels with no equipment stay as they are.
-	            if (targetHold.jewel.equipment != HyperCategory.Normal)
+	            // Jewels that are already hypers keep their own kind; the others become the
+	            // requested hyper type.
+	            if (targetHold.jewel.equipment != Equipment.Hyper)
 	                targetHold.jewel.EquipHyper(typeToHyperize, false);
 			}
 
@@ -758,7 +758,7 @@ public partial class Stage : MonoBehaviour
 				category,
 				stopByRock_tail, 
 				stopByRock_head, 
-				onComplete: () => 
+				onAction: () => 
 				{
 					DelegationWorker.DriveCoroutineWaitForSeconds(burstDelayTime, () =>
                     {
@@ -766,7 +766,7 @@ public partial class Stage : MonoBehaviour
                         DamagedToRocketJewelNeighbors(stage);
 					});
 				},
-				onUnload: () =>
+				_onComplete: () =>
 				{
                     this.Unload(stage.flyweights);
                     stage._passives.Remove(this);

@@ -156,7 +156,7 @@ public class StarController : MonoBehaviour
         StopAllCoroutines();
     }
 
-    public void SetStarController(ConstellationInfoData constellationData, int chapterLevel, bool isForcedLock = false)
+    public void SetStarController(ConstellationInfoData constellationData, int chapterLevel = 0, bool isForcedLock = false)
     {
         // Works on a copy built from the passed data, not on the caller's object.
         constellationInfoData = new ConstellationInfoData(constellationData);
@@ -445,6 +445,30 @@ public class StarController : MonoBehaviour
             }
         }
     }
+    /// <summary>
+    /// After a stage's first clear: gives the stage's star and the stars around it the new medal,
+    /// then, blinkDelayTime later, lights them one after another, each waiting its own DelayTime.
+    /// </summary>
+    public void OnBlink(bool isChangedStage, int stageNo, StageClearGrade medal)
+    {
+        var starObjects = CheckedStarObject(isChangedStage, stageNo, medal);
+        if (null == starObjects)
+            return;
+
+        StartCoroutine(_blinkStars(starObjects));
+    }
+
+    private IEnumerator _blinkStars(List<StarObject> starObjects)
+    {
+        yield return new WaitForSeconds(blinkDelayTime);
+
+        for (int i = 0; i < starObjects.Count; i++)
+        {
+            starObjects[i].Blink(true);
+            yield return new WaitForSeconds(starObjects[i].DelayTime);
+        }
+    }
+
     /// <summary>
     /// Sets the medal on the stage's star and the stars around it, and returns the stars whose look
     /// changed; null if the stage has no star.

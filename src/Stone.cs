@@ -68,7 +68,6 @@ public class Stone : StageObjectAttachment_Fixture
                     }
                 }
             }
-            , withImmediateSetFirstFrame: false
             );
 
             return true;

@@ -117,7 +117,7 @@ public class StoryPopupController : PopupController
         base.OnClose();
     }
 
-    public void SetStoryPopup(int zoneNo, int storyId, bool isLast, bool skipTouchWaiting, Action onClosed)
+    public void SetStoryPopup(int zoneNo, int storyId, bool isLast = true, bool skipTouchWaiting = false, Action onClosed = null)
     {
         if (null != frameObject)
         {

@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Logger = Calsatro.Logger.Logger;
+using CLogger = Calsatro.Logger.Logger;
 
 /// <summary>
 /// Gives the particle material the render queue of this widget's draw call, so particles sort among
@@ -21,7 +21,7 @@ public class UIEffectEmitterWidget : UIWidget
 
     protected void OnRender()
     {
-        Logger.LogError(this.name);
+        CLogger.LogError(this.name);
     }
     override protected void Awake()
     {
@@ -66,7 +66,7 @@ public class UIEffectEmitterWidget : UIWidget
             parentPanel = GetComponentInParent<UIPanel>();
             if(null == parentPanel)
             {
-                Logger.LogError("[UIEffectEmitterWidget/RecursiveChangeLayer]panel not found");
+                CLogger.LogError("[UIEffectEmitterWidget/RecursiveChangeLayer]panel not found");
             }
             // With no panel the layers stay unchanged and the flag stays false, so the next enable
             // tries again.

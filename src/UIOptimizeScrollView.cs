@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Logger = Calsatro.Logger.Logger;
+using CLogger = Calsatro.Logger.Logger;
 
 /// <summary>
 /// Creates only enough item views to fill the clip region plus one extra line, and gives them new
@@ -551,7 +551,7 @@ public class UIOptimizeScrollView : UIScrollView
 		// Returns null when no view currently shows this index.
 		if(index == -1)
 		{
-			Logger.LogError("index is -1");
+			CLogger.LogError("index is -1");
 			return null;
 		}
 
@@ -574,7 +574,7 @@ public class UIOptimizeScrollView : UIScrollView
 	{
 		if(index == -1)
 		{
-			Logger.LogError("index is -1");
+			CLogger.LogError("index is -1");
 			return;
 		}
 		UIOptimizeListItem find = null;
@@ -588,7 +588,7 @@ public class UIOptimizeScrollView : UIScrollView
 		}
 		if (find == null)
 		{
-			Logger.LogError("can't found item");
+			CLogger.LogError("can't found item");
 		}
 		else
 		{
@@ -669,7 +669,7 @@ public class UIOptimizeScrollView : UIScrollView
 	/// </summary>
 	public void RemoveAll()
 	{
-		Logger.Log("RemoveAll():");
+		CLogger.Log("RemoveAll():");
 		UIOptimizeListItem tmp = null;
 		for (int i = 0; i < mList.Count; i++)
 		{

@@ -14,7 +14,6 @@ using static DorroRa.Repository;
 using DorroRa.Scene;
 using DorroRa.Service;
 using UnityEngine;
-using ColorsPopStarLogicParam = DorroRa.Data.ColorsPopStarLogicParam;
 using GlobalSetting = DorroRa.Data.GlobalSetting;
 
 
@@ -870,7 +869,7 @@ public class UserData
                 onFinishRefresh?.Invoke(null);
             } else {
                 var info = responseDataList[0];
-                this.facebookInfoes.Remove((i) => String.Equals(i.FacebookID, info.FacebookID));
+                this.facebookInfoes.RemoveAll((i) => String.Equals(i.FacebookID, info.FacebookID));
                 this.facebookInfoes.Add(info);
 
                 Logger.Log($"[UserData] Me: {info.Name} ({info.FacebookID}) - {info.ImageUrl}");
@@ -920,7 +919,7 @@ public class UserData
                 onFinishRefresh(isSuccess);
             } else {
                 foreach (var responseData in responseDataList) {
-                    this.facebookInfoes.Remove((i) => String.Equals(i.FacebookID, responseData.FacebookID));
+                    this.facebookInfoes.RemoveAll((i) => String.Equals(i.FacebookID, responseData.FacebookID));
                     this.facebookInfoes.Add(responseData);
                     Logger.Log($"[UserData/Friend] {responseData.Name} ({responseData.FacebookID}) : {responseData.ImageUrl}");
                 }
@@ -970,7 +969,7 @@ public class UserData
                 onFinishRefresh(isSuccess);
             } else {
                 foreach (var responseData in responseDataList) {
-                    this.facebookInfoes.Remove((i) => String.Equals(i.FacebookID, responseData.FacebookID));
+                    this.facebookInfoes.RemoveAll((i) => String.Equals(i.FacebookID, responseData.FacebookID));
                     this.facebookInfoes.Add(responseData);
                     Logger.Log($"[UserData/Friend] {responseData.Name} ({responseData.FacebookID}) : {responseData.ImageUrl}");
                 }
@@ -1151,7 +1150,7 @@ public class UserData
         }, onClosed: () => {
             onClosed?.Invoke();
         }
-        , popupPrefabFolder: Momo.ConstantValues.Path.POPUP_ABSOLUTE_RESOURCE_PATH);
+        , path: Momo.ConstantValues.Path.POPUP_ABSOLUTE_RESOURCE_PATH);
 
         return true;
     }

@@ -10,6 +10,7 @@ using DorroRa.Service;
 using DorroRa.Service.Contents;
 using UniRx;
 using UnityEngine;
+using Item = DorroRa.Data.Item;
 
 /// <summary>
 /// Holds the local player profile and a set of pending achievement vehicle rewards. Most members

@@ -24,7 +24,7 @@ public class ZoneCollectionRewardPopupController : PopupController
     [SerializeField]
     private UIGrid grid;
     [SerializeField]
-    private DorroRa.UI.MPUIButton closeButton;
+    private MPUIButton closeButton;
 
     private Action onClosedEvent;
 
@@ -57,7 +57,7 @@ public class ZoneCollectionRewardPopupController : PopupController
             if (addedPosIndex >= rewardItems.Length)
                 continue;
 
-            Texture2D itemIconTex = DorroRa.Momo.ConstantValues.LoadItemIconTexture(items[i].Id);
+            Texture2D itemIconTex = Momo.ConstantValues.LoadItemIconTexture(items[i].Id);
             if (itemIconTex == null)
                 continue;
 

@@ -111,5 +111,60 @@ namespace DorroRa
 
 			return 0.0f;
 		}
+
+		/// <summary>
+		/// The player's achievement records whose descriptor passes the filter, each as it stood before this call:
+		/// a copy, so that a caller can tell the state before an UpdateAchievement from the one after.
+		/// </summary>
+		public static IEnumerable<Repository.AchievementReward> GetAchievements(System.Func<AchievementRewardTable.AchievementReward, bool> filter)
+		{
+			var context = GameDataHelper.GetActiveContext();
+			if (context == null)
+				return Enumerable.Empty<Repository.AchievementReward>();
+
+			return AchievementRewardTable.records.list.Where(filter)
+				.Select(d => new Repository.AchievementReward(d) { current = context.find_achievement(d).current })
+				.ToList();
+		}
+
+		/// <summary>
+		/// Whether a value passes the achievement's condition of this type: the statement's first value is the
+		/// operand (a stage number, a lullaby id, a count...). A missing value passes only with Always.
+		/// </summary>
+		public static bool CheckAchievementCondition(Repository.AchievementReward reward, AchievementConditionType condition, int? currValue, AchievementComp comp)
+		{
+			var statement = reward.descriptor()?.condition?.FirstOrDefault(s => s.type == (int)condition);
+			if (statement == null)
+				return false;
+			if (comp == AchievementComp.Always)
+				return true;
+			if (currValue == null)
+				return false;
+
+			var operand = Mathf.RoundToInt(statement.get_value(0));
+			switch (comp)
+			{
+				case AchievementComp.Equals: return currValue.Value == operand;
+				case AchievementComp.GreaterOrEquals: return currValue.Value >= operand;
+				case AchievementComp.Less: return currValue.Value < operand;
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// Stores the achievement's new count; false when the player has no such achievement.
+		/// </summary>
+		public static bool UpdateAchievement(int achievementId, int value)
+		{
+			return SetCurrentValue(achievementId, value) != null;
+		}
+
+		/// <summary>
+		/// Whether the stored record of this achievement has reached its goal now.
+		/// </summary>
+		public static bool CheckAchievementAchieved(Repository.AchievementReward reward)
+		{
+			return IsAchieved(reward.type);
+		}
 	}
 }

@@ -252,7 +252,7 @@ namespace DorroRa
                 {
                     // Everything is deleted before the upserts, so records missing from the new
                     // defaults do not survive in the database.
-                    col.Delete(Query.All(Query.Ascending));
+                    col.DeleteAll();
 
                     foreach (var thing in defaults)
                     {
@@ -851,7 +851,7 @@ namespace DorroRa
                         var col = liteDB.GetCollection<Statement>("Initial");
                         if (null != defaults && defaults.Count > 0)
                         {
-                            col.Delete(Query.All(Query.Ascending));
+                            col.DeleteAll();
 
                             foreach (var thing in defaults)
                             {
@@ -1185,7 +1185,7 @@ namespace DorroRa
                 }
                 catch (Exception e)
                 {
-                    Console.WriteLine(e.Message);
+                    System.Console.WriteLine(e.Message);
                 }
             }
             else

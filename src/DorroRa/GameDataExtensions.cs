@@ -7,6 +7,8 @@ using UnityEngine;
 
 namespace DorroRa
 {
+    // In the DorroRa files "Stage" means the saved stage record, not the in-game MonoBehaviour of the global namespace.
+    using Stage = Repository.Stage;
     public static class GameDataExtensions
     {
         /// <summary>

@@ -350,7 +350,7 @@ namespace DorroRa
 		/// <summary>
 		/// zone 의 보너스 스테이지 설정 구하기
 		/// </summary>
-		public static Stage GetBonusStageDesc(int zoneNo)
+		public static ZoneTable.Stage GetBonusStageDesc(int zoneNo)
 		{
 			var zoneId = ZoneDataHelper.ZoneNoToZoneId(zoneNo);
 			

@@ -1,5 +1,6 @@
 using static DorroRa.Config;
 using static DorroRa.Config.Game.GoodsTable;
+using static DorroRa.Config.Game;
 using static DorroRa.Config.Game.ZoneTable;
 using DorroRa.Data;
 using DorroRa.Service;

@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
 using Facebook.Unity;
-using Logger = Opencoding.Console.Logger;
 using Toast.Gamebase;
 using Toast.Gamebase.GamebaseResponse.Auth;
 
 namespace DorroRa
 {
+    using Logger = Opencoding.Console.Logger;
     /// <summary>
     /// Maps between the login type enum and the provider name strings the game platform service
     /// uses; both directions must list the same pairs.

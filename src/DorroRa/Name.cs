@@ -78,7 +78,7 @@ namespace DorroRa
 
             // The key uses the enum's numeric value, so renumbering MailType changes which string
             // is shown.
-            return Localization.Get(string.Format("mail_type_name_{0}", (int)mailTypeID), true);
+            return Momo.Localization.Get(string.Format("mail_type_name_{0}", (int)mailTypeID));
         }
 
         public static string MailMessageByType(MailType mailType)
@@ -135,7 +135,7 @@ namespace DorroRa
 
         public static string RubyPackageName(int index)
         {
-            return Localization.Get(string.Format("lb_rubyshop_package_{0}", index), true);
+            return Momo.Localization.Get(string.Format("lb_rubyshop_package_{0}", index));
         }
 
         public static string StoryPrefabName(int storyId)

@@ -126,7 +126,7 @@ namespace DorroRa
 					var players = db.GetCollection<Player>("Player");
 					if (players != null)
 					{
-						players.Delete(Query.EQ("user_id", userID));
+						players.DeleteMany(Query.EQ("user_id", userID));
 					}
 				}
 			}
@@ -199,7 +199,7 @@ namespace DorroRa
 							Logger.Log("[Repository] User changed. Reset revision contexts...");
 							// Stored revision contexts are cleared and every record of the active
 							// context is stamped, so the next sync treats all of it as changed.
-							revisions.Delete(Query.All());
+							revisions.DeleteAll();
 							player.active_context()?.revision_all();
 						}
 					}
@@ -211,7 +211,7 @@ namespace DorroRa
 					{
 						// Delete runs before the re-keyed upsert so that no other document is left
 						// stored under idf.user_id.
-						players.Delete(Query.EQ("user_id", idf.user_id));
+						players.DeleteMany(Query.EQ("user_id", idf.user_id));
 						player.user_id = idf.user_id;
 						players.Upsert(player_list);
 					}
@@ -571,6 +571,8 @@ namespace DorroRa
 					this.zones.Add (z);
 					z.on_revision();
 				}
+				// A new player starts with the initial assets of the config (coins, hearts...).
+				foreach (var s in Config.Game.Initial.records) { var item = new Item(s); this.items.Add(item); item.on_revision(); }
 			}
 			
 			private ExtraData extra_data_value;

@@ -120,6 +120,7 @@ namespace Momo
 						public static string  PostcardImgPath                           = "Textures/Lobby/Postcards/";
 
                         public static string  StoryToonPath                             = "Prefabs/StoryToon/";
+                        public static readonly string POPUP_ABSOLUTE_RESOURCE_PATH      = "Prefabs/UI/Popup/";
                     }
 
 				public static class NotiNames

@@ -1,11 +1,11 @@
 using System.Collections.Generic;
 
 using UnityEngine;
-using Logger = Opencoding.Console.Logger;
 
 
 namespace Momo
 {
+	using Logger = Opencoding.Console.Logger;
 	[System.Serializable]
 	public class ImageLocalizer : MonoBehaviour
 	{

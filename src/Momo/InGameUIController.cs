@@ -520,7 +520,7 @@ namespace Momo
         {
             PopupManager.Instance.OpenPopup<PurchaseInGameItemPopup>("PurchaseInGameItemPopup", (popup) =>
             {
-                popup.Bind(_stageControl._stage, isAdvice: false, itemId: itemId, uiItem: uiItem);
+                popup.Bind(_stageControl._stage, isEvent: false, itemId: itemId, uiItem: uiItem);
                 
             }, onOpenAction, onClosedAction, "Prefabs/UI/Popup/");
         }
@@ -1945,7 +1945,7 @@ namespace Momo
             uiTutorialSimulation.gameObject.SetActive(true);
             StartCoroutine(uiTutorialSimulation.LoadData(index));
         }
-        public void PlayTutorialSimulation(int index, Action<int> onUpdateFrame, Action onOnceComplete, Action onStopAction)
+        public void PlayTutorialSimulation(int index, Action<int> onUpdateFrame, Action onOnceComplete, Action onStopAction = null)
         {
             uiTutorialSimulation.Play(onUpdateFrame, onOnceComplete, onStopAction);
         }

@@ -254,6 +254,7 @@ namespace Momo
 
             // TutorialField+
             OnBlockSwapComplete,
+			OnNoMatch,
 		}
 	}
 

@@ -54,6 +54,14 @@ namespace Momo
 		/// <summary>
 		/// Effect prefab names, grouped by the gameplay element that spawns them.
 		/// </summary>
+		// Animation clip names of the in-game objects.
+		public static class InGame
+		{
+			public static readonly string Block_QuestionBox_Disturb = "Block_QuestionBox_Disturb";
+			public static readonly string Block_Stone = "Block_Stone";
+			public static readonly string Oni_Break = "Oni_Break";
+		}
+
 		public static class Effect
 		{
 			// 마법의 폭탄 프리뷰

@@ -24,7 +24,7 @@ namespace GameServer
 
 	public static class Catalog
 	{
-		public const int CoinItemId = 130001;		// Config.cs preset items: Heart 110001, Diamond 120001, Coin 130001
+		public const int CoinItemId = 100001;		// the game's ItemId.Coin (ItemId.cs)
 		public const int HeartItemId = 110001;
 
 		// productId, itemSeq, name, price (KRW) as the game's catalog lists them

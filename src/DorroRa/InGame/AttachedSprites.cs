@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Momo;
+using System;
 using UniRx;
 using UnityEngine;
 

@@ -21,9 +21,9 @@ namespace DorroRa.InGame
         }
 
 
-        public void SetActive(bool active)
+        public void SetActive(bool value)
         {
-            this.gameObject.SetActive(active);
+            this.gameObject.SetActive(value);
         }
 
     }

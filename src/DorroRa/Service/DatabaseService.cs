@@ -98,6 +98,45 @@ namespace DorroRa.Service
             }
         }
 
+        public override void Awake()
+        {
+            base.Awake();
+            // The list that the scene's DatabaseService carried. The Settings data is seeded from
+            // Resources/Settings in ResetDatabases.
+            if (_databaseProperties == null || _databaseProperties.Count == 0)
+            {
+                _databaseProperties = new List<DBProperty>
+                {
+                    new DBProperty { DBName = "GameDB", DBType = DBType.Consist },
+                    new DBProperty { DBName = "ConfigDB", DBType = DBType.Volatile },
+                    new DBProperty { DBName = "LogDB", DBType = DBType.Consist },
+                    new DBProperty { DBName = "Settings", DBType = DBType.Volatile },
+                };
+            }
+        }
+
+        /// <summary>
+        /// Fills an empty Settings database with the GlobalSetting record of Resources/Settings.
+        /// </summary>
+        private void seedSettings()
+        {
+            var asset = Resources.Load<TextAsset>("Settings");
+            var settingsDb = this["Settings"];
+            if (asset == null || settingsDb == null)
+            {
+                return;
+            }
+
+            using (settingsDb)
+            {
+                var col = settingsDb.Open().GetCollection<Data.GlobalSetting>("Settings");
+                if (col.Count() == 0)
+                {
+                    col.Insert(Newtonsoft.Json.JsonConvert.DeserializeObject<Data.GlobalSetting>(asset.text));
+                }
+            }
+        }
+
         // Use this for initialization
         void Start()
         {
@@ -295,6 +334,7 @@ namespace DorroRa.Service
                 buffer.AppendFormat("<b>{1}</b>[{0}], ", statusString, prop.DBName);
             }
             Logger.Log($"Local DB Initialized: {buffer}");
+            seedSettings();
 
             // 항상 생성해 놓도록.
             Config.load( null );
@@ -331,6 +371,7 @@ namespace DorroRa.Service
             // Called once per frame after Update, so changes made anywhere during the frame are
             // saved in the same frame.
             Repository.Data.actual_save();
+            Dispatcher.update();
         }
     }
 

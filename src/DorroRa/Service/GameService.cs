@@ -15,7 +15,7 @@ namespace DorroRa.Service
     /// Owns the inventory, mailbox, stage session and heart timers; the handler it builds in Awake
     /// must exist before any request or request observable is used.
     /// </summary>
-    public class GameService : Singleton<GameService>, IMPService
+    public partial class GameService : Singleton<GameService>, IMPService
     {
         /// <summary>
         /// 스테이지 플레이 결과
@@ -429,8 +429,8 @@ namespace DorroRa.Service
             {
                 // Progress is the owned transport count over each target; non-incremental, so the
                 // value is set rather than added.
-                Singleton<HSPController>.Instance.ProgressAchievement(ID.ThreeTransports, (float)transportationCount / (float)TargetCount.ThreeTransports, isIncremental: false, step: 1);
-                Singleton<HSPController>.Instance.ProgressAchievement(ID.SevenTransports, (float)transportationCount / (float)TargetCount.SevenTransports, isIncremental: false, step: 1);
+                Singleton<HSPController>.Instance.ProgressAchievement(ID.ThreeTransports, (float)transportationCount / (float)TargetCount.ThreeTransports, isIncremental: false, incrementalCount: 1);
+                Singleton<HSPController>.Instance.ProgressAchievement(ID.SevenTransports, (float)transportationCount / (float)TargetCount.SevenTransports, isIncremental: false, incrementalCount: 1);
             }
         }
 

@@ -107,7 +107,7 @@ namespace DorroRa.Service
 		private async Task<MPServiceResult> InvalidateUserData(string json)
 		{
 			var login = JsonUtility.FromJson<Login>(json);
-			Revision.revision_context.Clear();
+			Repository.revision_context.Clear();
 			Data.DropUserData(login.UserID);
 			return await InitUserData(json);
 		}
@@ -357,7 +357,7 @@ namespace DorroRa.Service
 				if (starPointCount > 0)
 				{
 					var starPointItem = new Item(ItemId.StarPoint, starPointCount);
-					changes.AddItem(starPointItem, StageDataHelper.IsBonusStage(stageData) ? STAR_LogType.LOG_BONUS_STAR_POINT : STAR_LogType.LOG_NORMAL_STAR_POINT, currSession.StageNo);
+					changes.AddItem(starPointItem, StageDataHelper.IsBonusStage(stageData) ? STAR_LogType.LOG_ITEM_INC_ADD_STAR_POINT_CLEAR_BONUS_STAGE : STAR_LogType.LOG_ITEM_INC_ADD_STAR_POINT_CLEAR_STAGE, currSession.StageNo);
 					content.ResultData.RewardedStarPoint = starPointCount;
 				}
 			}
@@ -968,7 +968,7 @@ namespace DorroRa.Service
 				return MPServiceResult.Fail(MPServiceResultCode.InvalidBuyItemId);
 
 			// The table price is rounded to a whole item count.
-			var itemRequired = Mathf.RoundToInt(payItem.get_value());
+			var itemRequired = Mathf.RoundToInt(payItem.get_value(0));
 			var inventory = GameService.Inventory[content.PayItemId];
 			if (inventory.Count < itemRequired)
 				return MPServiceResult.Fail(MPServiceResultCode.NotEnoughItem);
@@ -1289,7 +1289,7 @@ namespace DorroRa.Service
 
 		/// <summary>
 		/// Updates every unrewarded achievement with this condition type whose condition passes.
-		/// evaluator maps the stored value to the new one. Always returns null; callers only await
+		/// evaluator maps the stored value to the new one. Always returns the default (success); callers only await
 		/// it.
 		/// </summary>
 		public static async Task<MPServiceResult> HandleAchievement(
@@ -1302,7 +1302,7 @@ namespace DorroRa.Service
 			// Callers pass false when they have checked IsUpdateAchievementPossible themselves, or
 			// when the update must happen regardless.
 			if (checkUpdateCondition && !GameDataHelper.IsUpdateAchievementPossible())
-				return null;
+				return default(MPServiceResult);
 
 			var rewards = AchievementDataHelper.GetAchievements(r => r.condition.Any(s => s.type == (int)condition));
 			foreach (var reward in rewards)
@@ -1315,7 +1315,7 @@ namespace DorroRa.Service
 				if (!satisfies)
 					continue;
 
-				var achievementValue = evaluator(reward.value);
+				var achievementValue = evaluator(reward.current);
 				var result = AchievementDataHelper.UpdateAchievement(reward.descriptor().id, achievementValue);
 				// No notification when the update succeeded and did not newly complete the
 				// achievement. It is sent only on the transition to achieved, or when the update
@@ -1340,7 +1340,7 @@ namespace DorroRa.Service
 					}
 				}
 			}
-			return null;
+			return default(MPServiceResult);
 		}
 
 		private async Task<MPServiceResult> ChangeRepoTransport(string json)

@@ -44,7 +44,7 @@ namespace DorroRa.Service
         {
             IPlatformService platformService = null;
 #if UNITY_EDITOR
-            platformService = new UnityPlatformService();
+            platformService = new UnityEditorPlatformService();
 #elif UNITY_ANDROID
             platformService = new AndroidPlatformService();
 #endif

@@ -65,6 +65,12 @@ namespace DorroRa.Service
 			return await service.Request(serviceName, JsonUtility.ToJson(obj));
 		}
 
+		/// <summary>A request without contents sends an empty JSON object.</summary>
+		public static Task<MPServiceResult> Request(this IMPService service, string serviceName)
+		{
+			return service.Request(serviceName, "{}");
+		}
+
 		/// <summary>
 		/// The string is taken as a service name. This returns the GameService stream of results
 		/// for that name.

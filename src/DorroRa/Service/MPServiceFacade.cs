@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace DorroRa.Service
 {
-    public class MPServiceFacade : Singleton<MPServiceFacade>, IMPService
+    public partial class MPServiceFacade : Singleton<MPServiceFacade>, IMPService
     {
         [SerializeField] private string userIDForEditor; // MARK: 일정한 userID 사용을 위함
         [SerializeField] private STAR_OSType osTypeOverrideForEditor;

@@ -39,7 +39,7 @@ namespace DorroRa.Service
 		/// Single entry point for every service call; order matters: reachability check, session
 		/// restore via login, lobby entry, then dispatch by name. Unknown names return NoHandler.
 		/// </summary>
-		public async Task<MPServiceResult> Request(string serviceName, string contents)
+		private async Task<MPServiceResult> dispatch(string serviceName, string contents)
 		{
 			// Checked before anything else so no cached login or session state is touched while
 			// offline.
@@ -216,7 +216,7 @@ namespace DorroRa.Service
 				                                            {
 					                                            header = new STAR_RES_Header
 					                                                     {
-						                                                     errCode = (ulong) STAR_ErrCode.ERR_SERVER_INTERNAL_ERROR
+						                                                     errCode = (int) STAR_ErrCode.ERR_SERVER_INTERNAL_ERROR
 					                                                     }
 				                                            });
 			                    });
@@ -224,7 +224,7 @@ namespace DorroRa.Service
 			var r = await reqCompletion.Task;
 			// ERR_NOT_LOGINED_ACCOUNT marks the session as lost, so the next Request replays the
 			// stored login before it sends anything.
-			if (r.HasError() && r.header.errCode == (ulong) STAR_ErrCode.ERR_NOT_LOGINED_ACCOUNT)
+			if (r.HasError() && r.header.errCode == (int) STAR_ErrCode.ERR_NOT_LOGINED_ACCOUNT)
 			{
 				IsSessionValid = false;
 			}

@@ -268,7 +268,7 @@ namespace DorroRa.Tool
 				reservedBlockSlots.Add( x, new List<UIReservedBlockSlot>() );
 			}
 
-			Stage stage = Tool.MapInfoTool.instance._controls._stage;
+			Stage stage = MapInfoTool.instance._controls._stage;
 
 			// Re-initialising a column's existing slots before appending keeps them in the list,
 			// so calling this again for an existing column adds a further `count` slots.

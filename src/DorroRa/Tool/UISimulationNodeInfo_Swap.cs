@@ -11,11 +11,11 @@ public class UISimulationNodeInfo_Swap : UISimulationNodeInfo
     public UISwapBlockSlot SecondSlot;
     public UILabel Label_SlotInfo;
 
-    private InGame.Stage stage;
+    private Stage stage;
     private InGame.SimulationNode_Swap.Data data;
     private int selectedcount = 0;
     private BaseHold hold;
-    private InGame.UIReservedBlockSlot slot;
+    private UIReservedBlockSlot slot;
     
     private BaseHold GetBaseHold(int x, int y)
     {

@@ -8,7 +8,7 @@ namespace DorroRa.Tool {
 public class UISimulationNodeList : MonoBehaviour
 {
     public UIOptimizeScrollView nodeListScrollView;
-    public InGame.UIReservedBlockSlotContainer reservedSlotContainer;
+    public UIReservedBlockSlotContainer reservedSlotContainer;
 
     private InGame.SimulationData simulationData = new InGame.SimulationData();
     private int selectedIndex = 0;

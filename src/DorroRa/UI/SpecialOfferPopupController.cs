@@ -51,7 +51,7 @@ namespace DorroRa.UI
             {
                 onBind?.Invoke();
                 popup.Bind(productId, iapInfo, product.PackageItemList, startTime, onBought);
-            }, onCloseAction: onClosed);
+            }, onClosed: onClosed);
 
             return true;
         }

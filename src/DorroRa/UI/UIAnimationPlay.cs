@@ -32,7 +32,7 @@ namespace DorroRa.UI
 			    {
 				    if (onFinished != null)
 					    onFinished();
-				    playAnimation.StopAndPlay(idle);
+				    playAnimation.StopAndPlay(idle, null);
 			    });
             else
             {

@@ -2,6 +2,7 @@ using System;
 using DorroRa.UI;
 using UnityEngine;
 using DorroRa;
+using Momo;
 
 namespace DorroRa.UI
 {

@@ -46,7 +46,7 @@ namespace DorroRa.UI
         /// When the state is unchanged it applies it without animation and never calls onFinished.
         /// It also does not call onFinished without an Animation component.
         /// </summary>
-        public void UpdateStatus(bool locked, Action onFinished)
+        public void UpdateStatus(bool locked, Action onFinished = null)
         {
             if (this.isLocked == locked)
             {

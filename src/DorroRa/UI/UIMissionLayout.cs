@@ -3,6 +3,7 @@ using DorroRa.Snapshots;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System;
 using UniRx;
 using UnityEngine;
 

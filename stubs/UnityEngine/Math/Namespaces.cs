@@ -5,6 +5,5 @@ namespace UnityEngine.UI { internal static class __EngineNamespaceMarker { } }
 namespace UnityEngine.Assertions { internal static class __EngineNamespaceMarker { } }
 namespace UnityEngine.Serialization { internal static class __EngineNamespaceMarker { } }
 namespace UnityEngine.Profiling { internal static class __EngineNamespaceMarker { } }
-namespace UnityEngine.Events { internal static class __EngineNamespaceMarker { } }
 namespace UnityEngine.EventSystems { internal static class __EngineNamespaceMarker { } }
 namespace UnityEngine.SocialPlatforms.GameCenter { internal static class __EngineNamespaceMarker { } }

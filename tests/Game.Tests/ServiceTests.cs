@@ -1,0 +1,139 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
+using DorroRa;
+using DorroRa.Service;
+using DorroRa.Service.Contents;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The game's services as MPServiceFacade joins them, against the game server's stand-in.
+	[Collection("engine")]
+	public class ServiceTests : IDisposable
+	{
+		readonly Process server;
+		readonly string serverUrl;
+		readonly string dataPath = Path.Combine(Path.GetTempPath(), "servicetests-" + Guid.NewGuid().ToString("N"));
+
+		public ServiceTests()
+		{
+			// A server built elsewhere (GAME_SERVER_DLL), else the project's own build, else dotnet run.
+			var dll = Environment.GetEnvironmentVariable("GAME_SERVER_DLL");
+			var root = AppContext.BaseDirectory;
+			string project = null;
+			if (string.IsNullOrEmpty(dll))
+			{
+				while (!Directory.Exists(Path.Combine(root, "stubs", "GameServer"))) root = Path.GetDirectoryName(root);
+				project = Path.Combine(root, "stubs", "GameServer");
+				if (Directory.Exists(Path.Combine(project, "bin")))
+					dll = Directory.GetFiles(Path.Combine(project, "bin"), "GameServer.dll", SearchOption.AllDirectories).FirstOrDefault();
+			}
+			var start = new ProcessStartInfo("dotnet", dll != null ? $"\"{dll}\" --port 0" : $"run --project \"{project}\" -- --port 0")
+			{ RedirectStandardOutput = true, UseShellExecute = false, WorkingDirectory = root };
+			server = Process.Start(start);
+			var first = server.StandardOutput.ReadLine();
+			serverUrl = first.Split(' ').First(w => w.StartsWith("http://"));
+			Task.Run(() => { while (server.StandardOutput.ReadLine() != null) { } });
+			Environment.SetEnvironmentVariable("GAME_SERVER_URL", serverUrl);
+		}
+
+		public void Dispose()
+		{
+			try { server.Kill(true); } catch (Exception) { }
+			EngineHost.Reset();
+		}
+
+		// A fresh start of the game on the same device: the engine, then the services as the scene holds them.
+		void Boot()
+		{
+			EngineHost.Reset();
+			EngineHost.DataPath = dataPath;
+			var unused = Singleton<DatabaseService>.Instance;
+			var facade = Singleton<MPServiceFacade>.Instance;
+			EngineHost.Step();
+			EngineHost.Step();
+			// As the intro scene does before it logs in.
+			Singleton<UserManager>.Instance.InitializeUserManager();
+		}
+
+		static T Wait<T>(Task<T> task)
+		{
+			var until = DateTime.Now.AddSeconds(30);
+			// Frames paced in real time, as on a device: the game's request timeouts count game time.
+			while (!task.IsCompleted && DateTime.Now < until) { EngineHost.Step(); Thread.Sleep((int)(EngineHost.FrameStep * 1000)); }
+			Assert.True(task.IsCompleted, "timed out");
+			return task.Result;
+		}
+
+		string ServerState()
+		{
+			using (var http = new HttpClient())
+				return http.GetStringAsync(serverUrl.Substring(0, serverUrl.IndexOf("/v1_0/")) + "/admin/state").Result;
+		}
+
+		MPServiceResult GuestLogin()
+		{
+			return Wait(MPServiceFacade.Instance.Request("login", new Login { LoginType = LoginType.Guest }));
+		}
+
+		[Fact]
+		public void GuestLoginCreatesThePlayerAndTheServerSession()
+		{
+			Boot();
+			var result = GuestLogin();
+
+			Assert.True(result.IsSuccess, result.Code.ToString());
+			var userId = MPServiceFacade.Platform.UserID;
+			Assert.False(string.IsNullOrEmpty(userId));
+			Assert.Equal(userId, Repository.Data.player.user_id);
+			Assert.True(NetworkService.Instance.IsSessionValid);
+			Assert.Contains(userId, ServerState());
+		}
+
+		[Fact]
+		public void ASavedResultIsSyncedUpAndReadBackAfterARestart()
+		{
+			Boot();
+			Assert.True(GuestLogin().IsSuccess);
+			var stageNo = 1;
+			var play = Wait(MPServiceFacade.Game.Request("PlayStage", new PlayStage { StageNo = stageNo, UsingBoosterItemIds = new System.Collections.Generic.List<ItemId>() }));
+			Assert.True(play.IsSuccess, play.Code.ToString());
+			var clear = Wait(MPServiceFacade.Game.Request("ClearStage", new ClearStage { GameSeq = play.GetContents<PlayStage>().ResultData.PlaySeq, Score = 4321 }));
+			Assert.True(clear.IsSuccess, clear.Code.ToString());
+			Assert.True(Wait(MPServiceFacade.Network.Request("SyncZoneAndStages", new DataSync())).IsSuccess);
+
+			Boot();
+			Assert.True(GuestLogin().IsSuccess);
+			Assert.Equal(4321, Repository.Data.player.GetStageData(stageNo).score);
+			var status = Wait(MPServiceFacade.Network.Request("getPlayStatus"));
+			Assert.True(status.IsSuccess);
+			Assert.Equal(stageNo, status.GetContents<PlayStatus>().StageNo);
+		}
+
+		[Fact]
+		public void AnUnpaidPurchaseAddsNoCoins()
+		{
+			Boot();
+			Assert.True(GuestLogin().IsSuccess);
+			var catalog = Wait(new UnityEditorPlatformService().UpdatePurchasableItemList());
+			Toast.Gamebase.Gamebase.Purchase.SetItemCatalog(catalog.purchasableItems);
+			var coin = catalog.Find("gg_gb_10479_coin1");
+			var before = GameService.Inventory[ItemId.Coin].Count;
+
+			var result = Wait(MPServiceFacade.Instance.Request("purchaseCoin", new PurchaseCoin { ProductId = coin.marketItemId, MarketItemSeq = coin.itemSeq }));
+
+			Assert.False(result.IsSuccess);
+			Assert.Equal(MPServiceResultCode.PurchaseCoinFailed, result.Code);
+			Assert.Equal(before, GameService.Inventory[ItemId.Coin].Count);
+			var sync = Wait(MPServiceFacade.Network.Request("SyncItemInven", new DataSync { ForceToServer = true }));
+			Assert.True(sync.IsSuccess);
+			Assert.Equal(before, GameService.Inventory[ItemId.Coin].Count);
+		}
+	}
+}
