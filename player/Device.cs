@@ -20,7 +20,12 @@ namespace Player
 					Wait(float.Parse(rest, CultureInfo.InvariantCulture));
 					break;
 				case "click":
+					// A tap on the object: the pointer goes down on it and comes up a frame later (what the scripts
+					// that read the touch see), and NGUI sends the object its press and click.
 					var target = Find(rest);
+					var at = ScreenOf(target);
+					Input.HostPointer(at, true);
+					Input.HostPointer(at, false);
 					UICamera.HostClick(target);
 					target.GetComponent<tk2dUIItem>()?.SimulateClick();
 					break;

@@ -1,16 +1,276 @@
-// The Game scene's builder: the stage's root objects (see Scenes.cs for the wiring helpers).
+// The Game scene's builder: the stage's root objects (see Scenes.cs for the wiring helpers), as the scene wired
+// in the editor had them: the cell camera, the board anchor, the object pool, the HUD, the score board, StageControl
+// with its background controller and the Stage with the cell prefab.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using DorroRa.InGame;
+using Momo;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 namespace Player
 {
 	public static partial class Scenes
 	{
+		// The layer of the board's columns (Stage.ResetBaseHold), seen by the cell camera alone.
+		const int BoardLayer = 14;
+
 		static void Game()
 		{
-			var game = Handler<GameSceneHandler>();
-			var stage = (Stage)Get(game, "stage");
-			Build<StageControl>("StageControl", null, 0)._stage = stage;
-			Root<Scoreboard>("Scoreboard");
+			var game = Build<GameSceneHandler>("SceneHandler", null, 0);
+			var stage = BuildStage();
+			Set(game, "stage", stage);
+			Set(game, "inGameUI", stage.GetComponentInParent<InGameUIController>() ?? Object.FindObjectOfType<InGameUIController>());
+			Fill(game, game.gameObject, 1, 0);
+		}
+
+		// Everything of the Game scene but its handler; the objects wake in the order Unity's scene load gives
+		// (the stage's controls and HUD exist before any Awake runs, as the scene is built deferred).
+		public static Stage BuildStage()
+		{
+			// The vehicle prefabs (Prefabs/Transport/car_<id>) carry a TransportController whose Momo plays a clip
+			// of each TransportController.AnimationIndex.
+			foreach (int id in DorroRa.Config.Game.CarTable.list.Select(c => c.type).Append((int)DorroRa.ItemId.TransportEmpty))
+			{
+				EngineHost.PrefabComponentNames["car_" + id] = nameof(TransportController);
+				var car = Resources.Load<TransportController>("Prefabs/Transport/car_" + id);
+				if (car == null || car.IsMomoAni)
+					continue;
+				car.IsMomoAni = true;
+				var momo = (Animation)Get(car, "momoAni");
+				for (int i = 0; i < MomoClipCount; i++)
+					momo.AddClip(new AnimationClip { name = "Momo" + i }, "Momo" + i);
+			}
+
+			// The popups of a stage, each with the panel that a popup prefab has on its root.
+			foreach (var popup in InGamePopups)
+			{
+				var prefab = Resources.Load<GameObject>(popup);
+				if (prefab.GetComponent<UIPanel>() == null)
+					prefab.AddComponent<UIPanel>();
+			}
+
+			var cameraObject = Child(null, "BaseHoldCamera");
+			var camera = cameraObject.AddComponent<Camera>();
+			camera.cullingMask = 1 << BoardLayer;
+
+			var flyweights = Build<Flyweights>("Flyweights", null, 0);
+			var control = Build<StageControl>("StageControl", null, 0);
+			var background = control.gameObject.AddComponent<InGameBgController>();
+
+			var anchor = Child(null, "Anchor");
+			anchor.layer = BoardLayer;
+			anchor.AddComponent<GameObjectShaker>();
+
+			var stage = Build<Stage>("Stage", null, 0);
+			Set(stage, "_flyweights", flyweights);
+			Set(stage, "_controls", control);
+			Set(stage, "_anchor", anchor.transform);
+			Set(stage, "shockAnimationCurve", AnimationCurve.EaseInOut(0f, 0f, 1f, 1f));
+			stage._baseholdPrefab = CellPrefab();
+			stage.BaseHoldCamera = camera;
+			control._stage = stage;
+
+			var scoreboard = Build<Scoreboard>("Scoreboard", null, 0);
+			var roots = new List<Component> { flyweights, control, stage, scoreboard, camera };
+			Set(flyweights, "_templates", Templates(flyweights.transform, roots));
+			roots.Add(InGameUI(roots));
+			Wire(background, background.gameObject, 1, roots);
+			Wire(scoreboard, scoreboard.gameObject, 2, roots);
+			Wire(stage, stage.gameObject, 1, roots);
+			return stage;
+		}
+
+		const int MomoClipCount = 14;
+
+		// Pooled prefabs whose component is not named as the prefab, and those the stage asks the pool for by a name
+		// that PrefabNames does not hold.
+		static readonly Dictionary<string, string> poolComponents = new Dictionary<string, string>
+		{
+			{ "RocketBurst", nameof(RocketBurstEffect) },
+			{ "BaseholdMarker", nameof(BaseHoldMarker) },
+			{ "OverrayColoredBlock", nameof(tk2dSprite) },
+			{ "AddativeEffectSprite", nameof(tk2dSprite) },
+			{ "BlendingEffectSprite", nameof(tk2dSprite) },
+			{ "WhiteningBlockSprite", nameof(tk2dSprite) },
+			{ "OverrayEffectSprite", nameof(tk2dSprite) },
+			{ "VertexColorAniEffect", nameof(tk2dSpriteAnimator) },
+			{ "AddativeColorAniEffect", nameof(tk2dSpriteAnimator) },
+		};
+		static readonly string[] poolExtras =
+		{
+			"OverrayColoredBlock", "BombExplosion", "RocketBurst", "ScorePopup", "BoomBallBurst", "BombBallBurst", "TargetBallBurst",
+			"DoubleTargetBallBurst", "DoubleBombballBurst", "DoubleBombBurst", "DoubleRainbowBalllBurst", "DoubleRocketBurst", "BigRocketBurst",
+		};
+
+		// The pooled effects: the special blocks' bursts, the target ball's flying blocks, and the plain effects.
+		static string EffectComponent(string name) =>
+			name.EndsWith("_FlyingObject") ? nameof(MomoEffect_FlyingObject)
+			: name.EndsWith("Burst") ? nameof(SpecialBlockBurstEffect)
+			: nameof(MomoEffectBase);
+
+		static readonly string[] InGamePopups =
+		{
+			"Tutorial/TutorialPopup",
+			"Prefabs/UI/Popup/MissionInfoPopupController",
+			"Prefabs/UI/Popup/ContinuePopupController",
+			"Prefabs/UI/Popup/UIGameResultPopup_Success",
+			"Prefabs/UI/Popup/UIGameResultPopup_Fail",
+			"Prefabs/UI/Popup/InGamePausePopupController",
+			"Prefabs/UI/Popup/ConfirmQuitPopupController",
+			"Prefabs/UI/Popup/InGameItemUsePopup",
+			"Prefabs/UI/Popup/PurchaseInGameItemPopup",
+			"Prefabs/UI/Popup/InGameHelpPopupController",
+			"Prefabs/UI/Popup/InGameToolTipPopupController",
+			"Prefabs/UI/Popup/UITransportRewardPopupController",
+		};
+
+		// A board cell: the BaseHold with the collider that Stage.SelectBaseHold's raycast hits.
+		static BaseHold CellPrefab()
+		{
+			var prefab = Resources.Load<GameObject>("Prefabs/InGame/BaseHold");
+			prefab.layer = BoardLayer;
+			if (prefab.GetComponent<BoxCollider2D>() == null)
+				prefab.AddComponent<BoxCollider2D>().size = new Vector2(Stage.BASE_DIS_X, Stage.BASE_DIS_Y);
+			return prefab.GetComponent<BaseHold>();
+		}
+
+		// The pool's templates: a prefab for each name of PrefabNames (the pool finds them by prefab name).
+		// The prefabs sit under an inactive holder, wired as the prefabs were (their parts' own parts too).
+		static List<Flyweights.Template> Templates(Transform pool, List<Component> roots)
+		{
+			var holder = Child(pool, "Templates");
+			holder.SetActive(false);
+			var templates = new List<Flyweights.Template>();
+			var seen = new HashSet<string>();
+			foreach (var p in poolComponents)
+				EngineHost.PrefabComponentNames.TryAdd(p.Key, p.Value);
+			foreach (var type in new[] { typeof(PrefabNames), typeof(PrefabNames.Effect) })
+				foreach (var f in type.GetFields(BindingFlags.Public | BindingFlags.Static))
+					if (f.FieldType == typeof(string) && f.GetValue(null) is string name)
+					{
+						if (type == typeof(PrefabNames.Effect))
+							EngineHost.PrefabComponentNames.TryAdd(name, EffectComponent(name));
+						seen.Add(name);
+					}
+			foreach (var name in seen.Concat(poolExtras).Distinct())
+			{
+				if (name.EndsWith("Burst"))
+					EngineHost.PrefabComponentNames.TryAdd(name, EffectComponent(name));
+				var prefab = Object.Instantiate(Resources.Load<GameObject>(name), holder.transform);
+				prefab.name = name;
+				foreach (var c in prefab.GetComponents<MonoBehaviour>())
+					if (c.GetType().Assembly == typeof(Stage).Assembly)
+						Wire(c, prefab, 2, roots);
+				templates.Add(new Flyweights.Template { prefab = prefab, initialSize = 0 });
+			}
+			// The jewel's body plays a clip of each JewelAnimator kind (their lengths are read from the first jewel);
+			// its pivot shakes.
+			var jewel = templates.Select(t => t.prefab.GetComponent<Jewel>()).First(j => j != null);
+			if (jewel.Pivot.GetComponent<GameObjectShaker>() == null)
+				jewel.Pivot.gameObject.AddComponent<GameObjectShaker>();
+			foreach (JewelAnimator.eAniType kind in Enum.GetValues(typeof(JewelAnimator.eAniType)))
+				if (kind != JewelAnimator.eAniType.Unknown)
+					jewel._animation.AddClip(new AnimationClip { name = kind.ToString() }, kind.ToString());
+			return templates;
+		}
+
+		// The HUD: its panels filled as the prefab had them; the buttons under one parent, each a tk2d button.
+		static InGameUIController InGameUI(List<Component> roots)
+		{
+			var ui = Build<InGameUIController>("InGameUIController", null, 0);
+			var go = ui.gameObject;
+			ui.InGameCamera = Child(go.transform, "InGameCamera").AddComponent<Camera>();
+			var buttons = Child(go.transform, "Buttons").transform;
+			ui.Buttons.PauseButton = Child(buttons, "PauseButton").AddComponent<tk2dUIItem>();
+			ui.Buttons.MomoPunch = ItemButton(buttons, "MomoPunch");
+			ui.Buttons.DanmaArms = ItemButton(buttons, "DanmaArms");
+			ui.Buttons.SamBomb = ItemButton(buttons, "SamBomb");
+			Set(ui, "_missionLayout", MissionLayout(go.transform, roots));
+			Wire(ui, go, 3, roots);
+			// The tutorial's preview board is shown only while a tutorial plays it.
+			ui.uiTutorialSimulation.gameObject.SetActive(false);
+			if (ui.Transports.GaugeTouchHandler.GetComponent<tk2dUIItem>() == null)
+				ui.Transports.GaugeTouchHandler = ui.Transports.GaugeTouchHandler.gameObject.AddComponent<tk2dUIItem>();
+			return ui;
+		}
+
+		// The mission board: the score panel and four clear panels, parked in a pool, and the anchors that lay out
+		// one to four of them.
+		static InGameUIMissionLayout MissionLayout(Transform parent, List<Component> roots)
+		{
+			var layout = Build<InGameUIMissionLayout>("MissionLayout", parent, 0);
+			var t = layout.transform;
+			Set(layout, "_missionObjPool", Child(t, "MissionObjPool").transform);
+			var goal = Build<UIMissionGoalScore>("GoalScore", t, 0);
+			Wire(goal, goal.gameObject, 2, roots);
+			Set(layout, "_goalScore", goal.transform);
+			var clears = new Transform[4];
+			for (int i = 0; i < clears.Length; i++)
+			{
+				var clear = Build<UIMissionClearItem_tk2d>("MissionClear" + i, t, 0);
+				Wire(clear, clear.gameObject, 2, roots);
+				clears[i] = clear.transform;
+			}
+			Set(layout, "_missionClears", clears);
+			for (int n = 1; n <= 4; n++)
+				Set(layout, "_mission" + n, Enumerable.Range(0, n).Select(i => Child(t, "Mission" + n + "_" + i).transform).ToArray());
+			return layout;
+		}
+
+		static UIInGameItem ItemButton(Transform parent, string name)
+		{
+			var go = Child(parent, name);
+			var button = go.AddComponent<tk2dUIItem>();
+			var item = go.AddComponent<UIInGameItem>();
+			item.uiButton = button;
+			item.ShopTag = Child(go.transform, "ShopTag");
+			item.ShopTag.AddComponent<tk2dSprite>();
+			item.LockTag = Child(go.transform, "LockTag");
+			item.LockTag.AddComponent<tk2dSprite>();
+			Fill(item, go, 1, 0);
+			return item;
+		}
+
+		// As Fill, but a field whose type is one of the scene's own root objects gets that object, as the scene
+		// referenced it, not a copy of its own.
+		static void Wire(object target, GameObject owner, int depth, List<Component> roots, int nesting = 0)
+		{
+			foreach (var f in SerializedFields(target.GetType()))
+			{
+				var type = f.FieldType;
+				object value = f.GetValue(target);
+				if (value != null && !(value is Object) && nesting < 2 && IsSerializableClass(type))
+				{
+					Wire(value, owner, depth, roots, nesting + 1);
+					continue;
+				}
+				if (value is Object existing && existing)
+					continue;
+				var shared = roots.FirstOrDefault(r => type.IsInstanceOfType(r) && type != typeof(Component) && type != typeof(MonoBehaviour));
+				if (shared != null)
+				{
+					f.SetValue(target, shared);
+					continue;
+				}
+				// The board's objects (cells, jewels) are made while playing, never by the scene.
+				if (depth <= 0 || typeof(StageObject).IsAssignableFrom(type))
+					continue;
+				if (type == typeof(GameObject))
+					f.SetValue(target, Child(owner.transform, f.Name));
+				else if (type == typeof(Transform))
+					f.SetValue(target, Child(owner.transform, f.Name).transform);
+				else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
+				{
+					var go = Child(owner.transform, f.Name);
+					var c = go.AddComponent(type);
+					f.SetValue(target, c);
+					if (c != null && type.Assembly == typeof(Stage).Assembly)
+						Wire(c, go, depth - 1, roots);
+				}
+			}
 		}
 	}
 }

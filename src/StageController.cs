@@ -26,10 +26,10 @@ public class StageController : MonoBehaviour
 		_stages.Clear();
 	}
 
-	public void SetStageData(int zoneId)
+	// The planet's chapter id is its zone number (ChapterController passes ChapterId).
+	public void SetStageData(int zoneNo)
 	{
 		Reset();
-		int zoneNo = ZoneDataHelper.ZoneIdToZoneNo(zoneId);
 		int first = ZoneDataHelper.GetFirstStageNo(zoneNo);
 		int last = ZoneDataHelper.GetLastStageNo(zoneNo);
 		var prefab = Singleton<ChapterManager>.Instance.StagePrefab;

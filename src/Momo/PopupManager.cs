@@ -64,7 +64,7 @@ namespace Momo
 		}
 
 		/// <summary>
-		/// Creates or reuses the popup, hands it to onBind, puts it on top and opens it; onOpened runs when its
+		/// Creates or reuses the popup, puts it on top and opens it, then hands it to onBind; onOpened runs when its
 		/// open animation ends, onClosed when it is closed.
 		/// </summary>
 		public T OpenPopup<T>(string prefabName, Action<T> onBind = null, Action onOpened = null, Action onClosed = null, string path = null) where T : PopupController
@@ -77,22 +77,23 @@ namespace Momo
 				return null;
 			}
 
+			// A popup already open stays where it is. onBind comes after Open: the binds use what OnOpen sets up
+			// (MailboxController's list helper) and the children that only an active popup finds.
+			if (!_stack.Contains(entry))
+			{
+				_stack.Add(entry);
+				if (popup.Panel != null)
+					popup.Depth = StartDepth + (_stack.Count - 1) * DepthGap;
+				RefreshInputBlocker();
+				popup.Open(onOpened, onClosed);
+
+				var handler = ActiveSceneHandler();
+				if (handler != null)
+					handler.DeactivateSceneHandler();
+			}
+
 			if (onBind != null)
 				onBind(popup);
-
-			// A popup already open stays where it is.
-			if (_stack.Contains(entry))
-				return popup;
-
-			_stack.Add(entry);
-			if (popup.Panel != null)
-				popup.Depth = StartDepth + (_stack.Count - 1) * DepthGap;
-			RefreshInputBlocker();
-			popup.Open(onOpened, onClosed);
-
-			var handler = ActiveSceneHandler();
-			if (handler != null)
-				handler.DeactivateSceneHandler();
 			return popup;
 		}
 

@@ -75,6 +75,7 @@ namespace DorroRa.Scene
 			Application.targetFrameRate = 60;
 			SetSceneHandler();
 			ChapterDataManager.Instance.LoadData();
+			DorroRa.Console.ConsoleCommand.RegisterConsoleCommands();
 		}
 
 		private void Update()

@@ -79,6 +79,9 @@ namespace UnityEngine
 		public static int FrameCount => Time.frameCount;
 		public static bool HasQuit { get; private set; }
 		public static Dictionary<string, string> PrefabComponentNames { get; } = new Dictionary<string, string>();
+		// Prefab name (or path) -> what the start program adds to its blank placeholder: the parts the editor
+		// wired into the prefab that no serialized field names (children found by GetComponentInChildren, buttons).
+		public static Dictionary<string, Action<GameObject>> PrefabBuilders { get; } = new Dictionary<string, Action<GameObject>>();
 
 		static string resourcesRoot, dataPath;
 		public static string ResourcesRoot
@@ -138,10 +141,13 @@ namespace UnityEngine
 			Resources.ClearCache();
 			PlayerPrefs.Drop();
 			PrefabComponentNames.Clear();
+			PrefabBuilders.Clear();
 			while (mainThreadQueue.TryDequeue(out _)) { }
 			Time.Reset();
 			Input.Reset(); Screen.Reset(); SystemInfo.Reset();
 			FrameStep = 1f / 30f;
+			// A new run finds the build's resources again, wherever an earlier test pointed them.
+			resourcesRoot = null;
 			HasQuit = false;
 			hierarchyVersion++;
 		}

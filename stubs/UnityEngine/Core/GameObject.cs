@@ -17,8 +17,10 @@ namespace UnityEngine
 		bool activeCache;
 
 		public GameObject() : this("New Game Object") { }
-		public GameObject(string name) : this(name, false) { }
-		public GameObject(string name, params Type[] components) : this(name, false)
+		// While the start program completes a prefab placeholder (EngineHost.PrefabBuilders), new objects are parts of it.
+		[ThreadStatic] internal static bool buildingPrefab;
+		public GameObject(string name) : this(name, buildingPrefab) { }
+		public GameObject(string name, params Type[] components) : this(name, buildingPrefab)
 		{
 			foreach (var t in components) AddComponent(t);
 		}

@@ -196,6 +196,13 @@ namespace UnityEngine
 				}
 				catch (Exception e) { Debug.LogException(e); }
 			}
+			if (EngineHost.PrefabBuilders.TryGetValue(path, out var build) || EngineHost.PrefabBuilders.TryGetValue(last, out build))
+			{
+				GameObject.buildingPrefab = true;
+				try { build(go); }
+				catch (Exception e) { Debug.LogException(e); }
+				finally { GameObject.buildingPrefab = false; }
+			}
 			assets[key] = go;
 			return go;
 		}

@@ -1,0 +1,210 @@
+// The developer tools' scenes: the stage-map editor (MapTool: MapInfoTool, which loads the Game scene over
+// itself) and the lobby-map editor (LobbyMapTool: LobbyMapInfoTool with the lobby, constellation and in-game
+// background editors). Each builder makes the scene's root objects with the tool's own components and what
+// their serialized fields ask for (see Scenes.cs for the wiring helpers).
+using System;
+using System.IO;
+using System.Reflection;
+using DorroRa.Tool;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+namespace Player
+{
+	public static partial class Scenes
+	{
+		static partial void RegisterTools()
+		{
+			EngineHost.RegisterScene("MapTool", MapTool);
+			EngineHost.RegisterScene("LobbyMapTool", LobbyMapTool);
+		}
+
+		// The tools read and write paths relative to the working directory, which in the editor is the Unity
+		// project's root: here the folder GAME_TOOL_PATH names, else the data folder, so that nothing they
+		// write lands in the repository. (The resources folder is found first, from where the start runs.)
+		public static string EnterToolRoot()
+		{
+			string resources = EngineHost.ResourcesRoot;
+			string root = Environment.GetEnvironmentVariable("GAME_TOOL_PATH");
+			if (string.IsNullOrEmpty(root))
+				root = EngineHost.DataPath;
+			root = Path.GetFullPath(root);
+			Directory.CreateDirectory(root);
+			Directory.SetCurrentDirectory(root);
+			EngineHost.ResourcesRoot = resources;
+			return root;
+		}
+
+		// ---- the stage-map editor ----
+
+		static void MapTool()
+		{
+			EnterToolRoot();
+			var tool = Child(null, "MapInfoTool").AddComponent<MapInfoTool>();
+
+			// The tool's panel: the menu with its tabs, each tab named as its MenuType.
+			var ui = Build<InGameMapToolUIController>("uiController", tool.transform, 0);
+			var menu = Build<UIMapToolMenuControl>("uiMenuControl", ui.transform, 1);
+			Build<UIMapToolMenuContents_Setting>("Tap_Set_Setting", menu.ContentsRoot.transform, 2);
+			var mission = Build<UIMapToolMenuContents_Mission>("Tap_Set_Mission", menu.ContentsRoot.transform, 1);
+			for (int i = 0; i < mission._inputScore.Length; i++)
+				mission._inputScore[i] = Child(mission.transform, "_inputScore" + i).AddComponent<UIInput>();
+			ui.uiMenuControl = menu;
+			Fill(ui, ui.gameObject, 1, 0);
+			// The menu's tab toggles, each opening the tab of its name.
+			var tabs = Child(ui.transform, "Tabs").transform;
+			foreach (var tab in new[] { "Tap_Set_Setting", "Tap_Set_Mission" })
+				Button(tabs, tab.Replace("Tap_Set_", "") + "Tab", () => menu.OnSelectedMenu(true, tab));
+			tool.uiController = ui;
+
+			// The map list: a clipped scroll view making its rows from the list-item prefab.
+			var list = Build<UIOptimizeScrollView>("_dragPanelForStage", tool.transform, 1);
+			var panel = list.gameObject.AddComponent<UIPanel>();
+			panel.clipping = UIDrawCall.Clipping.SoftClip;
+			panel.baseClipRegion = new Vector4(0f, 0f, 300f, 400f);
+			list.Arrangement = UIOptimizeScrollView.EArrangement.Vertical;
+			list.LineCount = 1;
+			list.CellWidth = 300f;
+			list.CellHeight = 60f;
+			list.TemplatePrefab = MapListItemPrefab();
+			tool._dragPanelForStage = list;
+
+			// The rest as the scene had it; the StageControl is the Game scene's, found when it loads.
+			Fill(tool, tool.gameObject, 1, 0);
+			Object.DestroyImmediate(tool._controls.gameObject);
+			tool._controls = null;
+		}
+
+		// A row of the map list, its index and nickname fields submitting to the row as the prefab wired them.
+		static GameObject MapListItemPrefab()
+		{
+			var prefab = Prefab("Prefabs/Tool/GameMapListItem");
+			if (prefab.GetComponent<InputSubmit>() == null)
+			{
+				var item = prefab.GetComponent<GameMapListItem>();
+				prefab.AddComponent<InputSubmit>().Set((UIInput)Get(item, "_inputIndex"), item, nameof(GameMapListItem.OnSubmitIndex));
+				prefab.AddComponent<InputSubmit>().Set((UIInput)Get(item, "_inputNickName"), item, nameof(GameMapListItem.OnChangeNickName));
+			}
+			return prefab;
+		}
+
+		// ---- the lobby-map editor ----
+
+		static void LobbyMapTool()
+		{
+			// The image picker lists the art folders under LobbyMapData/ of the project root (the art is not
+			// in the repository: the folders are there, empty).
+			EnterToolRoot();
+			foreach (var folder in new[] { "Background", "Crater", "Planet", "MinimapDeco", "MinimapPlanet", "Constellation", "Animations/PlanetDeco" })
+				Directory.CreateDirectory(Path.Combine("LobbyMapData", folder));
+
+			// The editors confirm through the system popup, whose yes/no row the prefab keeps hidden.
+			var popup = Prefab("Prefabs/UI/Popup/SystemPopupController").GetComponent<SystemPopupController>();
+			popup.YesOrNoButtonsRoot.SetActive(false);
+
+			var camera = Child(null, "UICamera");
+			camera.AddComponent<Camera>();
+			camera.AddComponent<UICamera>();
+
+			// The planet the editors work on, as in the lobby.
+			var view = ChapterListView(null);
+			var chapters = Build<ChapterManager>("ChapterManager", null, 0);
+			Set(chapters, "chapterListView", view);
+			Set(chapters, "decoPrefab", Prefab("Prefabs/Lobby/DecoUIObject"));
+			Set(chapters, "stagePrefab", Prefab("Prefabs/Lobby/StageUIObject"));
+			Set(chapters, "largerStarPrefab", Prefab("Prefabs/Lobby/LargerStarObject"));
+			Set(chapters, "smallerStarPrefab", Prefab("Prefabs/Lobby/SmallerStarObject"));
+			Set(chapters, "facebookFriendPrefab", Prefab("Prefabs/Lobby/FacebookFriendSlot"));
+
+			var tool = Child(null, "LobbyMapInfoTool").AddComponent<LobbyMapInfoTool>();
+			var lobbyMap = LobbyMapEditor(tool.transform);
+			Set(tool, "_lobbyMapTool", lobbyMap);
+			var constellation = Build<ConstellationMapController>("ConstellationMapTool", tool.transform, 1);
+			Set(constellation, "_infoObjects_Constellation", new[] { Child(constellation.transform, "PanelInfo"), Child(constellation.transform, "PanelImage") });
+			Set(tool, "_constellationMapTool", constellation);
+			Set(tool, "_inGameBgTool", Build<InGameBgToolController>("InGameBgTool", tool.transform, 1));
+
+			// The list of chapters (or constellations): rows with their buttons, each asking the tool.
+			var scroll = Build<UIScrollView>("listScrollView", tool.transform, 0);
+			scroll.gameObject.AddComponent<UIPanel>();
+			var wrap = Build<UIWrapContent>("ListWrapContent", scroll.transform, 0);
+			wrap.itemSize = 60;
+			for (int i = 0; i < 5; i++)
+			{
+				var row = Build<LobbyMapListObject>("Row" + i, wrap.transform, 1);
+				Button(row.transform, "Button to Up", row.OnUpArrowButtonClicked);
+				Button(row.transform, "Button to Down", row.OnDownArrowButtonClicked);
+				Button(row.transform, "Button to Load", row.OnLoadBtn);
+				Button(row.transform, "Button to Delete", row.OnDeleteBtn);
+			}
+			Set(tool, "listScrollView", scroll);
+			Set(tool, "_wrapcontentList", wrap);
+			Fill(tool, tool.gameObject, 1, 0);
+
+			// The tool's top buttons.
+			var buttons = Child(tool.transform, "Buttons").transform;
+			Button(buttons, "ChapterButton", tool.OnChapterBtn);
+			Button(buttons, "ConstellationButton", tool.OnConstellationBtn);
+			Button(buttons, "InGameButton", tool.OnInGameBtn);
+			Button(buttons, "NewButton", tool.OnNewBtn);
+			Button(buttons, "LoadButton", tool.OnLoadBtn);
+			Button(buttons, "SaveButton", tool.OnSaveBtn);
+		}
+
+		// The lobby editor's panel: its four info panels (Info, Image, Text, Animation in that order), the lists
+		// it fills, and its buttons.
+		static LobbyMapController LobbyMapEditor(Transform parent)
+		{
+			var editor = Build<LobbyMapController>("LobbyMapTool", parent, 1);
+			var panels = new GameObject[4];
+			string[] names = { "Info", "Image", "Text", "Animation" };
+			for (int i = 0; i < panels.Length; i++)
+				panels[i] = Child(editor.transform, "Panel" + names[i]);
+			Set(editor, "_infoObjects_Lobby", panels);
+			Set(editor, "_imagePrefab", Prefab("Prefabs/Tool/LobbyMapImage"));
+			Set(editor, "_btnPrefab", Prefab("Prefabs/Tool/LobbyMapBtn"));
+			var info = (UIWrapContent)Get(editor, "_wrapContentInfo");
+			for (int i = 0; i < 5; i++)
+				Build<LobbyMapInfo>("Info" + i, info.transform, 1);
+			var files = (UIWrapContent)Get(editor, "_wrapcontentAnimFilename");
+			for (int i = 0; i < 5; i++)
+			{
+				var row = Child(files.transform, "AnimFile" + i);
+				row.AddComponent<UIToggle>();
+				Child(row.transform, "Checkmark").AddComponent<UISprite>();
+				Child(row.transform, "Filename").AddComponent<UILabel>();
+			}
+			var buttons = Child(editor.transform, "LobbyButtons").transform;
+			Button(buttons, "SetButton", editor.OnSetBtn);
+			Button(buttons, "LobbySaveButton", editor.OnSaveBtn);
+			Button(buttons, "CloseButton", editor.OnCloseClick);
+			Button(buttons, "InfoTab", editor.OnInfoBtn_Lobby);
+			Button(buttons, "ImageTab", editor.OnImageBtn_Lobby);
+			Button(buttons, "TextTab", editor.OnTextBtn_Lobby);
+			Button(buttons, "AnimationTab", editor.OnAnimationBtn_Lobby);
+			return editor;
+		}
+
+		// An input's submit calling a method of a component by name, as the editor's serialized event
+		// (target, method) does; being a component of the prefab, it follows the row when the list copies it.
+		class InputSubmit : MonoBehaviour
+		{
+			public UIInput input;
+			public MonoBehaviour target;
+			public string method;
+
+			public void Set(UIInput input, MonoBehaviour target, string method)
+			{
+				this.input = input;
+				this.target = target;
+				this.method = method;
+			}
+
+			void Awake()
+			{
+				var m = target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+				EventDelegate.Add(input.onSubmit, () => m.Invoke(target, null));
+			}
+		}
+	}
+}

@@ -1,0 +1,184 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Momo;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	// A stage played through the game's own classes as StageControl joins them: the Game scene's
+	// root objects built as a scene builder would, a small map dictionary, swaps fed as pointer drags.
+	[Collection("engine")]
+	public class InGameTests : IDisposable
+	{
+		const Category Y = Category.Yellow, Br = Category.Brown, G = Category.Green, Bl = Category.Blue, W = Category.White;
+
+		// Three columns of rows 1..4 with an entrance above each column (row 5). No line of three
+		// anywhere; swapping (0,3) with its south-east neighbour (1,3) makes yellow (0,1)-(0,3).
+		static readonly Category[][] Board =
+		{
+			new[] { Y, Y, Bl, G },
+			new[] { Br, G, Y, W },
+			new[] { W, Bl, Br, Y },
+		};
+
+		readonly string dataPath = Path.Combine(Path.GetTempPath(), "ingametests-" + Guid.NewGuid().ToString("N"));
+		Stage stage;
+
+		public void Dispose()
+		{
+			EngineHost.Reset();
+		}
+
+		static void SetField(object target, string name, object value)
+		{
+			var type = target.GetType();
+			FieldInfo field = null;
+			for (; field == null && type != null; type = type.BaseType)
+				field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			field.SetValue(target, value);
+		}
+
+		static Dictionary<string, object> Cell(int x, int y, string state, Category? jewel = null)
+		{
+			var cell = new Dictionary<string, object> { ["x"] = (long)x, ["y"] = (long)y, ["state"] = state };
+			if (jewel.HasValue)
+				cell["jewel"] = new Dictionary<string, object> { ["category"] = jewel.Value.ToString(), ["equipment"] = "None" };
+			return cell;
+		}
+
+		static Dictionary<string, object> Map(int turns, int goalScore)
+		{
+			var holds = new List<object>();
+			for (int x = 0; x < Board.Length; x++)
+			{
+				for (int y = 0; y < Board[x].Length; y++)
+					holds.Add(Cell(x, y + 1, "Normal", Board[x][y]));
+				holds.Add(Cell(x, Board[x].Length + 1, "Entrance"));
+			}
+			return new Dictionary<string, object>
+			{
+				["turn"] = (long)turns,
+				["maxCategory"] = 5L,
+				["baseHolds"] = holds,
+				["clearCondition"] = new Dictionary<string, object>
+				{
+					["scores"] = new List<object> { (long)goalScore, (long)goalScore, (long)goalScore },
+					["missions"] = new Dictionary<string, object> { ["GoalScore"] = new Dictionary<string, object> { ["score"] = (long)goalScore } },
+				},
+			};
+		}
+
+		// The Game scene's root objects as the start's scene builder makes them, then the stage started as
+		// SceneController.ReadyToInGame and the loading screen start it.
+		void Play(Dictionary<string, object> map)
+		{
+			EngineHost.Reset();
+			EngineHost.DataPath = dataPath;
+			// What SceneController does before it loads the Game scene.
+			DelegationWorker.Reset();
+			NotiCenter.Instance.Reset();
+			EngineHost.RegisterScene("Game", () => stage = Player.Scenes.BuildStage());
+			UnityEngine.SceneManagement.SceneManager.LoadScene("Game");
+			EngineHost.Step();
+			var control = StageControl.instance;
+			control.SkipMissionPopup = true;
+			control.mapIndex = 1;
+			stage.Data.InGameMapData = map;
+			control.turnInitializer = Convert.ToInt32(map["turn"]);
+
+			for (int i = 0; i < 600 && !control._isLoaded; i++)
+				EngineHost.Step();
+			Assert.True(control._isLoaded);
+
+			NotiCenter.Instance.Notify(NotiCenter.eNotification.OnGameStart);
+			control.PlayGame(true);
+			Settle();
+		}
+
+		// Frames until the board is idle again.
+		void Settle()
+		{
+			for (int i = 0; i < 600; i++)
+			{
+				EngineHost.Step();
+				if (!stage.isBusyWithoutInputEnabled)
+					return;
+			}
+		}
+
+		Jewel At(int x, int y) => stage.GetBaseHold(x, y).jewel;
+
+		void Drag(int x0, int y0, int x1, int y1)
+		{
+			Vector3 from = stage.GetBaseHold(x0, y0).transform.position, to = stage.GetBaseHold(x1, y1).transform.position;
+			Input.HostPointer(from, true);
+			EngineHost.Step();
+			Input.HostPointer(to, true);
+			EngineHost.Step();
+			Input.HostPointer(to, false);
+			EngineHost.Step();
+			Settle();
+		}
+
+		[Fact]
+		public void SwapThatMatchesClearsItAndTheColumnFallsAndRefills()
+		{
+			Play(Map(20, 100000));
+			var green = At(0, 4);
+			stage.ReserveBlockColor(0, Br);
+			stage.ReserveBlockColor(0, W);
+			stage.ReserveBlockColor(0, Br);
+
+			Drag(0, 3, 1, 3);
+
+			Assert.Equal(19, stage.turn);
+			Assert.Same(green, At(0, 1));
+			Assert.Equal(new[] { G, Br, W, Br }, new[] { At(0, 1).category, At(0, 2).category, At(0, 3).category, At(0, 4).category });
+			for (int y = 1; y <= 4; y++)
+			{
+				Assert.Equal(Movement.None, At(0, y).movement);
+				Assert.Equal(Vector3.zero, At(0, y).transform.localPosition);
+			}
+			Assert.Equal(Bl, At(1, 3).category);
+			Assert.Null(stage.GetBaseHold(0, 5).jewel);
+			Assert.True(Scoreboard.instance.Score > 0);
+		}
+
+		[Fact]
+		public void SwapThatMakesNoMatchSwapsBackAndCostsNoTurn()
+		{
+			Play(Map(20, 100000));
+			var left = At(0, 1);
+			var right = At(1, 1);
+
+			Drag(0, 1, 1, 1);
+
+			Assert.Same(left, At(0, 1));
+			Assert.Same(right, At(1, 1));
+			Assert.Equal(20, stage.turn);
+			Assert.Equal(0, Scoreboard.instance.Score);
+		}
+
+		[Fact]
+		public void StageWhoseGoalScoreIsReachedEndsCleared()
+		{
+			Play(Map(20, 50));
+			bool cleared = false;
+			NotiCenter.Instance.RegisterReceiver(NotiCenter.eNotification.OnMissionClear, () => cleared = true);
+			stage.ReserveBlockColor(0, Br);
+			stage.ReserveBlockColor(0, W);
+			stage.ReserveBlockColor(0, Br);
+
+			Drag(0, 3, 1, 3);
+			for (int i = 0; i < 300 && !cleared; i++)
+				EngineHost.Step();
+
+			Assert.True(Scoreboard.instance.IsAchieved());
+			Assert.True(cleared);
+			Assert.True(stage.isFinished);
+		}
+	}
+}
