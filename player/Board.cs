@@ -37,7 +37,7 @@ namespace Player
 				text.AppendLine();
 			}
 			// The swap the game's own search finds (the one its idle hint shows), while the board waits for input.
-			if (!stage.isBusy && stage.FindValidMatch(out var pairs, 1))
+			if (stage.inputEnabled && !stage.isFinished && stage.FindValidMatch(out var pairs, 1))
 				text.Append("hint: drag ").Append(pairs[0].name).Append(' ').Append(pairs[1].name).AppendLine();
 			foreach (var mission in Object.FindObjectsOfType<Mission>().OrderBy(m => m.GetType().Name))
 			{

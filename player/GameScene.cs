@@ -54,6 +54,7 @@ namespace Player
 
 			var cameraObject = Child(null, "BaseHoldCamera");
 			var camera = cameraObject.AddComponent<Camera>();
+			cameraObject.AddComponent<tk2dCamera>();
 			camera.cullingMask = 1 << BoardLayer;
 
 			var flyweights = Build<Flyweights>("Flyweights", null, 0);

@@ -202,9 +202,10 @@ public class BaseHold : StageObject
 		}
 	}
 
+	// A cell off the board (unused, or a spawner above it) takes no part in a swap either.
 	public bool isNotSwapByFixture
 	{
-		get { return isNotMovableByFixture; }
+		get { return !isMap || isNotMovableByFixture; }
 	}
 
 	public bool isMovable

@@ -155,6 +155,8 @@ public partial class Stage : MonoBehaviour
 			}
 			yield return new WaitForSeconds(DelaySecondsToReleaseEffects);
 			stage.Remove(this);
+			// The picks done, the clear check moves party time on: the specials burst (HyperBonus), then LaunchClear.
+			stage.AddEvent_CheckClear();
 		}
 
 		private void RayToBaseHold(Stage stage, string prefabName, BaseHold to, Vector3 from, Action onComplete)

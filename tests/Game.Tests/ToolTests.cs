@@ -1,0 +1,111 @@
+using System;
+using System.IO;
+using Player;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The developer tools as the start builds their scenes (MapTool, LobbyMapTool), and the debug consoles.
+	[Collection("engine")]
+	public class ToolTests : IDisposable
+	{
+		readonly string root = Path.Combine(Path.GetTempPath(), "tooltests-" + Guid.NewGuid().ToString("N"));
+		readonly string cwd = Directory.GetCurrentDirectory();
+
+		public ToolTests()
+		{
+			Start();
+		}
+
+		public void Dispose()
+		{
+			EngineHost.Reset();
+			Directory.SetCurrentDirectory(cwd);
+			try { Directory.Delete(root, true); } catch (IOException) { }
+		}
+
+		// A new run of the start on the same folders.
+		void Start()
+		{
+			EngineHost.Reset();
+			EngineHost.DataPath = Path.Combine(root, "data");
+			Scenes.Register();
+		}
+
+		static void Click(string name) => UICamera.HostClick(GameObject.Find(name));
+
+		[Fact]
+		public void MapEditorSavesMapAndReadsItBack()
+		{
+			var tool = OpenMapTool();
+			Click("Btn_AddMap");
+			UIInput.HostType(GameObject.Find("_inputNickName"), "Tiny");
+			Click("SettingTab");
+			UIInput.HostType(GameObject.Find("_inputPlayTurn"), "20");
+			Click("_saveButton");
+			Assert.True(File.Exists(Path.Combine(root, "data", "InGameMapData", "mapdata_1.txt")));
+
+			Start();
+			tool = OpenMapTool();
+			Click("_loadButton");
+
+			Assert.Equal("Tiny", tool._titleLabel.text);
+			Assert.Equal("Turn : 20", tool._selectMapTurn.text);
+			Assert.Equal(20L, Convert.ToInt64(tool.GetCurrentMapData()["turn"]));
+		}
+
+		static MapInfoTool OpenMapTool()
+		{
+			UnityEngine.SceneManagement.SceneManager.LoadScene("MapTool");
+			EngineHost.Step();
+			var tool = UnityEngine.Object.FindObjectOfType<MapInfoTool>();
+			// The tool starts once the Game scene it loads over itself has its stage ready.
+			for (int i = 0; i < 1000 && tool._controls == null; i++)
+				EngineHost.Step();
+			Assert.NotNull(tool._controls);
+			return tool;
+		}
+
+		[Fact]
+		public void LobbyMapEditorSavesMovedPlanetForTheLobby()
+		{
+			var resources = Path.Combine(root, "project", "Resources", "LobbyMapData");
+			Directory.CreateDirectory(resources);
+			File.Copy(Path.Combine(EngineHost.ResourcesRoot, "LobbyMapData", "lobbymapdata.json"), Path.Combine(resources, "lobbymapdata.json"));
+			File.Copy(Path.Combine(EngineHost.ResourcesRoot, "LobbyMapData", "constellationmapdata.json"), Path.Combine(resources, "constellationmapdata.json"));
+			EngineHost.ResourcesRoot = Path.GetDirectoryName(resources);
+			UnityEngine.SceneManagement.SceneManager.LoadScene("LobbyMapTool");
+			EngineHost.Step();
+			EngineHost.Step();
+
+			Click("2/Button to Up");
+			Click("OKButton");
+			Click("SaveButton");
+			Click("OKButton");
+
+			Start();
+			EngineHost.ResourcesRoot = Path.GetDirectoryName(resources);
+			var chapters = new ChapterInfoDataList();
+			chapters.Read();
+			Assert.True(chapters.GetChapterInfoData(1, out var first));
+			Assert.True(chapters.GetChapterInfoData(2, out var second));
+			Assert.Equal(("Candy Desert", "Dream Meadow"), (first.ChapterTitle, second.ChapterTitle));
+		}
+
+		[Fact]
+		public void ConsoleLinesReachTheirConsoles()
+		{
+			DorroRa.Console.ConsoleCommand.RegisterConsoleCommands();
+			PlayerPrefs.SetInt("TutorialStep", 3);
+
+			Consoles.Run("delete_all_pref");
+			Assert.False(PlayerPrefs.HasKey("TutorialStep"));
+
+			string answer = Consoles.Run("addItem Coin ten");
+			Assert.Contains("'ten' is not a Int32", answer);
+			Assert.Contains("Usage: addItem", answer);
+			Assert.StartsWith("Unknown command", Consoles.Run("nosuch"));
+		}
+	}
+}
