@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using Momo;
 using UnityEngine;
 using Xunit;
@@ -30,15 +29,6 @@ namespace Game.Tests
 		public void Dispose()
 		{
 			EngineHost.Reset();
-		}
-
-		static void SetField(object target, string name, object value)
-		{
-			var type = target.GetType();
-			FieldInfo field = null;
-			for (; field == null && type != null; type = type.BaseType)
-				field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-			field.SetValue(target, value);
 		}
 
 		static Dictionary<string, object> Cell(int x, int y, string state, Category? jewel = null)
