@@ -249,7 +249,12 @@ namespace Player
 					continue;
 				}
 				if (value is Object existing && existing)
+				{
+					// A part the placeholder already made (a blank child) is wired as the prefab wired it, too.
+					if (depth > 0 && existing is MonoBehaviour part && part.GetType().Assembly == typeof(Stage).Assembly && part.transform.parent == owner.transform)
+						Wire(part, part.gameObject, depth - 1, roots);
 					continue;
+				}
 				var shared = roots.FirstOrDefault(r => type.IsInstanceOfType(r) && type != typeof(Component) && type != typeof(MonoBehaviour));
 				if (shared != null)
 				{

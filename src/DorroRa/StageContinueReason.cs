@@ -8,6 +8,7 @@ namespace DorroRa
 		ContinueNotAllowed = 0,
 		NoMoves,
 		BombExplosion,
-		NoMovesAndBombExplosion
+		NoMovesAndBombExplosion,
+		NoMoreMove
 	}
 }

@@ -755,7 +755,7 @@ namespace Momo
 
             // A fail caused by no movable blocks never offers a continue and closes as a mission
             // fail.
-            if (continueReason == StageContinueReason.NoMoves)
+            if (continueReason == StageContinueReason.NoMoreMove)
             {
                 Logger.LogError("[StageJudge]It is not available continue because of no more block to move");
                 NotiCenter.Instance.Notify(NotiCenter.eNotification.OnClosePopup, eInGamePopupType.MissionFail);

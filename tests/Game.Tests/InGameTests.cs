@@ -1,6 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using DorroRa;
+using DorroRa.Service;
+using DorroRa.Service.Contents;
 using Momo;
 using UnityEngine;
 using Xunit;
@@ -63,10 +68,12 @@ namespace Game.Tests
 
 		// The Game scene's root objects as the start's scene builder makes them, then the stage started as
 		// SceneController.ReadyToInGame and the loading screen start it.
-		void Play(Dictionary<string, object> map)
+		void Play(Dictionary<string, object> map, int stageNo = 0)
 		{
 			EngineHost.Reset();
 			EngineHost.DataPath = dataPath;
+			if (stageNo > 0)
+				Enter(stageNo);
 			// What SceneController does before it loads the Game scene.
 			DelegationWorker.Reset();
 			NotiCenter.Instance.Reset();
@@ -86,6 +93,37 @@ namespace Game.Tests
 			NotiCenter.Instance.Notify(NotiCenter.eNotification.OnGameStart);
 			control.PlayGame(true);
 			Settle();
+		}
+
+		// A player on this device (the local data as the login saves it) who enters the stage as the start popup
+		// does: the PlayStage request, its sequence kept for the stage's result.
+		void Enter(int stageNo)
+		{
+			var unused = Singleton<DatabaseService>.Instance;
+			var facade = Singleton<MPServiceFacade>.Instance;
+			EngineHost.Step();
+			Singleton<UserManager>.Instance.InitializeUserManager();
+			Assert.True(Wait(MPServiceFacade.Game.Request("InitUserData", new Login { UserID = "ingame", LoginType = LoginType.Guest })).IsSuccess);
+			hearts = ItemDataHelper.GetItemCount(ItemId.Heart);
+			var play = Wait(MPServiceFacade.Game.Request("PlayStage", new PlayStage { StageNo = stageNo, UsingBoosterItemIds = new List<ItemId>() }));
+			Assert.True(play.IsSuccess, play.Code.ToString());
+			Singleton<UserManager>.Instance.userData.GameSequence = play.GetContents<PlayStage>().ResultData.PlaySeq;
+		}
+
+		int hearts;
+
+		static T Wait<T>(Task<T> task)
+		{
+			for (int i = 0; i < 600 && !task.IsCompleted; i++)
+				EngineHost.Step();
+			Assert.True(task.IsCompleted, "timed out");
+			return task.Result;
+		}
+
+		static T Popup<T>() where T : Component
+		{
+			var popup = UnityEngine.Object.FindObjectOfType<T>();
+			return popup != null && popup.gameObject.activeInHierarchy ? popup : null;
 		}
 
 		// Frames until the board is idle again.
@@ -169,6 +207,64 @@ namespace Game.Tests
 			Assert.True(Scoreboard.instance.IsAchieved());
 			Assert.True(cleared);
 			Assert.True(stage.isFinished);
+		}
+
+		[Fact]
+		public void StagePlayedToItsGoalScoreIsSavedClearedWithItsGradeAndScore()
+		{
+			Play(Map(20, 50), stageNo: 1);
+			stage.ReserveBlockColor(0, Br);
+			stage.ReserveBlockColor(0, W);
+			stage.ReserveBlockColor(0, Br);
+
+			Drag(0, 3, 1, 3);
+			for (int i = 0; i < 3000 && Popup<DorroRa.UI.UIGameResultPopup_Success>() == null; i++)
+				EngineHost.Step();
+
+			Assert.NotNull(Popup<DorroRa.UI.UIGameResultPopup_Success>());
+			Assert.Equal(0, stage.turn);
+			var saved = DorroRa.Repository.Data.player.GetStageData(1);
+			Assert.Equal(Scoreboard.instance.Score, saved.score);
+			Assert.Equal((int)StageClearGrade.Gold, saved.clear_medal);
+		}
+
+		// A button of a popup, found by the name of the field that holds it, pressed as a tap does.
+		static void Press(Component popup, string button)
+		{
+			var target = popup.GetComponentsInChildren<Transform>(true).First(t => t.name == button).gameObject;
+			UICamera.HostClick(target);
+			EngineHost.Step();
+		}
+
+		static T StepUntil<T>(int frames = 3000) where T : Component
+		{
+			for (int i = 0; i < frames && Popup<T>() == null; i++)
+				EngineHost.Step();
+			return Popup<T>();
+		}
+
+		[Fact]
+		public void StageOutOfMovesOffersTheContinueAndGivenUpIsSavedFailedAndCostsAHeart()
+		{
+			Play(Map(1, 100000), stageNo: 1);
+			stage.ReserveBlockColor(0, Br);
+			stage.ReserveBlockColor(0, W);
+			stage.ReserveBlockColor(0, Br);
+
+			Drag(0, 3, 1, 3);
+			var offer = StepUntil<ContinuePopupController>();
+			Assert.NotNull(offer);
+			Assert.Equal(0, stage.turn);
+			Press(offer, "CloseButton");
+			var confirm = StepUntil<ConfirmQuitPopupController>();
+			Assert.NotNull(confirm);
+			Press(confirm, "ExitButton");
+
+			Assert.NotNull(StepUntil<DorroRa.UI.UIGameResultPopup_Fail>());
+			var saved = DorroRa.Repository.Data.player.GetStageData(1);
+			Assert.Equal(1, saved.failed_count);
+			Assert.Equal(0, saved.clear_medal);
+			Assert.Equal(hearts - 1, ItemDataHelper.GetItemCount(ItemId.Heart));
 		}
 	}
 }
