@@ -120,6 +120,10 @@ namespace Player
 			if (!go.activeInHierarchy)
 				return;
 			string label = go.GetComponent<UILabel>()?.text ?? go.GetComponent<tk2dTextMesh>()?.text ?? go.GetComponent<UIInput>()?.value;
+			// An image shows as the name of the texture the game put there.
+			var image = go.GetComponent<UITexture>()?.mainTexture;
+			if (label == null && image != null)
+				label = "<" + image.name + ">";
 			bool clickable = go.GetComponent<UIButton>() != null || go.GetComponent<UIToggle>() != null || go.GetComponent<UIEventListener>() != null
 				|| go.GetComponent<tk2dUIItem>() != null;
 			if (label != null || clickable || depth == 0)
