@@ -1,7 +1,7 @@
 // The stage's board in the start's `dump`: the cells row by row (north first; on the hexagonal board each odd
 // column sits half a cell lower), the remaining moves, the score and grade, and each mission's counters.
 // A cell reads `..` when unused, `vv` for an empty entrance, `__` when empty, else its jewel's colour letter and special mark; the cells
-// are named Base[x][y] for `drag`.
+// are named Base[x][y] for `drag`. In the lobby: the medal of each stage button shown.
 using System.Linq;
 using System.Text;
 using UnityEngine;
@@ -12,6 +12,10 @@ namespace Player
 	{
 		public static void Dump(StringBuilder text)
 		{
+			// The lobby's stage buttons with the medal each shows (drawn as a sprite, which the dump doesn't print).
+			var buttons = Object.FindObjectsOfType<StageUIObject>().Where(b => b.gameObject.activeInHierarchy && b.StageNo > 0).OrderBy(b => b.StageNo).ToList();
+			if (buttons.Count > 0)
+				text.Append("stages:").AppendJoin("", buttons.Select(b => " " + b.StageNo + " " + b.Medal)).AppendLine();
 			var control = StageControl.instance;
 			var stage = control != null ? control._stage : null;
 			if (stage == null || stage.GetBaseHold(0, 0, true) == null)

@@ -47,6 +47,7 @@ namespace Player
 			// The popups of a stage, each with the panel that a popup prefab has on its root.
 			foreach (var popup in InGamePopups)
 			{
+				EngineHost.PrefabBuilders.TryAdd(popup, PopupParts);
 				var prefab = Resources.Load<GameObject>(popup);
 				if (prefab.GetComponent<UIPanel>() == null)
 					prefab.AddComponent<UIPanel>();
@@ -127,6 +128,56 @@ namespace Player
 			"Prefabs/UI/Popup/InGameToolTipPopupController",
 			"Prefabs/UI/Popup/UITransportRewardPopupController",
 		};
+
+		// The popups' parts that the blank placeholder leaves out: each buy button's own button, and the success
+		// popup's three result stars, its star box's parts and the box's star for each medal (bronze, silver, gold).
+		static void PopupParts(GameObject go)
+		{
+			foreach (var buy in go.GetComponentsInChildren<DorroRa.UI.UIBuyButton>(true))
+				Fill(buy, buy.gameObject, 1, 0);
+			var success = go.GetComponent<DorroRa.UI.UIGameResultPopup_Success>();
+			if (success == null)
+				return;
+			var objects = Get(success, "successPopupObjects");
+			var box = (DorroRa.UI.UIStarBoxButtonInResultPopup)Get(Get(objects, "normalPopupObjects"), "StarBox");
+			box.StarBoxAnimator = box.gameObject.AddComponent<Animator>();
+			box.gameObject.AddComponent<StarBoxStates>();
+			Fill(box, box.gameObject, 1, 0);
+			var medals = Enum.GetNames(typeof(DorroRa.UI.UIStarBoxButtonInResultPopup.StarType));
+			box.StarPointList = medals.Select(m => Child(box.transform, m)).ToArray();
+			Set(objects, "stars", medals.Select(m => Build<DorroRa.UI.UIGameResultStar>("Star" + m, go.transform, 1)).ToArray());
+		}
+
+		// The star box's animator controller as its asset had it: a trigger enters its state, which the state's
+		// UIStarBoxStateBehaviour relays to the box, and the state ends (the relay again) when its clip does.
+		class StarBoxStates : MonoBehaviour
+		{
+			DorroRa.UI.UIStarBoxButton.AnimatorParam? state;
+			float ends;
+
+			void Update()
+			{
+				var box = GetComponent<DorroRa.UI.UIStarBoxButton>();
+				var animator = box.StarBoxAnimator;
+				if (state != null && Time.time >= ends)
+				{
+					var done = state.Value;
+					state = null;
+					box.OnAnimationStateExit(done);
+				}
+				if (state != null || animator == null || !animator.enabled)
+					return;
+				foreach (DorroRa.UI.UIStarBoxButton.AnimatorParam trigger in Enum.GetValues(typeof(DorroRa.UI.UIStarBoxButton.AnimatorParam)))
+					if (trigger != DorroRa.UI.UIStarBoxButton.AnimatorParam.IsMax && animator.GetBool(trigger.ToString()))
+					{
+						animator.ResetTrigger(trigger.ToString());
+						state = trigger;
+						ends = Time.time + 0.5f;
+						box.OnAnimationStateEnter(trigger);
+						return;
+					}
+			}
+		}
 
 		// A board cell: the BaseHold with the collider that Stage.SelectBaseHold's raycast hits.
 		static BaseHold CellPrefab()
