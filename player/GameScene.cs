@@ -129,12 +129,30 @@ namespace Player
 			"Prefabs/UI/Popup/UITransportRewardPopupController",
 		};
 
-		// The popups' parts that the blank placeholder leaves out: each buy button's own button, and the success
+		// The popups' parts that the blank placeholder leaves out: each buy button's own button, the start popup's
+		// booster item's parts, the open animation, and the success
 		// popup's three result stars, its star box's parts and the box's star for each medal (bronze, silver, gold).
 		static void PopupParts(GameObject go)
 		{
+			// A buy button starts disabled: InitializedButton enables it, which hands its callback to its button.
 			foreach (var buy in go.GetComponentsInChildren<DorroRa.UI.UIBuyButton>(true))
+			{
 				Fill(buy, buy.gameObject, 1, 0);
+				buy.enabled = false;
+			}
+			foreach (var booster in go.GetComponentsInChildren<GameStartPopupItem>(true))
+				Fill(booster, booster.gameObject, 1, 0);
+			// Its open animation: the popup itself shown, one step that ends at once.
+			var states = go.GetComponent<PopupController>() is PopupController popup ? (List<PopupController.AnimationState>)Get(popup, "_stateList") : null;
+			if (states != null && !states.Any(st => st.stateName == "open"))
+			{
+				var open = new PopupController.AnimationState { stateName = "open" };
+				open.AddTemplateAtHead();
+				open.GetTemplate(0)._prefab = go;
+				open.GetTemplate(0)._animationList = new Animation[0];
+				open.GetTemplate(0)._isActive = true;
+				states.Add(open);
+			}
 			var success = go.GetComponent<DorroRa.UI.UIGameResultPopup_Success>();
 			if (success == null)
 				return;
