@@ -50,7 +50,7 @@ namespace Player
 					text.Append(' ').Append(goal.score).Append('/').Append(goal.dest);
 				else if (mission.objectives != null && mission.objectives.Count > 0)
 					foreach (var o in mission.objectives)
-						text.Append(' ').Append(Name(mission, o.category)).Append(' ').Append(o.count).Append(" left of ").Append(o.initCount);
+						text.Append(' ').Append(Name(mission, o.category)).Append(' ').Append(o.count).Append(o.initCount > 0 ? " of " + o.initCount : " left");
 				else
 					text.Append(' ').Append(mission.TotalObjectiveCount).Append(" left");
 				text.AppendLine(mission.IsAchieved(StageControl.instance) ? " (achieved)" : "");
