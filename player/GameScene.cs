@@ -333,18 +333,8 @@ namespace Player
 				// The board's objects (cells, jewels) are made while playing, never by the scene.
 				if (depth <= 0 || typeof(StageObject).IsAssignableFrom(type))
 					continue;
-				if (type == typeof(GameObject))
-					f.SetValue(target, Child(owner.transform, f.Name));
-				else if (type == typeof(Transform))
-					f.SetValue(target, Child(owner.transform, f.Name).transform);
-				else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
-				{
-					var go = Child(owner.transform, f.Name);
-					var c = go.AddComponent(type);
-					f.SetValue(target, c);
-					if (c != null && type.Assembly == typeof(Stage).Assembly)
-						Wire(c, go, depth - 1, roots);
-				}
+				if (Part(target, f, owner) is Component c && type.Assembly == typeof(Stage).Assembly)
+					Wire(c, c.gameObject, depth - 1, roots);
 			}
 		}
 	}
