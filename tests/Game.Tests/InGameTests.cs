@@ -191,25 +191,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void StageWhoseGoalScoreIsReachedEndsCleared()
-		{
-			Play(Map(20, 50));
-			bool cleared = false;
-			NotiCenter.Instance.RegisterReceiver(NotiCenter.eNotification.OnMissionClear, () => cleared = true);
-			stage.ReserveBlockColor(0, Br);
-			stage.ReserveBlockColor(0, W);
-			stage.ReserveBlockColor(0, Br);
-
-			Drag(0, 3, 1, 3);
-			for (int i = 0; i < 300 && !cleared; i++)
-				EngineHost.Step();
-
-			Assert.True(Scoreboard.instance.IsAchieved());
-			Assert.True(cleared);
-			Assert.True(stage.isFinished);
-		}
-
-		[Fact]
 		public void StagePlayedToItsGoalScoreIsSavedClearedWithItsGradeAndScore()
 		{
 			Play(Map(20, 50), stageNo: 1);
@@ -222,6 +203,8 @@ namespace Game.Tests
 				EngineHost.Step();
 
 			Assert.NotNull(Popup<DorroRa.UI.UIGameResultPopup_Success>());
+			Assert.True(Scoreboard.instance.IsAchieved());
+			Assert.True(stage.isFinished);
 			Assert.Equal(0, stage.turn);
 			var saved = DorroRa.Repository.Data.player.GetStageData(1);
 			Assert.Equal(Scoreboard.instance.Score, saved.score);

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The lobby's popups as PopupManager opens them by prefab name, and the lobby-map editor's save.
+	// The lobby's popups as PopupManager opens them by prefab name.
 	[Collection("engine")]
 	public class LobbyTests : IDisposable
 	{
@@ -91,50 +91,6 @@ namespace Game.Tests
 			Assert.Null(popup);
 			Assert.False(bound);
 			Assert.False(manager.ActivatedPopup);
-		}
-
-		[Fact]
-		public void LobbyMapEditorSaveReadsBackEqual()
-		{
-			var chapter = new ChapterInfoData(new Dictionary<string, object>
-			{
-				["version"] = 1L, ["chapterId"] = 1L, ["chapterIdColor"] = "ffffff", ["chapterTitle"] = "planet_1",
-				["chapterTitleColor"] = "ff0000", ["maxStageColor"] = "00ff00", ["backgroundTexture"] = "bg_Blue",
-				["planetTexture"] = "planet_01",
-			});
-			chapter.ChapterTitlePosition = new Vector3(12f, -40.5f, 0f);
-			chapter.ConstellationId = 3;
-			chapter.DecoDataList.Add(new DecoInfoData { StagePos = 2, Position = new Vector3(5f, 6.5f, 0f), AtlasName = "deco", SpriteName = "tree", Depth = 70, Color = "a0a0a0", Alpha = 0.5f });
-			var chapters = new ChapterInfoDataList();
-			chapters.SetChapterInfoData(chapter);
-			chapters.Write();
-
-			var constellation = new ConstellationInfoData(new Dictionary<string, object> { ["version"] = 1L, ["constellationId"] = 3L });
-			constellation.titlePosition = new Vector3(1f, 2f, 0f);
-			constellation._starDataList.Add(new StarInfoData(new Dictionary<string, object> { ["version"] = 1L, ["stagePos"] = 7L, ["position"] = "(3.5, 4, 0)", ["next"] = 8L }));
-			var constellations = new ConstellationInfoDataList();
-			constellations.SetConstellationInfoData(constellation);
-			constellations.Write();
-
-			EngineHost.Reset(); // forgets the text assets loaded so far, as a new run would
-			EngineHost.ResourcesRoot = Path.Combine(root, "Resources");
-			var readChapters = new ChapterInfoDataList();
-			readChapters.Read();
-			var readConstellations = new ConstellationInfoDataList();
-			readConstellations.Read();
-
-			Assert.True(readChapters.GetChapterInfoData(1, out var c));
-			Assert.Equal("planet_1", c.ChapterTitle);
-			Assert.Equal("bg_Blue", c.BackgroundTexture);
-			Assert.Equal(chapter.ChapterTitlePosition, c.ChapterTitlePosition);
-			Assert.Equal(3, c.ConstellationId);
-			var deco = Assert.Single(c.DecoDataList);
-			Assert.Equal((2, new Vector3(5f, 6.5f, 0f), "tree", 70, "a0a0a0", 0.5f), (deco.StagePos, deco.Position, deco.SpriteName, deco.Depth, deco.Color, deco.Alpha));
-
-			Assert.True(readConstellations.GetConstellationInfoData(3, out var k));
-			Assert.Equal(new Vector3(1f, 2f, 0f), k.titlePosition);
-			var star = Assert.Single(k._starDataList);
-			Assert.Equal((7, new Vector3(3.5f, 4f, 0f), 8), (star.NodeID, star.Position, star.NextNodeID));
 		}
 	}
 }

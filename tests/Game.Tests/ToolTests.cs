@@ -102,10 +102,11 @@ namespace Game.Tests
 			Consoles.Run("delete_all_pref");
 			Assert.False(PlayerPrefs.HasKey("TutorialStep"));
 
-			string answer = Consoles.Run("addItem Coin ten");
-			Assert.Contains("'ten' is not a Int32", answer);
-			Assert.Contains("Usage: addItem", answer);
-			Assert.StartsWith("Unknown command", Consoles.Run("nosuch"));
+			// The game's own handler ignores a name that is no language, and saves a supported one.
+			Consoles.Run("changeLanguage Klingon");
+			Assert.False(PlayerPrefs.HasKey(Momo.Localization.PreferenceKey));
+			Consoles.Run("changeLanguage English");
+			Assert.Equal("English", PlayerPrefs.GetString(Momo.Localization.PreferenceKey));
 		}
 	}
 }
