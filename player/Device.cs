@@ -121,7 +121,7 @@ namespace Player
 				return;
 			string label = go.GetComponent<UILabel>()?.text ?? go.GetComponent<tk2dTextMesh>()?.text ?? go.GetComponent<UIInput>()?.value;
 			// An image shows as the name of the texture the game put there.
-			var image = go.GetComponent<UITexture>()?.mainTexture;
+			var image = go.GetComponent<UITexture>()?.mainTexture ?? go.GetComponent<tk2dSpriteFromTexture>()?.texture;
 			if (label == null && image != null)
 				label = "<" + image.name + ">";
 			bool clickable = go.GetComponent<UIButton>() != null || go.GetComponent<UIToggle>() != null || go.GetComponent<UIEventListener>() != null

@@ -17,6 +17,10 @@ namespace Player
 		{
 			EngineHost.RegisterScene("MapTool", MapTool);
 			EngineHost.RegisterScene("LobbyMapTool", LobbyMapTool);
+			EngineHost.PrefabBuilders["UISimulationNodeListItem"] = SimulationNodeRow;
+			EngineHost.PrefabComponentNames["InGameBg"] = nameof(InGameBgController);
+			EngineHost.PrefabBuilders["InGameBg"] = InGameBgPrefab;
+			EngineHost.PrefabBuilders["LobbyMapImage"] = LobbyMapImagePrefab;
 		}
 
 		// The tools read and write paths relative to the working directory, which in the editor is the Unity
@@ -49,11 +53,12 @@ namespace Player
 			var mission = Build<UIMapToolMenuContents_Mission>("Tap_Set_Mission", menu.ContentsRoot.transform, 1);
 			for (int i = 0; i < mission._inputScore.Length; i++)
 				mission._inputScore[i] = Child(mission.transform, "_inputScore" + i).AddComponent<UIInput>();
+			SimulationTab(menu.ContentsRoot.transform);
 			ui.uiMenuControl = menu;
 			Fill(ui, ui.gameObject, 1, 0);
 			// The menu's tab toggles, each opening the tab of its name.
 			var tabs = Child(ui.transform, "Tabs").transform;
-			foreach (var tab in new[] { "Tap_Set_Setting", "Tap_Set_Mission" })
+			foreach (var tab in new[] { "Tap_Set_Setting", "Tap_Set_Mission", "Tap_Set_Tutorial" })
 				Button(tabs, tab.Replace("Tap_Set_", "") + "Tab", () => menu.OnSelectedMenu(true, tab));
 			tool.uiController = ui;
 
@@ -73,6 +78,65 @@ namespace Player
 			Fill(tool, tool.gameObject, 1, 0);
 			Object.DestroyImmediate(tool._controls.gameObject);
 			tool._controls = null;
+		}
+
+		// The simulation (tutorial) tab: its buttons, the step list (a clipped scroll view making its rows from
+		// the row prefab) and the reserved-colour slots over the board. The preview (a second board of its own,
+		// StageForSimulation) is left blank.
+		static void SimulationTab(Transform contents)
+		{
+			var tab = Build<DorroRa.Tool.UIMapToolMenucontents_Tutorial>("Tap_Set_Tutorial", contents, 1);
+			var nodes = tab.nodeListPanel;
+			Fill(nodes, nodes.gameObject, 1, 0);
+			var list = nodes.nodeListScrollView;
+			var panel = list.gameObject.AddComponent<UIPanel>();
+			panel.clipping = UIDrawCall.Clipping.SoftClip;
+			panel.baseClipRegion = new Vector4(0f, 0f, 300f, 400f);
+			list.Arrangement = UIOptimizeScrollView.EArrangement.Vertical;
+			list.LineCount = 1;
+			list.CellWidth = 300f;
+			list.CellHeight = 80f;
+			list.TemplatePrefab = Prefab("Prefabs/Tool/UISimulationNodeListItem");
+			list.verticalScrollBar = Child(nodes.transform, "verticalScrollBar").AddComponent<UIProgressBar>();
+			nodes.reservedSlotContainer.ReservedBlockSlotPrefab = Resources.Load<DorroRa.Tool.UIReservedBlockSlot>("Prefabs/Tool/UIReservedBlockSlot");
+		}
+
+		// A row of the step list: its info panel per step type (found by the type's name), each submitting its
+		// duration; the type popup's options (a disabled popup, the start row's, opens none); and the row named
+		// by the number it shows (Node1, Node2...), so that the device can tell the rows apart.
+		static void SimulationNodeRow(GameObject go)
+		{
+			var row = go.GetComponent<DorroRa.Tool.UISimulationNodeListItem>();
+			var wait = Build<DorroRa.Tool.UISimulationNodeInfo_Wait>("Wait", row.InfoRoot.transform, 1);
+			var swap = Build<DorroRa.Tool.UISimulationNodeInfo_Swap>("Swap", row.InfoRoot.transform, 2);
+			foreach (DorroRa.Tool.UISimulationNodeInfo info in new DorroRa.Tool.UISimulationNodeInfo[] { wait, swap })
+				info.gameObject.AddComponent<InputSubmit>().Set((UIInput)Get(info, "input_duration"), info, nameof(info.OnSubmitDuration));
+			foreach (var type in new[] { DorroRa.InGame.SimulationNodeType.Wait, DorroRa.InGame.SimulationNodeType.Swap })
+			{
+				var option = Child(row.popup_EditType.transform, type.ToString()).AddComponent<PopupOption>();
+				option.popup = row.popup_EditType;
+				option.row = row;
+			}
+			go.AddComponent<NodeRow>().label = row.Label_index;
+		}
+
+		class PopupOption : MonoBehaviour
+		{
+			public UIPopupList popup;
+			public DorroRa.Tool.UISimulationNodeListItem row;
+
+			void Awake() => UIEventListener.Get(gameObject).onClick += _ => { if (popup.enabled) row.OnChangeType(name); };
+		}
+
+		class NodeRow : MonoBehaviour
+		{
+			public UILabel label;
+
+			// The row's step data is not a serialized field: in Unity each copy of the prefab starts with its own
+			// (the stand-in's copy would share the prefab's).
+			void Awake() => Set(GetComponent<DorroRa.Tool.UISimulationNodeListItem>(), "data", new DorroRa.InGame.SimulationNodeData());
+
+			void LateUpdate() => name = "Node" + label.text;
 		}
 
 		// A row of the map list, its index and nickname fields submitting to the row as the prefab wired them.
@@ -105,6 +169,10 @@ namespace Player
 			var camera = Child(null, "UICamera");
 			camera.AddComponent<Camera>();
 			camera.AddComponent<UICamera>();
+			// The game's tables (read by DatabaseService.Start, Config.load) and the lobby's texture cache, as the
+			// game's scenes hold them.
+			Root<DorroRa.Service.DatabaseService>("DatabaseService");
+			Root<DorroRa.TextureCache>("TextureCache");
 
 			// The planet the editors work on, as in the lobby.
 			var view = ChapterListView(null);
@@ -119,10 +187,8 @@ namespace Player
 			var tool = Child(null, "LobbyMapInfoTool").AddComponent<LobbyMapInfoTool>();
 			var lobbyMap = LobbyMapEditor(tool.transform);
 			Set(tool, "_lobbyMapTool", lobbyMap);
-			var constellation = Build<ConstellationMapController>("ConstellationMapTool", tool.transform, 1);
-			Set(constellation, "_infoObjects_Constellation", new[] { Child(constellation.transform, "PanelInfo"), Child(constellation.transform, "PanelImage") });
-			Set(tool, "_constellationMapTool", constellation);
-			Set(tool, "_inGameBgTool", Build<InGameBgToolController>("InGameBgTool", tool.transform, 1));
+			Set(tool, "_constellationMapTool", ConstellationEditor(tool.transform));
+			Set(tool, "_inGameBgTool", InGameBgEditor(tool.transform));
 
 			// The list of chapters (or constellations): rows with their buttons, each asking the tool.
 			var scroll = Build<UIScrollView>("listScrollView", tool.transform, 0);
@@ -183,6 +249,80 @@ namespace Player
 			Button(buttons, "TextTab", editor.OnTextBtn_Lobby);
 			Button(buttons, "AnimationTab", editor.OnAnimationBtn_Lobby);
 			return editor;
+		}
+
+		// The constellation editor's panel: the constellation it draws (StarController with its parts), its two
+		// info panels (Info, Image in that order), the star rows, the image picker and its buttons.
+		static ConstellationMapController ConstellationEditor(Transform parent)
+		{
+			var editor = Build<ConstellationMapController>("ConstellationMapTool", parent, 2);
+			var panels = new[] { Child(editor.transform, "PanelInfo"), Child(editor.transform, "PanelImage") };
+			Set(editor, "_infoObjects_Constellation", panels);
+			// The star rows: a vertical scroll view's wrap content, each row's toggle selecting its star and its
+			// node fields handing their values to the row as they change.
+			var scroll = Build<UIScrollView>("InfoScrollView", panels[0].transform, 0);
+			scroll.gameObject.AddComponent<UIPanel>();
+			scroll.movement = UIScrollView.Movement.Vertical;
+			var info = (UIWrapContent)Get(editor, "_wrapContentInfo_Constellation");
+			info.transform.SetParent(scroll.transform, false);
+			info.itemSize = 60;
+			for (int i = 0; i < 5; i++)
+			{
+				var row = Build<LobbyMapInfo_Constellation>("Star" + i, info.transform, 1);
+				((UISprite)Get(row, "_spStar")).gameObject.AddComponent<UIButton>();
+				EventDelegate.Add(((UIToggle)Get(row, "_tgStar")).onChange, row.OnSelectToggle);
+				EventDelegate.Add(((UIInput)Get(row, "_ipStagePos")).onChange, row.OnChangeStagePos);
+				EventDelegate.Add(((UIInput)Get(row, "_ipPrev")).onChange, row.OnChangePrev);
+				EventDelegate.Add(((UIInput)Get(row, "inputNextID")).onChange, row.OnChangeNext);
+			}
+			// The image picker: the images found by the search field's text.
+			Set(editor, "_imagePrefab", Prefab("Prefabs/Tool/LobbyMapImage"));
+			((Component)Get(editor, "_imageGrid")).transform.SetParent(panels[1].transform, false);
+			var search = (UIInput)Get(editor, "_ipImageFilename");
+			search.transform.SetParent(panels[1].transform, false);
+			EventDelegate.Add(search.onChange, editor.OnValueChangeImageFilenameSearch);
+			var buttons = Child(editor.transform, "ConstellationButtons").transform;
+			Button(buttons, "SetButton", editor.OnSetBtn);
+			Button(buttons, "CloseButton", editor.OnCloseClick);
+			Button(buttons, "InfoTab", editor.OnInfoBtn_Constellation);
+			Button(buttons, "ImageTab", editor.OnImageBtn_Constellation);
+			return editor;
+		}
+
+		// The in-game background editor's panel: the InGameBg prefab it shows, the image picker, the font colour
+		// fields and its buttons.
+		static InGameBgToolController InGameBgEditor(Transform parent)
+		{
+			var go = Child(parent, "InGameBgTool");
+			var editor = go.AddComponent<InGameBgToolController>();
+			editor.ImagePrefab = Prefab("Prefabs/Tool/LobbyMapImage");
+			editor.InGameBgObject = Prefab("Prefabs/InGame/InGameBg");
+			Fill(editor, go, 1, 0);
+			var buttons = Child(go.transform, "InGameButtons").transform;
+			Button(buttons, "SetButton", editor.OnSet);
+			Button(buttons, "CloseButton", editor.OnClose);
+			return editor;
+		}
+
+		// The in-game background prefab: InGameBgController with its sprites, and the camera that shows them.
+		static void InGameBgPrefab(GameObject go)
+		{
+			var camera = Child(go.transform, "tk2dCamera");
+			camera.AddComponent<Camera>();
+			camera.AddComponent<tk2dCamera>();
+		}
+
+		// An image of the editors' pickers: its toggle's check mark, and a click picking it.
+		static void LobbyMapImagePrefab(GameObject go)
+		{
+			var toggle = (UIToggle)Get(go.GetComponent<LobbyMapImage>(), "_tgSelect");
+			toggle.activeSprite = Child(toggle.transform, "Checkmark").AddComponent<UISprite>();
+			go.AddComponent<ImageClick>();
+		}
+
+		class ImageClick : MonoBehaviour
+		{
+			void Awake() => UIEventListener.Get(gameObject).onClick += _ => GetComponent<LobbyMapImage>().OnSelectTexture();
 		}
 
 		// An input's submit calling a method of a component by name, as the editor's serialized event

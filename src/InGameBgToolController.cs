@@ -64,6 +64,7 @@ public class InGameBgToolController : MonoBehaviour
 
     public void OnSelectBackgroundImage(string bgName)  //배경 변경
     {
+        _linkedChapter.BackgroundTexture = bgName;
         _bgController.UpdateBackgroundTexture(bgName);
     }
     /// <summary>

@@ -68,6 +68,37 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ConstellationEditorSavesPickedImageForTheLobby()
+		{
+			var resources = Path.Combine(root, "project", "Resources", "LobbyMapData");
+			Directory.CreateDirectory(resources);
+			File.Copy(Path.Combine(EngineHost.ResourcesRoot, "LobbyMapData", "lobbymapdata.json"), Path.Combine(resources, "lobbymapdata.json"));
+			File.Copy(Path.Combine(EngineHost.ResourcesRoot, "LobbyMapData", "constellationmapdata.json"), Path.Combine(resources, "constellationmapdata.json"));
+			EngineHost.ResourcesRoot = Path.GetDirectoryName(resources);
+			// The project's constellation art, which the editor's image picker lists.
+			Directory.CreateDirectory(Path.Combine(root, "data", "LobbyMapData", "Constellation"));
+			File.WriteAllText(Path.Combine(root, "data", "LobbyMapData", "Constellation", "0002_Cup_white.png"), "");
+			UnityEngine.SceneManagement.SceneManager.LoadScene("LobbyMapTool");
+			EngineHost.Step();
+			EngineHost.Step();
+
+			Click("ConstellationButton");
+			Click("1/Button to Load");
+			Click("ConstellationButtons/ImageTab");
+			Click("0002_Cup_white");
+			Click("SaveButton");
+			Click("OKButton");
+
+			Start();
+			EngineHost.ResourcesRoot = Path.GetDirectoryName(resources);
+			var constellations = new ConstellationInfoDataList();
+			constellations.Read();
+			Assert.True(constellations.GetConstellationInfoData(1, out var first));
+			Assert.Equal("0002_Cup", first._constellationTexture);
+			Assert.Equal(15, first._starDataList.Count);
+		}
+
+		[Fact]
 		public void LobbyMapEditorSavesMovedPlanetForTheLobby()
 		{
 			var resources = Path.Combine(root, "project", "Resources", "LobbyMapData");

@@ -79,7 +79,11 @@ namespace DorroRa.Data
 
         public void SetConstellationInfo(ConstellationInfoData constellationInfo)
         {
-            _constellationInfoList.SetConstellationInfoData(constellationInfo);
+            // As SetChapterInfo: with no constellation open, the list alone is written.
+            if (null != constellationInfo)
+            {
+                _constellationInfoList.SetConstellationInfoData(constellationInfo);
+            }
             _constellationInfoList.Write();
         }
 
