@@ -128,6 +128,7 @@ namespace Game.Tests
 		public void ConsoleLinesReachTheirConsoles()
 		{
 			DorroRa.Console.ConsoleCommand.RegisterConsoleCommands();
+			Momo.Localization.Reset(); // reads this run's settings, as a new run's first use does
 			PlayerPrefs.SetInt("TutorialStep", 3);
 
 			Consoles.Run("delete_all_pref");

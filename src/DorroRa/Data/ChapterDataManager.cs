@@ -79,11 +79,7 @@ namespace DorroRa.Data
 
         public void SetConstellationInfo(ConstellationInfoData constellationInfo)
         {
-            // As SetChapterInfo: with no constellation open, the list alone is written.
-            if (null != constellationInfo)
-            {
-                _constellationInfoList.SetConstellationInfoData(constellationInfo);
-            }
+            _constellationInfoList.SetConstellationInfoData(constellationInfo);
             _constellationInfoList.Write();
         }
 
