@@ -12,7 +12,7 @@ namespace UnityEngine
 	public static class Application
 	{
 		public static string persistentDataPath => EngineHost.DataPath;
-		public static string dataPath => Path.GetDirectoryName(Path.GetFullPath(EngineHost.ResourcesRoot).TrimEnd('/', '\\'));
+		public static string dataPath => Resources.AssetFolder;
 		public static RuntimePlatform platform => RuntimePlatform.WindowsEditor;
 		public static bool isEditor => true;
 		public static bool isPlaying => !EngineHost.HasQuit;

@@ -28,31 +28,43 @@ namespace UnityEngine
 		}
 
 		// Unity's serializer never leaves a serialized field of a [Serializable] class, list, array or string null;
-		// the fields of such a class neither.
+		// the fields of such a class neither (its base classes' too), nor an element of an array or list of one:
+		// a fixed-size array keeps its length, each element made.
 		internal static void InitSerializedDefaults(object target, int depth)
 		{
 			if (depth > 4) return;
-			var type = target.GetType();
-			var fields = target is Object ? CopyableFields(type) : type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-			foreach (var f in fields)
+			foreach (var f in CopyableFields(target.GetType()))
 			{
-				if (!IsSerialized(f) || f.GetValue(target) != null) continue;
+				if (!IsSerialized(f)) continue;
 				var ft = f.FieldType;
-				object value = null;
-				if (ft == typeof(string)) value = "";
-				else if (ft.IsArray && ft.GetArrayRank() == 1) value = Array.CreateInstance(ft.GetElementType(), 0);
-				else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(ft);
-				else if (IsSerializableClass(ft))
+				object value = f.GetValue(target);
+				if (value == null)
 				{
-					value = Activator.CreateInstance(ft, true);
-					InitSerializedDefaults(value, depth + 1);
+					if (ft == typeof(string)) value = "";
+					else if (ft.IsArray && ft.GetArrayRank() == 1) value = Array.CreateInstance(ft.GetElementType(), 0);
+					else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(ft);
+					else if (IsSerializableClass(ft)) value = Activator.CreateInstance(ft, true);
+					if (value != null) f.SetValue(target, value);
 				}
-				if (value != null) f.SetValue(target, value);
+				if (value is IList list)
+				{
+					if (IsSerializableClass(ElementType(ft)) && !list.IsReadOnly)
+						for (int i = 0; i < list.Count; i++)
+						{
+							if (list[i] == null) list[i] = Activator.CreateInstance(ElementType(ft), true);
+							InitSerializedDefaults(list[i], depth + 1);
+						}
+				}
+				else if (value != null && !(value is Object) && IsSerializableClass(value.GetType())) InitSerializedDefaults(value, depth + 1);
 			}
 		}
 
+		// The element type of a serialized array or List<T>, else null.
+		internal static Type ElementType(Type t) =>
+			t.IsArray && t.GetArrayRank() == 1 ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
+
 		internal static bool IsSerializableClass(Type t) =>
-			t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
+			t != null && t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
 			&& t.IsDefined(typeof(SerializableAttribute), false) && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
 
 		internal static bool IsSerialized(FieldInfo f) =>

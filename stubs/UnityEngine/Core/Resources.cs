@@ -133,6 +133,25 @@ namespace UnityEngine
 		}
 
 		// ---- files ----
+		// Application.dataPath: the asset folder whose Resources folder is the one read here, as in Unity. A
+		// Resources copy named otherwise is linked in as the Resources folder of an asset folder beside it.
+		internal static string AssetFolder
+		{
+			get
+			{
+				var root = Path.GetFullPath(EngineHost.ResourcesRoot).TrimEnd('/', '\\');
+				if (Path.GetFileName(root) == "Resources") return Path.GetDirectoryName(root);
+				var assets = root + ".Assets";
+				var link = Path.Combine(assets, "Resources");
+				if (!Directory.Exists(link))
+				{
+					Directory.CreateDirectory(assets);
+					Directory.CreateSymbolicLink(link, root);
+				}
+				return assets;
+			}
+		}
+
 		static string FindDirectory(string relDir)
 		{
 			string dir = EngineHost.ResourcesRoot;
@@ -208,21 +227,31 @@ namespace UnityEngine
 		}
 
 		// Each serialized field of a GameObject or component type that is null gets a blank child object, in the
-		// component and in its serialized [Serializable] class fields, as a prefab wired in the editor would have it.
-		static void FillFields(GameObject go, object target, int depth = 0)
+		// component, in its serialized [Serializable] class fields (their base classes' too) and in the elements of
+		// its serialized arrays and lists of such classes, as a prefab wired in the editor would have it. A game
+		// component made so gets its own fields in turn, unless its class is already being filled further up:
+		// a prefab is finite.
+		static void FillFields(GameObject go, object target, List<Type> filling = null, int depth = 0)
 		{
-			var fields = target is Object ? Cloner.CopyableFields(target.GetType()) : target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-			foreach (var f in fields)
+			filling ??= new List<Type> { target.GetType() };
+			foreach (var f in Cloner.CopyableFields(target.GetType()))
 			{
 				if (!Cloner.IsSerialized(f) || f.FieldType.IsAbstract && f.FieldType != typeof(Component)) continue;
-				if (depth < 2 && Cloner.IsSerializableClass(f.FieldType) && f.GetValue(target) is object inner)
+				var current = f.GetValue(target);
+				if (depth < 4 && current is System.Collections.IList list && Cloner.IsSerializableClass(Cloner.ElementType(f.FieldType)))
 				{
-					FillFields(go, inner, depth + 1);
+					foreach (var element in list)
+						if (element != null) FillFields(go, element, filling, depth + 1);
+					continue;
+				}
+				if (depth < 4 && Cloner.IsSerializableClass(f.FieldType) && current is object inner)
+				{
+					FillFields(go, inner, filling, depth + 1);
 					continue;
 				}
 				bool isGo = f.FieldType == typeof(GameObject);
 				if (!isGo && !typeof(Component).IsAssignableFrom(f.FieldType)) continue;
-				if (f.GetValue(target) is Object existing && existing) continue;
+				if (current is Object existing && existing) continue;
 				try
 				{
 					var child = new GameObject(f.Name, true);
@@ -232,6 +261,13 @@ namespace UnityEngine
 					else if (f.FieldType == typeof(Transform) || f.FieldType == typeof(Component)) value = child.transform;
 					else value = child.AddComponent(f.FieldType);
 					f.SetValue(target, value);
+					var made = value as Component;
+					if (made != null && made.GetType().Assembly != typeof(Component).Assembly && !filling.Contains(made.GetType()))
+					{
+						filling.Add(made.GetType());
+						FillFields(child, made, filling);
+						filling.RemoveAt(filling.Count - 1);
+					}
 				}
 				catch (Exception e) { Debug.LogException(e); }
 			}
