@@ -13,6 +13,8 @@ namespace Player
 			string first = args.Length > 0 ? args[0] : "CorpLogo";
 			// The game's log at its debug level, as a development build writes it.
 			Logger.Level = 3;
+			// The store's products, as the game's own catalog lists them: the billing stand-in sells these.
+			Toast.Gamebase.Gamebase.Purchase.SetItemCatalog(new DorroRa.Service.UnityEditorPlatformService().UpdatePurchasableItemList().Result.purchasableItems);
 			Scenes.Register();
 			if (Scenes.Count == 0)
 				Console.WriteLine("player: no scene is registered yet");

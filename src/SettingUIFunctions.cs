@@ -415,7 +415,7 @@ public static partial class SettingUIFunctions
 	{
 		Logger.Log($"[SettingUIFunctions] Login: {loginType}");
 
-		var operationResult = await MPServiceFacade.Instance.Request("connectFB", new Login { LoginType = LoginType.Facebook });
+		var operationResult = await MPServiceFacade.Instance.Request("connectFB", new Login { LoginType = loginType });
 
 		NotiCenter.Instance.Notify(NotiCenter.eNotification.OnConnectedToFacebook);
 

@@ -152,21 +152,38 @@ namespace GameServer
 				{
 					var type = Prop(goods, "type");
 					if (!type.HasValue || type.Value.ValueKind != JsonValueKind.Number || type.Value.GetInt32() != goodsId) continue;
-					var items = Prop(goods, "items");
-					if (!items.HasValue || items.Value.ValueKind != JsonValueKind.Array) continue;
-					foreach (var st in items.Value.EnumerateArray())
-					{
-						var id = Prop(st, "type");
-						var values = Prop(st, "values");
-						int count = values.HasValue && values.Value.ValueKind == JsonValueKind.Array && values.Value.GetArrayLength() > 0
-							? (int)values.Value[0].GetDouble() : 1;
-						if (id.HasValue && id.Value.ValueKind == JsonValueKind.Number)
-							list.Add(new STAR_ST_Item { itemId = id.Value.GetInt32(), itemCount = count });
-					}
+					Statements(Prop(goods, "items"), list);
 				}
 			}
 			catch (Exception) { }
 			return list;
+		}
+
+		// A new player's assets: the config's "initial" table ({type, values:[count]}).
+		public List<STAR_ST_Item> InitialItems()
+		{
+			var list = new List<STAR_ST_Item>();
+			try
+			{
+				using var doc = JsonDocument.Parse(Json);
+				if (doc.RootElement.ValueKind == JsonValueKind.Object) Statements(Prop(doc.RootElement, "initial"), list);
+			}
+			catch (Exception) { }
+			return list;
+		}
+
+		static void Statements(JsonElement? items, List<STAR_ST_Item> list)
+		{
+			if (!items.HasValue || items.Value.ValueKind != JsonValueKind.Array) return;
+			foreach (var st in items.Value.EnumerateArray())
+			{
+				var id = Prop(st, "type");
+				var values = Prop(st, "values");
+				int count = values.HasValue && values.Value.ValueKind == JsonValueKind.Array && values.Value.GetArrayLength() > 0
+					? (int)values.Value[0].GetDouble() : 1;
+				if (id.HasValue && id.Value.ValueKind == JsonValueKind.Number)
+					list.Add(new STAR_ST_Item { itemId = id.Value.GetInt32(), itemCount = count });
+			}
 		}
 
 		// Property lookup ignoring case, as the game reads its config with Newtonsoft.

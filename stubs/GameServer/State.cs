@@ -66,7 +66,7 @@ namespace GameServer
 		public string ProductId;
 		public int ProductSeq;
 		public long Date;
-		public bool Paid;		// only a test marks it (the server has no billing)
+		public bool Paid;		// the store's payment consumed (only a test's call pays one), or a test's mark
 		public long ConfirmDate;
 	}
 

@@ -1,10 +1,14 @@
-// Stand-in for the Toast Gamebase SDK's static API (Toast.Gamebase.Gamebase). There is no Gamebase server here:
-// accounts live in a file in Application.persistentDataPath. A guest login always succeeds, with a userId stable per
-// data folder; a Facebook or Google login succeeds as the local user of FB_LOCAL_USER / GPG_LOCAL_USER (see the FB and
-// PlayGamesPlatform stand-ins) and answers "user cancelled" when none is set. A purchase answers "user cancelled" (not
-// paid) unless a test called Purchase.TestSetNextPurchasePaid. The launching information carries the game server
-// address from GAME_SERVER_URL (default http://127.0.0.1:8470/v1_0/) in launching.app.accessInfo.serverAddress.
-// Callbacks come on a later frame, on the player loop.
+// Stand-in for the Toast Gamebase SDK's static API (Toast.Gamebase.Gamebase). There is no Gamebase server here: its
+// members (IdP accounts, push settings, payments) live in one file per machine, GAME_ACCOUNTS_FILE (default
+// gamebase-standin-accounts.json in the temp folder), and the device's session in Application.persistentDataPath.
+// A guest login always succeeds, as the member of the device (SystemInfo.deviceUniqueIdentifier, GAME_DEVICE_ID); a
+// Facebook or Google login succeeds as the local user of FB_LOCAL_USER / GPG_LOCAL_USER (see the FB and
+// PlayGamesPlatform stand-ins), as the member that account is mapped to, and answers "user cancelled" when none is set.
+// A purchase answers "user cancelled" (not paid) unless a test called Purchase.TestSetNextPurchasePaid; a paid one is
+// kept as the member's payment until the game server consumes it (the GameServer stand-in reads the same file). The
+// launching information carries the game server address from GAME_SERVER_URL (default http://127.0.0.1:8470/v1_0/)
+// in launching.app.accessInfo.serverAddress. A web view stays open until the back key. Callbacks come on a later
+// frame, on the player loop.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -29,14 +33,28 @@ namespace Toast.Gamebase
 		internal const string Domain = "Toast.Gamebase.Gamebase";
 		internal const string DefaultServerUrl = "http://127.0.0.1:8470/v1_0/";
 
+		// The device's session, in its data folder.
 		sealed class State
 		{
-			public string deviceKey;
-			public Dictionary<string, string> accounts = new Dictionary<string, string>();		// "idp:idpUserId" -> Gamebase userId
 			public string sessionUserId;
 			public string sessionProvider;
 			public string lastProvider;
+		}
+
+		// The Gamebase members of this machine, in GAME_ACCOUNTS_FILE: read afresh on each use, as another start may
+		// have changed them.
+		internal sealed class Members
+		{
+			public Dictionary<string, string> accounts = new Dictionary<string, string>();		// "idp:idpUserId" -> Gamebase userId
 			public Dictionary<string, GamebaseResponse.Push.PushConfiguration> push = new Dictionary<string, GamebaseResponse.Push.PushConfiguration>();
+			public List<Payment> payments = new List<Payment>();
+		}
+
+		internal sealed class Payment
+		{
+			public string userId;
+			public PurchasableReceipt receipt;
+			public bool consumed;
 		}
 
 		static bool initialized;
@@ -54,7 +72,6 @@ namespace Toast.Gamebase
 					state = null;
 					try { if (File.Exists(path)) state = JsonConvert.DeserializeObject<State>(File.ReadAllText(path)); } catch (Exception) { }
 					state = state ?? new State();
-					if (string.IsNullOrEmpty(state.deviceKey)) { state.deviceKey = Guid.NewGuid().ToString("N"); Save(); }
 				}
 				return state;
 			}
@@ -64,6 +81,30 @@ namespace Toast.Gamebase
 		{
 			Directory.CreateDirectory(Path.GetDirectoryName(statePath));
 			File.WriteAllText(statePath, JsonConvert.SerializeObject(state, Formatting.Indented));
+		}
+
+		static string MembersPath
+		{
+			get
+			{
+				var path = Environment.GetEnvironmentVariable("GAME_ACCOUNTS_FILE");
+				return string.IsNullOrWhiteSpace(path) ? Path.Combine(Path.GetTempPath(), "gamebase-standin-accounts.json") : path.Trim();
+			}
+		}
+
+		internal static Members LoadMembers()
+		{
+			try { if (File.Exists(MembersPath)) return JsonConvert.DeserializeObject<Members>(File.ReadAllText(MembersPath)) ?? new Members(); } catch (Exception) { }
+			return new Members();
+		}
+
+		internal static void SaveMembers(Members members)
+		{
+			var path = Path.GetFullPath(MembersPath);
+			Directory.CreateDirectory(Path.GetDirectoryName(path));
+			var temp = path + "." + Guid.NewGuid().ToString("N") + ".tmp";
+			File.WriteAllText(temp, JsonConvert.SerializeObject(members, Formatting.Indented));
+			File.Move(temp, path, true);
 		}
 
 		internal static void Later(Action action) { UniRx.MainThreadDispatcher.Post(action); }
@@ -120,8 +161,10 @@ namespace Toast.Gamebase
 			{
 				var d = Data;
 				if (d.sessionUserId == null) { callback?.Invoke(Error(NOT_LOGGED_IN, "Not logged in")); return; }
-				foreach (var key in d.accounts.Where(a => a.Value == d.sessionUserId).Select(a => a.Key).ToList()) d.accounts.Remove(key);
-				d.push.Remove(d.sessionUserId);
+				var m = LoadMembers();
+				foreach (var key in m.accounts.Where(a => a.Value == d.sessionUserId).Select(a => a.Key).ToList()) m.accounts.Remove(key);
+				m.push.Remove(d.sessionUserId);
+				SaveMembers(m);
 				d.sessionUserId = d.sessionProvider = null;
 				d.lastProvider = null;
 				Save();
@@ -139,13 +182,14 @@ namespace Toast.Gamebase
 			{
 				var d = Data;
 				if (d.sessionUserId == null) { callback?.Invoke(Error(NOT_LOGGED_IN, "Not logged in")); return; }
-				var mine = d.accounts.Where(a => a.Value == d.sessionUserId).Select(a => a.Key).ToList();
+				var m = LoadMembers();
+				var mine = m.accounts.Where(a => a.Value == d.sessionUserId).Select(a => a.Key).ToList();
 				var key = mine.FirstOrDefault(k => k.StartsWith(providerName + ":", StringComparison.Ordinal));
 				if (key == null) { callback?.Invoke(Error(AUTH_REMOVE_MAPPING_FAILED, providerName + " is not mapped")); return; }
 				if (providerName == d.sessionProvider) { callback?.Invoke(Error(AUTH_REMOVE_MAPPING_LOGGED_IN_IDP, "The logged-in IdP cannot be removed")); return; }
 				if (mine.Count == 1) { callback?.Invoke(Error(AUTH_REMOVE_MAPPING_LAST_MAPPED_IDP, "The last mapped IdP cannot be removed")); return; }
-				d.accounts.Remove(key);
-				Save();
+				m.accounts.Remove(key);
+				SaveMembers(m);
 				callback?.Invoke(null);
 			});
 		}
@@ -161,7 +205,7 @@ namespace Toast.Gamebase
 			switch (providerName)
 			{
 				case "guest":
-					return "guest:" + Data.deviceKey;
+					return "guest:" + UnityEngine.SystemInfo.deviceUniqueIdentifier;
 				case "facebook":
 					if (!Facebook.Unity.FB.LocalSignIn()) return Error(AUTH_USER_CANCELED, "User cancelled the facebook login");
 					return "facebook:" + Facebook.Unity.AccessToken.CurrentAccessToken.UserId;
@@ -183,10 +227,12 @@ namespace Toast.Gamebase
 			var key = IdpKey(providerName);
 			if (key is GamebaseError) return key;
 			var d = Data;
-			if (!d.accounts.TryGetValue((string)key, out var userId))
+			var m = LoadMembers();
+			if (!m.accounts.TryGetValue((string)key, out var userId))
 			{
 				userId = NewUserId();
-				d.accounts[(string)key] = userId;
+				m.accounts[(string)key] = userId;
+				SaveMembers(m);
 			}
 			d.sessionUserId = userId;
 			d.sessionProvider = providerName;
@@ -202,12 +248,13 @@ namespace Toast.Gamebase
 			if (d.sessionUserId == null) return Error(NOT_LOGGED_IN, "Not logged in");
 			var key = IdpKey(providerName);
 			if (key is GamebaseError) return key;
-			if (d.accounts.TryGetValue((string)key, out var owner))
+			var m = LoadMembers();
+			if (m.accounts.TryGetValue((string)key, out var owner))
 				return owner == d.sessionUserId ? Error(AUTH_ADD_MAPPING_ALREADY_HAS_SAME_IDP, "Already mapped") : Error(AUTH_ADD_MAPPING_ALREADY_MAPPED_TO_OTHER_MEMBER, "Mapped to another member");
-			if (d.accounts.Any(a => a.Value == d.sessionUserId && a.Key.StartsWith(providerName + ":", StringComparison.Ordinal)))
+			if (m.accounts.Any(a => a.Value == d.sessionUserId && a.Key.StartsWith(providerName + ":", StringComparison.Ordinal)))
 				return Error(AUTH_ADD_MAPPING_ALREADY_HAS_SAME_IDP, "The member already has a " + providerName + " account");
-			d.accounts[(string)key] = d.sessionUserId;
-			Save();
+			m.accounts[(string)key] = d.sessionUserId;
+			SaveMembers(m);
 			return Token(providerName);
 		}
 
@@ -215,7 +262,7 @@ namespace Toast.Gamebase
 		{
 			var d = Data;
 			var member = new AuthToken.Member { userId = d.sessionUserId, appId = "standin", lastLoginDate = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() };
-			foreach (var a in d.accounts.Where(a => a.Value == d.sessionUserId))
+			foreach (var a in LoadMembers().accounts.Where(a => a.Value == d.sessionUserId))
 			{
 				int colon = a.Key.IndexOf(':');
 				member.authList.Add(new AuthToken.AuthInfo { userId = a.Value, idPCode = a.Key.Substring(0, colon), authKey = a.Key.Substring(colon + 1) });
@@ -281,9 +328,7 @@ namespace Toast.Gamebase
 		public static class Purchase
 		{
 			static readonly List<PurchasableItem> catalog = new List<PurchasableItem>();
-			static readonly List<PurchasableReceipt> notConsumed = new List<PurchasableReceipt>();
 			static int paidPurchases;
-			static long paymentCounter;
 
 			// Host hook: the products the store offers (as the game's own catalog lists them).
 			public static void SetItemCatalog(IEnumerable<PurchasableItem> items)
@@ -318,13 +363,15 @@ namespace Toast.Gamebase
 					if (item == null) { callback?.Invoke(null, Error(PURCHASE_UNKNOWN_ERROR, "Unknown itemSeq " + itemSeq)); return; }
 					if (paidPurchases <= 0) { callback?.Invoke(null, Error(PURCHASE_USER_CANCELED, "Not paid: user cancelled")); return; }
 					paidPurchases--;
-					var seq = (++paymentCounter).ToString();
+					var seq = Guid.NewGuid().ToString("N").Substring(0, 12);
 					var receipt = new PurchasableReceipt
 					{
 						itemSeq = item.itemSeq, price = item.price, currency = item.currency, marketItemId = item.marketItemId,
 						paymentSeq = "local-payment-" + seq, purchaseToken = "local-purchase-token-" + seq,
 					};
-					notConsumed.Add(receipt);
+					var m = LoadMembers();
+					m.payments.Add(new Payment { userId = Data.sessionUserId, receipt = receipt });
+					SaveMembers(m);
 					callback?.Invoke(receipt, null);
 				});
 			}
@@ -334,10 +381,14 @@ namespace Toast.Gamebase
 				Later(() => { var e = CheckLoggedIn(); callback?.Invoke(e == null ? new PurchasableRetryTransactionResult() : null, e); });
 			}
 
-			// Paid purchases of this run (nothing here consumes them).
+			// The member's paid purchases that the game server has not consumed yet.
 			public static void RequestItemListOfNotConsumed(GamebaseCallback.GamebaseDelegate<List<PurchasableReceipt>> callback)
 			{
-				Later(() => { var e = CheckLoggedIn(); callback?.Invoke(e == null ? notConsumed.ToList() : null, e); });
+				Later(() =>
+				{
+					var e = CheckLoggedIn();
+					callback?.Invoke(e == null ? LoadMembers().payments.Where(p => p.userId == Data.sessionUserId && !p.consumed).Select(p => p.receipt).ToList() : null, e);
+				});
 			}
 		}
 
@@ -350,7 +401,7 @@ namespace Toast.Gamebase
 				{
 					var e = CheckLoggedIn();
 					if (e != null) { callback?.Invoke(null, e); return; }
-					Data.push.TryGetValue(Data.sessionUserId, out var config);
+					LoadMembers().push.TryGetValue(Data.sessionUserId, out var config);
 					callback?.Invoke(config ?? new GamebaseResponse.Push.PushConfiguration(), null);
 				});
 			}
@@ -363,25 +414,35 @@ namespace Toast.Gamebase
 					if (e == null && pushConfiguration == null) e = Error(INVALID_PARAMETER, "No push configuration");
 					if (e == null)
 					{
-						Data.push[Data.sessionUserId] = new GamebaseResponse.Push.PushConfiguration
+						var m = LoadMembers();
+						m.push[Data.sessionUserId] = new GamebaseResponse.Push.PushConfiguration
 						{
 							pushEnabled = pushConfiguration.pushEnabled, adAgreement = pushConfiguration.adAgreement,
 							adAgreementNight = pushConfiguration.adAgreementNight, displayLanguageCode = pushConfiguration.displayLanguageCode,
 						};
-						Save();
+						SaveMembers(m);
 					}
 					callback?.Invoke(e);
 				});
 			}
 		}
 
-		// ---- web view: no screen here, so the view is logged and closes at once ----
+		// ---- web view: nothing is drawn; the view records its URL and stays over the game until the back key closes it ----
 		public static class Webview
 		{
+			public static string OpenedUrl { get; private set; }
+
 			public static void ShowWebView(string url, GamebaseRequest.Webview.GamebaseWebViewConfiguration configuration = null, GamebaseCallback.ErrorDelegate closeCallback = null, List<string> schemeList = null, GamebaseCallback.GamebaseDelegate<string> schemeEvent = null)
 			{
-				UnityEngine.Debug.Log("[Gamebase] Web view: " + url + (configuration?.title != null ? " (" + configuration.title + ")" : ""));
-				Later(() => closeCallback?.Invoke(null));
+				UnityEngine.Debug.Log("[Gamebase] Web view opened: " + url + (configuration?.title != null ? " (" + configuration.title + ")" : ""));
+				OpenedUrl = url;
+				UnityEngine.Input.NativeBack = () =>
+				{
+					UnityEngine.Input.NativeBack = null;
+					OpenedUrl = null;
+					UnityEngine.Debug.Log("[Gamebase] Web view closed: " + url);
+					Later(() => closeCallback?.Invoke(null));
+				};
 			}
 		}
 	}

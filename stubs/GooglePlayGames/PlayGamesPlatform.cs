@@ -1,6 +1,7 @@
 // Stand-in for Google Play Games plugin for Unity (GooglePlayGames, GooglePlayGames.BasicApi, plugin <= 0.10 API).
 // There is no Google here: sign-in succeeds as the local user named by the environment variable GPG_LOCAL_USER
-// ("NAME" or "ID:NAME") and fails when it is unset; achievements and scores are kept in memory.
+// ("NAME" or "ID:NAME") and fails when it is unset; Activate makes it Unity's Social platform, so that
+// Social.localUser is the signed-in player; achievements and scores are kept in memory.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -32,7 +33,7 @@ namespace GooglePlayGames
 {
 	using GooglePlayGames.BasicApi;
 
-	public class PlayGamesPlatform
+	public class PlayGamesPlatform : ISocialPlatform
 	{
 		static PlayGamesPlatform instance;
 		static PlayGamesClientConfiguration configuration = PlayGamesClientConfiguration.DefaultConfiguration;
@@ -45,7 +46,9 @@ namespace GooglePlayGames
 		public static PlayGamesPlatform Instance { get { return instance ?? (instance = new PlayGamesPlatform()); } }
 
 		public static void InitializeInstance(PlayGamesClientConfiguration config) { configuration = config; instance = new PlayGamesPlatform(); }
-		public static PlayGamesPlatform Activate() { return Instance; }
+		public static PlayGamesPlatform Activate() { UnityEngine.Social.Active = Instance; return Instance; }
+
+		public ILocalUser localUser { get { return new PlayGamesLocalUser(this); } }
 
 		// Signs in as GPG_LOCAL_USER; the callback (next frame) gets false when none is set.
 		public void Authenticate(Action<bool> callback, bool silent = false) { Authenticate((ok, _) => callback?.Invoke(ok), silent); }
@@ -77,6 +80,8 @@ namespace GooglePlayGames
 		internal void SignInLocal(string id, string name) { userId = id; userName = name; }
 
 		public bool IsAuthenticated() { return userId != null; }
+		internal string UserId { get { return userId; } }
+		internal string UserName { get { return userName; } }
 		public void SignOut() { userId = userName = null; }
 		public string GetServerAuthCode() { return userId != null && configuration.IsRequestingAuthCode ? "gpg-local-authcode-" + userId : null; }
 
@@ -115,6 +120,24 @@ namespace GooglePlayGames
 			if (!achievements.TryGetValue(id, out var a)) achievements[id] = a = new PlayGamesAchievement { id = id };
 			return a;
 		}
+	}
+
+	public class PlayGamesLocalUser : ILocalUser
+	{
+		readonly PlayGamesPlatform platform;
+		internal PlayGamesLocalUser(PlayGamesPlatform platform) { this.platform = platform; }
+
+		public string userName { get { return platform.UserName ?? string.Empty; } }
+		public string id { get { return platform.UserId ?? string.Empty; } }
+		public bool isFriend { get { return false; } }
+		public UserState state { get { return UserState.Online; } }
+		public UnityEngine.Texture2D image { get { return null; } }
+		public IUserProfile[] friends { get { return new IUserProfile[0]; } }
+		public bool authenticated { get { return platform.IsAuthenticated(); } }
+		public bool underage { get { return false; } }
+		public void Authenticate(Action<bool> callback) { platform.Authenticate(callback); }
+		public void Authenticate(Action<bool, string> callback) { platform.Authenticate(callback); }
+		public void LoadFriends(Action<bool> callback) { UniRx.MainThreadDispatcher.Post(() => callback?.Invoke(platform.IsAuthenticated())); }
 	}
 
 	public class PlayGamesAchievement : IAchievement

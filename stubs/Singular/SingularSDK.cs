@@ -1,7 +1,7 @@
-// Stand-in for the Singular attribution SDK (SingularSDK): analytics calls do nothing here.
+// Stand-in for the Singular attribution SDK (SingularSDK): nothing is sent; the calls are logged.
 public static class SingularSDK
 {
-	public static void SetCustomUserId(string customUserId) { }
-	public static void Event(string name) { }
-	public static void Event(string name, params object[] args) { }
+	public static void SetCustomUserId(string customUserId) { UnityEngine.Debug.Log("[SingularSDK] SetCustomUserId " + customUserId); }
+	public static void Event(string name) { UnityEngine.Debug.Log("[SingularSDK] Event " + name); }
+	public static void Event(string name, params object[] args) { UnityEngine.Debug.Log("[SingularSDK] Event " + name + " " + string.Join(",", args)); }
 }

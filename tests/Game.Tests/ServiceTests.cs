@@ -34,6 +34,8 @@ namespace Game.Tests
 				if (Directory.Exists(Path.Combine(project, "bin")))
 					dll = Directory.GetFiles(Path.Combine(project, "bin"), "GameServer.dll", SearchOption.AllDirectories).FirstOrDefault();
 			}
+			// The sign-in and billing stand-in's members (and payments), which the server stand-in reads too.
+			Environment.SetEnvironmentVariable("GAME_ACCOUNTS_FILE", dataPath + "-accounts.json");
 			var start = new ProcessStartInfo("dotnet", dll != null ? $"\"{dll}\" --port 0" : $"run --project \"{project}\" -- --port 0")
 			{ RedirectStandardOutput = true, UseShellExecute = false, WorkingDirectory = root };
 			server = Process.Start(start);
@@ -134,6 +136,29 @@ namespace Game.Tests
 			var sync = Wait(MPServiceFacade.Network.Request("SyncItemInven", new DataSync { ForceToServer = true }));
 			Assert.True(sync.IsSuccess);
 			Assert.Equal(before, GameService.Inventory[ItemId.Coin].Count);
+		}
+
+		[Fact]
+		public void APaidPurchaseIsConfirmedByTheServerAndAddsTheCoins()
+		{
+			Boot();
+			Assert.True(GuestLogin().IsSuccess);
+			Toast.Gamebase.Gamebase.Purchase.SetItemCatalog(Wait(new UnityEditorPlatformService().UpdatePurchasableItemList()).purchasableItems);
+			// The coin shop as the game opens it: the server's products with the store's prices.
+			var shop = Wait(MPServiceFacade.Instance.Request("queryCoinShopItemList", "{}"));
+			Assert.True(shop.IsSuccess, shop.Code.ToString());
+			var coin = shop.GetContents<CoinShop>().ResultData.CoinProduct.First(p => p.ProductId == "gg_gb_10479_coin1");
+			var before = GameService.Inventory[ItemId.Coin].Count;
+			Toast.Gamebase.Gamebase.Purchase.TestSetNextPurchasePaid();
+
+			// As GoldShopItem.OnBuyBtn asks for it.
+			var result = Wait(MPServiceFacade.Instance.Request("purchaseCoin", new PurchaseCoin { ProductId = coin.ProductId, MarketItemSeq = coin.iapInfo.ItemSeq }));
+
+			Assert.True(result.IsSuccess, result.Code.ToString());
+			Assert.Contains(result.GetContents<PurchaseCoin>().PurchasedProducts, p => p.ProductId == coin.ProductId);
+			Assert.Equal(before + coin.Count, GameService.Inventory[ItemId.Coin].Count);
+			var purchase = Newtonsoft.Json.Linq.JObject.Parse(ServerState())["Users"][MPServiceFacade.Platform.UserID]["Purchases"].Single();
+			Assert.True((bool)purchase["Paid"] && (long)purchase["ConfirmDate"] > 0);
 		}
 	}
 }

@@ -171,6 +171,17 @@ namespace DorroRa.Service
 				return init;
 			}
 
+			// The device's own game service (Google Play Games, Game Center) signs its player in first.
+			if ((loginType == LoginType.Google || loginType == LoginType.GameCenter) && !IsAuthenticated(loginType))
+			{
+				var signedIn = new TaskCompletionSource<bool>();
+				Social.localUser.Authenticate(ok => signedIn.TrySetResult(ok));
+				if (!await signedIn.Task)
+				{
+					return new PlatformRequestResult { ErrorCode = 3001, ErrorMessage = "authentication cancelled" };
+				}
+			}
+
 			var authCode = await authorizationCode(loginType, out var failure);
 			if (failure() != 0)
 			{

@@ -20,7 +20,8 @@ namespace DorroRa.Service
 
 		public T GetContents<T>()
 		{
-			return JsonUtility.FromJson<T>(Contents);
+			// A list (the friends' numbers) has no JsonUtility form: it travels as a JSON array.
+			return typeof(System.Collections.IList).IsAssignableFrom(typeof(T)) ? JsonConvert.DeserializeObject<T>(Contents) : JsonUtility.FromJson<T>(Contents);
 		}
 
 		/// <summary>
@@ -43,12 +44,12 @@ namespace DorroRa.Service
 
 		/// <summary>
 		/// The object is turned into JSON with JsonUtility, so only fields that JsonUtility can
-		/// serialize end up in Contents.
+		/// serialize end up in Contents; a list becomes a JSON array.
 		/// </summary>
 		public static MPServiceResult Success(object contents)
 		{
 			return new MPServiceResult {Code = MPServiceResultCode.Success,
-				Contents = JsonUtility.ToJson(contents)
+				Contents = contents is System.Collections.IList ? JsonConvert.SerializeObject(contents) : JsonUtility.ToJson(contents)
 			};
 		}
 	}

@@ -116,8 +116,9 @@ namespace DorroRa.Service
 		}
 
 		/// <summary>
-		/// Adds Facebook to the logged-in member and links it on the game server; without a login
-		/// it logs in with Facebook.
+		/// Adds the request's IdP (Facebook, or the device's Google / Game Center) to the logged-in
+		/// member, and links a Facebook account on the game server; without a login, or when the
+		/// account is another member's already, it logs in with it (as that member).
 		/// </summary>
 		[ServiceHandler("connectFB", 0, true)]
 		public async Task<MPServiceResult> ConnectFacebook(string json)
@@ -127,10 +128,21 @@ namespace DorroRa.Service
 				return await Login(json);
 			}
 
-			var mapping = await Platform.AddMapping(LoginType.Facebook);
+			var request = JsonUtility.FromJson<Login>(json);
+			var mapping = await Platform.AddMapping(request.LoginType);
+			if (mapping.ErrorCode == 3302)
+			{
+				return await Login(json);
+			}
+
 			if (!mapping.IsSuccess)
 			{
 				return platformFailure(MPServiceResultCode.LinkFacebookFailed, mapping);
+			}
+
+			if (request.LoginType != LoginType.Facebook)
+			{
+				return MPServiceResult.Success();
 			}
 
 			var account = new FacebookAccount { FacebookId = Facebook.Unity.AccessToken.CurrentAccessToken?.UserId };
@@ -148,6 +160,11 @@ namespace DorroRa.Service
 				return platformFailure(MPServiceResultCode.UnlinkFacebookFailed, mapping);
 			}
 
+			if (logout.LoginType != LoginType.Facebook)
+			{
+				return MPServiceResult.Success();
+			}
+
 			return await Network.Request("unlinkFacebook", account);
 		}
 
@@ -161,10 +178,17 @@ namespace DorroRa.Service
 			return await syncAll();
 		}
 
+		/// <summary>
+		/// The Facebook friends (while the Facebook SDK is signed in), then their game accounts
+		/// from the server and the hearts already sent to or asked of them today.
+		/// </summary>
 		[ServiceHandler("updateFacebookFriend")]
 		public async Task<MPServiceResult> UpdateFacebookFriend(string json)
 		{
 			var userData = Singleton<UserManager>.Instance.userData;
+			var refreshed = new TaskCompletionSource<string>();
+			userData.RefreshFacebookConnection(id => refreshed.TrySetResult(id));
+			await refreshed.Task;
 			var ids = new FacebookFriendsIDMap { FacebookIDList = userData.FriendsFacebookIDs.ToList() };
 			var profiles = await Network.Request("GetFriendsIDs", ids);
 			if (!profiles.IsSuccess)
@@ -373,7 +397,7 @@ namespace DorroRa.Service
 
 		/// <summary>
 		/// The store's payment first; only a paid purchase reaches the game server, which confirms
-		/// it and hands the coins over through the next item sync.
+		/// it and adds the goods to the items it holds, which the item sync then brings down.
 		/// </summary>
 		[ServiceHandler("purchaseCoin", 0, true)]
 		public async Task<MPServiceResult> PurchaseCoin(string json)
@@ -392,6 +416,8 @@ namespace DorroRa.Service
 			}
 
 			purchase = bought.GetContents<PurchaseCoin>();
+			// The server adds the goods to the items it holds: they are brought up to date first, and read back after.
+			await Network.Request("SyncItemInven", new DataSync { ForceSyncDirty = true });
 			var confirmed = await Network.Request("PostprocessCoinPurchase", new PostprocessPurchase { IncludeIncompletedPurchases = false });
 			if (!confirmed.IsSuccess)
 			{
@@ -399,7 +425,7 @@ namespace DorroRa.Service
 			}
 
 			purchase.PurchasedProducts = confirmed.GetContents<PostprocessPurchase>().PurchasedProducts;
-			var sync = await Network.Request("SyncItemInven", new DataSync { ForceToServer = false });
+			var sync = await Network.Request("SyncItemInven", new DataSync { ForceToServer = true });
 			if (!sync.IsSuccess)
 			{
 				return sync;

@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine (UnityEngine): Application, PlayerPrefs (kept in a JSON file in the data folder,
-// written on Save and on quit) and Debug (writes to standard output).
+// Stand-in for the Unity engine (UnityEngine): Application (the players' Android phone; GAME_OFFLINE=1 takes its
+// network away), PlayerPrefs (kept in a JSON file in the data folder, written on Save and on quit) and Debug (writes
+// to standard output).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,14 +14,15 @@ namespace UnityEngine
 	{
 		public static string persistentDataPath => EngineHost.DataPath;
 		public static string dataPath => Path.GetDirectoryName(Path.GetFullPath(EngineHost.ResourcesRoot).TrimEnd('/', '\\'));
-		public static RuntimePlatform platform => RuntimePlatform.WindowsEditor;
-		public static bool isEditor => true;
+		public static RuntimePlatform platform => RuntimePlatform.Android;
+		public static bool isEditor => false;
 		public static bool isPlaying => !EngineHost.HasQuit;
 		public static string version => Environment.GetEnvironmentVariable("GAME_APP_VERSION") ?? "1.0.0";
 		public static string productName => "Game";
 		public static int targetFrameRate { get; set; } = -1;
 		public static bool runInBackground { get; set; }
-		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+		public static NetworkReachability internetReachability { get; set; } = Environment.GetEnvironmentVariable("GAME_OFFLINE") == "1"
+			? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static SystemLanguage systemLanguage => SystemLanguage.English;
 		public static void OpenURL(string url) => Debug.Log("[Application.OpenURL] " + url);
 		public static void Quit() => EngineHost.Quit();

@@ -30,7 +30,13 @@ namespace UnityEngine
 
 		// ---- host API (the start program and tests) ----
 		public static void HostPointer(Vector3 screenPos, bool down) => Feed(new HostEvent { pos = screenPos, down = down });
-		public static void HostKey(KeyCode key) => Feed(new HostEvent { isKey = true, key = key });
+		public static void HostKey(KeyCode key)
+		{
+			// A native view over the game (an SDK's web view) takes the back key while it is open.
+			if (key == KeyCode.Escape && NativeBack != null) NativeBack();
+			else Feed(new HostEvent { isKey = true, key = key });
+		}
+		internal static Action NativeBack;
 
 		static void Feed(HostEvent e)
 		{
@@ -85,6 +91,7 @@ namespace UnityEngine
 				keysHeld.Clear(); keysDown.Clear(); keysUp.Clear();
 				frameKey = KeyCode.None;
 				multiTouchEnabled = true;
+				NativeBack = null;
 			}
 		}
 

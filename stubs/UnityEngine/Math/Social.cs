@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.SocialPlatforms): Social with a local user that is
-// not signed in (Authenticate answers false); reports are refused.
+// not signed in (Authenticate answers false); reports are refused. A platform that activates itself
+// (Social.Active, as Google Play Games does) gives Social.localUser.
 using System;
 
 namespace UnityEngine.SocialPlatforms
@@ -35,6 +36,11 @@ namespace UnityEngine.SocialPlatforms
 		DateTime lastReportedDate { get; }
 	}
 
+	public interface ISocialPlatform
+	{
+		ILocalUser localUser { get; }
+	}
+
 	internal sealed class LocalUserStandIn : ILocalUser
 	{
 		public string userName => "Lerpz";
@@ -58,7 +64,8 @@ namespace UnityEngine
 	public static class Social
 	{
 		static readonly ILocalUser user = new LocalUserStandIn();
-		public static ILocalUser localUser => user;
+		public static ISocialPlatform Active { get; set; }
+		public static ILocalUser localUser => Active?.localUser ?? user;
 		public static void ReportProgress(string achievementID, double progress, Action<bool> callback) => callback?.Invoke(false);
 		public static void ReportScore(long score, string board, Action<bool> callback) => callback?.Invoke(false);
 		public static void LoadAchievements(Action<IAchievement[]> callback) => callback?.Invoke(new IAchievement[0]);
