@@ -43,14 +43,14 @@ namespace Toast.Gamebase
 
 		// The Gamebase members of this machine, in GAME_ACCOUNTS_FILE: read afresh on each use, as another start may
 		// have changed them.
-		internal sealed class Members
+		sealed class Members
 		{
 			public Dictionary<string, string> accounts = new Dictionary<string, string>();		// "idp:idpUserId" -> Gamebase userId
 			public Dictionary<string, GamebaseResponse.Push.PushConfiguration> push = new Dictionary<string, GamebaseResponse.Push.PushConfiguration>();
 			public List<Payment> payments = new List<Payment>();
 		}
 
-		internal sealed class Payment
+		sealed class Payment
 		{
 			public string userId;
 			public PurchasableReceipt receipt;
@@ -92,19 +92,30 @@ namespace Toast.Gamebase
 			}
 		}
 
-		internal static Members LoadMembers()
-		{
-			try { if (File.Exists(MembersPath)) return JsonConvert.DeserializeObject<Members>(File.ReadAllText(MembersPath)) ?? new Members(); } catch (Exception) { }
-			return new Members();
-		}
-
-		internal static void SaveMembers(Members members)
+		// Reads the members, lets `use` read or change them and writes them back, holding the file meanwhile against the
+		// other starts and the server stand-in.
+		static T WithMembers<T>(Func<Members, T> use)
 		{
 			var path = Path.GetFullPath(MembersPath);
 			Directory.CreateDirectory(Path.GetDirectoryName(path));
-			var temp = path + "." + Guid.NewGuid().ToString("N") + ".tmp";
-			File.WriteAllText(temp, JsonConvert.SerializeObject(members, Formatting.Indented));
-			File.Move(temp, path, true);
+			for (int tries = 0; ; tries++)
+			{
+				try
+				{
+					using (var file = new FileStream(path, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None))
+					{
+						Members members = null;
+						try { members = JsonConvert.DeserializeObject<Members>(new StreamReader(file, leaveOpen: true).ReadToEnd()); } catch (JsonException) { }
+						members = members ?? new Members();
+						var result = use(members);
+						file.SetLength(0);
+						using (var writer = new StreamWriter(file))
+							writer.Write(JsonConvert.SerializeObject(members, Formatting.Indented));
+						return result;
+					}
+				}
+				catch (IOException) when (tries < 500) { System.Threading.Thread.Sleep(10); }
+			}
 		}
 
 		internal static void Later(Action action) { UniRx.MainThreadDispatcher.Post(action); }
@@ -161,10 +172,11 @@ namespace Toast.Gamebase
 			{
 				var d = Data;
 				if (d.sessionUserId == null) { callback?.Invoke(Error(NOT_LOGGED_IN, "Not logged in")); return; }
-				var m = LoadMembers();
-				foreach (var key in m.accounts.Where(a => a.Value == d.sessionUserId).Select(a => a.Key).ToList()) m.accounts.Remove(key);
-				m.push.Remove(d.sessionUserId);
-				SaveMembers(m);
+				WithMembers(m =>
+				{
+					foreach (var key in m.accounts.Where(a => a.Value == d.sessionUserId).Select(a => a.Key).ToList()) m.accounts.Remove(key);
+					return m.push.Remove(d.sessionUserId);
+				});
 				d.sessionUserId = d.sessionProvider = null;
 				d.lastProvider = null;
 				Save();
@@ -182,15 +194,16 @@ namespace Toast.Gamebase
 			{
 				var d = Data;
 				if (d.sessionUserId == null) { callback?.Invoke(Error(NOT_LOGGED_IN, "Not logged in")); return; }
-				var m = LoadMembers();
-				var mine = m.accounts.Where(a => a.Value == d.sessionUserId).Select(a => a.Key).ToList();
-				var key = mine.FirstOrDefault(k => k.StartsWith(providerName + ":", StringComparison.Ordinal));
-				if (key == null) { callback?.Invoke(Error(AUTH_REMOVE_MAPPING_FAILED, providerName + " is not mapped")); return; }
-				if (providerName == d.sessionProvider) { callback?.Invoke(Error(AUTH_REMOVE_MAPPING_LOGGED_IN_IDP, "The logged-in IdP cannot be removed")); return; }
-				if (mine.Count == 1) { callback?.Invoke(Error(AUTH_REMOVE_MAPPING_LAST_MAPPED_IDP, "The last mapped IdP cannot be removed")); return; }
-				m.accounts.Remove(key);
-				SaveMembers(m);
-				callback?.Invoke(null);
+				callback?.Invoke(WithMembers(m =>
+				{
+					var mine = m.accounts.Where(a => a.Value == d.sessionUserId).Select(a => a.Key).ToList();
+					var key = mine.FirstOrDefault(k => k.StartsWith(providerName + ":", StringComparison.Ordinal));
+					if (key == null) return Error(AUTH_REMOVE_MAPPING_FAILED, providerName + " is not mapped");
+					if (providerName == d.sessionProvider) return Error(AUTH_REMOVE_MAPPING_LOGGED_IN_IDP, "The logged-in IdP cannot be removed");
+					if (mine.Count == 1) return Error(AUTH_REMOVE_MAPPING_LAST_MAPPED_IDP, "The last mapped IdP cannot be removed");
+					m.accounts.Remove(key);
+					return null;
+				}));
 			});
 		}
 
@@ -227,14 +240,12 @@ namespace Toast.Gamebase
 			var key = IdpKey(providerName);
 			if (key is GamebaseError) return key;
 			var d = Data;
-			var m = LoadMembers();
-			if (!m.accounts.TryGetValue((string)key, out var userId))
+			d.sessionUserId = WithMembers(m =>
 			{
-				userId = NewUserId();
-				m.accounts[(string)key] = userId;
-				SaveMembers(m);
-			}
-			d.sessionUserId = userId;
+				if (!m.accounts.TryGetValue((string)key, out var userId))
+					m.accounts[(string)key] = userId = NewUserId();
+				return userId;
+			});
 			d.sessionProvider = providerName;
 			d.lastProvider = providerName;
 			Save();
@@ -248,21 +259,23 @@ namespace Toast.Gamebase
 			if (d.sessionUserId == null) return Error(NOT_LOGGED_IN, "Not logged in");
 			var key = IdpKey(providerName);
 			if (key is GamebaseError) return key;
-			var m = LoadMembers();
-			if (m.accounts.TryGetValue((string)key, out var owner))
-				return owner == d.sessionUserId ? Error(AUTH_ADD_MAPPING_ALREADY_HAS_SAME_IDP, "Already mapped") : Error(AUTH_ADD_MAPPING_ALREADY_MAPPED_TO_OTHER_MEMBER, "Mapped to another member");
-			if (m.accounts.Any(a => a.Value == d.sessionUserId && a.Key.StartsWith(providerName + ":", StringComparison.Ordinal)))
-				return Error(AUTH_ADD_MAPPING_ALREADY_HAS_SAME_IDP, "The member already has a " + providerName + " account");
-			m.accounts[(string)key] = d.sessionUserId;
-			SaveMembers(m);
-			return Token(providerName);
+			var error = WithMembers(m =>
+			{
+				if (m.accounts.TryGetValue((string)key, out var owner))
+					return owner == d.sessionUserId ? Error(AUTH_ADD_MAPPING_ALREADY_HAS_SAME_IDP, "Already mapped") : Error(AUTH_ADD_MAPPING_ALREADY_MAPPED_TO_OTHER_MEMBER, "Mapped to another member");
+				if (m.accounts.Any(a => a.Value == d.sessionUserId && a.Key.StartsWith(providerName + ":", StringComparison.Ordinal)))
+					return Error(AUTH_ADD_MAPPING_ALREADY_HAS_SAME_IDP, "The member already has a " + providerName + " account");
+				m.accounts[(string)key] = d.sessionUserId;
+				return null;
+			});
+			return error ?? (object)Token(providerName);
 		}
 
 		static AuthToken Token(string providerName)
 		{
 			var d = Data;
 			var member = new AuthToken.Member { userId = d.sessionUserId, appId = "standin", lastLoginDate = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() };
-			foreach (var a in LoadMembers().accounts.Where(a => a.Value == d.sessionUserId))
+			foreach (var a in WithMembers(m => m.accounts.Where(a => a.Value == d.sessionUserId).ToList()))
 			{
 				int colon = a.Key.IndexOf(':');
 				member.authList.Add(new AuthToken.AuthInfo { userId = a.Value, idPCode = a.Key.Substring(0, colon), authKey = a.Key.Substring(colon + 1) });
@@ -369,9 +382,7 @@ namespace Toast.Gamebase
 						itemSeq = item.itemSeq, price = item.price, currency = item.currency, marketItemId = item.marketItemId,
 						paymentSeq = "local-payment-" + seq, purchaseToken = "local-purchase-token-" + seq,
 					};
-					var m = LoadMembers();
-					m.payments.Add(new Payment { userId = Data.sessionUserId, receipt = receipt });
-					SaveMembers(m);
+					WithMembers(m => { m.payments.Add(new Payment { userId = Data.sessionUserId, receipt = receipt }); return m; });
 					callback?.Invoke(receipt, null);
 				});
 			}
@@ -387,7 +398,7 @@ namespace Toast.Gamebase
 				Later(() =>
 				{
 					var e = CheckLoggedIn();
-					callback?.Invoke(e == null ? LoadMembers().payments.Where(p => p.userId == Data.sessionUserId && !p.consumed).Select(p => p.receipt).ToList() : null, e);
+					callback?.Invoke(e == null ? WithMembers(m => m.payments.Where(p => p.userId == Data.sessionUserId && !p.consumed).Select(p => p.receipt).ToList()) : null, e);
 				});
 			}
 		}
@@ -401,7 +412,7 @@ namespace Toast.Gamebase
 				{
 					var e = CheckLoggedIn();
 					if (e != null) { callback?.Invoke(null, e); return; }
-					LoadMembers().push.TryGetValue(Data.sessionUserId, out var config);
+					var config = WithMembers(m => m.push.TryGetValue(Data.sessionUserId, out var c) ? c : null);
 					callback?.Invoke(config ?? new GamebaseResponse.Push.PushConfiguration(), null);
 				});
 			}
@@ -414,32 +425,26 @@ namespace Toast.Gamebase
 					if (e == null && pushConfiguration == null) e = Error(INVALID_PARAMETER, "No push configuration");
 					if (e == null)
 					{
-						var m = LoadMembers();
-						m.push[Data.sessionUserId] = new GamebaseResponse.Push.PushConfiguration
+						WithMembers(m => m.push[Data.sessionUserId] = new GamebaseResponse.Push.PushConfiguration
 						{
 							pushEnabled = pushConfiguration.pushEnabled, adAgreement = pushConfiguration.adAgreement,
 							adAgreementNight = pushConfiguration.adAgreementNight, displayLanguageCode = pushConfiguration.displayLanguageCode,
-						};
-						SaveMembers(m);
+						});
 					}
 					callback?.Invoke(e);
 				});
 			}
 		}
 
-		// ---- web view: nothing is drawn; the view records its URL and stays over the game until the back key closes it ----
+		// ---- web view: nothing is drawn; the view logs its URL and stays over the game until the back key closes it ----
 		public static class Webview
 		{
-			public static string OpenedUrl { get; private set; }
-
 			public static void ShowWebView(string url, GamebaseRequest.Webview.GamebaseWebViewConfiguration configuration = null, GamebaseCallback.ErrorDelegate closeCallback = null, List<string> schemeList = null, GamebaseCallback.GamebaseDelegate<string> schemeEvent = null)
 			{
 				UnityEngine.Debug.Log("[Gamebase] Web view opened: " + url + (configuration?.title != null ? " (" + configuration.title + ")" : ""));
-				OpenedUrl = url;
 				UnityEngine.Input.NativeBack = () =>
 				{
 					UnityEngine.Input.NativeBack = null;
-					OpenedUrl = null;
 					UnityEngine.Debug.Log("[Gamebase] Web view closed: " + url);
 					Later(() => closeCallback?.Invoke(null));
 				};
