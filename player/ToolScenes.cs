@@ -132,10 +132,6 @@ namespace Player
 		{
 			public UILabel label;
 
-			// The row's step data is not a serialized field: in Unity each copy of the prefab starts with its own
-			// (the stand-in's copy would share the prefab's).
-			void Awake() => Set(GetComponent<DorroRa.Tool.UISimulationNodeListItem>(), "data", new DorroRa.InGame.SimulationNodeData());
-
 			void LateUpdate() => name = "Node" + label.text;
 		}
 

@@ -86,7 +86,11 @@ namespace UnityEngine
 			copyRoot.name = srcGo.name + "(Clone)";
 			foreach (var (src, dst) in pairs)
 				foreach (var f in CopyableFields(src.GetType()))
+				{
+					// A field of the game's own class that Unity doesn't serialize keeps the copy's initial value.
+					if (!IsSerialized(f) && f.DeclaringType.Assembly.GetName().Name == "Assembly-CSharp") continue;
 					f.SetValue(dst, CloneValue(f.GetValue(src), map, IsSerialized(f)));
+				}
 
 			// Place the copy, then register it and run its messages.
 			var t = copyRoot.transformInternal;
