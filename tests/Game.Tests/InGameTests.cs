@@ -266,5 +266,24 @@ namespace Game.Tests
 			Assert.Equal(0, saved.clear_medal);
 			Assert.Equal(hearts - 1, ItemDataHelper.GetItemCount(ItemId.Heart));
 		}
+
+		// Each stage that the config sets, the bonus ones too, has its map (MapData, counted in its info file),
+		// with the config's star scores.
+		[Fact]
+		public void EachConfiguredStageHasItsMapWithTheConfigsStarScores()
+		{
+			EngineHost.Reset();
+			EngineHost.DataPath = dataPath;
+			var unused = Singleton<DatabaseService>.Instance;
+			EngineHost.Step();
+			Config.Game.load(null);
+			var maps = new MapManager();
+			foreach (var desc in Config.Game.ZoneTable.list.SelectMany(z => z.stages))
+			{
+				var map = maps.GetStage(StageDataHelper.StageIdToStageNo(desc.type) - 1);
+				Assert.True(map != null, desc.type.ToString());
+				Assert.Equal(new long[] { desc.star1, desc.star2, desc.star3 }, ((List<object>)map.MissionTable()["scores"]).Select(Convert.ToInt64));
+			}
+		}
 	}
 }
