@@ -93,6 +93,19 @@ namespace Game.Tests
 			Assert.False(manager.ActivatedPopup);
 		}
 
+		// Each lobby tutorial that the game's code starts has a script that its controller loads and reads.
+		[Fact]
+		public void EachLobbyTutorialHasAScriptThatLoads()
+		{
+			EngineHost.ResourcesRoot = null; // the build's resources
+			Player.Scenes.Register();
+			PopupManager.Instance.Initialize();
+			var tutorials = new OutGameTutorialController();
+			foreach (TutorialID id in Enum.GetValues(typeof(TutorialID)))
+				if (id != TutorialID.None)
+					Assert.True(tutorials.Load(id, null), id.ToString());
+		}
+
 		[Fact]
 		public void LobbyMapEditorSaveReadsBackEqual()
 		{
