@@ -92,5 +92,18 @@ namespace Game.Tests
 			Assert.False(bound);
 			Assert.False(manager.ActivatedPopup);
 		}
+
+		// Each lobby tutorial that the game's code starts has a script that its controller loads and reads.
+		[Fact]
+		public void EachLobbyTutorialHasAScriptThatLoads()
+		{
+			EngineHost.ResourcesRoot = null; // the build's resources
+			Player.Scenes.Register();
+			PopupManager.Instance.Initialize();
+			var tutorials = new OutGameTutorialController();
+			foreach (TutorialID id in Enum.GetValues(typeof(TutorialID)))
+				if (id != TutorialID.None)
+					Assert.True(tutorials.Load(id, null), id.ToString());
+		}
 	}
 }
