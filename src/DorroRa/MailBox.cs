@@ -52,13 +52,15 @@ namespace DorroRa
         }
 
         /// <summary>
-        /// Rebuilds the list from the player's received mail, skipping expired mail.
+        /// Rebuilds the list from the player's received mail, skipping expired mail and mail already accepted.
         /// </summary>
         public void SyncMailBox()
         {
             _mailBoxes.Clear();
             foreach( var probablyMail in Repository.Data.player.received_mails )
             {
+                if( probablyMail.is_received )
+                    continue;
                 // Mail with keep_infinite set never expires; other mail is dropped once
                 // expire_date is before the local time.
                 if( probablyMail.keep_infinite == 0 && probablyMail.expire_date < DateTime.Now )

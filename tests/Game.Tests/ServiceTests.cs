@@ -160,5 +160,24 @@ namespace Game.Tests
 			var purchase = Newtonsoft.Json.Linq.JObject.Parse(ServerState())["Users"][MPServiceFacade.Platform.UserID]["Purchases"].Single();
 			Assert.True((bool)purchase["Paid"] && (long)purchase["ConfirmDate"] > 0);
 		}
+
+		[Fact]
+		public void AnAcceptedGiftMailAddsItsItemsAndLeavesTheMailbox()
+		{
+			Boot();
+			Assert.True(GuestLogin().IsSuccess);
+			using (var http = new HttpClient())
+				http.PostAsync(serverUrl.Substring(0, serverUrl.IndexOf("/v1_0/")) + "/admin/giftMail?userNo=" + MPServiceFacade.Platform.UserID + "&itemId=100001&freeCount=50", null).Result.EnsureSuccessStatusCode();
+			// As the lobby asks for its mail, and MailboxItem.OnButton accepts one.
+			Assert.True(Wait(MPServiceFacade.Instance.Request("syncMailList", "{}")).IsSuccess);
+			var mail = Assert.Single(GameService.MailBox.List);
+			var before = GameService.Inventory[ItemId.Coin].Count;
+
+			var result = Wait(MPServiceFacade.Instance.Request("receiveMail", new ReceiveMail { Guid = mail.id }));
+
+			Assert.True(result.IsSuccess, result.Code.ToString());
+			Assert.Equal(before + 50, GameService.Inventory[ItemId.Coin].Count);
+			Assert.Empty(GameService.MailBox.List);
+		}
 	}
 }

@@ -180,7 +180,8 @@ namespace DorroRa.Service
 
 		/// <summary>
 		/// The Facebook friends (while the Facebook SDK is signed in), then their game accounts
-		/// from the server and the hearts already sent to or asked of them today.
+		/// from the server (their progress handed to the lobby's friend slots) and the hearts
+		/// already sent to or asked of them today.
 		/// </summary>
 		[ServiceHandler("updateFacebookFriend")]
 		public async Task<MPServiceResult> UpdateFacebookFriend(string json)
@@ -199,11 +200,15 @@ namespace DorroRa.Service
 			if (!string.IsNullOrEmpty(profiles.Contents))
 			{
 				var map = profiles.GetContents<FacebookFriendsIDMap>();
+				var friends = new List<Data.FriendInfo>();
 				for (var i = 0; i < map.FacebookIDList.Count && i < map.ProfileList.Count; i++)
 				{
 					var p = map.ProfileList[i];
 					userData.SetFacebookFriendsGameUserID(map.FacebookIDList[i], p.UserID, p.LastStageNo, p.TransportID);
+					if (!string.IsNullOrEmpty(p.UserID))
+						friends.Add(new Data.FriendInfo { userNo = p.UserID, repoCarItemId = (int)p.TransportID, clearStageNo = p.LastStageNo });
 				}
+				Scene.SceneController.Common?.UpdateFacebookFriendList(friends);
 			}
 
 			var sent = await Network.Request("AlreadyHeartSentFriends");
