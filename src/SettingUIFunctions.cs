@@ -387,6 +387,11 @@ public static partial class SettingUIFunctions
 			onFinish?.Invoke(operationResult.IsSuccess ? loginType : LoginType.Unknown);
 
 			SceneController.Intro?.onLoggedIn();
+
+			// As after a Facebook sign-in: the account signed in may be another member's, whose progress the
+			// lobby then shows.
+			if (operationResult.IsSuccess)
+				SceneController.Lobby?.RefreshLobby();
 		}
 		else
 		{

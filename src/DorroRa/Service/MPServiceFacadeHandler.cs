@@ -53,6 +53,11 @@ namespace DorroRa.Service
 		{
 			var result = await Network.Request("SyncAll", new DataSync { ForceToServer = false });
 			MPServiceFacade.Packet.HasValidatedSync = result.IsSuccess;
+			// The inventory shows the items the sync brought (another device's, or the member signed in as).
+			if (result.IsSuccess)
+			{
+				GameService.Inventory.SyncItemInfos();
+			}
 			return result;
 		}
 
