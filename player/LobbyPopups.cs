@@ -84,6 +84,17 @@ namespace Player
 			go.GetComponent<FacebookFriendSlot>().MomoFriendFace.gameObject.AddComponent<WebImageLoader>();
 		}
 
+		// A package holds its buy button; the template of its items besides coins (copied for each) stays hidden.
+		static void PackageParts(Component package)
+		{
+			Child(package.transform, "BuyButton").AddComponent<MPUIButton>();
+			((Component)Get(package, "subItemSrc")).gameObject.SetActive(false);
+		}
+
+		// The help (CS) popup's e-mail button.
+		static void CSPopup(GameObject go)
+			=> PrefabButton(Child(go.transform, "EmailButton"), go.GetComponent<CSPopupController>().OnEmailClicked);
+
 		// The friend's profile popup: its heart button, holding the icon that shows whether a heart went today.
 		static void ProfilePopup(GameObject go)
 		{
