@@ -115,7 +115,7 @@ public class UIToggle : MonoBehaviour
 	}
 
 	// Turning one toggle of a group on turns the others of that group off. onChange runs for each toggle
-	// that changed, with UIToggle.current set to it.
+	// that changed, with UIToggle.current set to it, unless it changed within another toggle's onChange.
 	public void Set(bool state, bool notify = true)
 	{
 		if (!mStarted)
@@ -133,7 +133,7 @@ public class UIToggle : MonoBehaviour
 					other.Set(false, notify);
 		mIsActive = state;
 		ShowState();
-		if (notify)
+		if (notify && current == null)
 		{
 			UIToggle before = current;
 			current = this;
