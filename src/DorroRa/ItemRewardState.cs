@@ -1,7 +1,8 @@
 namespace DorroRa
 {
 	/// <summary>
-	/// Where a collection reward stands; Reward is the active state, ready to be taken.
+	/// Where a collection reward stands; Reward is the active state, ready to be taken, and Completed the
+	/// taken one.
 	/// </summary>
 	public enum ItemRewardState
 	{
@@ -10,6 +11,6 @@ namespace DorroRa
 		Active = 1,
 		Reward = Active,
 		Taken = 2,
-		Completed = 3
+		Completed = Taken
 	}
 }

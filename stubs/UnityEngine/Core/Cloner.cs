@@ -67,6 +67,10 @@ namespace UnityEngine
 			t != null && t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
 			&& t.IsDefined(typeof(SerializableAttribute), false) && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
 
+		static bool IsSerializableStruct(Type t) =>
+			t.IsValueType && !t.IsPrimitive && !t.IsEnum && t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly != typeof(Object).Assembly
+			&& t.Namespace?.StartsWith("System") != true;
+
 		internal static bool IsSerialized(FieldInfo f) =>
 			!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), false));
 
@@ -170,12 +174,20 @@ namespace UnityEngine
 				case Array a:
 					{
 						var copy = (Array)a.Clone();
-						if (a.Rank == 1 && !a.GetType().GetElementType().IsValueType)
+						if (a.Rank == 1 && (!a.GetType().GetElementType().IsValueType || deep && IsSerializableStruct(a.GetType().GetElementType())))
 							for (int i = 0; i < a.Length; i++) copy.SetValue(CloneValue(a.GetValue(i), map, deep), i);
 						return copy;
 					}
 			}
 			var type = v.GetType();
+			// A [Serializable] struct of the game's is serialized as its fields are: references inside it re-pointed too.
+			if (type.IsValueType && deep && IsSerializableStruct(type))
+			{
+				object copy = RuntimeHelpers.GetObjectValue(v);
+				for (var t = type; t != null && t != typeof(ValueType); t = t.BaseType)
+					foreach (var f in t.GetFields(Fields)) f.SetValue(copy, CloneValue(f.GetValue(v), map, IsSerialized(f)));
+				return copy;
+			}
 			if (type.IsValueType) return v;
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
 			{
