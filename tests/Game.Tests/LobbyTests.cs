@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using DorroRa;
+using DorroRa.Service;
+using DorroRa.Service.Contents;
 using Momo;
 using UnityEngine;
 using Xunit;
@@ -77,6 +80,44 @@ namespace Game.Tests
 			manager.CloseAllPopup();
 			Assert.False(manager.ActivatedPopup);
 			Assert.Same(lower, manager.OpenPopup<SystemPopupController>("SystemPopupController"));
+		}
+
+		// The diary's first page shows the collection of the first three zones (its pages are the collections from
+		// 310001 on): once the zones are cleared its reward is ready, and taken it is done and not given again.
+		[Fact]
+		public void ClearedZonesGiveTheirCollectionRewardOnce()
+		{
+			EngineHost.Reset();
+			EngineHost.DataPath = Path.Combine(root, "data");
+			var unused = Singleton<DatabaseService>.Instance;
+			var facade = Singleton<MPServiceFacade>.Instance;
+			EngineHost.Step();
+			Singleton<UserManager>.Instance.InitializeUserManager();
+			Assert.True(Wait(MPServiceFacade.Game.Request("InitUserData", new Login { UserID = "diary", LoginType = LoginType.Guest })).IsSuccess);
+			DorroRa.Console.ConsoleCommand.RegisterConsoleCommands();
+			Player.Consoles.Run("clearStage 30 Gold");
+			ZoneDataHelper.UpdateAllZoneCollectionStatus();
+			const int firstPage = 310001;
+			Assert.Equal(firstPage, ZoneDataHelper.GetCollectionIdByChapterId(1));
+			Assert.Equal(ItemRewardState.Reward, ZoneDataHelper.CompletedZoneCollectionRewardState(firstPage));
+			var coins = GameService.Inventory[ItemId.Coin].Count;
+
+			var reward = new ZoneCollectionReward { collectionID = firstPage };
+			Assert.True(Wait(Singleton<GameService>.Instance.Request<ZoneCollectionReward>("ZoneCollectionReward", reward)).IsSuccess);
+
+			Assert.Equal(coins + 100, GameService.Inventory[ItemId.Coin].Count);
+			Assert.Equal(ItemRewardState.Completed, ZoneDataHelper.CompletedZoneCollectionRewardState(firstPage));
+			reward = new ZoneCollectionReward { collectionID = firstPage };
+			Assert.False(Wait(Singleton<GameService>.Instance.Request<ZoneCollectionReward>("ZoneCollectionReward", reward)).IsSuccess);
+			Assert.Equal(coins + 100, GameService.Inventory[ItemId.Coin].Count);
+		}
+
+		static T Wait<T>(System.Threading.Tasks.Task<T> task)
+		{
+			for (int i = 0; i < 600 && !task.IsCompleted; i++)
+				EngineHost.Step();
+			Assert.True(task.IsCompleted, "timed out");
+			return task.Result;
 		}
 
 		[Fact]
