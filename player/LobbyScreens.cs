@@ -31,6 +31,16 @@ namespace Player
 			Build<UIInGameToolTip>("ToolTip", button.transform, 1).gameObject.SetActive(false);
 		}
 
+		// Puts the parts named by fields of the component under the object of another of its fields.
+		static void Under(Component owner, string parent, params string[] parts)
+		{
+			var to = TransformOf(Get(owner, parent));
+			foreach (var part in parts)
+				TransformOf(Get(owner, part)).SetParent(to, false);
+		}
+
+		static Transform TransformOf(object part) => part is GameObject go ? go.transform : ((Component)part).transform;
+
 		// A planet of the lobby map: its text localizer's entry for the planet's name (the zone's name, written anew
 		// on each refresh), the panel and animation of its Momo object (the travel draws over it by its depth), and
 		// its constellation's button, which opens the bonus stage.
@@ -51,7 +61,8 @@ namespace Player
 		// ---- the garage ----
 
 		// The garage: the vehicle list (a vertical scroll view whose wrap content holds rows of three slots), the
-		// chosen vehicle's info, the mount and remove buttons with their colliders, and a prefab of each vehicle of the list, in id order.
+		// chosen vehicle's info, the mount and remove buttons with their colliders, and a prefab of each vehicle of
+		// the list, in id order.
 		static void GaragePopup(GameObject go)
 		{
 			var view = (GarageViewController)Get(go.GetComponent<GaragePopupController>(), "garageViewController");
@@ -80,9 +91,9 @@ namespace Player
 				.Select(id => Resources.Load<TransportController>(Momo.ConstantValues.Path.GetTransportPrefabPath(id))).ToArray());
 		}
 
-		// The garage's help: a vertical list of rows that it reuses, each a skill's name and icon with the grid of
-		// its small icons (the first one the pattern of the others), listing the vehicles' skills (the inspector's
-		// entries: one a buff, named by its skill's key).
+		// The garage's help: a vertical list of rows that it reuses, each a name and an icon with the grid of its
+		// small icons (the first one the pattern of the others); its entries (the inspector's) are the vehicles'
+		// skills, each named by its skill's key.
 		static void GarageInfoPopup(GameObject go)
 		{
 			var popup = go.GetComponent<GarageInfoPopupController>();
@@ -109,16 +120,6 @@ namespace Player
 			PopupParts(go);
 			PrefabButton(Child(go.transform, "OkButton"), go.GetComponent<TransportRewardPopupController>().OnClosePopup);
 		}
-
-		// Puts the parts named by fields of the component under the object of another of its fields.
-		static void Under(Component owner, string parent, params string[] parts)
-		{
-			var to = TransformOf(Get(owner, parent));
-			foreach (var part in parts)
-				TransformOf(Get(owner, part)).SetParent(to, false);
-		}
-
-		static Transform TransformOf(object part) => part is GameObject go ? go.transform : ((Component)part).transform;
 
 		// ---- the mini map ----
 
@@ -151,10 +152,11 @@ namespace Player
 
 		// ---- the diary ----
 
-		// The diary: the panel on its root (its pages draw over it by its depth), its two tabs' toggles (the star and story pages), and the star page's constellation pages: a
-		// horizontal scroll view whose wrap content, centred on a page, holds the pages it reuses, five
-		// constellations a page, each drawn by its StarController (as the lobby's planets and the constellation
-		// editor have it), whose button opens the zone's bonus stage. The page arrows show their sprites.
+		// The diary: the panel on its root (its pages draw over it by its depth), its two tabs' toggles (the star and
+		// story pages), and the star page's constellation pages: a horizontal scroll view whose wrap content, centred
+		// on a page, holds the pages it reuses, five constellations a page, each drawn by its StarController (as the
+		// lobby's planets and the constellation editor have it), whose button opens the zone's bonus stage. The page
+		// arrows show their sprites.
 		static void DiaryPopup(GameObject go)
 		{
 			var diary = go.GetComponent<DiaryPopupController>();
