@@ -91,10 +91,6 @@ namespace Player
 			((Component)Get(package, "subItemSrc")).gameObject.SetActive(false);
 		}
 
-		// The help (CS) popup's e-mail button.
-		static void CSPopup(GameObject go)
-			=> PrefabButton(Child(go.transform, "EmailButton"), go.GetComponent<CSPopupController>().OnEmailClicked);
-
 		// The friend's profile popup: its heart button, holding the icon that shows whether a heart went today.
 		static void ProfilePopup(GameObject go)
 		{

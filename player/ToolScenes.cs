@@ -158,10 +158,6 @@ namespace Player
 			foreach (var folder in new[] { "Background", "Crater", "Planet", "MinimapDeco", "MinimapPlanet", "Constellation", "Animations/PlanetDeco" })
 				Directory.CreateDirectory(Path.Combine("LobbyMapData", folder));
 
-			// The editors confirm through the system popup, whose yes/no row the prefab keeps hidden.
-			var popup = Prefab("Prefabs/UI/Popup/SystemPopupController").GetComponent<SystemPopupController>();
-			popup.YesOrNoButtonsRoot.SetActive(false);
-
 			var camera = Child(null, "UICamera");
 			camera.AddComponent<Camera>();
 			camera.AddComponent<UICamera>();
