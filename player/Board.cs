@@ -1,7 +1,8 @@
 // The stage's board in the start's `dump`: the cells row by row (north first; on the hexagonal board each odd
 // column sits half a cell lower), the remaining moves, the score and grade, and each mission's counters.
 // A cell reads `..` when unused, `vv` for an empty entrance, `__` when empty, else its jewel's colour letter and special mark; the cells
-// are named Base[x][y] for `drag`. In the lobby: the medal of each stage button shown.
+// are named Base[x][y] for `drag`. In the lobby: the medal of each stage button shown. In a popup: the missions its
+// mission board lists.
 using System.Linq;
 using System.Text;
 using UnityEngine;
@@ -16,6 +17,9 @@ namespace Player
 			var buttons = Object.FindObjectsOfType<StageUIObject>().Where(b => b.gameObject.activeInHierarchy && b.StageNo > 0).OrderBy(b => b.StageNo).ToList();
 			if (buttons.Count > 0)
 				text.Append("stages:").AppendJoin("", buttons.Select(b => " " + b.StageNo + " " + b.Medal)).AppendLine();
+			// The missions a popup's mission board lists, each its icon (drawn as a sprite) and count.
+			foreach (var item in Object.FindObjectsOfType<DorroRa.UI.UIMissionItem_NGUI>().Where(i => i.gameObject.activeInHierarchy))
+				text.Append("mission board: ").Append(item.Sprite_Icon.spriteName).Append(' ').Append(item.Label_Count.text).AppendLine();
 			var control = StageControl.instance;
 			var stage = control != null ? control._stage : null;
 			if (stage == null || stage.GetBaseHold(0, 0, true) == null)

@@ -20,12 +20,17 @@ namespace Player
 					Wait(float.Parse(rest, CultureInfo.InvariantCulture));
 					break;
 				case "click":
-					// A tap on the object: the pointer goes down on it and comes up a frame later (what the scripts
-					// that read the touch see), and NGUI sends the object its press and click.
+					// A tap on the object. A button (what the dump marks [NAME]) takes the touch, as its collider does on
+					// a device: NGUI sends it its press and click, tk2d its click, and the board below sees no release
+					// after the click. Anything else is a tap of the screen there: the pointer goes down on it and comes
+					// up a frame later (what the scripts that read the touch see), and NGUI sends the object its click.
 					var target = Find(rest);
-					var at = ScreenOf(target);
-					Input.HostPointer(at, true);
-					Input.HostPointer(at, false);
+					if (!Clickable(target))
+					{
+						var at = ScreenOf(target);
+						Input.HostPointer(at, true);
+						Input.HostPointer(at, false);
+					}
 					UICamera.HostClick(target);
 					target.GetComponent<tk2dUIItem>()?.SimulateClick();
 					break;
@@ -114,6 +119,9 @@ namespace Player
 			return text.ToString();
 		}
 
+		static bool Clickable(GameObject go) => go.GetComponent<UIButton>() != null || go.GetComponent<UIToggle>() != null
+			|| go.GetComponent<UIEventListener>() != null || go.GetComponent<tk2dUIItem>() != null;
+
 		static void Dump(Transform t, int depth, StringBuilder text)
 		{
 			var go = t.gameObject;
@@ -124,8 +132,7 @@ namespace Player
 			var image = go.GetComponent<UITexture>()?.mainTexture ?? go.GetComponent<tk2dSpriteFromTexture>()?.texture;
 			if (label == null && image != null)
 				label = "<" + image.name + ">";
-			bool clickable = go.GetComponent<UIButton>() != null || go.GetComponent<UIToggle>() != null || go.GetComponent<UIEventListener>() != null
-				|| go.GetComponent<tk2dUIItem>() != null;
+			bool clickable = Clickable(go);
 			if (label != null || clickable || depth == 0)
 			{
 				text.Append(' ', depth * 2).Append(clickable ? "[" + go.name + "]" : go.name);

@@ -44,6 +44,12 @@ namespace Player
 					momo.AddClip(new AnimationClip { name = "Momo" + i }, "Momo" + i);
 			}
 
+			// The vehicle's skill intro (SkillEffectPopup): its root plays the in and out clips around the skill.
+			EngineHost.PrefabComponentNames["SkillIntro_SkillActive"] = nameof(UISkillIntro);
+			var intro = Resources.Load<UISkillIntro>("Prefabs/UI/Popup/SkillIntro_SkillActive");
+			foreach (string clip in new[] { "Anim_SkillActive_In", "Anim_SkillActive_Out" })
+				intro.rootAnimation.AddClip(new AnimationClip { name = clip }, clip);
+
 			// The popups of a stage, each with the panel that a popup prefab has on its root.
 			foreach (var popup in InGamePopups)
 			{
@@ -100,11 +106,16 @@ namespace Player
 			{ "OverrayEffectSprite", nameof(tk2dSprite) },
 			{ "VertexColorAniEffect", nameof(tk2dSpriteAnimator) },
 			{ "AddativeColorAniEffect", nameof(tk2dSpriteAnimator) },
+			// The in-game items' effects (Stage.InGameItemBase.ItemEffectPrefabPath).
+			{ "RayGun", nameof(StageItemEffectObject_RayGun) },
+			{ "Transporter", nameof(StageItemEffectObject_Transporter) },
+			{ "MagicBomb", nameof(StageItemEffectObject) },
 		};
 		static readonly string[] poolExtras =
 		{
 			"OverrayColoredBlock", "BombExplosion", "RocketBurst", "ScorePopup", "BoomBallBurst", "BombBallBurst", "TargetBallBurst",
 			"DoubleTargetBallBurst", "DoubleBombballBurst", "DoubleBombBurst", "DoubleRainbowBalllBurst", "DoubleRocketBurst", "BigRocketBurst",
+			"RayGun", "Transporter", "MagicBomb",
 		};
 
 		// The pooled effects: the special blocks' bursts, the target ball's flying blocks, and the plain effects.
@@ -127,13 +138,25 @@ namespace Player
 			"Prefabs/UI/Popup/InGameHelpPopupController",
 			"Prefabs/UI/Popup/InGameToolTipPopupController",
 			"Prefabs/UI/Popup/UITransportRewardPopupController",
+			"Prefabs/UI/Popup/SkillEffectPopup",
 		};
 
 		// The popups' parts that the blank placeholder leaves out: each buy button's own button, the start popup's
-		// booster item's parts, the open animation, and the success
+		// booster item's parts, a mission board's item, the tooltips, the open animation, and the success
 		// popup's three result stars, its star box's parts and the box's star for each medal (bronze, silver, gold).
 		static void PopupParts(GameObject go)
 		{
+			// A mission board's item (an icon and its count), the prefab it copies for each mission.
+			foreach (var board in go.GetComponentsInChildren<DorroRa.UI.UIMissionInfoBoard>(true))
+			{
+				var item = board.MissionPrefab.GetComponent<DorroRa.UI.UIMissionItem_NGUI>() ?? board.MissionPrefab.AddComponent<DorroRa.UI.UIMissionItem_NGUI>();
+				Fill(item, item.gameObject, 1, 0);
+				board.MissionPrefab.SetActive(false);
+			}
+			// A tooltip for each locked item, its balloon (with the unlock level) hidden until it is shown.
+			if (go.GetComponent<InGameToolTipPopupController>() is InGameToolTipPopupController tips)
+				tips.toolTipInfos = Enum.GetValues(typeof(InGameToolTipPopupController.ToolTipType)).Cast<InGameToolTipPopupController.ToolTipType>()
+					.Select(type => new InGameToolTipPopupController.ToolTipInfo { type = type, toolTip = ToolTip(tips.root, type.ToString()) }).ToList();
 			// A buy button starts disabled: InitializedButton enables it, which hands its callback to its button.
 			foreach (var buy in go.GetComponentsInChildren<DorroRa.UI.UIBuyButton>(true))
 			{
@@ -151,6 +174,9 @@ namespace Player
 				open.GetTemplate(0)._prefab = go;
 				open.GetTemplate(0)._animationList = new Animation[0];
 				open.GetTemplate(0)._isActive = true;
+				// The mission popup is a notice that closes itself when its open animation ends: the animation's time.
+				if (go.GetComponent<MissionInfoPopupController>() != null)
+					open.GetTemplate(0)._delay = 1.5f;
 				states.Add(open);
 			}
 			var success = go.GetComponent<DorroRa.UI.UIGameResultPopup_Success>();
@@ -164,6 +190,29 @@ namespace Player
 			var medals = Enum.GetNames(typeof(DorroRa.UI.UIStarBoxButtonInResultPopup.StarType));
 			box.StarPointList = medals.Select(m => Child(box.transform, m)).ToArray();
 			Set(objects, "stars", medals.Select(m => Build<DorroRa.UI.UIGameResultStar>("Star" + m, go.transform, 1)).ToArray());
+		}
+
+		static DorroRa.UI.UIInGameToolTip ToolTip(Transform parent, string name)
+		{
+			var tip = Build<DorroRa.UI.UIInGameToolTip>(name, parent, 1);
+			var balloon = (GameObject)Get(tip, "balloon");
+			tip.descText.transform.SetParent(balloon.transform, false);
+			balloon.SetActive(false);
+			return tip;
+		}
+
+		// A story's cuts, which a touch (or the end of the one before) shows one by one: each a picture that plays its clip.
+		const int StoryCuts = 4;
+
+		static void StoryPopup(GameObject go)
+		{
+			var story = go.GetComponent<StoryPopupController>();
+			story.TouchAnimations = Enumerable.Range(1, StoryCuts).Select(i =>
+			{
+				var cut = Child(go.transform, "Cut" + i);
+				cut.AddComponent<UITexture>().mainTexture = Resources.Load<Texture2D>("Prefabs/StoryToon/" + go.name + "_" + i);
+				return cut.AddComponent<Animation>();
+			}).ToList();
 		}
 
 		// The star box's animator controller as its asset had it: a trigger enters its state, which the state's
@@ -244,7 +293,25 @@ namespace Player
 			foreach (JewelAnimator.eAniType kind in Enum.GetValues(typeof(JewelAnimator.eAniType)))
 				if (kind != JewelAnimator.eAniType.Unknown)
 					jewel._animation.AddClip(new AnimationClip { name = kind.ToString() }, kind.ToString());
+			foreach (var effect in templates.Select(t => t.prefab.GetComponent<StageItemEffectObject>()).Where(e => e != null))
+				ItemEffect(effect);
 			return templates;
+		}
+
+		// An item's effect: its body plays the effect's clip (a gun its in and out clips), and a gun stands at one of the
+		// places around the board (left and right, below and above), the one farthest from its target.
+		static void ItemEffect(StageItemEffectObject effect)
+		{
+			effect.animationClip = effect.name;
+			var gun = effect as StageItemEffectObject_RayGun;
+			foreach (string clip in gun != null ? new[] { effect.name + "_In", effect.name + "_Out" } : new[] { effect.name })
+				effect.bodyAnimation.AddClip(new AnimationClip { name = clip }, clip);
+			if (gun == null)
+				return;
+			float left = -Stage.BASE_DIS_X * 2, right = Stage.BASE_DIS_X * (Stage.MAX_BASE_WIDTH + 1);
+			float below = -Stage.BASE_DIS_Y * 2, above = Stage.BASE_DIS_Y * (Stage.MAX_BASE_HEIGHT + 1);
+			gun.rayGunPositionList = new[] { (left, below), (right, below), (left, above), (right, above) }
+				.Select(p => new StageItemEffectObject_RayGun.ObjectPosition { position = new Vector3(p.Item1, p.Item2), scale = Vector3.one }).ToList();
 		}
 
 		// The HUD: its panels filled as the prefab had them; the buttons under one parent, each a tk2d button.
@@ -262,6 +329,9 @@ namespace Player
 			Wire(ui, go, 3, roots);
 			// The tutorial's preview board is shown only while a tutorial plays it.
 			ui.uiTutorialSimulation.gameObject.SetActive(false);
+			// The vehicle parks (a clip of its root) beside Momo when one is ridden.
+			var momo = (DorroRa.UI.UIMomoObject)Get(ui, "uiMomo");
+			momo.parkedCarRoot.gameObject.AddComponent<Animation>();
 			if (ui.Transports.GaugeTouchHandler.GetComponent<tk2dUIItem>() == null)
 				ui.Transports.GaugeTouchHandler = ui.Transports.GaugeTouchHandler.gameObject.AddComponent<tk2dUIItem>();
 			return ui;

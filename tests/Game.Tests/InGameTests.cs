@@ -227,6 +227,37 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ItemUsedWithStockRemovesItsTargetAndCountsOneDown()
+		{
+			Play(Map(20, 100000), stageNo: 1);
+			var added = Wait(MPServiceFacade.Game.Request("AddItem", new ItemChange { Item = new DorroRa.Data.Item(ItemId.InGameRayGun, 1), StageNo = 1 }));
+			Assert.True(added.IsSuccess);
+			int stock = ItemDataHelper.GetItemCount(ItemId.InGameRayGun);
+			var above = At(0, 2);
+			stage.ReserveBlockColor(0, Br);
+
+			// The HUD's Momo Punch with stock, then a tap on the target and the popup's confirm.
+			var ui = StageControl.instance.InGameUI;
+			StageControl.instance.UseItem(ItemId.InGameRayGun, ui.ReadyToMomoPunch, ui.ProcessToMomoPunchRequest);
+			Vector3 at = stage.GetBaseHold(0, 1).transform.position;
+			Input.HostPointer(at, true);
+			EngineHost.Step();
+			Input.HostPointer(at, false);
+			EngineHost.Step();
+			Press(Popup<InGameItemUsePopup>(), "confirmButton");
+			for (int i = 0; i < 600 && StageControl.instance.IsUsingItem; i++)
+				EngineHost.Step();
+			Settle();
+
+			// The jewel at (0,1) is gone: the column fell a cell onto its place and refilled from the entrance.
+			Assert.False(StageControl.instance.IsUsingItem);
+			Assert.Same(above, At(0, 1));
+			Assert.Equal(new[] { Y, Bl, G }, new[] { At(0, 1).category, At(0, 2).category, At(0, 3).category });
+			Assert.Equal(Br, At(0, 4).category);
+			Assert.Equal(stock - 1, ItemDataHelper.GetItemCount(ItemId.InGameRayGun));
+		}
+
+		[Fact]
 		public void StageOutOfMovesOffersTheContinueAndGivenUpIsSavedFailedAndCostsAHeart()
 		{
 			Play(Map(1, 100000), stageNo: 1);
