@@ -648,11 +648,12 @@ public class BaseHold : StageObject
 		return false;
 	}
 
-	void Spawn()
+	/// <summary>Makes a jewel that falls into the cell below; false when that cell can't take one.</summary>
+	bool Spawn()
 	{
 		var target = FallTarget();
 		if (!CanReceive(target))
-			return;
+			return false;
 
 		Category color = _stage.GetReservedBlockColor(_x);
 		if (color == Category.None)
@@ -660,19 +661,21 @@ public class BaseHold : StageObject
 
 		var j = CreateJewel();
 		if (j == null)
-			return;
+			return false;
 		j.category = color;
 		j.EquipRandom(this, color);
 		if (j.equipment == Equipment.None)
 			j.EquipRandom(false);
 		Transfer(target, LPDirection.South);
+		return true;
 	}
 
 	/// <summary>
 	/// One frame of gravity for this cell: an entrance creates a jewel when the cell below is
 	/// empty; a jewel on its way into this cell moves one step (and on arriving goes on down if it
 	/// can, or lands); a resting jewel starts moving when a way down opens. Returns how many jewels
-	/// of this cell are still moving.
+	/// of this cell are still moving (one made or sent down here counts: the cell below moves it from
+	/// the next frame on).
 	/// </summary>
 	public int UpdateMove(float tick)
 	{
@@ -680,11 +683,7 @@ public class BaseHold : StageObject
 			return 0;
 
 		if (isEntrance)
-		{
-			if (_jewel == null)
-				Spawn();
-			return 0;
-		}
+			return _jewel == null && Spawn() ? 1 : 0;
 
 		if (_jewel == null || _jewel.swapping)
 			return 0;
