@@ -1,5 +1,5 @@
 // The stage's board in the start's `dump`: the cells row by row (north first; on the hexagonal board each odd
-// column sits half a cell lower), the remaining moves, the score and grade, and each mission's counters.
+// column sits half a cell lower), the remaining moves, the score and grade, an item in use, and each mission's counters.
 // A cell reads `..` when unused, `vv` for an empty entrance, `__` when empty, else its jewel's colour letter and special mark; the cells
 // are named Base[x][y] for `drag`. In the lobby: the medal of each stage button shown. In a popup: the missions its
 // mission board lists.
@@ -28,7 +28,7 @@ namespace Player
 			text.Append("board: stage ").Append(stage.mapIndex).Append(", moves ").Append(stage.turn);
 			if (board != null)
 				text.Append(", score ").Append(board.Score).Append(" (").Append(board.Grade).Append(')');
-			text.Append(stage.isFinished ? ", finished" : "").Append(stage.inputEnabled ? "" : ", input off").AppendLine();
+			text.Append(stage.isFinished ? ", finished" : "").Append(stage.inputEnabled ? "" : ", input off").Append(stage.isUsingItem ? ", using an item" : "").AppendLine();
 			// What the stage is busy with: its queued events (the head runs) and its passives.
 			string events = Names(stage, "_events"), passives = Names(stage, "_passives");
 			if (events.Length > 0 || passives.Length > 0)
