@@ -90,6 +90,7 @@ public class UISimulationNodeInfo_Swap : UISimulationNodeInfo
         }
 
         data = JsonUtility.FromJson<InGame.SimulationNode_Swap.Data>(jsonData);
+        DurationString = data.stopDelay.ToString();
         Set(GetBaseHold(data.FX, data.FY), GetBaseHold(data.SX, data.SY));
         uiParent.reservedSlotContainer.SetData(data.reserveBlockColorDatas);
         SetSlotInfo();
