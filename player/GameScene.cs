@@ -110,6 +110,8 @@ namespace Player
 			{ "RayGun", nameof(StageItemEffectObject_RayGun) },
 			{ "Transporter", nameof(StageItemEffectObject_Transporter) },
 			{ "MagicBomb", nameof(StageItemEffectObject) },
+			// A booster's throw onto its cell at the stage's start (Stage.SpecialBlockThrow).
+			{ "BoostItem", nameof(MomoEffect_BoostItem) },
 		};
 		static readonly string[] poolExtras =
 		{
@@ -163,8 +165,12 @@ namespace Player
 				Fill(buy, buy.gameObject, 1, 0);
 				buy.enabled = false;
 			}
+			// A booster's unlock level is written on its lock, which hides with it.
 			foreach (var booster in go.GetComponentsInChildren<GameStartPopupItem>(true))
+			{
 				Fill(booster, booster.gameObject, 1, 0);
+				((UILabel)Get(booster, "lockUntil")).transform.SetParent(((GameObject)Get(booster, "lockIconObject")).transform, false);
+			}
 			// Its open animation: the popup itself shown, one step that ends at once.
 			var states = go.GetComponent<PopupController>() is PopupController popup ? (List<PopupController.AnimationState>)Get(popup, "_stateList") : null;
 			if (states != null && !states.Any(st => st.stateName == "open"))
@@ -295,7 +301,20 @@ namespace Player
 					jewel._animation.AddClip(new AnimationClip { name = kind.ToString() }, kind.ToString());
 			foreach (var effect in templates.Select(t => t.prefab.GetComponent<StageItemEffectObject>()).Where(e => e != null))
 				ItemEffect(effect);
+			foreach (var boost in templates.Select(t => t.prefab.GetComponent<MomoEffect_BoostItem>()).Where(e => e != null))
+				BoostEffect(boost);
 			return templates;
+		}
+
+		// A booster's throw: its body plays the effect's clip, whose event midway (relayed by the body's
+		// PlayAnimationEvent) hands the special to the cell.
+		static void BoostEffect(MomoEffect_BoostItem effect)
+		{
+			effect.animationClip = effect.name;
+			var clip = new AnimationClip { name = effect.name };
+			clip.AddEvent(new AnimationEvent { time = 0.5f, functionName = nameof(DorroRa.InGame.PlayAnimationEvent.OnEvent) });
+			effect.bodyAnimation.AddClip(clip, clip.name);
+			effect.bodyAnimation.gameObject.AddComponent<DorroRa.InGame.PlayAnimationEvent>();
 		}
 
 		// An item's effect: its body plays the effect's clip (a gun its in and out clips), and a gun stands at one of the

@@ -257,6 +257,25 @@ namespace Game.Tests
 			Assert.Equal(stock - 1, ItemDataHelper.GetItemCount(ItemId.InGameRayGun));
 		}
 
+		// The line star picked in the start popup: the stage's booster event throws its specials onto the board and ends.
+		[Fact]
+		public void LineStarBoosterThrowsItsSpecialsOntoTheBoardAndTheStageGoesOn()
+		{
+			Play(Map(20, 100000), stageNo: 1);
+			Singleton<UserManager>.Instance.userData.EquipBoosters(new[] { ItemId.BoosterLineStar });
+			bool done = false;
+
+			StageControl.instance.ActivateEquippedBoosts(stage, () => done = true);
+			for (int i = 0; i < 600 && !done; i++)
+				EngineHost.Step();
+
+			Assert.True(done);
+			var specials = Enumerable.Range(0, Board.Length).SelectMany(x => Enumerable.Range(1, Board[x].Length).Select(y => At(x, y).hyperCategory))
+				.Where(h => h != HyperCategory.Normal).ToList();
+			Assert.Contains(HyperCategory.TargetBall, specials);
+			Assert.Equal(2, specials.Count);
+		}
+
 		[Fact]
 		public void StageOutOfMovesOffersTheContinueAndGivenUpIsSavedFailedAndCostsAHeart()
 		{
