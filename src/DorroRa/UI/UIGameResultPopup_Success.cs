@@ -204,7 +204,7 @@ namespace DorroRa.UI
         {
             // Stage tutorials are checked only on a first clear of a non-bonus stage.
             if ((MapManager.GetGameModeByLevel(stageLevel) == GameMode.Bonus)
-                || (alreadyRewardMedalType != StageClearGrade.None))
+                || (alreadyRewardMedalType != StageClearGrade.NotCleared))
             {
                 return;
             }
@@ -383,7 +383,7 @@ namespace DorroRa.UI
             // when the following stage is already cleared.
             if (MapManager.GetGameModeByLevel(stageLevel) == GameMode.Bonus
                 || GameDataHelper.IsLastStage(stageLevel)
-                || (alreadyRewardMedalType != StageClearGrade.None && StageDataHelper.GetStageClearGrade(stageLevel + 1) != StageClearGrade.None))
+                || (alreadyRewardMedalType != StageClearGrade.NotCleared && StageDataHelper.GetStageClearGrade(stageLevel + 1) != StageClearGrade.NotCleared))
             {
                 onCallBackNextButton = OnClosePopup;
                 nextButtonName = "OK";
