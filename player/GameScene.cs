@@ -303,6 +303,10 @@ namespace Player
 				ItemEffect(effect);
 			foreach (var boost in templates.Select(t => t.prefab.GetComponent<MomoEffect_BoostItem>()).Where(e => e != null))
 				BoostEffect(boost);
+			// The jewel that flies to the mission board: its body plays the casting clip, whose end starts the flight.
+			foreach (var flying in templates.Select(t => t.prefab.GetComponent<DorroRa.InGame.JewelForMission>()).Where(j => j != null))
+				if (flying.GetComponentInChildren<Animation>(true) == null)
+					Child(flying.transform, "body").AddComponent<Animation>().AddClip(new AnimationClip { name = "Block_MissionMatch" }, "Block_MissionMatch");
 			return templates;
 		}
 

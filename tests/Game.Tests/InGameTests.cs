@@ -44,7 +44,7 @@ namespace Game.Tests
 			return cell;
 		}
 
-		static Dictionary<string, object> Map(int turns, int goalScore)
+		static Dictionary<string, object> Map(int turns, int goalScore, Dictionary<string, object> missions = null)
 		{
 			var holds = new List<object>();
 			for (int x = 0; x < Board.Length; x++)
@@ -61,7 +61,7 @@ namespace Game.Tests
 				["clearCondition"] = new Dictionary<string, object>
 				{
 					["scores"] = new List<object> { (long)goalScore, (long)goalScore, (long)goalScore },
-					["missions"] = new Dictionary<string, object> { ["GoalScore"] = new Dictionary<string, object> { ["score"] = (long)goalScore } },
+					["missions"] = missions ?? new Dictionary<string, object> { ["GoalScore"] = new Dictionary<string, object> { ["score"] = (long)goalScore } },
 				},
 			};
 		}
@@ -209,6 +209,23 @@ namespace Game.Tests
 			var saved = DorroRa.Repository.Data.player.GetStageData(1);
 			Assert.Equal(Scoreboard.instance.Score, saved.score);
 			Assert.Equal((int)StageClearGrade.Gold, saved.clear_medal);
+		}
+
+		// A block-clear stage: the cleared jewels fly to the mission board, whose count reaching zero lets the clear go on.
+		[Fact]
+		public void BlockClearStageEndsClearedOnceItsBlocksAreCleared()
+		{
+			var yellows = new List<object> { new Dictionary<string, object> { ["threshold"] = 3L, ["category"] = "Yellow" } };
+			Play(Map(20, 50, new Dictionary<string, object> { ["BlockClear"] = yellows }), stageNo: 1);
+			stage.ReserveBlockColor(0, Br);
+			stage.ReserveBlockColor(0, W);
+			stage.ReserveBlockColor(0, Br);
+
+			Drag(0, 3, 1, 3);
+
+			Assert.NotNull(StepUntil<DorroRa.UI.UIGameResultPopup_Success>());
+			Assert.True(stage.isFinished);
+			Assert.True(DorroRa.Repository.Data.player.GetStageData(1).clear_medal > 0);
 		}
 
 		// A button of a popup, found by the name of the field that holds it, pressed as a tap does.
