@@ -44,7 +44,7 @@ namespace Game.Tests
 			return cell;
 		}
 
-		static Dictionary<string, object> Map(int turns, int goalScore)
+		static Dictionary<string, object> Map(int turns, int goalScore, Dictionary<string, object> missions = null)
 		{
 			var holds = new List<object>();
 			for (int x = 0; x < Board.Length; x++)
@@ -61,7 +61,7 @@ namespace Game.Tests
 				["clearCondition"] = new Dictionary<string, object>
 				{
 					["scores"] = new List<object> { (long)goalScore, (long)goalScore, (long)goalScore },
-					["missions"] = new Dictionary<string, object> { ["GoalScore"] = new Dictionary<string, object> { ["score"] = (long)goalScore } },
+					["missions"] = missions ?? new Dictionary<string, object> { ["GoalScore"] = new Dictionary<string, object> { ["score"] = (long)goalScore } },
 				},
 			};
 		}
@@ -211,6 +211,23 @@ namespace Game.Tests
 			Assert.Equal((int)StageClearGrade.Gold, saved.clear_medal);
 		}
 
+		// A block-clear stage: the cleared jewels fly to the mission board, whose count reaching zero lets the clear go on.
+		[Fact]
+		public void BlockClearStageEndsClearedOnceItsBlocksAreCleared()
+		{
+			var yellows = new List<object> { new Dictionary<string, object> { ["threshold"] = 3L, ["category"] = "Yellow" } };
+			Play(Map(20, 50, new Dictionary<string, object> { ["BlockClear"] = yellows }), stageNo: 1);
+			stage.ReserveBlockColor(0, Br);
+			stage.ReserveBlockColor(0, W);
+			stage.ReserveBlockColor(0, Br);
+
+			Drag(0, 3, 1, 3);
+
+			Assert.NotNull(StepUntil<DorroRa.UI.UIGameResultPopup_Success>());
+			Assert.True(stage.isFinished);
+			Assert.True(DorroRa.Repository.Data.player.GetStageData(1).clear_medal > 0);
+		}
+
 		// A button of a popup, found by the name of the field that holds it, pressed as a tap does.
 		static void Press(Component popup, string button)
 		{
@@ -255,6 +272,25 @@ namespace Game.Tests
 			Assert.Equal(new[] { Y, Bl, G }, new[] { At(0, 1).category, At(0, 2).category, At(0, 3).category });
 			Assert.Equal(Br, At(0, 4).category);
 			Assert.Equal(stock - 1, ItemDataHelper.GetItemCount(ItemId.InGameRayGun));
+		}
+
+		// The line star picked in the start popup: the stage's booster event throws its specials onto the board and ends.
+		[Fact]
+		public void LineStarBoosterThrowsItsSpecialsOntoTheBoardAndTheStageGoesOn()
+		{
+			Play(Map(20, 100000), stageNo: 1);
+			Singleton<UserManager>.Instance.userData.EquipBoosters(new[] { ItemId.BoosterLineStar });
+			bool done = false;
+
+			StageControl.instance.ActivateEquippedBoosts(stage, () => done = true);
+			for (int i = 0; i < 600 && !done; i++)
+				EngineHost.Step();
+
+			Assert.True(done);
+			var specials = Enumerable.Range(0, Board.Length).SelectMany(x => Enumerable.Range(1, Board[x].Length).Select(y => At(x, y).hyperCategory))
+				.Where(h => h != HyperCategory.Normal).ToList();
+			Assert.Contains(HyperCategory.TargetBall, specials);
+			Assert.Equal(2, specials.Count);
 		}
 
 		[Fact]
