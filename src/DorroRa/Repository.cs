@@ -147,6 +147,12 @@ namespace DorroRa
 						user_id = idf.transfer_user_id;
 					}
 
+					// The stored revision contexts before the lookup: reading a player runs its setters, and
+					// last_heart_updated marks the heart against the current item revision (a heart changed
+					// before the last start went unsynced against a blank one).
+					Repository.revision_context.Clear();
+					Repository.revision_context.AddRange(db.GetCollection<RevisionContext>("RevisionContexts").FindAll());
+
 					var players = db.GetCollection<Player>("Player");
 					if (players != null)
 					{

@@ -55,6 +55,8 @@ namespace Game.Tests
 		void Boot()
 		{
 			EngineHost.Reset();
+			// A new process: the repository's revision contexts start empty, as on a device.
+			Repository.revision_context.Clear();
 			EngineHost.DataPath = dataPath;
 			var unused = Singleton<DatabaseService>.Instance;
 			var facade = Singleton<MPServiceFacade>.Instance;
@@ -116,6 +118,22 @@ namespace Game.Tests
 			var status = Wait(MPServiceFacade.Network.Request("getPlayStatus"));
 			Assert.True(status.IsSuccess);
 			Assert.Equal(stageNo, status.GetContents<PlayStatus>().StageNo);
+		}
+
+		[Fact]
+		public void AHeartChangedBeforeARestartIsSyncedUpAtTheNextLogin()
+		{
+			Boot();
+			Assert.True(GuestLogin().IsSuccess);
+			var hearts = GameService.Inventory[ItemId.Heart].Count;
+			// As the console or the heart shop changes the hearts, saved at the frame's end; the player quits before a sync.
+			Assert.True(Wait(MPServiceFacade.Game.Request("AddItem", new ItemChange { Item = new DorroRa.Data.Item(ItemId.Heart, -2) })).IsSuccess);
+			EngineHost.Step();
+
+			Boot();
+			Assert.True(GuestLogin().IsSuccess);
+			var heart = Newtonsoft.Json.Linq.JObject.Parse(ServerState())["Users"][MPServiceFacade.Platform.UserID]["Items"]["Records"]["110001"]["Data"];
+			Assert.Equal(hearts - 2, (int)heart["itemFreeCount"] + (int)heart["itemChargeCount"]);
 		}
 
 		[Fact]
