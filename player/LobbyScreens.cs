@@ -16,7 +16,8 @@ namespace Player
 	{
 		// A lobby button with a locked and an unlocked look: the unlocked object's click passes no lock icon, the
 		// locked one's passes itself (the handler then shows the tool-tip of the level that unlocks it, below the
-		// button). `unlocked` is the scene's own button that stands as the unlocked object, if any.
+		// button, its balloon hidden again after a while). `unlocked` is the scene's own button that stands as the
+		// unlocked object, if any.
 		static void LobbyButton(UILobbyButton button, GameObject unlocked, Action<GameObject> onClick)
 		{
 			if (unlocked != null)
@@ -28,7 +29,7 @@ namespace Player
 			}
 			Button(button.UnLockObject, () => onClick(null));
 			Button(button.LockObject, () => onClick(button.LockObject));
-			Build<UIInGameToolTip>("ToolTip", button.transform, 1).gameObject.SetActive(false);
+			ToolTip(button.transform, "ToolTip").gameObject.SetActive(false);
 		}
 
 		// Puts the parts named by fields of the component under the object of another of its fields.
