@@ -45,6 +45,15 @@ namespace Player
 		static void FacebookLoginPopup(GameObject go)
 			=> PrefabButton(Child(go.transform, "ConnectButton"), go.GetComponent<FacebookLoginPopupController>().OnConnect);
 
+		// The review request popup's three answers: rate the game, ask the support (its web view), later.
+		static void GoodReviewPopup(GameObject go)
+		{
+			var popup = go.GetComponent<GoodReviewPopupController>();
+			PrefabButton(Child(go.transform, "GoodButton"), popup.OnGood);
+			PrefabButton(Child(go.transform, "BadButton"), popup.OnBad);
+			PrefabButton(Child(go.transform, "NextButton"), popup.OnNext);
+		}
+
 		// The account selection popup: each data's box checks it, OK confirms the checked one, X closes.
 		static void AccountMappingPopup(GameObject go)
 		{
