@@ -214,6 +214,11 @@ namespace DorroRa.Service
 						friends.Add(new Data.FriendInfo { userNo = p.UserID, repoCarItemId = (int)p.TransportID, clearStageNo = p.LastStageNo });
 				}
 				Scene.SceneController.Common?.UpdateFacebookFriendList(friends);
+				// The lobby's planets drew their friend slots before the friends came: they draw them again.
+				if (Scene.SceneController.Lobby != null)
+					foreach (var chapter in Singleton<ChapterManager>.Instance.GetChapterListView.GetComponentsInChildren<ChapterController>())
+						if (chapter.GetChapterInfoData != null)
+							chapter.GetComponentInChildren<FacebookStageUI>(true)?.UpdateFacebookFriendsRanking(chapter.GetChapterInfoData.ChapterId);
 			}
 
 			var sent = await Network.Request("AlreadyHeartSentFriends");
