@@ -41,6 +41,14 @@ namespace Player
 			return wrap;
 		}
 
+		// The same, the scroll view moving along the rows, which stand itemSize apart.
+		static UIWrapContent WrapContent(UIScrollView scroll, UIWrapContent wrap, UIScrollView.Movement movement, int itemSize)
+		{
+			scroll.movement = movement;
+			wrap.itemSize = itemSize;
+			return WrapContent(scroll, wrap);
+		}
+
 		// The Facebook sign-in popup's connect button.
 		static void FacebookLoginPopup(GameObject go)
 			=> PrefabButton(Child(go.transform, "ConnectButton"), go.GetComponent<FacebookLoginPopupController>().OnConnect);

@@ -68,12 +68,7 @@ namespace Player
 		{
 			var view = (GarageViewController)Get(go.GetComponent<GaragePopupController>(), "garageViewController");
 			var scroll = (UIScrollView)Get(view, "scrollView");
-			if (scroll.GetComponent<UIPanel>() == null)
-				scroll.gameObject.AddComponent<UIPanel>();
-			scroll.movement = UIScrollView.Movement.Vertical;
-			var wrap = (UIWrapContent)Get(view, "wrapContent");
-			wrap.transform.SetParent(scroll.transform, false);
-			wrap.itemSize = 200;
+			var wrap = WrapContent(scroll, (UIWrapContent)Get(view, "wrapContent"), UIScrollView.Movement.Vertical, 200);
 			for (int i = 0; i < 3; i++)
 			{
 				var row = Build<GarageItemGroup>("Row" + i, wrap.transform, 0);
@@ -99,12 +94,7 @@ namespace Player
 		{
 			var popup = go.GetComponent<GarageInfoPopupController>();
 			var scroll = (UIScrollView)Get(popup, "scrollView");
-			if (scroll.GetComponent<UIPanel>() == null)
-				scroll.gameObject.AddComponent<UIPanel>();
-			scroll.movement = UIScrollView.Movement.Vertical;
-			var wrap = (UIWrapContent)Get(popup, "wrapContent");
-			wrap.transform.SetParent(scroll.transform, false);
-			wrap.itemSize = 120;
+			var wrap = WrapContent(scroll, (UIWrapContent)Get(popup, "wrapContent"), UIScrollView.Movement.Vertical, 120);
 			for (int i = 0; i < 5; i++)
 			{
 				var row = Build<GarageInfoItem>("Row" + i, wrap.transform, 1);
@@ -130,12 +120,7 @@ namespace Player
 		{
 			var map = go.GetComponent<MiniMapPopupController>();
 			var scroll = (UIScrollView)Get(map, "scrollView");
-			if (scroll.GetComponent<UIPanel>() == null)
-				scroll.gameObject.AddComponent<UIPanel>();
-			scroll.movement = UIScrollView.Movement.Vertical;
-			var wrap = (UIWrapContent)Get(map, "wrapcontent");
-			wrap.transform.SetParent(scroll.transform, false);
-			wrap.itemSize = 300;
+			var wrap = WrapContent(scroll, (UIWrapContent)Get(map, "wrapcontent"), UIScrollView.Movement.Vertical, 300);
 			for (int i = 0; i < 5; i++)
 			{
 				var row = Build<MiniMapItem>("Row" + i, wrap.transform, 2);
@@ -169,12 +154,7 @@ namespace Player
 			Under(star, "baseModeObj", "rewardButton", "rewardProgress", "lbRewardProgressValue", "spCompleted", "rewardedObj", "playButton", "listButton",
 				"lbPlayName", "spPlayIcon", "scrollView", "leftPageButton", "rightPageButton");
 			var scroll = (UIScrollView)Get(star, "scrollView");
-			if (scroll.GetComponent<UIPanel>() == null)
-				scroll.gameObject.AddComponent<UIPanel>();
-			scroll.movement = UIScrollView.Movement.Horizontal;
-			var wrap = (UIWrapContent)Get(star, "wrapContent");
-			wrap.transform.SetParent(scroll.transform, false);
-			wrap.itemSize = 700;
+			var wrap = WrapContent(scroll, (UIWrapContent)Get(star, "wrapContent"), UIScrollView.Movement.Horizontal, 700);
 			Object.DestroyImmediate(((Component)Get(star, "centerOnChild")).gameObject);
 			Set(star, "centerOnChild", wrap.gameObject.AddComponent<UICenterOnChild>());
 			for (int i = 0; i < 3; i++)
@@ -215,13 +195,8 @@ namespace Player
 		{
 			var popup = go.GetComponent<SoundTrackPopupController>();
 			var scroll = (UIScrollView)Get(popup, "scrollView");
-			if (scroll.GetComponent<UIPanel>() == null)
-				scroll.gameObject.AddComponent<UIPanel>();
-			scroll.movement = UIScrollView.Movement.Vertical;
 			scroll.verticalScrollBar = Child(go.transform, "verticalScrollBar").AddComponent<UIProgressBar>();
-			var wrap = (UIWrapContent)Get(popup, "wrapcontent");
-			wrap.transform.SetParent(scroll.transform, false);
-			wrap.itemSize = 100;
+			var wrap = WrapContent(scroll, (UIWrapContent)Get(popup, "wrapcontent"), UIScrollView.Movement.Vertical, 100);
 			for (int i = 0; i < 4; i++)
 			{
 				var row = Build<SoundTrackItem>("Track" + i, wrap.transform, 1);

@@ -253,11 +253,7 @@ namespace Player
 			// The star rows: a vertical scroll view's wrap content, each row's toggle selecting its star and its
 			// node fields handing their values to the row as they change.
 			var scroll = Build<UIScrollView>("InfoScrollView", panels[0].transform, 0);
-			scroll.gameObject.AddComponent<UIPanel>();
-			scroll.movement = UIScrollView.Movement.Vertical;
-			var info = (UIWrapContent)Get(editor, "_wrapContentInfo_Constellation");
-			info.transform.SetParent(scroll.transform, false);
-			info.itemSize = 60;
+			var info = WrapContent(scroll, (UIWrapContent)Get(editor, "_wrapContentInfo_Constellation"), UIScrollView.Movement.Vertical, 60);
 			for (int i = 0; i < 5; i++)
 			{
 				var row = Build<LobbyMapInfo_Constellation>("Star" + i, info.transform, 1);
