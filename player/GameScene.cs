@@ -157,8 +157,11 @@ namespace Player
 			}
 			// A tooltip for each locked item, its balloon (with the unlock level) hidden until it is shown.
 			if (go.GetComponent<InGameToolTipPopupController>() is InGameToolTipPopupController tips)
+			{
 				tips.toolTipInfos = Enum.GetValues(typeof(InGameToolTipPopupController.ToolTipType)).Cast<InGameToolTipPopupController.ToolTipType>()
 					.Select(type => new InGameToolTipPopupController.ToolTipInfo { type = type, toolTip = ToolTip(tips.root, type.ToString()) }).ToList();
+				go.AddComponent<ToolTipsShown>();
+			}
 			// A buy button starts disabled: InitializedButton enables it, which hands its callback to its button.
 			foreach (var buy in go.GetComponentsInChildren<DorroRa.UI.UIBuyButton>(true))
 			{
@@ -219,6 +222,18 @@ namespace Player
 				cut.AddComponent<UITexture>().mainTexture = Resources.Load<Texture2D>("Prefabs/StoryToon/" + go.name + "_" + i);
 				return cut.AddComponent<Animation>();
 			}).ToList();
+		}
+
+		// The tooltip popup holds nothing but its balloons: once the one shown hides (after its seconds, or at a
+		// second tap), the popup closes through its own handler, as its balloon's ending does in the prefab.
+		class ToolTipsShown : MonoBehaviour
+		{
+			void Update()
+			{
+				var tips = GetComponent<InGameToolTipPopupController>();
+				if (PopupManager.Instance.CurrentPopupName == name && !tips.toolTipInfos.Any(info => ((GameObject)Get(info.toolTip, "balloon")).activeSelf))
+					tips.OnClosePopup();
+			}
 		}
 
 		// The star box's animator controller as its asset had it: a trigger enters its state, which the state's

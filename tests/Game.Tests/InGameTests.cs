@@ -274,6 +274,24 @@ namespace Game.Tests
 			Assert.Equal(stock - 1, ItemDataHelper.GetItemCount(ItemId.InGameRayGun));
 		}
 
+		// A tap on a locked item shows the tooltip of its unlock level; once its balloon hides, the tooltip popup closes.
+		[Fact]
+		public void LockedItemsTooltipShowsItsUnlockLevelAndClosesWhenItHides()
+		{
+			Play(Map(20, 100000), stageNo: 1);
+
+			var samBomb = StageControl.instance.InGameUI.GetComponentsInChildren<tk2dUIItem>(true).First(b => b.name == "SamBomb");
+			samBomb.SimulateClick();
+			EngineHost.Step();
+			var tips = Popup<InGameToolTipPopupController>();
+			Assert.Equal("LV. 17", tips.GetComponentsInChildren<UILabel>().First(l => l.name == "descText").text);
+			for (int i = 0; i < 300 && Popup<InGameToolTipPopupController>() != null; i++)
+				EngineHost.Step();
+
+			Assert.Null(Popup<InGameToolTipPopupController>());
+			Assert.False(PopupManager.Instance.ActivatedPopup);
+		}
+
 		// The line star picked in the start popup: the stage's booster event throws its specials onto the board and ends.
 		[Fact]
 		public void LineStarBoosterThrowsItsSpecialsOntoTheBoardAndTheStageGoesOn()
