@@ -23,6 +23,7 @@ public class TutorialDialog : MonoBehaviour
 	public virtual void Talk(string stringKey, Vector3 pos, bool finished)
 	{
 		_skipClicked = false;
+		gameObject.SetActive(true);
 		transform.localPosition = pos;
 		if (textLabel != null)
 			textLabel.text = Momo.Localization.Get(stringKey);

@@ -292,6 +292,26 @@ namespace Game.Tests
 			Assert.False(PopupManager.Instance.ActivatedPopup);
 		}
 
+		// Two tutorials in turn in the Game scene (the garage's on a first clear, then the star chest's): each shows its
+		// line, though the first one's end closed the dialog.
+		[Fact]
+		public void TutorialsInTurnEachShowTheirLine()
+		{
+			Play(Map(20, 100000), stageNo: 1);
+			var tutorials = new OutGameTutorialController();
+
+			foreach (var (id, line) in new[] { (TutorialID.Garage_Ingame, "vehicle_unlock"), (TutorialID.OpenStarChest, "tutorial_starchest_1") })
+			{
+				Assert.True(tutorials.IsTutorial(id, TutorialType.ClearStage_InGame));
+				EngineHost.Step();
+				var shown = TutorialPopup.Object.normalDialog.GetComponentsInChildren<UILabel>().Single(l => l.name == "textLabel");
+				Assert.Equal(Momo.Localization.Get(line), shown.text);
+				for (int i = 0; i < 600 && OutGameTutorialController.IsProcessing; i++)
+					EngineHost.Step();
+				Assert.False(OutGameTutorialController.IsProcessing);
+			}
+		}
+
 		// The line star picked in the start popup: the stage's booster event throws its specials onto the board and ends.
 		[Fact]
 		public void LineStarBoosterThrowsItsSpecialsOntoTheBoardAndTheStageGoesOn()
