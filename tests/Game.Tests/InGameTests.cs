@@ -112,7 +112,7 @@ namespace Game.Tests
 
 		int hearts;
 
-		static T Wait<T>(Task<T> task)
+		internal static T Wait<T>(Task<T> task)
 		{
 			for (int i = 0; i < 600 && !task.IsCompleted; i++)
 				EngineHost.Step();

@@ -93,7 +93,7 @@ namespace Game.Tests
 			var facade = Singleton<MPServiceFacade>.Instance;
 			EngineHost.Step();
 			Singleton<UserManager>.Instance.InitializeUserManager();
-			Assert.True(Wait(MPServiceFacade.Game.Request("InitUserData", new Login { UserID = "diary", LoginType = LoginType.Guest })).IsSuccess);
+			Assert.True(InGameTests.Wait(MPServiceFacade.Game.Request("InitUserData", new Login { UserID = "diary", LoginType = LoginType.Guest })).IsSuccess);
 			DorroRa.Console.ConsoleCommand.RegisterConsoleCommands();
 			Player.Consoles.Run("clearStage 30 Gold");
 			ZoneDataHelper.UpdateAllZoneCollectionStatus();
@@ -103,21 +103,13 @@ namespace Game.Tests
 			var coins = GameService.Inventory[ItemId.Coin].Count;
 
 			var reward = new ZoneCollectionReward { collectionID = firstPage };
-			Assert.True(Wait(Singleton<GameService>.Instance.Request<ZoneCollectionReward>("ZoneCollectionReward", reward)).IsSuccess);
+			Assert.True(InGameTests.Wait(Singleton<GameService>.Instance.Request<ZoneCollectionReward>("ZoneCollectionReward", reward)).IsSuccess);
 
 			Assert.Equal(coins + 100, GameService.Inventory[ItemId.Coin].Count);
 			Assert.Equal(ItemRewardState.Completed, ZoneDataHelper.CompletedZoneCollectionRewardState(firstPage));
 			reward = new ZoneCollectionReward { collectionID = firstPage };
-			Assert.False(Wait(Singleton<GameService>.Instance.Request<ZoneCollectionReward>("ZoneCollectionReward", reward)).IsSuccess);
+			Assert.False(InGameTests.Wait(Singleton<GameService>.Instance.Request<ZoneCollectionReward>("ZoneCollectionReward", reward)).IsSuccess);
 			Assert.Equal(coins + 100, GameService.Inventory[ItemId.Coin].Count);
-		}
-
-		static T Wait<T>(System.Threading.Tasks.Task<T> task)
-		{
-			for (int i = 0; i < 600 && !task.IsCompleted; i++)
-				EngineHost.Step();
-			Assert.True(task.IsCompleted, "timed out");
-			return task.Result;
 		}
 
 		[Fact]
