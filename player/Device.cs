@@ -1,6 +1,7 @@
 // The typed lines of the start, which stand for the device (see README): click NAME, drag NAME1 NAME2,
 // type NAME TEXT, back, wait SECONDS, dump, console LINE, quit.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
@@ -73,9 +74,14 @@ namespace Player
 			}
 		}
 
+		// NAME or PATH, or NAME#N: the n-th active object of that name or path, in the order dump lists them.
 		static GameObject Find(string name)
 		{
-			var go = GameObject.Find(name);
+			var nth = System.Text.RegularExpressions.Regex.Match(name, @"^(.+)#(\d+)$");
+			var path = nth.Groups[1].Value.Trim('/').Split('/');
+			var go = !nth.Success ? GameObject.Find(name) : Roots().SelectMany(Active).Select(t => t.gameObject)
+				.Where(g => Enumerable.Range(0, path.Length).All(i => Up(g.transform, i)?.name == path[path.Length - 1 - i]))
+				.ElementAtOrDefault(int.Parse(nth.Groups[2].Value) - 1);
 			if (go == null)
 				throw new ArgumentException("no active object named " + name);
 			return go;
@@ -113,11 +119,17 @@ namespace Player
 			for (int i = 0; i < UnityEngine.SceneManagement.SceneManager.sceneCount; i++)
 				text.Append(' ').Append(UnityEngine.SceneManagement.SceneManager.GetSceneAt(i).name);
 			text.AppendLine();
-			foreach (var root in UnityEngine.Object.FindObjectsOfType<GameObject>().Select(g => g.transform).Where(t => t.parent == null).OrderBy(t => t.name))
+			foreach (var root in Roots())
 				Dump(root, 0, text);
 			Board.Dump(text);
 			return text.ToString();
 		}
+
+		static IEnumerable<Transform> Roots() => UnityEngine.Object.FindObjectsOfType<GameObject>().Select(g => g.transform).Where(t => t.parent == null).OrderBy(t => t.name);
+
+		static IEnumerable<Transform> Active(Transform t) => t.gameObject.activeInHierarchy ? t.Cast<Transform>().SelectMany(Active).Prepend(t) : Enumerable.Empty<Transform>();
+
+		static Transform Up(Transform t, int steps) => steps == 0 || t == null ? t : Up(t.parent, steps - 1);
 
 		static bool Clickable(GameObject go) => go.GetComponent<UIButton>() != null || go.GetComponent<UIToggle>() != null
 			|| go.GetComponent<UIEventListener>() != null || go.GetComponent<tk2dUIItem>() != null;
