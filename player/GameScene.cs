@@ -117,7 +117,7 @@ namespace Player
 		{
 			"OverrayColoredBlock", "BombExplosion", "RocketBurst", "ScorePopup", "BoomBallBurst", "BombBallBurst", "TargetBallBurst",
 			"DoubleTargetBallBurst", "DoubleBombballBurst", "DoubleBombBurst", "DoubleRainbowBalllBurst", "DoubleRocketBurst", "BigRocketBurst",
-			"RayGun", "Transporter", "MagicBomb",
+			"RayGun", "Transporter", "MagicBomb", "BaseHoldSelectionMarkInTool",
 		};
 
 		// The pooled effects: the special blocks' bursts, the target ball's flying blocks, and the plain effects.

@@ -1283,12 +1283,10 @@ public class BaseHold : StageObject
 			_baseState = BaseHoldState.Fixture;
 	}
 
-	/// <summary>The map dict of this cell, or null for a cell outside the board (or, without includeNonFixed, one the tool left free).</summary>
+	/// <summary>The map dict of this cell, or null for a cell outside the board; without includeNonFixed, a cell the tool left free keeps no block.</summary>
 	public object Write(bool includeNonFixed)
 	{
 		if (_baseState == BaseHoldState.NotUsed || _baseState == BaseHoldState.None)
-			return null;
-		if (!includeNonFixed && !_isFixed)
 			return null;
 
 		var dict = new Dictionary<string, object>();
@@ -1320,7 +1318,7 @@ public class BaseHold : StageObject
 			dict["jelly"] = (long)jelly.durability;
 		if (IsActiveColorTile)
 			dict["drawing"] = true;
-		if (_jewel != null && !isEntrance)
+		if (_jewel != null && !isEntrance && (includeNonFixed || _isFixed))
 			dict["jewel"] = _jewel.Write();
 		return dict;
 	}
