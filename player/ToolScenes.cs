@@ -53,6 +53,7 @@ namespace Player
 			var mission = Build<UIMapToolMenuContents_Mission>("Tap_Set_Mission", menu.ContentsRoot.transform, 1);
 			for (int i = 0; i < mission._inputScore.Length; i++)
 				mission._inputScore[i] = Child(mission.transform, "_inputScore" + i).AddComponent<UIInput>();
+			MissionCells(mission);
 			SimulationTab(menu.ContentsRoot.transform);
 			ui.uiMenuControl = menu;
 			Fill(ui, ui.gameObject, 1, 0);
@@ -78,6 +79,27 @@ namespace Player
 			Fill(tool, tool.gameObject, 1, 0);
 			Object.DestroyImmediate(tool._controls.gameObject);
 			tool._controls = null;
+		}
+
+		// The mission tab's cells, one per mission type (named as it): its toggle (on the cell, so that a click
+		// ticks it) telling the tab of the change, and its count fields, as many as the cell's code reads.
+		static void MissionCells(UIMapToolMenuContents_Mission mission)
+		{
+			var cells = new[] { (MissionType.GoalScore, 0), (MissionType.BlockClear, 7), (MissionType.IceClear, 0), (MissionType.JellyClear, 0),
+				(MissionType.StoneClear, 0), (MissionType.EggClear, 3), (MissionType.JewelryClear, 1), (MissionType.ThiefClear, 3),
+				(MissionType.TornadoClear, 1), (MissionType.HyperClear, 11) };
+			foreach (var (type, inputs) in cells)
+			{
+				var go = Child(mission.transform, type.ToString());
+				var cell = (UIMapToolMissionContents)go.AddComponent(typeof(UIMapToolMissionContents).Assembly.GetType("DorroRa.Tool.UIMapToolMissionContents_" + type));
+				cell.MT = type;
+				cell.inputList = new UIInput[inputs];
+				for (int i = 0; i < inputs; i++)
+					cell.inputList[i] = Child(go.transform, "inputList" + i).AddComponent<UIInput>();
+				var toggle = go.AddComponent<UIToggle>();
+				toggle.activeSprite = Child(go.transform, "Checkmark").AddComponent<UISprite>();
+				EventDelegate.Add(toggle.onChange, () => mission.OnChangeMissionType(cell, toggle.value));
+			}
 		}
 
 		// The simulation (tutorial) tab: its buttons, the step list (a clipped scroll view making its rows from

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Player;
 using UnityEngine;
@@ -53,6 +54,28 @@ namespace Game.Tests
 			Assert.Equal("Tiny", tool._titleLabel.text);
 			Assert.Equal("Turn : 20", tool._selectMapTurn.text);
 			Assert.Equal(20L, Convert.ToInt64(tool.GetCurrentMapData()["turn"]));
+		}
+
+		[Fact]
+		public void MissionTabTicksReachTheSavedMap()
+		{
+			OpenMapTool();
+			Click("Btn_AddMap");
+			Click("MissionTab");
+			EngineHost.Step(); // the tab's toggles start
+			UIInput.HostType(GameObject.Find("_inputScore2"), "300");
+			UIInput.HostType(GameObject.Find("_inputScore1"), "200");
+			UIInput.HostType(GameObject.Find("_inputScore0"), "100");
+			Click("Tap_Set_Mission/GoalScore");
+			Click("Tap_Set_Mission/IceClear");
+			Click("Tap_Set_Mission/JellyClear");
+			Click("Tap_Set_Mission/JellyClear"); // unticked again
+			Click("_saveButton");
+
+			var map = DorroRa.Util.JSON.FromJson<Dictionary<string, object>>(File.ReadAllText(Path.Combine(root, "data", "InGameMapData", "mapdata_1.txt")));
+			var condition = (Dictionary<string, object>)((Dictionary<string, object>)map["stage"])["clearCondition"];
+			Assert.Equal(new object[] { 100L, 200L, 300L }, (List<object>)condition["scores"]);
+			Assert.Equal(new[] { "GoalScore", "IceClear" }, ((Dictionary<string, object>)condition["missions"]).Keys);
 		}
 
 		static MapInfoTool OpenMapTool()
