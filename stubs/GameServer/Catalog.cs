@@ -26,6 +26,7 @@ namespace GameServer
 	{
 		public const int CoinItemId = 100001;		// the game's ItemId.Coin (ItemId.cs)
 		public const int HeartItemId = 110001;
+		public const int NoItemId = 140000;		// ItemId.TransportEmpty, which the game's mailbox takes for no item (MailBoxItem.cs)
 
 		// productId, itemSeq, name, price (KRW) as the game's catalog lists them
 		public static readonly List<Product> Products = new List<Product> {
