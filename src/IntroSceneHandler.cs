@@ -6,8 +6,9 @@ using UnityEngine;
 
 /// <summary>
 /// The title scene: sets up the user, logs in through the platform (as the last login type, else as
-/// a guest), loads Common beside itself and hands over to SceneController.LoadLobbyFromIntro. It is
-/// loaded alone from CorpLogo, and additively when the lobby or a network error goes back to it.
+/// a guest; with Facebook for a guest whose Facebook sign-in the SDK kept), loads Common beside itself
+/// and hands over to SceneController.LoadLobbyFromIntro. It is loaded alone from CorpLogo, and
+/// additively when the lobby or a network error goes back to it.
 /// </summary>
 public class IntroSceneHandler : SceneHandler
 {
@@ -57,6 +58,11 @@ public class IntroSceneHandler : SceneHandler
 		if (LocalPrefs.Instance.HasKey(PreviousLoginTypeKey))
 		{
 			Enum.TryParse(LocalPrefs.Instance.GetString(PreviousLoginTypeKey, null), out loginType);
+		}
+		// A guest who connected Facebook in the settings: the SDK kept that sign-in on the device.
+		if (loginType == LoginType.Guest && Facebook.Unity.FB.IsLoggedIn)
+		{
+			loginType = LoginType.Facebook;
 		}
 
 		var result = await HSPController.Instance.Login(loginType, false, true);

@@ -49,6 +49,9 @@ namespace Game.Tests
 		{
 			try { server.Kill(true); } catch (Exception) { }
 			EngineHost.Reset();
+			// No Facebook sign-in outlives its test.
+			Environment.SetEnvironmentVariable("FB_LOCAL_USER", null);
+			Facebook.Unity.FB.LogOut();
 		}
 
 		// A fresh start of the game on the same device: the engine, then the services as the scene holds them.
@@ -68,11 +71,16 @@ namespace Game.Tests
 
 		static T Wait<T>(Task<T> task)
 		{
+			WaitUntil(() => task.IsCompleted);
+			return task.Result;
+		}
+
+		static void WaitUntil(Func<bool> done)
+		{
 			var until = DateTime.Now.AddSeconds(30);
 			// Frames paced in real time, as on a device: the game's request timeouts count game time.
-			while (!task.IsCompleted && DateTime.Now < until) { EngineHost.Step(); Thread.Sleep((int)(EngineHost.FrameStep * 1000)); }
-			Assert.True(task.IsCompleted, "timed out");
-			return task.Result;
+			while (!done() && DateTime.Now < until) { EngineHost.Step(); Thread.Sleep((int)(EngineHost.FrameStep * 1000)); }
+			Assert.True(done(), "timed out");
 		}
 
 		string ServerState()
@@ -177,6 +185,33 @@ namespace Game.Tests
 			Assert.Equal(before + coin.Count, GameService.Inventory[ItemId.Coin].Count);
 			var purchase = Newtonsoft.Json.Linq.JObject.Parse(ServerState())["Users"][MPServiceFacade.Platform.UserID]["Purchases"].Single();
 			Assert.True((bool)purchase["Paid"] && (long)purchase["ConfirmDate"] > 0);
+		}
+
+		// Facebook connected in the settings stays signed in on the device: the next start logs in with it, as the
+		// same player.
+		[Fact]
+		public void AFacebookSignInFromTheSettingsIsKeptAtTheNextStart()
+		{
+			Environment.SetEnvironmentVariable("FB_LOCAL_USER", "1001:Alice");
+			Boot();
+			Assert.True(GuestLogin().IsSuccess);
+			var userId = MPServiceFacade.Platform.UserID;
+			// As the settings' Facebook button connects it.
+			Assert.True(Wait(MPServiceFacade.Instance.Request("connectFB", new Login { LoginType = LoginType.Facebook })).IsSuccess);
+
+			// The next start as player/ runs it, until Intro has logged in; the SDK (initialized already in this process)
+			// starts again from its token store, as CorpLogo's FB.Init does on the device.
+			EngineHost.Reset();
+			Repository.revision_context.Clear();
+			EngineHost.DataPath = dataPath;
+			Facebook.Unity.FB.Init();
+			Player.Scenes.Register();
+			UnityEngine.SceneManagement.SceneManager.LoadScene("CorpLogo");
+			WaitUntil(() => DorroRa.Scene.SceneController.Intro?.Status == IntroStatus.ConnectingGameServer);
+
+			Assert.Equal(userId, MPServiceFacade.Platform.UserID);
+			// Signed in still, as the friends query (UserData.RefreshFacebookConnection) asks.
+			Assert.True(Facebook.Unity.FB.IsLoggedIn);
 		}
 
 		[Fact]

@@ -170,6 +170,8 @@ namespace DorroRa.Service
 				return MPServiceResult.Success();
 			}
 
+			// The next start is a guest one: the device forgets the Facebook login and the SDK's sign-in.
+			Scene.SceneController.Instance.ActiveSceneHandler?.DeleteLoginHistory();
 			return await Network.Request("unlinkFacebook", account);
 		}
 
