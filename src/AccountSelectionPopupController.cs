@@ -44,6 +44,12 @@ public class AccountSelectionPopupController : PopupController
 		{    
 			mappingPopup.Bind(prevProfile, currProfile, selection =>
 			{
+				if (selection == eSelectionAccount.None)
+				{
+					taskCompletion.TrySetResult(eSelectionAccount.None);
+					return;
+				}
+				
 				// confirm popup
 				PopupManager.Instance.OpenPopup<AccountSelectionConfirmPopup>("AccountMappingConfirmPopup", confirmPopup =>
 				{
@@ -67,8 +73,8 @@ public class AccountSelectionPopupController : PopupController
 			});
         }, null, null, "Prefabs/UI/Popup/");
         
-		// Completes only on confirm; cancelling or closing with X never sets a result, so this
-		// await stays pending.
+		// Completes on confirm, or with None when closed with X; cancelling the confirm popup
+		// never sets a result, so this await stays pending.
 		return await taskCompletion.Task;
 	}
     
