@@ -81,6 +81,7 @@ public class Block_PlusStar : StageObjectAttachment
     {
         _mainSprite.SetAlpha(1.0f);
         _mainSprite.SortingOrder = Momo.ConstantValues.SpriteSortingOrder.Block.PlusStar;
+        _edgeSprite.SortingOrder = Momo.ConstantValues.SpriteSortingOrder.Block.PlusStar;
         _iconSprite.SortingOrder = Momo.ConstantValues.SpriteSortingOrder.Block.PlusStar;
     }
 
