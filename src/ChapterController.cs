@@ -530,6 +530,7 @@ public class ChapterController : MonoBehaviour {
                     eulerAngles = new Vector3(0, 0, stageOrder * eachStageSize);
                     break;
             }
+            rotationPivot.localEulerAngles = eulerAngles;
 
             SetActivePlayButtonAnchor(true);
             // A Completed chapter shows its flag only while the travelling planet is hidden, so
