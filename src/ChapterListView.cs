@@ -719,6 +719,7 @@ public class ChapterListView : MonoBehaviour
         else
         {
             UserManager.Instance.userData.DontSyncCurrentZoneStage = false;
+            SceneController.Common.IsTransitionScene = false;
             Logger.WarningFormat("OpenNextZone Failed: {0}", response);
         }
     }
