@@ -152,9 +152,8 @@ public class CollectionItem : MonoBehaviour
             transportNames[i].text = string.Format("[{0}]{1}", Momo.ConstantValues.Colors.MountTitleColor, Name.TransportName(TransportId));
 
             string TransportTexturePath = string.Format(Momo.SpriteNames.Transport.TransportIconFormat, TransportId);
-            // The slot is cleared right before the check, so the block below is skipped and the
-            // icon stays hidden.
-            texture[i] = null;
+            // The slot is loaded from the icon path; the icon stays hidden when no texture is found.
+            texture[i] = Resources.Load<Texture>(Momo.ConstantValues.Path.TransportIconResourcePath + TransportTexturePath);
             if (texture[i] != null)
             {
                 transportTextures[i].gameObject.SetActive(true);
