@@ -174,6 +174,11 @@ public class CommandExecuter : MonoBehaviour
     void OnLockItemButtons(string[] arguments)
     {
         Momo.InGameUIController ingameUI = FindObjectOfType<Momo.InGameUIController>();
+        if (ingameUI == null)
+        {
+            Logger.LogError("[CommandExecuter/lock_items]InGame only");
+            return;
+        }
         Logger.Log("[CommandExecuter/lock_items]Executed");
         ingameUI.LockAllItemButtons();
     }
@@ -297,6 +302,11 @@ public class CommandExecuter : MonoBehaviour
         }
 
         Stage stage = FindObjectOfType<Stage>();
+        if (stage == null)
+        {
+            Logger.LogError("[CommandExecuter/clear_bonus]InGame only");
+            return;
+        }
         stage.isPartyTime = true;
         stage.ProcessStageClear();
     }
@@ -488,6 +498,11 @@ public class CommandExecuter : MonoBehaviour
             return;
         }
 
+        if (StageControl.instance == null)
+        {
+            Logger.LogError("[CommandExecuter/skill_effect]InGame only");
+            return;
+        }
         Stage stage = StageControl.instance._stage;
         SkillEffectPopup.Show(stage.InGameUI);
     }
@@ -522,6 +537,11 @@ public class CommandExecuter : MonoBehaviour
         Logger.LogError("[CommandExecuter/sync_offline]Executed");
         // The as-cast yields null when the active scene handler is not a LobbySceneHandler.
         LobbySceneHandler lobby = SceneController.Instance.ActiveSceneHandler as LobbySceneHandler;
+        if (lobby == null)
+        {
+            Logger.LogError("[CommandExecuter/sync_offline]In Lobby only");
+            return;
+        }
         lobby.SynchronizeOfflinePlay(null, true);
     }
 
