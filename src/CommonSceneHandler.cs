@@ -705,7 +705,7 @@ public partial class CommonSceneHandler : SceneHandler
 
 	public void TutorialSkip()
 	{
-		this.tutorialController.Stop();
+		this.TutorialController.Stop();
 	}
 
 	private IEnumerator OnTutorialEnd(OutGameTutorial index, System.Action onFinished = null)
