@@ -104,7 +104,7 @@ public class ConstellationItemMusic : MonoBehaviour
         {
             starSign.transform.localPosition = Vector3.zero;
             starSign.transform.localRotation = Quaternion.identity;
-            starSign.transform.localScale = Vector3.one;
+            starSign.transform.localScale = scale;
 
             return starSign;
         }
