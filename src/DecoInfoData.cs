@@ -129,7 +129,7 @@ public class DecoInfoData
 		Dictionary<string, object> sDict = new Dictionary<string, object>();
 		sDict["version"] = ConstantValues.Version.ChapterObjectDataVersion;
 		sDict["stagePos"] = StagePos;
-		sDict["position"] = Position;
+		sDict["position"] = Position.ToString("R");
 		// Must stay in step with the constructor: only Rotation.z and Scale.x are persisted.
 		sDict["rotation"] = Rotation.z;
 		sDict["scale"] = Scale.x;
