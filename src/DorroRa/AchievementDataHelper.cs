@@ -46,12 +46,11 @@ namespace DorroRa
 				var nStmt = descriptor.condition.FirstOrDefault();
 				if (nStmt != null)
 				{
-					// Both ints come from value 0, so the second and third entries are always
-					// equal.
+					// The ints come from values 0 and 1 of the first condition.
 					return System.Tuple.Create<AchievementConditionType, int, int>(
 						(AchievementConditionType)nStmt.type,
 						Mathf.RoundToInt(nStmt.get_value(0)),
-						Mathf.RoundToInt(nStmt.get_value(0)));
+						Mathf.RoundToInt(nStmt.get_value(1)));
 				}
 			}
 
