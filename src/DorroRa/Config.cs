@@ -261,6 +261,7 @@ namespace DorroRa
                 }
 
                 var things = col.FindAll();
+                this.Clear();
                 foreach (var thing in things)
                 {
                     // The key is read by reflection because T is not constrained to Thing; T must
