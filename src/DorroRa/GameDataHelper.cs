@@ -43,7 +43,7 @@ namespace DorroRa
 			Logger.Log($"Check daily bonus reward timestamp\nLast Reward Received Time(UTC): {lastRewardReceivedUtcTime}, Current Time(UTC): {nowUtcTime}");
 			
 			// 년도 계산은, timestamp 대신 DateTime 을 쓰고 있어서 윤초 같은 문제는 없다고 보고 그대로 진행
-			var yearsElpasedInDays = Mathf.Max(0, nowUtcTime.Year - lastRewardReceivedUtcTime.Year) * 365;
+			var yearsElpasedInDays = Mathf.Max(0, (new DateTime(nowUtcTime.Year, 1, 1) - new DateTime(lastRewardReceivedUtcTime.Year, 1, 1)).Days);
 			var lastDayOfYear = lastRewardReceivedUtcTime.DayOfYear;
 			var currentDayOfYear = nowUtcTime.DayOfYear;
 			// Counts calendar-day boundaries in UTC, not 24-hour periods, so 23:59 to 00:01 is 1
@@ -64,7 +64,7 @@ namespace DorroRa
 			Logger.Log($"Check elapsed days timestamp\nLast Reward Received Time(UTC): {lastRewardReceivedUtcTime}, Current Time(UTC): {nowUtcTime}");
 			
 			// 년도 계산은, timestamp 대신 DateTime 을 쓰고 있어서 윤초 같은 문제는 없다고 보고 그대로 진행
-			var yearsElpasedInDays = Mathf.Max(0, nowUtcTime.Year - lastRewardReceivedUtcTime.Year) * 365;
+			var yearsElpasedInDays = Mathf.Max(0, (new DateTime(nowUtcTime.Year, 1, 1) - new DateTime(lastRewardReceivedUtcTime.Year, 1, 1)).Days);
 			var lastDayOfYear = lastRewardReceivedUtcTime.DayOfYear;
 			var currentDayOfYear = nowUtcTime.DayOfYear;
 			var elapsedDaysFromLastReward = currentDayOfYear - lastDayOfYear + yearsElpasedInDays;
