@@ -198,11 +198,27 @@ namespace DorroRa.InGame
 					// With added moves, the warning look is cleared first and the plus animation
 					// plays; the threshold check runs only when that animation ends, so a count
 					// still at 5 or fewer re-enters the warning state afterwards.
+					bool wasWarning = warning;
 					OnNormal(true);
 					PlayPlusTurnEffect();
 
-					playAnimation.StopAndPlay("InGameTurnBaloon_5_PlusMove",
+					Action playPlus = () => playAnimation.StopAndPlay("InGameTurnBaloon_5_PlusMove",
 						nextAction);
+
+					if(wasWarning)
+					{
+						// Let the warning end clip finish and turn the siren off before the plus animation.
+						playAnimation.StopAndPlay("InGameTurnBaloon_5warning_End", () =>
+						{
+							if(TurnSiren != null)
+								TurnSiren.SetActive(false);
+							playPlus();
+						});
+					}
+					else
+					{
+						playPlus();
+					}
 
 					return;
 				}
