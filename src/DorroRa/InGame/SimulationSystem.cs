@@ -121,6 +121,7 @@ namespace DorroRa.InGame
         private void OnPlay(Action onSetMap, bool loop, Action onStopAction, Action OnOnceComplete = null)
         {
             this.player.OnReset();
+            bool entering = true;
             this.player.OnEnter(() =>
             {
                 if (OnOnceComplete != null)
@@ -132,10 +133,10 @@ namespace DorroRa.InGame
                     onSetMap();
                 }
 
-                if(loop)
+                if(loop && !entering)
                 {
                     // Restarts through a recursive call from the completion callback. The loop
-                    // ends only when Stop halts the player.
+                    // ends when Stop halts the player, or when a pass completes before OnEnter returns.
                     this.OnPlay(onSetMap, loop, onStopAction);
                 }
                 else
@@ -143,6 +144,7 @@ namespace DorroRa.InGame
                     this.Stop(onStopAction);
                 }
             });
+            entering = false;
         }
     }
 }
