@@ -114,7 +114,7 @@ namespace DorroRa
             }
             
             var minutes = item.Id.FreeTimeMinutes();
-            if (minutes > 0)
+            if (minutes > 0 && addCnt > 0)
             {
                 if (addCnt > 0)
                 {
