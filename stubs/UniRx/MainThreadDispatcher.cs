@@ -125,6 +125,11 @@ namespace UniRx
 		}
 	}
 
+	public static class Scheduler
+	{
+		public static IScheduler MainThread { get { return GameTimeScheduler.Instance; } }
+	}
+
 	// System.Reactive scheduler in scaled game time on the player loop (UniRx's Scheduler.MainThread).
 	internal sealed class GameTimeScheduler : IScheduler
 	{

@@ -21,6 +21,7 @@ namespace UniRx
 		// ---- factories ----
 		public static IObservable<T> Return<T>(T value) { return Rx.Return(value); }
 		public static IObservable<T> Defer<T>(Func<IObservable<T>> observableFactory) { return Rx.Defer(observableFactory); }
+		public static IObservable<T> Throw<T>(Exception error, System.Reactive.Concurrency.IScheduler scheduler) { return Rx.Throw<T>(error, scheduler); }
 		public static IObservable<T> Merge<T>(params IObservable<T>[] sources) { return Rx.Merge(sources); }
 		public static IObservable<IList<T>> CombineLatest<T>(params IObservable<T>[] sources) { return Rx.CombineLatest(sources); }
 

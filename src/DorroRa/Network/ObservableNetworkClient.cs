@@ -518,6 +518,10 @@ namespace DorroRa.Network
 						})
 						.Select(x => TranslateResponse(x));
 			}
+			else
+			{
+				rxNetworkRequest = Observable.Throw<Response>(new Exception("Network is not reachable"), Scheduler.MainThread);
+			}
 
 			// When notOpenLoading is false, OnStartNetworkLoading here is matched by exactly one
 			// OnFinishNetworkLoading(false) in the success or error branch below.
@@ -556,11 +560,13 @@ namespace DorroRa.Network
                     {
                         header = new STAR_RES_Header { errCode = (int)errCode, errMsg = ex.ToString() }
                     });
+                    subject.OnCompleted();
+                    Processing = false;
                 }, () =>
                 {
                     subject.OnCompleted();
-                    // Processing is cleared only on completion, so it stays true until the request
-                    // stream finishes.
+                    // Processing is cleared here on completion, and in the error branch on
+                    // failure.
                     Processing = false;
                 });
 
@@ -613,7 +619,7 @@ namespace DorroRa.Network
 				// with the message id. For example, with remainLen 20 and msgLen 12, 16 bytes are
 				// consumed and 4 remain.
 				while (0 < remainLen){
-					if (4 <= remainLen) {
+					if (0 < remainLen) {
 						// read msgLen (msgLen + msgID + contents)
 						if (4 <= remainLen) {
 							int msgLen = System.Net.IPAddress.NetworkToHostOrder (readStream.ReadInt32());
