@@ -20,7 +20,7 @@ namespace DorroRa.Network
         {
             // The error code is shown as 8 uppercase hex digits, for example 0x0C010005 shows as
             // 0C010005.
-            string errorMessage = string.Format("{0}\n({1:X8})", Momo.Localization.Get("intro_server_error"), header.errCode);
+            string errorMessage = string.Format("{0}\n({1:X8})", Momo.Localization.Get("intro_server_error"), header != null ? header.errCode : 0);
             Logger.LogError(errorMessage);
 
             Action closeAction = null;
@@ -71,7 +71,7 @@ namespace DorroRa.Network
         public bool HasCriticalError()
         {
             // 0x0C010000 - 0x0C020000
-            return 0x0C010000 <= header.errCode && header.errCode <= 0x0C020000;
+            return header != null && 0x0C010000 <= header.errCode && header.errCode <= 0x0C020000;
         }
 
         /// <summary>
