@@ -13,7 +13,7 @@ using System;
 namespace DorroRa.Service.Contents
 {
     /// <summary>
-    /// Login request. Only "ipk", "tk", "fid", "cv" and "cr" may be missing on read. Null strings
+    /// Login request. Only "ipk", "tk", "fid", "pnb", "cv" and "cr" may be missing on read. Null strings
     /// there are written as JSON null.
     /// </summary>
     [System.Serializable]
@@ -38,7 +38,7 @@ namespace DorroRa.Service.Contents
         /// With Ignore, false is omitted when written, so "pnb" appears in the request only when it
         /// is true.
         /// </summary>
-        [JsonProperty(PropertyName = "pnb", Required = Required.AllowNull, DefaultValueHandling = DefaultValueHandling.Ignore)] public bool NetworkRestoration; // 인터넷 연결 복구 (<- ProcessID가 변경되지 않은 상태에서, /LOAD_DATA/의 요청을 처리하는 데 실패한 경우)
+        [JsonProperty(PropertyName = "pnb", Required = Required.Default, DefaultValueHandling = DefaultValueHandling.Ignore)] public bool NetworkRestoration; // 인터넷 연결 복구 (<- ProcessID가 변경되지 않은 상태에서, /LOAD_DATA/의 요청을 처리하는 데 실패한 경우)
         /// <summary>
         /// Unlike "pnb", this flag is always written, false included.
         /// </summary>
