@@ -1371,6 +1371,11 @@ namespace DorroRa.Service
 			{
 				return MPServiceResult.Fail(MPServiceResultCode.MailExpired);
 			}
+			// A mail whose receive date is already set has been received.
+			if (mail.is_received)
+			{
+				return MPServiceResult.Fail(MPServiceResultCode.AlreadyReceivedReward);
+			}
 
 			var attachedItem = new ItemChange
 			{
