@@ -72,11 +72,11 @@ namespace DorroRa.Service
                                 col.Upsert(itemLogs);
                             itemLogs.Clear();
                         }
-                        catch
+                        catch (System.Exception e)
                         {
-                            // On any failure the whole stored collection is dropped, losing logs
-                            // committed earlier, while the buffer stays for the next commit.
-                            db.DropCollection("ItemLogs");
+                            // On any failure the stored collection is kept and the buffer stays
+                            // for the next commit.
+                            Debug.LogException(e);
                         }
                     }
                     if (stageLogs.Count > 0)
@@ -88,9 +88,9 @@ namespace DorroRa.Service
                                 col.Upsert(stageLogs);
                             stageLogs.Clear();
                         }
-                        catch
+                        catch (System.Exception e)
                         {
-                            db.DropCollection("StageLogs");
+                            Debug.LogException(e);
                         }
                     }
                     if (achievementLogs.Count > 0)
@@ -102,15 +102,15 @@ namespace DorroRa.Service
                                 col.Upsert(achievementLogs);
                             achievementLogs.Clear();
                         }
-                        catch
+                        catch (System.Exception e)
                         {
-                            db.DropCollection("AchievementLogs");
+                            Debug.LogException(e);
                         }
                     }
                 }
             }
-            // Success is returned even when the database could not be opened or a collection was
-            // dropped.
+            // Success is returned even when the database could not be opened or a log write
+            // failed.
             return MPServiceResult.Success();
         }
     }
