@@ -18,7 +18,7 @@ namespace DorroRa.Service
         /// </summary>
         private T handlerInstance;
         private Dictionary<string, List<PriorityMethodInfo>> handlers;
-        private Subject<MPServiceResult> requestSubject;
+        private Subject<KeyValuePair<string, MPServiceResult>> requestSubject;
 
         public MPService()
         {
@@ -63,7 +63,7 @@ namespace DorroRa.Service
                 methodInfoList.Sort(priorityComparer);
             }
 
-            this.requestSubject = new Subject<MPServiceResult>();
+            this.requestSubject = new Subject<KeyValuePair<string, MPServiceResult>>();
         }
 
         private class PriorityMethodInfoComparer : IComparer<PriorityMethodInfo>
@@ -103,33 +103,38 @@ namespace DorroRa.Service
             // Progress is reported as completed out of total, starting at zero, e.g. 0/3, then 1/3
             // after the first handler.
             MPServiceCallback.Progress?.Invoke(0, methodInfoList.Count, serviceName);
-            for (var i = 0; i < methodInfoList.Count; ++i)
+            try
             {
-                var methodInfo = methodInfoList[i];
-                // Loading starts at the first handler that asks for it and is finished only once,
-                // after the loop.
-                if (methodInfo.ShowLoading && isLoadingStarted == false)
+                for (var i = 0; i < methodInfoList.Count; ++i)
                 {
-                    HSPController.Instance.StartLoading();
-                    isLoadingStarted = true;
-                }
+                    var methodInfo = methodInfoList[i];
+                    // Loading starts at the first handler that asks for it and is finished only once,
+                    // after the loop.
+                    if (methodInfo.ShowLoading && isLoadingStarted == false)
+                    {
+                        HSPController.Instance.StartLoading();
+                        isLoadingStarted = true;
+                    }
 
-                // Each handler must return Task<MPServiceResult>; the cast throws otherwise, and
-                // an exception here skips FinishLoading.
-                result = await (Task<MPServiceResult>) methodInfo.Method.Invoke(this.handlerInstance, param);
-                MPServiceCallback.Progress?.Invoke(i + 1, methodInfoList.Count, serviceName);
+                    // Each handler must return Task<MPServiceResult>; the cast throws otherwise, and
+                    // an exception here still finishes loading before it propagates.
+                    result = await (Task<MPServiceResult>) methodInfo.Method.Invoke(this.handlerInstance, param);
+                    MPServiceCallback.Progress?.Invoke(i + 1, methodInfoList.Count, serviceName);
 
-                // The first failing handler stops the chain and its result is returned; otherwise
-                // the last handler's result is returned.
-                if (result.IsSuccess == false)
-                {
-                    break;
+                    // The first failing handler stops the chain and its result is returned; otherwise
+                    // the last handler's result is returned.
+                    if (result.IsSuccess == false)
+                    {
+                        break;
+                    }
                 }
             }
-
-            if (isLoadingStarted)
+            finally
             {
-                HSPController.Instance.FinishLoading(false);
+                if (isLoadingStarted)
+                {
+                    HSPController.Instance.FinishLoading(false);
+                }
             }
 
             return result;
@@ -153,16 +158,17 @@ namespace DorroRa.Service
             }
 
             // Every request is published, whatever its service name or outcome.
-            this.requestSubject.OnNext(ret);
+            this.requestSubject.OnNext(new KeyValuePair<string, MPServiceResult>(serviceName, ret));
 
             return ret;
         }
 
         public virtual IObservable<MPServiceResult> ObserveRequest(string serviceName)
         {
-            // The service name is ignored: observers receive results of every request made on this
-            // service.
-            return this.requestSubject;
+            // Observers receive only results of requests made under the given service name.
+            return this.requestSubject
+                .Where(pair => pair.Key == serviceName)
+                .Select(pair => pair.Value);
         }
     }
 }
