@@ -20,8 +20,8 @@ namespace DorroRa
             }
 
             var stageData = Repository.Data.player.GetStageData(stageNo);
-            // Only true for stages with the story checked but not yet cleared.
-            return stageData != null && stageData.is_checked_story && !stageData.cleared();
+            // Only true for stages with the story checked.
+            return stageData != null && stageData.is_checked_story;
         }
 
         public static bool IsBonusStage(this Stage stage)
