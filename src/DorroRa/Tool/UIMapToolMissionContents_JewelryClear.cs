@@ -54,8 +54,10 @@ namespace DorroRa.Tool
             string text = string.Empty;
 
             text = inputList[0].value;
-            // There is no empty check here, so the field must contain a number or Convert.ToInt32
+            // An empty field counts as 0; otherwise the field must contain a number or Convert.ToInt32
             // throws.
+            if (string.IsNullOrEmpty(text))
+                text = "0";
             input = System.Convert.ToInt32(text);
             input = Mathf.Max(input, 0);
             inputList[0].value = input.ToString();
