@@ -51,8 +51,8 @@ namespace DorroRa.Tool
             string text = string.Empty;
 
             text = inputList[0].value;
-            // No empty check here: the field must hold a number or Convert.ToInt32 throws.
-            input = System.Convert.ToInt32(text);
+            // Empty or non-numeric text is read as 0.
+            int.TryParse(text, out input);
             input = Mathf.Max(input, 0);
             inputList[0].value = input.ToString();
 
