@@ -237,9 +237,9 @@ namespace DorroRa.Tool
 		{
 			if ( null != target )
 			{
-				// Reuses a slot whose IsUsing is false before making a new one. A reused slot
+				// Reuses a slot whose IsUsing is false and that no column holds before making a new one. A reused slot
 				// keeps the name of the position it was first created for.
-				UIReservedBlockSlot slot = slotContainer.Find( slot0 => slot0.IsUsing == false );
+				UIReservedBlockSlot slot = slotContainer.Find( slot0 => slot0.IsUsing == false && !reservedBlockSlots.Values.Any( l => l.Contains( slot0 ) ) );
 				if ( null == slot )
 				{
 					slot = Instantiate( ReservedBlockSlotPrefab, reservedSlotsRoot.transform );
