@@ -133,6 +133,12 @@ namespace DorroRa.UI
 				// Other eggs open only after the selected egg's animation reports it has finished.
 				selectedItem.SelectedItem(receivedItem.Id, receivedItem.Count, ()=>
 				{
+					if(otherItems == null || otherItems.Count == 0)
+					{
+						OnEndReceivingGigt();
+						if(Button_OK != null)
+							Button_OK.SetActive(true);
+					}
 					if(otherItems != null)
 					{
 						// Missed rewards go to the unselected eggs in list order; with four eggs
