@@ -26,7 +26,7 @@ namespace DorroRa.UI
 		}
 		protected void OnEndReceivingGigt()
 		{
-			IsReceivingGift = true;
+			IsReceivingGift = false;
 		}
 	}
 }
