@@ -473,7 +473,7 @@ namespace DorroRa.UI
                 // stage, the chapter also moves up by one.
                 int prevStageNo = nextStageNo + 1;
 
-                if (prevStageNo == GameDataHelper.FirstStageNo(prevChapter))
+                if (prevStageNo == GameDataHelper.FirstStageNo(prevChapter + 1))
                 {
                     prevChapter += 1;
                 }
