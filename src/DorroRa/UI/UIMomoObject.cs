@@ -274,6 +274,11 @@ namespace DorroRa.UI
         /// </summary>
         IEnumerator OnParkingCar(Action onComplete)
         {
+            if (parkingCarAnimation == null)
+            {
+                if (onComplete != null) onComplete();
+                yield break;
+            }
             AnimationState anim = this.parkingCarAnimation["Anim_IngameUI_CarParking"];
             anim.time = 0;
             anim.speed = 1f;
