@@ -25,8 +25,8 @@ namespace DorroRa.UI
         public GameObject AddStarEffect;
 
         /// <summary>
-        /// Pooled star wrapper. It holds the given prefab object itself, not a copy, so every entry
-        /// built from the same prefab shares one GameObject; parent is not used.
+        /// Pooled star wrapper. It holds its own inactive copy of the given prefab, created under
+        /// parent, so every entry has a separate GameObject.
         /// </summary>
         public class StarPointObject
         {
@@ -35,7 +35,8 @@ namespace DorroRa.UI
 
             public StarPointObject(GameObject prefab, Transform parent)
             {
-                obj = prefab;
+                obj = GameObject.Instantiate(prefab, parent);
+                obj.SetActive(false);
             }
 
             /// <summary>
