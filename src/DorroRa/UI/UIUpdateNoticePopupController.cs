@@ -160,17 +160,19 @@ namespace DorroRa.UI
 
 		private async void ReqAcceptReward(Action onComplete)
 		{
-			// Guards against a second request from repeated presses; it is never reset, so each
-			// instance sends at most one request.
+			// Guards against a second request from repeated presses; it is reset only when a
+			// request fails, so a failed claim can be retried.
 			if (isRequestSent)
 			{
 				return;
 			}
 			isRequestSent = true;
 			var res = await Singleton<GameService>.Instance.Request<AcceptUpdateReward>("AcceptUpdateReward", new AcceptUpdateReward { });
-			// On failure the button stays disabled and the popup stays open.
+			// On failure the button is enabled again so the claim can be retried; the popup stays open.
 			if (!res.IsSuccess)
 			{
+				isRequestSent = false;
+				EnableGetButton(true);
 				return;
 			}
 			OnRewardAnimation(onComplete);
