@@ -150,7 +150,7 @@ public class EncryptHelper
         {
             return null;
         }
-        var fileString = new System.IO.FileStream(filePath, System.IO.FileMode.Open);
+        var fileString = new System.IO.FileStream(filePath, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read);
         System.Security.Cryptography.MD5 md5 = new MD5CryptoServiceProvider();
         var hash = md5.ComputeHash(fileString);
         fileString.Close();
