@@ -215,6 +215,8 @@ public class FacebookFriendSlot : MonoBehaviour
                 {
                     if (isSuccess)
                     {
+                        DorroRa.Scene.SceneController.Instance.ActiveSceneHandler.OnFinishNetworkLoading(false);
+
                         // The tween component is reused across sends, so the finish handler clears
                         // onFinished to keep handlers from piling up and firing on later plays.
                         UIPlayTween playtween = gameObject.GetComponent<UIPlayTween>();
