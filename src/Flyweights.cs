@@ -166,7 +166,11 @@ public class Flyweights : MonoBehaviour
     {
         if (_busyObjects != null && _busyObjects.Count > 0)
         {
-            return true;
+            foreach (var flies in _busyObjects.Values)
+            {
+                if (flies != null && flies.Count > 0) return true;
+            }
+            return false;
         }
         else
         {
@@ -368,13 +372,16 @@ public class Flyweights : MonoBehaviour
 
     IEnumerator _Prepare()
     {
-        foreach (var template in _templates)
+        foreach (var template in new List<Template>(_templates))
         {
             if (template == null) continue;
 
             string prefabName = template.prefab.name;
 
-            _templateTable.Add(prefabName, template);
+            if (!_templateTable.ContainsKey(prefabName))
+            {
+                _templateTable.Add(prefabName, template);
+            }
 
             List<Fly> idleFlies;
             if (!_idleObjects.TryGetValue(prefabName, out idleFlies))
