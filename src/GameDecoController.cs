@@ -27,9 +27,8 @@ public class GameDecoController : MonoBehaviour
 		{
 			return;
 		}
-		// The same zone replays the existing set; this relies on _zoneDeco having been loaded, and
-		// since _zoneId starts at 0 the first call with zone 0 finds none.
-		if (this._zoneId == zoneId)
+		// The same zone replays the existing set once one has been loaded; otherwise it is loaded below.
+		if (this._zoneId == zoneId && this._zoneDeco)
 		{
 			this._zoneDeco.ShowAppearAni();
 			return;
