@@ -144,6 +144,7 @@ public class GoldShopPopupController : PopupController
         deactivateAll();
         
         var pos = 0;
+        int smallPos = 0, mediumPos = 0, largePos = 0;
         var packageList = this.shopInfo.ResultData.PackageProduct;
         for (var i = 0; i < packageList.Count; i += 1)
         {
@@ -164,15 +165,15 @@ public class GoldShopPopupController : PopupController
             var p = packageList[i].PackageItemList.Count / 2;
             if (p <= 2)
             {
-                item = packageItemSmallSrc.Get(pos, table.transform);
+                item = packageItemSmallSrc.Get(smallPos++, table.transform);
             }
             else if (p <= 3)
             {
-                item = packageItemMediumSrc.Get(pos, table.transform);
+                item = packageItemMediumSrc.Get(mediumPos++, table.transform);
             }
             else
             {
-                item = packageItemLargeSrc.Get(pos, table.transform);
+                item = packageItemLargeSrc.Get(largePos++, table.transform);
             }
             item.UpdateData(packageList[i], foundInfo.ImageName, DisableAllButtons, (isSuccess, purchaseResult) =>
             {
