@@ -23,7 +23,7 @@ public class HyperJewelImage : MonoBehaviour
 
 	public void SetEffectLayer(int order)
 	{
-		if (glowEffectRoot != null)
+		if (glowEffectImage != null)
 		{
 			// The glow sits one order above the block sprite.
 			glowEffectImage.SortingOrder = order + 1;
