@@ -36,7 +36,7 @@ public class ImagePopupController : PopupController
 			,	Momo.Localization.Get("popup_connect_success_title")
 			,	popupMessage
 			,	true
-			,	onOK    : () => { popupClose.SetResult (true); }
+			,	onOK    : () => { onOK?.Invoke(); popupClose.SetResult (true); }
 			,	onClose : () => { popupClose.SetResult(true); }
 			);
 			popup.HideCloseButton();
@@ -81,8 +81,8 @@ public class ImagePopupController : PopupController
 				,	Momo.Localization.Get("popup_connect_fail_title")
 				,   finalPopupMessage
 				,	true
-				,	onOK    : () => { popupClose.SetResult(true); }
-				,   onClose : () => { popupClose.SetResult(true); }
+				,	onOK    : () => { onOK?.Invoke(); popupClose.SetResult(true); }
+				,   onClose : () => { onX?.Invoke(); popupClose.SetResult(true); }
 			);
 
 			if( showCloseButton ) {
