@@ -137,6 +137,10 @@ public class InGameUIMissionLayout : MonoBehaviour
 				{
 					return transform;
 				}
+			}
+			for (int i = 0; i < missionClears.Length; i++)
+			{
+				Transform transform = missionClears[i];
 				if (!this._uiObjects[transform])
 				{
 					this._uiObjects[transform] = true;
