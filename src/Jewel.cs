@@ -279,7 +279,7 @@ public class Jewel : StageObject
         if (sprite == null) return;
         // Returns at once when the sprite already matches the request, so the hyper image and bomb
         // parts are toggled only on a real change.
-        if (sprite.gameObject.activeSelf == hide) return;
+        if (sprite.gameObject.activeSelf != hide) return;
         sprite.gameObject.SetActive(!hide);
 
         if (hyperJewelImage == null)
