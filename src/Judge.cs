@@ -198,7 +198,7 @@ public partial class Stage : MonoBehaviour
 
             // Jewels already counted in _bangs are left out of new matches, so each jewel is added
             // to at most one saved sequence.
-            CalculateBlockMatch(offset.x, offset.y, (j) => !_bangs.Contains(j), (matchData) => { matchData.SaveSequence(ref _setOfSequences, ref _bangs); });
+            CalculateBlockMatch(offset.x, offset.y, (j) => acceptable(j) && !_bangs.Contains(j), (matchData) => { matchData.SaveSequence(ref _setOfSequences, ref _bangs); });
         }
 
 
@@ -220,7 +220,7 @@ public partial class Stage : MonoBehaviour
             {
                 if (!_bangs.Contains(jewel))
                 {
-                    CalculateBlockMatch(offset.x, offset.y, (item) => !_bangs.Contains(item), (matchData) => { matchData.SaveSequence(ref _setOfSequences, ref _bangs); });
+                    CalculateBlockMatch(offset.x, offset.y, (item) => acceptable(item) && !_bangs.Contains(item), (matchData) => { matchData.SaveSequence(ref _setOfSequences, ref _bangs); });
                 }
 
                 offset = offset.GetDirection(dir);
@@ -333,6 +333,9 @@ public partial class Stage : MonoBehaviour
                     break;
                 }
             }
+
+            if (sequence != null)
+                SaveBaseHoldSequence(ref sequence);
         }
 
         void SaveBaseHoldSequence(ref BaseHoldSequence sequence)
