@@ -26,7 +26,7 @@ public class LobbyMapInfo_Constellation : MonoBehaviour {
 	private LargerStarObject starObject;
 	/// <summary>
 	/// Writes the last accepted node values back to the star; fields never accepted since the panel
-	/// opened keep 0.
+	/// opened keep the star's own values.
 	/// </summary>
 	public void Set()
 	{
@@ -40,8 +40,8 @@ public class LobbyMapInfo_Constellation : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Fills the inputs from the star but not the cached stagePos, previous and next, so Set before
-	/// any edit writes zeros.
+	/// Fills the inputs and the cached stagePos, previous and next from the star, so Set before
+	/// any edit writes the star's own values.
 	/// </summary>
 	public void UpdateLobbyMapInfo(LargerStarObject starObject)
     {
@@ -55,6 +55,10 @@ public class LobbyMapInfo_Constellation : MonoBehaviour {
 		this.starObject = starObject;
 
         StarInfoData data = this.starObject.StarData;
+
+		stagePos = data.NodeID;
+		previous = data.PreviousNodeID;
+		next = data.NextNodeID;
 
         _spStar.spriteName = Momo.SpriteNames.Lobby.GetStarShape(data.Shape);
         _spStar.MakePixelPerfect();
