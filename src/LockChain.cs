@@ -182,13 +182,13 @@ public class LockChain : StageObjectAttachment
             }
 
             // This runs inside the loop. Once both axes are seen, the center becomes the central
-            // sprite and the method returns without checking later directions. Until a qualifying
+            // sprite and later directions are still checked. Until a qualifying
             // neighbour is found, the center keeps its prefab sprite.
             this._center.gameObject.transform.localRotation = Quaternion.identity;
             if (vertical && horizontal)
             {
                 this._center.SetSprite(SpriteNames.Block.CenteralLockChain);
-                return;
+                continue;
             }
 
             this._center.SetSprite(SpriteNames.Block.VerticalLockChain);
