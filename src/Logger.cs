@@ -30,7 +30,7 @@ public class Logger
 				switch ( Level ) {
 				case 3:
 					// Removing the handler before adding it keeps repeated true assignments from
-					// writing each message twice. Setting false does not detach anything.
+					// writing each message twice. Setting false detaches the file outputs.
 					_Log -= WriteLog.Log;
 					_Log += WriteLog.Log;
 
@@ -57,6 +57,10 @@ public class Logger
 					Debug.LogError( "undefined Log level." );
 					break;
 				}
+			} else {
+				_Log -= WriteLog.Log;
+				_LogWarning -= WriteLog.LogWarning;
+				_LogError -= WriteLog.LogError;
 			}
 		}
 	}
