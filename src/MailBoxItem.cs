@@ -86,6 +86,15 @@ public class MailboxItem : MonoBehaviour
         }
     }
 
+    private void OnDestroy()
+    {
+        if (expireTimeCounter != null)
+        {
+            expireTimeCounter.Dispose();
+            expireTimeCounter = null;
+        }
+    }
+
     private void Start()
     {
         expireTimeRx.Subscribe(expireTime =>
