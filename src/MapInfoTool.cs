@@ -391,6 +391,10 @@ public class MapInfoTool : MonoBehaviour
         InitGameMap();
         _lstGameMap.RemoveAt(index);
         SyncListToScrollItem();
+        for (int k = index; k < _lstGameMap.Count; k++)
+        {
+            _lstGameMap[k].isChanged = true;
+        }
 
         _dragPanelForStage.RemoveAt(index);
         int count = _lstGameMap.Count;
@@ -446,6 +450,10 @@ public class MapInfoTool : MonoBehaviour
         // Count and Insert stays in range. Example: with 5 maps, moving index 1 to 10 clamps dest
         // to 4, and the map lands last.
         _lstGameMap.Insert(dest, temp);
+        for (int k = System.Math.Min(index, dest); k <= System.Math.Max(index, dest); k++)
+        {
+            _lstGameMap[k].isChanged = true;
+        }
         UpdateMapList();
 
         if (dest >= 0)
@@ -1104,7 +1112,7 @@ public class MapInfoTool : MonoBehaviour
                 }
                 else
                 {
-                    valueText = string.Empty;
+                    valueText = ",,,";
                 }
 
 
@@ -1114,7 +1122,7 @@ public class MapInfoTool : MonoBehaviour
                 }
                 else
                 {
-                    titleList.Add((j + 1) + "," + valueText);
+                    titleList.Add((j + 1) + new string(',', 4 * (i - 1)) + "," + valueText);
                 }
             }
         }
