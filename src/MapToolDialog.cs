@@ -13,11 +13,14 @@ public class MapToolDialog : MonoBehaviour
         gameObject.SetActive(true);
         _textLabel.text = msg;
 
-        // A null ok leaves any earlier delegate in place, so OK still runs the last action that
-        // was passed in.
+        // A null ok clears any earlier delegate, so OK only hides the dialog.
         if (ok != null)
         {
             _okDelegate = ok;
+        }
+        else
+        {
+            _okDelegate = null;
         }
     }
 
