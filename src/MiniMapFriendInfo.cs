@@ -88,6 +88,7 @@ public class MiniMapFriendInfo : MonoBehaviour
                     item.Value.IsEqualPosFriend = true;
                     item.Value.FoldedSlotCount++;
                     slot.SetMyInfo(item.Value);
+                    index++;
                 }
                 else
                 {
@@ -153,7 +154,7 @@ public class MiniMapFriendInfo : MonoBehaviour
                 else
                 {
                     friend.IsEqualPosFriend = true;
-                    friend.FoldedSlotCount++;
+                    friends[(int)friendDistance].FoldedSlotCount++;
                 }
             }
         }
