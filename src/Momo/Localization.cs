@@ -395,14 +395,15 @@ namespace Momo
             // The preference is saved before observers run, so an observer that reads PlayerPrefs
             // sees the new language.
             SaveToUnityPreference(newLanguage);
-            // The count is taken once, so observers added during this loop are not invoked until
-            // the next change.
-            var numOfChangeLanguageAction = _actionListOnChangeLanguage.Count;
+            // The observers are copied once, so observers added during this loop are not invoked
+            // until the next change.
+            var changeLanguageActions = _actionListOnChangeLanguage.ToArray();
+            var numOfChangeLanguageAction = changeLanguageActions.Length;
             if (numOfChangeLanguageAction > 0)
             {
                 for (var i = 0; i < numOfChangeLanguageAction; ++i)
                 {
-                    _actionListOnChangeLanguage[i].Invoke();
+                    changeLanguageActions[i].Invoke();
                 }
             }
 
