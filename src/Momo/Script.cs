@@ -101,6 +101,7 @@ namespace Momo
 
         public void ExecuteCommandsOnEvent(string eventName, string argument0 = "", string argument1 = "", bool executeOnlyOne = false)
         {
+            reservedStop = false;
             scriptEnumerator = _executeCommandsOnEvent(eventName, argument0, argument1, executeOnlyOne);
 
             DelegationWorker.DriveCoroutine(scriptEnumerator);
@@ -109,7 +110,7 @@ namespace Momo
         public System.Action OnEnd;
         /// <summary>
         /// Fires OnEnd and clears only if a run is active. reservedStop is set in every case, and a
-        /// run started later resets it through Clear.
+        /// run started later resets it.
         /// </summary>
         public void Stop()
         {
@@ -125,7 +126,7 @@ namespace Momo
                 Clear();
             }
             // Stays set after the stop, so ExecuteCommandList and the outer loop break at their
-            // next check until Clear or ExecuteAllEventCommands resets it.
+            // next check until Clear, ExecuteAllEventCommands or a new run resets it.
             reservedStop = true;
         }
 
@@ -2024,9 +2025,9 @@ namespace Momo
                     //ignore
                     continue;
                 }
-                // The untrimmed line is stored. The parser trims it later, and inside a block the
-                // whole line is trimmed before the END check.
-                commandLines.Add(currentLine, line);
+                // The line is stored without its leading whitespace only. The parser trims it later,
+                // and inside a block the whole line is trimmed before the END check.
+                commandLines.Add(currentLine, line.TrimStart());
             }
 
             return commandLines;
