@@ -103,7 +103,7 @@ namespace Momo
 		{
             // The gauge is kept when Play returns false, so a refused skill can be retried on a
             // later call without recharging.
-            if (currentGauge >= maxGauge)
+            if (!gameFinished && currentGauge >= maxGauge)
             {
 				Logger.Log("[SkillGaugeCharger]Skill Activated - " + linkedSkillFunction.GetType().ToString());
 
