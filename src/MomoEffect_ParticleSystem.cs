@@ -151,6 +151,7 @@ public class MomoEffect_ParticleSystem : MomoEffectBase
 
 	protected override void OnStop()
 	{
+		base.OnStop();
 		if (root != null)
 		{
 			foreach (Info particleInfo in particleInfos)
