@@ -120,14 +120,18 @@ public class OutGameTutorialController
 			// given action.
 			onBeforPlay(tutorialID, () =>
 			{
-				Load(tutorialID, onFinished);
-				Start();
+				if (Load(tutorialID, onFinished))
+					Start();
+				else if (null != onFinished)
+					onFinished();
 			});
 		}
 		else
 		{
-			Load(tutorialID, onFinished);
-			Start();
+			if (Load(tutorialID, onFinished))
+				Start();
+			else if (null != onFinished)
+				onFinished();
 		}
 
 		return true;
