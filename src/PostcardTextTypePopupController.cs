@@ -35,9 +35,9 @@ public class PostcardTextTypePopupController : PostcardPopupController
 
         isTouchedNext = false;
         texts.Clear();
-        // The postcard's own list is referenced rather than copied. It is cleared before
-        // reassignment, which clears only the previous reference.
-        texts = postcard.texts;
+        // The postcard's own list is copied rather than referenced. It is cleared before
+        // reassignment, which clears only the previous copy.
+        texts = new List<string>(postcard.texts);
 
 
         if (lbDesc.gameObject.activeSelf)
@@ -87,6 +87,12 @@ public class PostcardTextTypePopupController : PostcardPopupController
         }
         else
         {
+            if (currentTextIndex >= maxTextCount)
+            {
+                OnFinishedTypewriter();
+                return;
+            }
+
             lbDesc.text = texts[currentTextIndex].Get();
             currentTextIndex++;
 
