@@ -29,7 +29,7 @@ public class Probabilities<T> {
         if (_probabilities.ContainsKey(type)) {
             // Setting an existing entry to zero or below removes it, and _sum drops by its old
             // weight.
-            this._sum = _sum - (this._probabilities[type]) + prob;
+            this._sum = _sum - (this._probabilities[type]) + Math.Max(prob, 0);
             if (prob > 0) {
                 this._probabilities[type] = prob;
             }
