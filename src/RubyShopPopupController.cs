@@ -28,6 +28,9 @@ public class RubyShopPopupController : PopupController {
 
     bool isMore;
 
+    int specialFilledCount;
+    int normalFilledCount;
+
     List<RubyShopSpecialItem> specialItemList = new List<RubyShopSpecialItem>();
     List<RubyShopItem> normalItemList = new List<RubyShopItem>();
 
@@ -68,6 +71,7 @@ public class RubyShopPopupController : PopupController {
         }
 
         specialItemList.Clear();
+        specialFilledCount = 0;
 
         base.OnClose();
     }
@@ -145,6 +149,7 @@ public class RubyShopPopupController : PopupController {
 
         // specialIndex continues from the fill loop, so only views beyond the visible count are
         // hidden.
+        specialFilledCount = specialIndex;
         for (; specialIndex < specialItemList.Count; ++specialIndex)
         {
             specialItemList[specialIndex].gameObject.SetActive(false);
@@ -171,6 +176,7 @@ public class RubyShopPopupController : PopupController {
             ++normalIndex;
         }
 
+        normalFilledCount = normalIndex;
         for (; normalIndex < normalItemList.Count; ++normalIndex)
         {
             normalItemList[normalIndex].gameObject.SetActive(false);
@@ -204,25 +210,24 @@ public class RubyShopPopupController : PopupController {
         moreButton.gameObject.SetActive(!isMore);
         scrollView.enabled = isMore;
 
-        // This re-shows pooled views that the fill step hid, because it counts list length, not
-        // items filled.
-        for (int i = specialDontMoreCount; i < specialItemList.Count; ++i)
+        // Only views filled by the last fill step are toggled; pooled views it hid stay hidden.
+        for (int i = specialDontMoreCount; i < specialFilledCount; ++i)
         {
             specialItemList[i].gameObject.SetActive(isMore);
         }
 
-        for (int i = normalDontMoreCount; i < normalItemList.Count; ++i)
+        for (int i = normalDontMoreCount; i < normalFilledCount; ++i)
         {
             normalItemList[i].gameObject.SetActive(isMore);
         }
 
         float normalPosY = normalInitHeight;
-        if (specialItemList.Count > 0)
+        if (specialFilledCount > 0)
         {
             specialGrid.transform.localPosition = new Vector3(0, specialInitHeight, 0);
             if (isMore)
             {
-                normalPosY = specialInitHeight - specialGrid.cellHeight * specialItemList.Count;
+                normalPosY = specialInitHeight - specialGrid.cellHeight * specialFilledCount;
             }
             else
             {
