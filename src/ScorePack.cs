@@ -81,6 +81,7 @@ public class ScorePack : MonoBehaviour {
             if (grap <= 3)
             {
                 _scoreCur = _scoreDest;
+                _scoreSum = _scoreDest * 10f;
             }
 
             UpdateProgress( (int)_scoreCur );
