@@ -17,7 +17,7 @@ public class SettingPopupController : PopupController
     public GameObject LanguageButtonObject;
 
     /// <summary>
-    /// Cleared on close, so platform callbacks that arrive after closing would hit null.
+    /// Cleared on close; login actions capture it when they start, so their callbacks still reach it after closing.
     /// </summary>
     private System.Action<DorroRa.LoginType> onSelectPlatform;
 
@@ -74,18 +74,21 @@ public class SettingPopupController : PopupController
             loginTypeOnSuccess = DorroRa.LoginType.Guest;
         }
 
+        var onSelect = onSelectPlatform;
+
         SettingUIFunctions.OnFacebook(UI, isSuccess =>
         {
             if (isSuccess)
             {
-                onSelectPlatform(loginTypeOnSuccess);
+                onSelect(loginTypeOnSuccess);
             }
         });
     }
 
     public void OnPlatformDevice()
     {
-        SettingUIFunctions.OnPlatformDevice(UI, selectedPlatform => { onSelectPlatform(selectedPlatform); });
+        var onSelect = onSelectPlatform;
+        SettingUIFunctions.OnPlatformDevice(UI, selectedPlatform => { onSelect(selectedPlatform); });
     }
 
     public void OnHelp()
