@@ -88,8 +88,8 @@ public class SoundTrackPopupController : PopupController
         scrollView.verticalScrollBar.Set(0, false);
         scrollView.verticalScrollBar.numberOfSteps = maxCount;
         // Scrolls to the selected track's position. For example, with 5 tracks and index 3 this
-        // gives (3-1)*(1/4) = 0.5. With only 1 track it divides by zero.
-        scrollView.verticalScrollBar.Set((selectedSoundTrackId.GetSoundTrackIndex() - 1) * (1f / (maxCount - 1)));
+        // gives 3*(1/4) = 0.75. With only 1 track it divides by zero.
+        scrollView.verticalScrollBar.Set(selectedSoundTrackId.GetSoundTrackIndex() * (1f / (maxCount - 1)));
     }
 
     public void UpdateData(SoundTrackId soundTrackId)
