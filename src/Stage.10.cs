@@ -468,8 +468,6 @@ public partial class Stage : MonoBehaviour
     protected SpecialBlockBurstEffect burstEffect;
     private bool callEvent;
 
-    private List<BaseHold> neighborsLava = new List<BaseHold>();
-
     /// <summary>
     /// 날아가는 높이
     /// </summary>
@@ -578,9 +576,9 @@ public partial class Stage : MonoBehaviour
         {
           // When there are fewer targets than flying blocks, a block gets a null target and
           // reports arrival at once, so the completion count can still be reached.
-          FlyToTarget( stage, idx < targets.Count ? targets[idx] : null, flyingBlock, ( target ) =>
+          FlyToTarget( stage, idx < targets.Count && null != flyingBlock ? targets[idx] : null, flyingBlock, ( target ) =>
           {
-            flyingBlock.Stop();
+            if ( null != flyingBlock ) flyingBlock.Stop();
 
             if ( null != combinationHyperJewel )
             {
@@ -846,9 +844,9 @@ public partial class Stage : MonoBehaviour
       // target 타겟팅 대상 여부 저장
       target.TargetBallTargetedBlock = true;
 
-      // neighborsLava is one field shared by all flying blocks. If a second flight starts before
-      // the first lands, the list refilled by that second call is the one used when the first
-      // flight lands.
+      // Each flight keeps its own neighbour list, so a later flight does not change the list
+      // used when an earlier flight lands.
+      List<BaseHold> neighborsLava = new List<BaseHold>();
       GetListDamagedToNeighborsLava( target, ref neighborsLava );
       foreach ( BaseHold neighborLava in neighborsLava )
       {
