@@ -30,7 +30,7 @@ public partial class Stage : MonoBehaviour
 		}
 		// When the jewel is animating, the overlay's animator is synced to it so both frames stay
 		// aligned.
-		if (baseHold.jewel.spriteAnimator.Playing)
+		if (tk2dSprite != null && baseHold.jewel.spriteAnimator.Playing)
 		{
 			tk2dSpriteAnimator component = tk2dSprite.gameObject.GetComponent<tk2dSpriteAnimator>();
 			component.PlaySync(baseHold.jewel.spriteAnimator);
