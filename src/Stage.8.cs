@@ -784,7 +784,7 @@ public partial class Stage : MonoBehaviour
                 CombiSwapBH.CheckedColorTile = false;
             }
 
-            _stage.AchieveHyper(rocket.hyperCategory, rocket.basehold);
+            _stage.AchieveHyper(burst.jewel.hyperCategory, burst);
             _stage.AchieveHyper(combi.hyperCategory, combi.basehold);
 
             _stage.StartCoroutine(_ShowThreeLineEff(_stage, rocket, burst, combi));
