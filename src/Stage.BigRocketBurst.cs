@@ -121,6 +121,7 @@ public partial class Stage : MonoBehaviour
             pivot.CollectLine(dir, out line0, out line1);
 
             drawingTile |= pivot.IsActiveColorTile;
+            bool pivotDrawingTile = drawingTile;
             pivot.CheckedColorTile = drawingTile;
 
             //양끝 두방향 날아간다...
@@ -134,7 +135,7 @@ public partial class Stage : MonoBehaviour
                 }
             }
 
-            drawingTile = pivot.IsActiveColorTile;
+            drawingTile = pivotDrawingTile;
             foreach (var b in line1)
             {
                 if (null != b)
