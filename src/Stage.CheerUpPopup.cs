@@ -6,10 +6,11 @@ public partial class Stage : MonoBehaviour
     {
         private Stage _stage;
         /// <summary>
-        /// _stage is never assigned, so calling exit here would dereference null.
+        /// _stage is assigned here so that exit can remove this event from it.
         /// </summary>
         public CheerUpPopup(Stage s)
         {
+            _stage = s;
         }
 
         public void Process(Stage s)
