@@ -387,8 +387,8 @@ public partial class Stage : MonoBehaviour
         chameleonBaseHolds.Clear();
         bombBaseHolds.Clear();
 
-        // This assumes at least one candidate was found above. With none, _bujang stays null here.
-        _bujang.EquipBujang(Data.bujangTurn);
+        // With no candidate found above, _bujang stays null and nothing is equipped.
+        _bujang?.EquipBujang(Data.bujangTurn);
     }
 
     public void RemoveBujang()
