@@ -4,7 +4,7 @@ using System;
 
 /// <summary>
 /// Fixture that takes a fixed number of hits before it breaks. While a break animation plays, it
-/// turns itself on so that LateUpdate can finish the animation and turn itself off again.
+/// turns itself on so that LateUpdate can finish the animation once.
 /// </summary>
 public class StageObjectAttachment_Fixture : StageObjectAttachment
 {
@@ -16,6 +16,7 @@ public class StageObjectAttachment_Fixture : StageObjectAttachment
 
     protected int mainSpriteSortingOrder = 0;
 	private int _durability = 1;
+	private bool _finishPending = false;
 
     protected string missionIconName = string.Empty; // 아바타일 경우 쓰일 이미지.
 
@@ -177,6 +178,7 @@ public class StageObjectAttachment_Fixture : StageObjectAttachment
         }
 
         // 정해진 다음 프레임부터 파괴 애니메이션 차례로 보여진다.
+        _finishPending = true;
         this.enabled = true;
 
         return true;
@@ -230,18 +232,18 @@ public class StageObjectAttachment_Fixture : StageObjectAttachment
     }
 
     /// <summary>
-    /// Runs only while the fixture is enabled after a hit. Once paring ends, it resets the sprite
-    /// once and turns itself off again.
+    /// Runs while the fixture is enabled. Once paring of a hit ends, it resets the sprite
+    /// once and then waits for the next hit.
     /// </summary>
     void LateUpdate()
     {
         // paring가 종료되면
-        if (_paring != true)
+        if (_finishPending && _paring != true)
         {
             // 마무리 처리를 한 후
             OnAfterPlayAnimation();
-            // 스스로 종료를 건다.
-            this.enabled = false;
+            // 다음 타격까지 대기한다.
+            _finishPending = false;
         }
     }
 }
