@@ -69,7 +69,7 @@ public class StarInfoData
 
 		sDict["version"] = ConstantValues.Version.ChapterObjectDataVersion;
 		sDict["stagePos"] = NodeID;
-		sDict["position"] = Position;
+		sDict["position"] = Position.ToString("R");
 
 		sDict["next"] = NextNodeID;
 		sDict["previous"] = PreviousNodeID;
