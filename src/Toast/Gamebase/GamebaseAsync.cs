@@ -282,8 +282,8 @@ namespace Toast.Gamebase
         }
 
         /// <summary>
-        /// Deletes the account. As with Logout, the logged error is discarded and the returned
-        /// result always holds code 0.
+        /// Deletes the account. The SDK error is returned as received; when none was reported the
+        /// returned result holds code 0.
         /// </summary>
         public static async System.Threading.Tasks.Task<GamebaseAsyncResult> Withdraw()
         {
@@ -301,7 +301,7 @@ namespace Toast.Gamebase
             await new WaitUntil(() => finished);
             Logger.Log(string.Format("[GamebaseAsyncWrapper] Withdraw finished ({0}): {1})",
                 result.Error?.code ?? 0, result.Error?.message ?? string.Empty));
-            result.Error = new GamebaseError() { code = 0 };
+            result.Error = result.Error ?? new GamebaseError() { code = 0 };
             return result;
         }
 
