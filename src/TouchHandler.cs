@@ -240,12 +240,12 @@ public class TouchHandler : MonoBehaviour
 
 	void BroadcastToObservers(eSwipeJesture jestureType, object[] arguments)
 	{
-		// Only one event is queued at a time. New gestures are dropped until a handler calls the
+		// Only one event is queued at a time. New gestures are dropped until every handler calls the
 		// completion action it received.
 		if (0 < jestureList.Count) return;
 
 		// A gesture type with no subscribers is never queued.
-		if (jestureHandlerTable.ContainsKey(jestureType))
+		if (jestureHandlerTable.ContainsKey(jestureType) && 0 < jestureHandlerTable[jestureType].Count)
 		{
 			JestureEvent jestureEvent = new JestureEvent();
 			jestureEvent.jestureType = jestureType;
@@ -267,16 +267,19 @@ public class TouchHandler : MonoBehaviour
 		if(false == _bAction)
 		{
 			_bAction = true;
-			jestureHandlerTable[jestureList[0].jestureType].ForEach((action) =>
+			JestureEvent jestureEvent = jestureList[0];
+			int pending = jestureHandlerTable[jestureEvent.jestureType].Count;
+			jestureHandlerTable[jestureEvent.jestureType].ForEach((action) =>
 			{
 				action(() =>
 				{
-					jestureList.RemoveAt(0);
+					if (--pending != 0) return;
+					jestureList.Remove(jestureEvent);
 
 					_bAction = false;
 					CheckBroadcastToObservers();
 
-				}, jestureList[0].arguments);
+				}, jestureEvent.arguments);
 			});
 		}
 		
