@@ -358,6 +358,11 @@ public class TransportController : MonoBehaviour
 
 		if (null != onCheckAnimationState)
 			onCheckAnimationState();
+		else if (playingAniType != MomoAnimationType.Idle)
+		{
+			playingAniType = MomoAnimationType.Idle;
+			StartIdleAnimation(true);
+		}
 	}
 
 	Action onCheckAnimationState = null;
@@ -428,8 +433,8 @@ public class TransportController : MonoBehaviour
 
 		PlayTransportIdleAnimation();
 
-		// Reads momoAni.clip even when the mascot animation branch above was skipped.
-		yield return new WaitForSeconds(momoAni.clip.length);
+		// Waits one frame when the mascot has no animation or clip assigned.
+		yield return new WaitForSeconds(null != momoAni && null != momoAni.clip ? momoAni.clip.length : 0f);
 
 		// 자기 자신 다시 들어옴.
 		if (playingAniType == MomoAnimationType.Idle)
@@ -627,8 +632,8 @@ public class TransportController : MonoBehaviour
 		if (momoAni != null && momoAni.isPlaying)
 			momoAni.Stop();
 
-		if (this.momoClips.Length > clipindex
-			&& IsMomoAni && null != momoAni)
+		if (IsMomoAni && null != momoAni
+			&& null != this.momoClips && this.momoClips.Length > clipindex)
 		{
 			momoAni.clip = momoClips[clipindex];
 			momoAni.Play();
