@@ -617,12 +617,14 @@ public class TutorialPopup : PopupController
     }
 
     /// <summary>
-    /// ShowImage goes through DynamicTexture, which creates a fresh texture every call rather than
-    /// looking up the loaded one.
+    /// ShowImage reuses the texture already loaded for this name and id, and goes through
+    /// DynamicTexture to create a fresh one only when none is loaded.
     /// </summary>
     public void ShowImage(string textureName, int id, Vector3 position, string parentName = null)
     {
-        UITexture texture = DynamicTexture(textureName, id);
+        UITexture texture = dynamicObjectsTable.ContainsKey(textureName) ? DynamicObject<UITexture>(textureName, id) : null;
+        if (null == texture)
+            texture = DynamicTexture(textureName, id);
         if (null == texture)
         {
             return;
