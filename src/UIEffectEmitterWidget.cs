@@ -17,6 +17,7 @@ public class UIEffectEmitterWidget : UIWidget
     private GameObject effectGO;
     private bool m_bRegMaterial;
     private int renderQueue;
+    private Material queueMaterial;
     bool isSetPanelLayer;
 
     protected void OnRender()
@@ -32,8 +33,8 @@ public class UIEffectEmitterWidget : UIWidget
         isSetPanelLayer = false;
         effectGO = gameObject;
         particle = GetComponent<ParticleSystem>();
-        // sharedMaterial is the asset shared by every renderer that uses it, so the render queue
-        // set later affects all of them.
+        // sharedMaterial is the asset shared by every renderer that uses it; the render queue is
+        // set later on a copy used only by this renderer.
         effectMaterial = particle.GetComponent<Renderer>().sharedMaterial;
     }
 
@@ -113,7 +114,13 @@ public class UIEffectEmitterWidget : UIWidget
         if (drawCall!=null)
         {
             renderQueue = drawCall.renderQueue;
-            particle.GetComponent<Renderer>().sharedMaterial.renderQueue = renderQueue;
+            Renderer effectRenderer = particle.GetComponent<Renderer>();
+            if (queueMaterial == null)
+            {
+                queueMaterial = new Material(effectMaterial);
+                effectRenderer.sharedMaterial = queueMaterial;
+            }
+            effectRenderer.sharedMaterial.renderQueue = renderQueue;
         }
 
     }
@@ -151,6 +158,12 @@ public class UIEffectEmitterWidget : UIWidget
     {
         base.OnDisable();
         StopAllCoroutines();
+        if (queueMaterial != null)
+        {
+            particle.GetComponent<Renderer>().sharedMaterial = effectMaterial;
+            Destroy(queueMaterial);
+            queueMaterial = null;
+        }
 
     }
     public override Material material
