@@ -160,7 +160,7 @@ public class UIMissionBase : MonoBehaviour
 	public void EnableCheckMark(bool active)
 	{
 		// Skipping an unchanged state avoids restarting the check animation.
-		if (this.checkMark != null && this.checkMark.isActiveAndEnabled != active)
+		if (this.checkMark != null && (this.checkMark.isActiveAndEnabled != active || !active))
 		{
 			this.checkMark.SetActive(active);
 		}
