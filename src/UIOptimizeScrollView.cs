@@ -471,7 +471,16 @@ public class UIOptimizeScrollView : UIScrollView
 			}
 		}
 
-		// Every pooled item is refreshed for the new count; indexes are not renumbered here.
+		// Every pooled item is refreshed for the new count; indexes past the new end are moved back
+		// so the tail ends on the last item.
+		if (Tail != null && Tail.Index > ItemCount - 1)
+		{
+			int headIndex = Mathf.Max(ItemCount - mList.Count, 0);
+			for (int i = 0; i < mList.Count; i++)
+			{
+				mList[i].SetIndex(headIndex + i);
+			}
+		}
 		foreach(UIOptimizeListItem listItem in mList)
 		{
 			mCallback(listItem, listItem.Index);
@@ -622,9 +631,6 @@ public class UIOptimizeScrollView : UIScrollView
 			curr = curr.Next as UIOptimizeListItem;
 		}
 
-		// Tail is read before the removal so the check below can tell whether the removed item was
-		// the tail.
-		UIOptimizeListItem tail = Tail;
 		mList.Remove(item);
 		// ItemCount drops first, so the checks compare against the new length. Below mMinShowCount
 		// the view is destroyed; otherwise it is reused at the head or the tail and the pool keeps
@@ -637,7 +643,7 @@ public class UIOptimizeScrollView : UIScrollView
 			// アイテム不足なので削除
 			DestroyImmediate(item.gameObject);
 		}
-		else if (item == tail || Tail.Index >= ItemCount - 1)
+		else if (Tail.Index >= ItemCount - 1)
 		{
 			// 削除アイテムが末端のアイテムだったら先頭に切り替え
 			// リストの逆からつかっていくので後ろのアイテムから切り替えます
