@@ -5,12 +5,12 @@ public class UniClipboard {
 	static IBoard _board;
 
 	/// <summary>
-	/// Created lazily on first use, so the Java class is looked up on the first clipboard call.
+	/// Created lazily on first use, so on Android the Java class is looked up on the first clipboard call.
 	/// </summary>
 	static IBoard board {
 		get {
 			if (_board == null) {
-				_board = new AndroidBoard ();
+				_board = Application.platform == RuntimePlatform.Android ? (IBoard) new AndroidBoard () : new EditorBoard ();
 			}
 			return _board;
 		}
