@@ -24,12 +24,12 @@ public class UniWebViewEdgeInsets
 	}
 
 	/// <summary>
-	/// Delegates to Equals on the left operand, so the result follows Equals' field-by-field
-	/// comparison.
+	/// Delegates to object.Equals: two nulls are equal, a null and an instance are not, and
+	/// otherwise the result follows Equals' field-by-field comparison.
 	/// </summary>
 	public static bool operator ==(UniWebViewEdgeInsets inset1, UniWebViewEdgeInsets inset2)
 	{
-		return inset1.Equals(inset2);
+		return object.Equals(inset1, inset2);
 	}
 
 	public static bool operator !=(UniWebViewEdgeInsets inset1, UniWebViewEdgeInsets inset2)
