@@ -417,7 +417,7 @@ public class UserData
             {
                 currentScene.OnFinishNetworkLoading();
 
-                onFinish(uploadingSuccess);
+                onFinish?.Invoke(uploadingSuccess);
             });
         };
 
