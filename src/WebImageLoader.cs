@@ -11,6 +11,7 @@ using UnityEngine;
 public class WebImageLoader : MonoBehaviour
 {
     UITexture _textureUI;
+    Texture2D _cacheTexture;
 
     WWW www;
     string currentLoadImageURL;
@@ -120,18 +121,20 @@ public class WebImageLoader : MonoBehaviour
             yield break;
         }
 
-        if (null == www.texture)
+        Texture2D downloaded = www.texture;
+
+        if (null == downloaded)
         {
             yield break;
         }
 
         // The PNG is written before the callback and before www is cleared, so a stored file is
         // always a complete download.
-        SaveCache(imageUrl, www.texture);
+        SaveCache(imageUrl, downloaded);
 
         if (callBack != null)
         {
-            callBack(www.texture);
+            callBack(downloaded);
         }
 
         www.Dispose();
@@ -147,8 +150,14 @@ public class WebImageLoader : MonoBehaviour
 
         if (cached.IsNullOrEmpty())
         {
-            byte[] bytes = tex.EncodeToPNG();
             string fileName = GetImageNameFromUrl(imageUrl);
+
+            if (fileName.IsNullOrEmpty())
+            {
+                return;
+            }
+
+            byte[] bytes = tex.EncodeToPNG();
 
             string folderPath = Application.persistentDataPath + Momo.ConstantValues.Path.WebImageCachingPath;
 
@@ -184,8 +193,14 @@ public class WebImageLoader : MonoBehaviour
 
         // LoadImage resizes the texture to the file's own size, so this width and height only
         // serve as a starting size.
+        if (_cacheTexture != null)
+        {
+            Destroy(_cacheTexture);
+        }
+
         var tex = new Texture2D(_textureUI.width, _textureUI.height, TextureFormat.ARGB32, false);
         tex.LoadImage(fileData);
+        _cacheTexture = tex;
         _textureUI.mainTexture = tex;
 
         Logger.Log("[WebImageLoader]Load from cache - " + cacheURL);
@@ -199,6 +214,11 @@ public class WebImageLoader : MonoBehaviour
         }
 
         string fileName = GetImageNameFromUrl(imageURL);
+
+        if (fileName.IsNullOrEmpty())
+        {
+            return string.Empty;
+        }
 
         string saveURL = Application.persistentDataPath + Momo.ConstantValues.Path.WebImageCachingPath + fileName + ".png";
 
@@ -230,9 +250,8 @@ public class WebImageLoader : MonoBehaviour
             // The name spans from just after the last '=' to two characters before "&height".
             iStart = iEnd - 1;
 
-            // This scans backward with no lower bound, so a URL without the delimiter before this
-            // point throws.
-            for (; url[iStart] != '='; iStart -= 1) ;
+            // This scans backward to the last '=' or '/', or to the start of the URL.
+            for (; iStart >= 0 && url[iStart] != '=' && url[iStart] != '/'; iStart -= 1) ;
         }
         else if (url.Contains("png"))
         {
