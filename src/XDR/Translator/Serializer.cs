@@ -609,10 +609,10 @@ namespace XDR.Translator
 		  {
 				int nLength = 0;
 
-				// This sums GetLength without setting the flag, so the total can differ from what
-				// SaveMessage writes for the array when a message's length depends on the flag.
+				// Each element is measured with the flag set, so the total matches what
+				// SaveMessage writes for the array.
 				for( int nLoop=0; nLoop<Message.Length; nLoop++ )
-					 nLength += Message[nLoop].GetLength();
+					 nLength += GetMessageLength( Message[nLoop] );
 				return nLength;
 		  }
 
