@@ -73,6 +73,11 @@ public class tk2dTextMeshDeco : MonoBehaviour
 
 	private void OnValidate()
 	{
+		if (_textMesh == null)
+		{
+			_textMesh = GetComponent<tk2dTextMesh>();
+			_mainRenderer = GetComponent<Renderer>();
+		}
 		// Walks backwards so RemoveAt does not skip entries; drops copies whose objects were
 		// destroyed.
 		for (int i = _textDecorations.Count -1; i >=0; i--)
