@@ -861,6 +861,7 @@ namespace DorroRa
                         }
 
                         var statements = col.FindAll();
+                        Game.Initial._records.Clear();
                         foreach (var thing in statements)
                         {
                             var type = thing.GetType();
