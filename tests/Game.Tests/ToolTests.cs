@@ -147,6 +147,18 @@ namespace Game.Tests
 			Assert.Equal(("Candy Desert", "Dream Meadow"), (first.ChapterTitle, second.ChapterTitle));
 		}
 
+		// The lobby map's save keeps a decoration where the editor put it.
+		[Fact]
+		public void ASavedDecorationKeepsItsPosition()
+		{
+			var chapter = new ChapterInfoData(1);
+			chapter.DecoDataList.Add(new DecoInfoData { Position = new Vector3(12.34f, -5.67f, 0f) });
+
+			var read = new ChapterInfoData((Dictionary<string, object>)chapter.WriteChapter()).DecoDataList[0].Position;
+
+			Assert.Equal((12.34f, -5.67f), (read.x, read.y));
+		}
+
 		[Fact]
 		public void ConsoleLinesReachTheirConsoles()
 		{
