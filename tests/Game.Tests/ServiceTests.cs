@@ -144,6 +144,23 @@ namespace Game.Tests
 			Assert.Equal(hearts - 2, (int)heart["itemFreeCount"] + (int)heart["itemChargeCount"]);
 		}
 
+		// A later config replaces the tables: a shop goods record it no longer holds is gone.
+		[Fact]
+		public void AGoodsRecordLeftOutOfALaterConfigIsGone()
+		{
+			Boot();
+			var config = Newtonsoft.Json.Linq.JObject.Parse(Resources.Load<TextAsset>("GameData/config").text);
+			var shop = (Newtonsoft.Json.Linq.JArray)config["shop"];
+			var gone = (int)shop[shop.Count - 1]["type"];
+			Config.load(config.ToString());
+			shop[shop.Count - 1].Remove();
+
+			Config.load(config.ToString());
+
+			Assert.Null(Config.Game.GoodsTable.find(gone));
+			Config.load(Resources.Load<TextAsset>("GameData/config").text);
+		}
+
 		[Fact]
 		public void AnUnpaidPurchaseAddsNoCoins()
 		{
