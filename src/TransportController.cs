@@ -513,7 +513,7 @@ public class TransportController : MonoBehaviour
 	
 		PlayTransportIdleAnimation();
 
-		yield return new WaitForSeconds(momoAni.clip.length);
+		yield return new WaitForSeconds(null != momoAni && null != momoAni.clip ? momoAni.clip.length : 0f);
 
 		CheckAnimationState();
 
@@ -576,7 +576,7 @@ public class TransportController : MonoBehaviour
 
 		PlayTransportIdleAnimation();
 
-		yield return new WaitForSeconds(momoAni.clip.length);
+		yield return new WaitForSeconds(null != momoAni && null != momoAni.clip ? momoAni.clip.length : 0f);
 
 		StartGarageAnimation();
 	}
