@@ -126,6 +126,24 @@ namespace Game.Tests
 			Assert.False(manager.ActivatedPopup);
 		}
 
+		// Closing the account selection with X answers None and opens no confirm popup.
+		[Fact]
+		public void AccountSelectionClosedWithXAnswersNone()
+		{
+			EngineHost.ResourcesRoot = null; // the build's resources
+			Player.Scenes.Register();
+			PopupManager.Instance.Initialize();
+			var profile = new DorroRa.Data.UserProfile { stageNo = 3, coinCount = 100, repoItemId = 140001 };
+			var choice = AccountSelectionPopupController.OpenPopup(profile, profile);
+			EngineHost.Step();
+
+			UICamera.HostClick(GameObject.Find("AccountMappingPopup/XButton"));
+			EngineHost.Step();
+
+			Assert.False(PopupManager.Instance.IsOpenedPopup("AccountMappingConfirmPopup"));
+			Assert.Equal(AccountSelectionPopupController.eSelectionAccount.None, InGameTests.Wait(choice));
+		}
+
 		// Each lobby tutorial that the game's code starts has a script that its controller loads and reads.
 		[Fact]
 		public void EachLobbyTutorialHasAScriptThatLoads()
