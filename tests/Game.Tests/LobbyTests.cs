@@ -144,6 +144,27 @@ namespace Game.Tests
 			Assert.Equal(AccountSelectionPopupController.eSelectionAccount.None, InGameTests.Wait(choice));
 		}
 
+		// A postcard shown, closed and shown again still has its texts (the console's showPostcard opens it so).
+		[Fact]
+		public void APostcardShownTwiceKeepsItsTexts()
+		{
+			EngineHost.ResourcesRoot = null; // the build's resources
+			Player.Scenes.Register();
+			PopupManager.Instance.Initialize();
+			_ = Singleton<DatabaseService>.Instance;
+			EngineHost.Step();
+			Config.Game.load(null);
+			var postcard = Config.Game.PostcardTable.list[0];
+			var count = postcard.texts.Count;
+			for (int i = 0; i < 2; i++)
+			{
+				var popup = PopupManager.Instance.OpenPopup<PostcardPopupController>("PostcardTextTypePopupController", p => p.Bind(postcard), null, null, "Prefabs/UI/Popup/");
+				EngineHost.Step();
+				popup.OnClosePopup();
+			}
+			Assert.Equal(count, postcard.texts.Count);
+		}
+
 		// Each lobby tutorial that the game's code starts has a script that its controller loads and reads.
 		[Fact]
 		public void EachLobbyTutorialHasAScriptThatLoads()
