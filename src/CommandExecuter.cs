@@ -599,7 +599,12 @@ public class CommandExecuter : MonoBehaviour
 
 	void OnPlusTurn(string[] arguments)
 	{
-		// Adds six turns. There is no stage check, so this throws outside a stage.
+		if (StageControl.instance == null)
+		{
+			Logger.LogError("[CommandExecuter/OnPlusTurn]InGame only");
+			return;
+		}
+		// Adds six turns.
 		StageControl.instance._stage.turn += 6;
 	}
 
