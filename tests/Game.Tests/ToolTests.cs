@@ -78,6 +78,27 @@ namespace Game.Tests
 			Assert.Equal(new[] { "GoalScore", "IceClear" }, ((Dictionary<string, object>)condition["missions"]).Keys);
 		}
 
+		// A map removed from the middle takes its file along: the later maps each move up a file.
+		[Fact]
+		public void RemovedMapsFileGoesAndLaterMapsMoveUp()
+		{
+			OpenMapTool();
+			var device = new Device();
+			foreach (var line in new[] { "click Btn_AddMap", "click Btn_AddMap", "click Btn_AddMap", "click Btn_AddMap",
+				"type _inputNickName#1 A", "type _inputNickName#2 B", "type _inputNickName#3 C", "type _inputNickName#4 D", "click _saveButton" })
+				device.Run(line);
+			Start();
+			OpenMapTool();
+			Click("_loadButton");
+			device.Run("click Btn_RemoveMap#2");
+			Click("_saveButton");
+
+			var files = Directory.GetFiles(Path.Combine(root, "data", "InGameMapData"), "mapdata_*.txt");
+			Array.Sort(files);
+			Assert.Equal(new[] { "A", "C", "D" }, Array.ConvertAll(files, f =>
+				(string)DorroRa.Util.JSON.FromJson<Dictionary<string, object>>(File.ReadAllText(f))["nick"]));
+		}
+
 		static MapInfoTool OpenMapTool()
 		{
 			UnityEngine.SceneManagement.SceneManager.LoadScene("MapTool");
