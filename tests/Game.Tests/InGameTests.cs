@@ -331,6 +331,32 @@ namespace Game.Tests
 			Assert.Equal(2, specials.Count);
 		}
 
+		// A bomb swapped onto a rocket bursts three lines: each of the two specials counts once for the mission, and
+		// neither stays on the board.
+		[Fact]
+		public void BombSwappedOntoARocketCountsEachSpecialOnceForTheMission()
+		{
+			var specials = new List<object>
+			{
+				new Dictionary<string, object> { ["threshold"] = 1L, ["category"] = "BoomBall" },
+				new Dictionary<string, object> { ["threshold"] = 2L, ["category"] = "Four" },
+			};
+			var map = Map(20, 100000, new Dictionary<string, object> { ["HyperClear"] = specials });
+			foreach (Dictionary<string, object> cell in (List<object>)map["baseHolds"])
+				if ((long)cell["y"] == 1 && (long)cell["x"] < 2 && cell["jewel"] is Dictionary<string, object> jewel)
+				{
+					jewel["equipment"] = "Hyper";
+					jewel["hyperCategory"] = (long)cell["x"] == 0 ? "BoomBall" : "FourVrt";
+				}
+			Play(map);
+
+			Drag(0, 1, 1, 1);
+
+			Assert.Equal(new[] { 0, 1 }, Scoreboard.instance.GetMission<HyperClear>().objectives.Select(o => o.count));
+			Assert.All(Enumerable.Range(0, Board.Length).SelectMany(x => Enumerable.Range(1, Board[x].Length).Select(y => At(x, y))),
+				j => Assert.Equal(HyperCategory.Normal, j.hyperCategory));
+		}
+
 		[Fact]
 		public void StageOutOfMovesOffersTheContinueAndGivenUpIsSavedFailedAndCostsAHeart()
 		{
