@@ -917,7 +917,7 @@ public class ChapterListView : MonoBehaviour
     {
         switch (chapterID)
         {
-            case 3:
+            case ConstantValues.CommonDefine.Tutorial_Dailybonus_Chapter:
                 // Zone 3 shows the daily bonus tutorial first, but only when the event button
                 // updates; the social login prompt follows the tutorial.
                 if(SceneController.Lobby != null && SceneController.Lobby.UpdateDailybonusEventButton())
@@ -930,9 +930,9 @@ public class ChapterListView : MonoBehaviour
                 
                 break;
             // Zones 5, 10 and 15 may ask for a review before the social login prompt.
-            case 5:
-            case 10:
-            case 15:
+            case ConstantValues.CommonDefine.Show_GoodReview_Chapter1:
+            case ConstantValues.CommonDefine.Show_GoodReview_Chapter2:
+            case ConstantValues.CommonDefine.Show_GoodReview_Chapter3:
                 UserManager.Instance.userData.OpenUserReviewRequestPopupIfNeeds(false, () =>
                 {
                     OpenDailyFBLoginIfNeed();
@@ -947,7 +947,7 @@ public class ChapterListView : MonoBehaviour
     private void OpenDailyFBLoginIfNeed()
     {
         // Only online and once the next stage is past 27.
-        if(!ObservableNetworkClient.IsNetworkOffline && UserManager.Instance.userData.NextStageNo > 27)
+        if(!ObservableNetworkClient.IsNetworkOffline && UserManager.Instance.userData.NextStageNo > ConstantValues.CommonDefine.Show_ConnectToFacebook_level)
         {
             FacebookLoginPopupController.OpenDailyFBLogin(false);
         }

@@ -141,7 +141,7 @@ public class GameStartPopupController : PopupController
 		// Transport info counts as locked until the next stage number passes 9. Both the garage
 		// button state and the bonus text read this flag, so OnOpen must run before
 		// SetTransportInfo.
-		IsLockTransportInfo = Singleton<UserManager>.Instance.userData.NextStageNo <= 9;
+		IsLockTransportInfo = Singleton<UserManager>.Instance.userData.NextStageNo <= ConstantValues.CommonDefine.GarageButtonUnlockLevel;
 		if (transportInfoObject != null && transportInfoObject.LobbyBtn_Garage != null)
 		{
 			transportInfoObject.LobbyBtn_Garage.UpdateStatus(IsLockTransportInfo);

@@ -809,7 +809,7 @@ public class LobbySceneHandler : SceneHandler
             // number. If it opens, this coroutine waits for it to close and skips the review and
             // heart popups.
             if (false == ObservableNetworkClient.IsNetworkOffline &&
-                UserManager.Instance.userData.NextStageNo == 27 &&
+                UserManager.Instance.userData.NextStageNo == Momo.ConstantValues.CommonDefine.Show_ConnectToFacebook_level &&
                 FacebookLoginPopupController.OpenDailyFBLogin(false, () => { isFacebookFinished = true; }))
             {
                 SceneController.Common.ActivedPlayButton = true;
@@ -821,7 +821,7 @@ public class LobbySceneHandler : SceneHandler
                 // -예(YES) 버튼 누르고 넘어가면 다시 팝업 뜨지 않고
                 // -아니오(NO)버튼 누르고 넘어가면 다음에 다시 확인요청 팝업이 자동으로 보여져야 합니다.
                 // 17 스테이지 직후는 리뷰요청 팝업을 요청
-                if ( UserManager.Instance.userData.NextStageNo == 17)
+                if ( UserManager.Instance.userData.NextStageNo == Momo.ConstantValues.CommonDefine.Show_GoodReview_level)
                 {
                     if (!PopupManager.Instance.ActivatedPopup && UserManager.Instance.userData.OpenUserReviewRequestPopupIfNeeds(true, null))
                     {
@@ -1003,8 +1003,8 @@ public class LobbySceneHandler : SceneHandler
 
         // Each button receives true at or below its stage number (9 for the garage, 15 for
         // constellation), the same numbers shown in their tooltips.
-        LobbyBtn_garage.UpdateStatus(activeStage <= 9);
-        LobbyBtn_constellation.UpdateStatus(activeStage <= 15);
+        LobbyBtn_garage.UpdateStatus(activeStage <= Momo.ConstantValues.CommonDefine.GarageButtonUnlockLevel);
+        LobbyBtn_constellation.UpdateStatus(activeStage <= Momo.ConstantValues.CommonDefine.DiaryButtonUnlockLevel);
     }
 
     public async void UpdateSpecialOfferEventButton()
@@ -1394,7 +1394,7 @@ public class LobbySceneHandler : SceneHandler
 
         if (lockIcon != null)
         {
-            LobbyBtn_constellation.ShowToolTip(15);
+            LobbyBtn_constellation.ShowToolTip(Momo.ConstantValues.CommonDefine.DiaryButtonUnlockLevel);
         }
         else if (chapterListView.CurrentChapter != null &&
                  chapterListView.CurrentChapter.GetChapterInfoData != null)
@@ -1412,7 +1412,7 @@ public class LobbySceneHandler : SceneHandler
 
         if (lockIcon != null)
         {
-            LobbyBtn_garage.ShowToolTip(9);
+            LobbyBtn_garage.ShowToolTip(Momo.ConstantValues.CommonDefine.GarageButtonUnlockLevel);
         }
         else
         {

@@ -150,7 +150,7 @@ namespace DorroRa.UI
 
                 if (null != SceneController.Common
                     && starPointCount >= maxStarPoint
-                    && Singleton<UserManager>.Instance.userData.CurrentStageNo < 10)
+                    && Singleton<UserManager>.Instance.userData.CurrentStageNo < ConstantValues.CommonDefine.Limited_ShowOpenStarTutorialLevel)
                 {
                     haveStarBoxTutorial = SceneController.Common.TutorialController.IsTutorial(TutorialID.OpenStarChest, TutorialType.ClearStage_InGame);
                 }
