@@ -99,7 +99,7 @@ public class InGamePausePopupController : PopupController
 		string mapIndexString = stage.mapIndex.ToString();
 		// Map indices of 10001 and above are labelled as bonus stages instead of shown as a
 		// number.
-		if (stage.mapIndex >= 10001)
+		if (stage.mapIndex >= MapManager.BONUS_MIN_LEVEL)
 		{
 			mapIndexString = "BONUS";
 		}

@@ -1533,7 +1533,7 @@ public class LobbySceneHandler : SceneHandler
 
         // Bonus stage numbers begin at 10001 for chapter 1; for example, chapter 3 gives 10001 + 3
         // - 1 = 10003.
-        int stageLevel = 10001 + chapterLevel - 1;
+        int stageLevel = MapManager.BONUS_MIN_LEVEL + chapterLevel - 1;
         Repository.Stage stageData = GameDataExtensions.GetStageData(Data.player, stageLevel);
         if (stageData == null) { Logger.LogError("[LobbySceneHandler/OpenBonusStage]FAILED"); return; }
 

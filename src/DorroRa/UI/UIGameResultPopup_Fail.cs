@@ -92,7 +92,7 @@ namespace DorroRa.UI
 			stageLevel = stageNo;
 			failPopupObjects.RootObject.SetActive(true);
 			// Stage numbers of 10001 and above are shown as bonus levels.
-			SetLevel(failPopupObjects.LevelLabel, stageLevel, stageLevel >= 10001);
+			SetLevel(failPopupObjects.LevelLabel, stageLevel, stageLevel >= MapManager.BONUS_MIN_LEVEL);
 			failPopupObjects.RetryButton.Initialized(OnRetryBtn);
 			failPopupObjects.CloseButton.Initialized(delegate
 			{

@@ -339,7 +339,7 @@ namespace DorroRa.UI
             successPopupObjects.Hide();
 
             // Stage numbers of 10001 and up get the bonus level label.
-            SetLevel(successPopupObjects.LevelLabel, stageLevel, stageLevel >= 10001);
+            SetLevel(successPopupObjects.LevelLabel, stageLevel, stageLevel >= MapManager.BONUS_MIN_LEVEL);
             successPopupObjects.Score.text = Scoreboard.instance.Score.CommaString();
 
             int StarBoxdepth = 1;
