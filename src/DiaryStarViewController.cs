@@ -479,7 +479,7 @@ public class DiaryStarViewController : DiaryViewControllerBase
             playModeController.SetController(soundTrackRecord, currentPageIndex, itemGroupCount * maxPageIndex, OnClosedPlayMode);
 
             Singleton<ObservableNetworkClient>.Instance.SendFBAppEvent("UX Music Play_Times", null, null,
-                                AppEventParam.New("DataId", (object)soundTrackRecord.ID));
+                                AppEventParam.New("DataId", soundTrackRecord.ID));
         }, 
         () =>
         {

@@ -208,7 +208,7 @@ public class InGameUIMissionLayout : MonoBehaviour
 		UIMissionBase component = transform.GetComponent<UIMissionBase>();
 		if (component != null)
 		{
-			component.Priority = UIMissionBase.GetMissionPriority(missionType, new int?(category));
+			component.Priority = UIMissionBase.GetMissionPriority(missionType, category);
 		}
 		this.UpdateLayout();
 		return transform.gameObject;
@@ -246,7 +246,7 @@ public class InGameUIMissionLayout : MonoBehaviour
 		GameObject gameObject = this.ActivateMissionUI(missionType, category, (Transform tr) => equality != null && equality(tr.GetComponent<T>()));
 		if (gameObject == null)
 		{
-			return (T)((object)null);
+			return null;
 		}
 		return gameObject.GetComponent<T>();
 	}
