@@ -37,7 +37,7 @@ public class ConstellationMapController : Singleton<ConstellationMapController> 
 		/// Sorts hits by descending NGUI depth, so after sorting index 0 is the hit drawn on top. T
 		/// is not used in the comparison.
 		/// </summary>
-		private static int cmm<T>(Hits c1, Hits c2) where T : Component { return c2._depth.CompareTo(c1._depth);}
+		private static int CompareByDepthDescending<T>(Hits c1, Hits c2) where T : Component { return c2._depth.CompareTo(c1._depth);}
 
 		private Hits _hits = new Hits();
 		private struct Hits {
@@ -391,7 +391,7 @@ public class ConstellationMapController : Singleton<ConstellationMapController> 
 						return null;
 				}
 
-				_hitList.Sort(cmm<T>);
+				_hitList.Sort(CompareByDepthDescending<T>);
 				// Only the topmost hit is checked. If it has no T, null is returned even when a
 				// lower hit has one.
 				T compo = _hitList[0]._go.GetComponent<T>();

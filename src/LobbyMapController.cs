@@ -672,7 +672,7 @@ public class LobbyMapController : Singleton<LobbyMapController>
 	/// </summary>
 	/// <param name="c1">C1.</param>
 	/// <param name="c2">C2.</param>
-	private static int cmr<T>(Hits c1, Hits c2) where T : Component
+	private static int CompareByDepthDescending<T>(Hits c1, Hits c2) where T : Component
 	{
 		// The arguments are swapped so the sort runs in descending order: the hit with the highest
 		// NGUI raycast depth, which is the widget drawn on top, comes first.
@@ -710,7 +710,7 @@ public class LobbyMapController : Singleton<LobbyMapController>
 		}
 
 		// Sort by depth so that we always prefer to select the nearest object
-		hitList.Sort(cmr<T>);
+		hitList.Sort(CompareByDepthDescending<T>);
 		var t = hitList[0]._go.GetComponent<T>();
 		if (null != t)
 		{
