@@ -231,47 +231,47 @@ public class FBRequestPopupController : PopupController
 	{
 		for (int i = 0; i < 2; i++)
 		{
-			string text = $"ItemChild_{i}";
-			if (string.IsNullOrEmpty(text))
+			string childName = $"ItemChild_{i}";
+			if (string.IsNullOrEmpty(childName))
 			{
 				break;
 			}
-			Transform transform = go.transform.Find(text);
-			if (transform == null)
+			Transform child = go.transform.Find(childName);
+			if (child == null)
 			{
 				break;
 			}
-			FBRequestItem component = transform.GetComponent<FBRequestItem>();
-			if (component == null)
+			FBRequestItem item = child.GetComponent<FBRequestItem>();
+			if (item == null)
 			{
 				break;
 			}
 			// List position of this slot; row 3, slot 1 gives 3*2+1 = 7.
-			int num = index * 2 + i;
-			if (m_FacebookInfoList.Count > num)
+			int listIndex = index * 2 + i;
+			if (m_FacebookInfoList.Count > listIndex)
 			{
-				if (!transform.gameObject.activeSelf)
+				if (!child.gameObject.activeSelf)
 				{
-					transform.gameObject.SetActive(true);
+					child.gameObject.SetActive(true);
 				}
-				component.SetFacebookInfo(eRequestState, m_FacebookInfoList[num]);
+				item.SetFacebookInfo(eRequestState, m_FacebookInfoList[listIndex]);
 				continue;
 			}
 			// The list ended exactly at this slot, so the row's second child is hidden instead of
 			// keeping data from a recycled row.
-			if (m_FacebookInfoList.Count == num)
+			if (m_FacebookInfoList.Count == listIndex)
 			{
-				text = $"ItemChild_{1}";
-				if (string.IsNullOrEmpty(text))
+				childName = $"ItemChild_{1}";
+				if (string.IsNullOrEmpty(childName))
 				{
 					break;
 				}
-				transform = go.transform.Find(text);
-				if (transform == null)
+				child = go.transform.Find(childName);
+				if (child == null)
 				{
 					break;
 				}
-				transform.gameObject.SetActive(false);
+				child.gameObject.SetActive(false);
 				break;
 			}
 			break;
@@ -436,10 +436,10 @@ public class FBRequestPopupController : PopupController
 			return;
 		}
 		// Matched by FacebookID, since a recycled row's item can point to any list position.
-		int num = m_FacebookInfoList.FindIndex((UserData.FacebookInfo x) => x.FacebookID == componentInParent.FacebookID);
-		if (num != -1)
+		int index = m_FacebookInfoList.FindIndex((UserData.FacebookInfo x) => x.FacebookID == componentInParent.FacebookID);
+		if (index != -1)
 		{
-			m_FacebookInfoList[num].SendCheck = toggle.value;
+			m_FacebookInfoList[index].SendCheck = toggle.value;
 			updateSendButtonEnabled();
 		}
 		// Select-all mirrors whether every entry is checked. An empty list counts as all checked.

@@ -40,16 +40,16 @@ public class GameDecoController : MonoBehaviour
 		}
 		this._zoneDeco = null;
 		string path = "Prefabs/InGame/GameDeco_Zone_" + zoneId;
-		UnityEngine.Object @object = Resources.Load(path);
+		UnityEngine.Object prefab = Resources.Load(path);
 		// Zones without their own prefab fall back to zone 1's decorations.
-		if (@object == null)
+		if (prefab == null)
 		{
-			@object = Resources.Load("Prefabs/InGame/GameDeco_Zone_1");
+			prefab = Resources.Load("Prefabs/InGame/GameDeco_Zone_1");
 		}
-		GameObject gameObject = UnityEngine.Object.Instantiate(@object) as GameObject;
-		gameObject.transform.parent = base.gameObject.transform;
-		gameObject.transform.localPosition = Vector3.zero;
-		this._zoneDeco = gameObject.GetComponent<GameDeco>();
+		GameObject deco = UnityEngine.Object.Instantiate(prefab) as GameObject;
+		deco.transform.parent = base.gameObject.transform;
+		deco.transform.localPosition = Vector3.zero;
+		this._zoneDeco = deco.GetComponent<GameDeco>();
 		this._zoneDeco.ShowAppearAni();
 	}
 

@@ -107,31 +107,31 @@ public class HyperJewelImage : MonoBehaviour
 	private MomoEffectBase PlayMomoEffect(string prefabName, Quaternion rot, Action onComplete)
 	{
 		flyweights = StageObject.flyweights;
-		GameObject gameObject = (GameObject)flyweights.Acquire(prefabName);
-		if (null == gameObject)
+		GameObject effectObject = (GameObject)flyweights.Acquire(prefabName);
+		if (null == effectObject)
 		{
 			Logger.LogError("[HyperJewelImage/PlayMomoEffect]FAILED - " + prefabName);
 			// Returns null when the pool has no such prefab; callers check for it.
 			return null;
 		}
 		// Parenting to the glow root makes the effect move and hide with the block.
-		gameObject.transform.parent = glowEffectRoot.transform;
-		gameObject.transform.localPosition = Vector3.zero;
-		gameObject.transform.localScale = Vector3.one;
-		MomoEffectBase component = gameObject.GetComponent<MomoEffectBase>();
-		if (component != null)
+		effectObject.transform.parent = glowEffectRoot.transform;
+		effectObject.transform.localPosition = Vector3.zero;
+		effectObject.transform.localScale = Vector3.one;
+		MomoEffectBase effect = effectObject.GetComponent<MomoEffectBase>();
+		if (effect != null)
 		{
-			component.SetRotation(rot);
-			component.Play(delegate
+			effect.SetRotation(rot);
+			effect.Play(delegate
 			{
-				flyweights.Release(gameObject);
+				flyweights.Release(effectObject);
 				if (onComplete != null)
 				{
 					onComplete();
 				}
 			});
 		}
-		return component;
+		return effect;
 	}
 
 	public void SetSpecialBlock(Jewel jewel, tk2dBaseSprite sprite, Category category, HyperCategory hyperCategory, bool withIdleFx = true)
@@ -170,7 +170,7 @@ public class HyperJewelImage : MonoBehaviour
 	{
 		spriteAnimator = sprite.gameObject.GetComponent<tk2dSpriteAnimator>();
 		// Sprite names are 1-based, so category 0 maps to number 1.
-		int num = (int)(category + 1);
+		int spriteNumber = (int)(category + 1);
 		switch (hyperCategory)
 		{
 		case HyperCategory.I:
@@ -187,28 +187,28 @@ public class HyperJewelImage : MonoBehaviour
 			idleFxName = PrefabNames.Effect.eff_skillblock_rainbow_idle;
 			break;
 		case HyperCategory.FourAsc:
-			sprite.SetSprite(string.Format(SpriteNames.Block.SpecialBlockFormat, num, SpriteNames.Block.Hyper4VrtPostfix));
-			SetHyper(string.Format(SpriteNames.Block.SpecialBlockIdleEffectFormat, num, SpriteNames.Block.Hyper4VrtPostfix), hyperCategory);
+			sprite.SetSprite(string.Format(SpriteNames.Block.SpecialBlockFormat, spriteNumber, SpriteNames.Block.Hyper4VrtPostfix));
+			SetHyper(string.Format(SpriteNames.Block.SpecialBlockIdleEffectFormat, spriteNumber, SpriteNames.Block.Hyper4VrtPostfix), hyperCategory);
 			idleFxName = PrefabNames.Effect.eff_skillblock_rocket_idle;
 			break;
 		case HyperCategory.FourDsc:
-			sprite.SetSprite(string.Format(SpriteNames.Block.SpecialBlockFormat, num, SpriteNames.Block.Hyper4VrtPostfix));
-			SetHyper(string.Format(SpriteNames.Block.SpecialBlockIdleEffectFormat, num, SpriteNames.Block.Hyper4VrtPostfix), hyperCategory);
+			sprite.SetSprite(string.Format(SpriteNames.Block.SpecialBlockFormat, spriteNumber, SpriteNames.Block.Hyper4VrtPostfix));
+			SetHyper(string.Format(SpriteNames.Block.SpecialBlockIdleEffectFormat, spriteNumber, SpriteNames.Block.Hyper4VrtPostfix), hyperCategory);
 			idleFxName = PrefabNames.Effect.eff_skillblock_rocket_idle;
 			break;
 		case HyperCategory.FourVrt:
-			sprite.SetSprite(string.Format(SpriteNames.Block.SpecialBlockFormat, num, SpriteNames.Block.Hyper4VrtPostfix));
-			SetHyper(string.Format(SpriteNames.Block.SpecialBlockIdleEffectFormat, num, SpriteNames.Block.Hyper4VrtPostfix), hyperCategory);
+			sprite.SetSprite(string.Format(SpriteNames.Block.SpecialBlockFormat, spriteNumber, SpriteNames.Block.Hyper4VrtPostfix));
+			SetHyper(string.Format(SpriteNames.Block.SpecialBlockIdleEffectFormat, spriteNumber, SpriteNames.Block.Hyper4VrtPostfix), hyperCategory);
 			idleFxName = PrefabNames.Effect.eff_skillblock_rocket_idle;
 			break;
 		case HyperCategory.TargetBall:
-			sprite.SetSprite(string.Format(SpriteNames.Block.SpecialBlockFormat, num, SpriteNames.Block.HyperTargetBallPostfix));
-			SetHyper(string.Format(SpriteNames.Block.SpecialBlockIdleEffectFormat, num, SpriteNames.Block.HyperTargetBallPostfix), hyperCategory);
+			sprite.SetSprite(string.Format(SpriteNames.Block.SpecialBlockFormat, spriteNumber, SpriteNames.Block.HyperTargetBallPostfix));
+			SetHyper(string.Format(SpriteNames.Block.SpecialBlockIdleEffectFormat, spriteNumber, SpriteNames.Block.HyperTargetBallPostfix), hyperCategory);
 			idleFxName = PrefabNames.Effect.eff_skillblock_target_idle;
 			break;
 		case HyperCategory.BoomBall:
-			sprite.SetSprite(string.Format(SpriteNames.Block.SpecialBlockFormat, num, SpriteNames.Block.Hyper4VrtPostfix));
-			SetHyper(string.Format(SpriteNames.Block.SpecialBlockIdleEffectFormat, num, SpriteNames.Block.Hyper4VrtPostfix), hyperCategory);
+			sprite.SetSprite(string.Format(SpriteNames.Block.SpecialBlockFormat, spriteNumber, SpriteNames.Block.Hyper4VrtPostfix));
+			SetHyper(string.Format(SpriteNames.Block.SpecialBlockIdleEffectFormat, spriteNumber, SpriteNames.Block.Hyper4VrtPostfix), hyperCategory);
 			idleFxName = PrefabNames.Effect.eff_skillblock_bomb_idle;
 			break;
 		case HyperCategory.P:

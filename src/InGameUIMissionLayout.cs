@@ -77,13 +77,13 @@ public class InGameUIMissionLayout : MonoBehaviour
 			Transform[] missionClears = this._missionClears;
 			for (int i = 0; i < missionClears.Length; i++)
 			{
-				Transform transform = missionClears[i];
+				Transform panel = missionClears[i];
 				// Every clear panel whose type matches is freed, so two panels of one type both
 				// go.
-				UIMissionBase component = transform.GetComponent<UIMissionBase>();
-				if (component != null && component.Type == missionType)
+				UIMissionBase missionUI = panel.GetComponent<UIMissionBase>();
+				if (missionUI != null && missionUI.Type == missionType)
 				{
-					this._uiObjects[transform] = false;
+					this._uiObjects[panel] = false;
 				}
 			}
 			break;
@@ -130,21 +130,21 @@ public class InGameUIMissionLayout : MonoBehaviour
 			Transform[] missionClears = this._missionClears;
 			for (int i = 0; i < missionClears.Length; i++)
 			{
-				Transform transform = missionClears[i];
+				Transform panel = missionClears[i];
 				// The indexer throws if a clear panel was not registered, for example a null array
 				// entry skipped by MissionObjects.
-				if (this._uiObjects[transform] && equality.Invoke(transform))
+				if (this._uiObjects[panel] && equality.Invoke(panel))
 				{
-					return transform;
+					return panel;
 				}
 			}
 			for (int i = 0; i < missionClears.Length; i++)
 			{
-				Transform transform = missionClears[i];
-				if (!this._uiObjects[transform])
+				Transform panel = missionClears[i];
+				if (!this._uiObjects[panel])
 				{
-					this._uiObjects[transform] = true;
-					return transform;
+					this._uiObjects[panel] = true;
+					return panel;
 				}
 			}
 			break;
@@ -164,12 +164,12 @@ public class InGameUIMissionLayout : MonoBehaviour
 	public void DeactivateAllMissionUIs()
 	{
 		this._uiObjects.Clear();
-		foreach (Transform transform in this.MissionObjects)
+		foreach (Transform panel in this.MissionObjects)
 		{
-			transform.parent = this._missionObjPool;
-			transform.localPosition = Vector3.zero;
-			transform.localScale = Vector3.one;
-			this._uiObjects.Add(transform, false);
+			panel.parent = this._missionObjPool;
+			panel.localPosition = Vector3.zero;
+			panel.localScale = Vector3.one;
+			this._uiObjects.Add(panel, false);
 		}
 	}
 
@@ -199,30 +199,30 @@ public class InGameUIMissionLayout : MonoBehaviour
 	/// </summary>
 	public GameObject ActivateMissionUI(MissionType missionType, int category, Func<Transform, bool> equality = null)
 	{
-		Transform transform = this._activatedMissionObj(missionType, equality);
-		if (transform == null)
+		Transform panel = this._activatedMissionObj(missionType, equality);
+		if (panel == null)
 		{
 			Logger.LogWarning.Invoke("No available mission UI object: " + missionType);
 			return null;
 		}
-		UIMissionBase component = transform.GetComponent<UIMissionBase>();
-		if (component != null)
+		UIMissionBase missionUI = panel.GetComponent<UIMissionBase>();
+		if (missionUI != null)
 		{
-			component.Priority = UIMissionBase.GetMissionPriority(missionType, category);
+			missionUI.Priority = UIMissionBase.GetMissionPriority(missionType, category);
 		}
 		this.UpdateLayout();
-		return transform.gameObject;
+		return panel.gameObject;
 	}
 
 	public void UpdateLayout()
 	{
 		// The anchor set is chosen by the number of active panels, so it changes whenever one is
 		// added or removed.
-		Transform[] array = this._getLayoutAnchors((from pair in this._uiObjects
+		Transform[] anchors = this._getLayoutAnchors((from pair in this._uiObjects
 		where pair.Value
 		select pair).Count<KeyValuePair<Transform, bool>>());
-		int num = 0;
-		foreach (Transform transform in
+		int slot = 0;
+		foreach (Transform panel in
 			from p in this._uiObjects
 			where p.Value
 			select p into p
@@ -230,25 +230,25 @@ public class InGameUIMissionLayout : MonoBehaviour
 			orderby t.GetComponent<UIMissionBase>() ? t.GetComponent<UIMissionBase>().Priority : 0
 			select t)
 		{
-			if (num < array.Length)
+			if (slot < anchors.Length)
 			{
-				transform.parent = array[num];
-				transform.localPosition = Vector3.zero;
-				transform.localScale = Vector3.one;
+				panel.parent = anchors[slot];
+				panel.localPosition = Vector3.zero;
+				panel.localScale = Vector3.one;
 			}
-			num++;
+			slot++;
 		}
 	}
 
 	public T ActivateMissionUI<T>(MissionType missionType, int category, Func<T, bool> equality = null) where T : UIMissionBase
 	{
 		// A null typed test becomes one that always fails, so only free panels are claimed.
-		GameObject gameObject = this.ActivateMissionUI(missionType, category, (Transform tr) => equality != null && equality(tr.GetComponent<T>()));
-		if (gameObject == null)
+		GameObject missionObject = this.ActivateMissionUI(missionType, category, (Transform tr) => equality != null && equality(tr.GetComponent<T>()));
+		if (missionObject == null)
 		{
 			return null;
 		}
-		return gameObject.GetComponent<T>();
+		return missionObject.GetComponent<T>();
 	}
 
 	/// <summary>
