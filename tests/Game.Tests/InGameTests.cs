@@ -99,8 +99,8 @@ namespace Game.Tests
 		// does: the PlayStage request, its sequence kept for the stage's result.
 		void Enter(int stageNo)
 		{
-			var unused = Singleton<DatabaseService>.Instance;
-			var facade = Singleton<MPServiceFacade>.Instance;
+			_ = Singleton<DatabaseService>.Instance;
+			_ = Singleton<MPServiceFacade>.Instance;
 			EngineHost.Step();
 			Singleton<UserManager>.Instance.InitializeUserManager();
 			Assert.True(Wait(MPServiceFacade.Game.Request("InitUserData", new Login { UserID = "ingame", LoginType = LoginType.Guest })).IsSuccess);
@@ -388,7 +388,7 @@ namespace Game.Tests
 		{
 			EngineHost.Reset();
 			EngineHost.DataPath = dataPath;
-			var unused = Singleton<DatabaseService>.Instance;
+			_ = Singleton<DatabaseService>.Instance;
 			EngineHost.Step();
 			Config.Game.load(null);
 			var maps = new MapManager();

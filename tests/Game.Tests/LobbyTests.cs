@@ -89,8 +89,8 @@ namespace Game.Tests
 		{
 			EngineHost.Reset();
 			EngineHost.DataPath = Path.Combine(root, "data");
-			var unused = Singleton<DatabaseService>.Instance;
-			var facade = Singleton<MPServiceFacade>.Instance;
+			_ = Singleton<DatabaseService>.Instance;
+			_ = Singleton<MPServiceFacade>.Instance;
 			EngineHost.Step();
 			Singleton<UserManager>.Instance.InitializeUserManager();
 			Assert.True(InGameTests.Wait(MPServiceFacade.Game.Request("InitUserData", new Login { UserID = "diary", LoginType = LoginType.Guest })).IsSuccess);

@@ -61,8 +61,8 @@ namespace Game.Tests
 			// A new process: the repository's revision contexts start empty, as on a device.
 			Repository.revision_context.Clear();
 			EngineHost.DataPath = dataPath;
-			var unused = Singleton<DatabaseService>.Instance;
-			var facade = Singleton<MPServiceFacade>.Instance;
+			_ = Singleton<DatabaseService>.Instance;
+			_ = Singleton<MPServiceFacade>.Instance;
 			EngineHost.Step();
 			EngineHost.Step();
 			// As the intro scene does before it logs in.

@@ -39,7 +39,7 @@ namespace Game.Tests
 		[Fact]
 		public void MapEditorSavesMapAndReadsItBack()
 		{
-			var tool = OpenMapTool();
+			OpenMapTool();
 			Click("Btn_AddMap");
 			UIInput.HostType(GameObject.Find("_inputNickName"), "Tiny");
 			Click("SettingTab");
@@ -48,7 +48,7 @@ namespace Game.Tests
 			Assert.True(File.Exists(Path.Combine(root, "data", "InGameMapData", "mapdata_1.txt")));
 
 			Start();
-			tool = OpenMapTool();
+			var tool = OpenMapTool();
 			Click("_loadButton");
 
 			Assert.Equal("Tiny", tool._titleLabel.text);
