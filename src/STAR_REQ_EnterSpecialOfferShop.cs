@@ -35,7 +35,7 @@ public sealed class STAR_REQ_EnterSpecialOfferShop : IMessage
 		int num = 0;
 		if (!this.bSubMessageFlag)
 		{
-			num += Translator.Serializer.GetIntLength((int)nMsgID);
+			num += Translator.Serializer.GetIntLength(nMsgID);
 		}
 		num += Translator.Serializer.GetIntLength(this.stageNo);
 		return num;
@@ -45,7 +45,7 @@ public sealed class STAR_REQ_EnterSpecialOfferShop : IMessage
 	{
 		if (!this.bSubMessageFlag)
 		{
-			stream.Write(System.Net.IPAddress.HostToNetworkOrder((int)nMsgID));
+			stream.Write(System.Net.IPAddress.HostToNetworkOrder(nMsgID));
 		}
 		Translator.Serializer.SaveInt(stream, this.stageNo);
 	}

@@ -33,7 +33,7 @@ public sealed class STAR_REQ_GetAlreadyHeartGiftList : IMessage
 		int num = 0;
 		if (!this.bSubMessageFlag)
 		{
-			num += Translator.Serializer.GetIntLength((int)nMsgID);
+			num += Translator.Serializer.GetIntLength(nMsgID);
 		}
 		return num;
 	}
@@ -42,7 +42,7 @@ public sealed class STAR_REQ_GetAlreadyHeartGiftList : IMessage
 	{
 		if (!this.bSubMessageFlag)
 		{
-			stream.Write(System.Net.IPAddress.HostToNetworkOrder((int)nMsgID));
+			stream.Write(System.Net.IPAddress.HostToNetworkOrder(nMsgID));
 		}
 	}
 

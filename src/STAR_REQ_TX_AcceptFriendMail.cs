@@ -42,7 +42,7 @@ public sealed class STAR_REQ_TX_AcceptFriendMail : IMessage
 		int num = 0;
 		if (!this.bSubMessageFlag)
 		{
-			num += Translator.Serializer.GetIntLength((int)nMsgID);
+			num += Translator.Serializer.GetIntLength(nMsgID);
 		}
 		num += Translator.Serializer.GetLongLength(this.mailSeq);
 		return num;
@@ -52,7 +52,7 @@ public sealed class STAR_REQ_TX_AcceptFriendMail : IMessage
 	{
 		if (!this.bSubMessageFlag)
 		{
-			stream.Write(System.Net.IPAddress.HostToNetworkOrder((int)nMsgID));
+			stream.Write(System.Net.IPAddress.HostToNetworkOrder(nMsgID));
 		}
 		Translator.Serializer.SaveLong(stream, this.mailSeq);
 	}

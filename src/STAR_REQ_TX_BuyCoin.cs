@@ -39,7 +39,7 @@ public sealed class STAR_REQ_TX_BuyCoin : IMessage
 		int num = 0;
 		if (!this.bSubMessageFlag)
 		{
-			num += Translator.Serializer.GetIntLength((int)nMsgID);
+			num += Translator.Serializer.GetIntLength(nMsgID);
 		}
 		num += Translator.Serializer.GetStringLength(this.productId, "utf-8");
 		num += Translator.Serializer.GetIntLength(this.productSeq);
@@ -50,7 +50,7 @@ public sealed class STAR_REQ_TX_BuyCoin : IMessage
 	{
 		if (!this.bSubMessageFlag)
 		{
-			stream.Write(System.Net.IPAddress.HostToNetworkOrder((int)nMsgID));
+			stream.Write(System.Net.IPAddress.HostToNetworkOrder(nMsgID));
 		}
 		Translator.Serializer.SaveString(stream, this.productId, "utf-8");
 		Translator.Serializer.SaveInt(stream, this.productSeq);

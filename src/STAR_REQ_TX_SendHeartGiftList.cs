@@ -39,7 +39,7 @@ public sealed class STAR_REQ_TX_SendHeartGiftList : IMessage
 		int num = 0;
 		if (!this.bSubMessageFlag)
 		{
-			num += Translator.Serializer.GetIntLength((int)nMsgID);
+			num += Translator.Serializer.GetIntLength(nMsgID);
 		}
 		num += 4;
 		List<String>.Enumerator enumerator = this.friendNoList.GetEnumerator();
@@ -55,7 +55,7 @@ public sealed class STAR_REQ_TX_SendHeartGiftList : IMessage
 	{
 		if (!this.bSubMessageFlag)
 		{
-			stream.Write(System.Net.IPAddress.HostToNetworkOrder((int)nMsgID));
+			stream.Write(System.Net.IPAddress.HostToNetworkOrder(nMsgID));
 		}
 		// Load reads the count before the strings, so it must come first.
 		stream.Write(System.Net.IPAddress.HostToNetworkOrder(this.friendNoList.Count));

@@ -41,7 +41,7 @@ public sealed class STAR_RES_EnterCoinShop : IMessage
 		int num = 0;
 		if (!this.bSubMessageFlag)
 		{
-			num += Translator.Serializer.GetIntLength((int)nMsgID);
+			num += Translator.Serializer.GetIntLength(nMsgID);
 		}
 		num += 4;
 		List<STAR_ST_CoinProduct>.Enumerator enumerator = this.coinProductList.GetEnumerator();
@@ -65,7 +65,7 @@ public sealed class STAR_RES_EnterCoinShop : IMessage
 	{
 		if (!this.bSubMessageFlag)
 		{
-			stream.Write(System.Net.IPAddress.HostToNetworkOrder((int)nMsgID));
+			stream.Write(System.Net.IPAddress.HostToNetworkOrder(nMsgID));
 		}
 		// The order must match Load exactly: coin count, coin items, package count, package items.
 		stream.Write(System.Net.IPAddress.HostToNetworkOrder(this.coinProductList.Count));

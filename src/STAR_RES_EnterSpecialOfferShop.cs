@@ -38,7 +38,7 @@ public sealed class STAR_RES_EnterSpecialOfferShop : IMessage
 		int num = 0;
 		if (!this.bSubMessageFlag)
 		{
-			num += Translator.Serializer.GetIntLength((int)nMsgID);
+			num += Translator.Serializer.GetIntLength(nMsgID);
 		}
 		num += 4;
 		List<STAR_ST_SpecialOfferProduct>.Enumerator enumerator = this.packageProductList.GetEnumerator();
@@ -54,7 +54,7 @@ public sealed class STAR_RES_EnterSpecialOfferShop : IMessage
 	{
 		if (!this.bSubMessageFlag)
 		{
-			stream.Write(System.Net.IPAddress.HostToNetworkOrder((int)nMsgID));
+			stream.Write(System.Net.IPAddress.HostToNetworkOrder(nMsgID));
 		}
 		// The count is written big-endian before the items, because Load reads it first to size
 		// the loop.

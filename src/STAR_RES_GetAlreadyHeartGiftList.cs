@@ -37,7 +37,7 @@ public sealed class STAR_RES_GetAlreadyHeartGiftList : IMessage
 		int num = 0;
 		if (!this.bSubMessageFlag)
 		{
-			num += Translator.Serializer.GetIntLength((int)nMsgID);
+			num += Translator.Serializer.GetIntLength(nMsgID);
 		}
 		num += 4;
 		List<String>.Enumerator enumerator = this.friendNoList.GetEnumerator();
@@ -53,7 +53,7 @@ public sealed class STAR_RES_GetAlreadyHeartGiftList : IMessage
 	{
 		if (!this.bSubMessageFlag)
 		{
-			stream.Write(System.Net.IPAddress.HostToNetworkOrder((int)nMsgID));
+			stream.Write(System.Net.IPAddress.HostToNetworkOrder(nMsgID));
 		}
 		// The count goes first in big-endian order. With an empty list, only these 4 bytes follow
 		// the header.

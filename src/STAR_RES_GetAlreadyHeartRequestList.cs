@@ -37,7 +37,7 @@ public sealed class STAR_RES_GetAlreadyHeartRequestList : IMessage
 		int num = 0;
 		if (!this.bSubMessageFlag)
 		{
-			num += Translator.Serializer.GetIntLength((int)nMsgID);
+			num += Translator.Serializer.GetIntLength(nMsgID);
 		}
 		// For example, two strings add 4 for the count plus each string's serialized length.
 		num += 4;
@@ -54,7 +54,7 @@ public sealed class STAR_RES_GetAlreadyHeartRequestList : IMessage
 	{
 		if (!this.bSubMessageFlag)
 		{
-			stream.Write(System.Net.IPAddress.HostToNetworkOrder((int)nMsgID));
+			stream.Write(System.Net.IPAddress.HostToNetworkOrder(nMsgID));
 		}
 		// The count goes first so that Load knows how many strings follow. An empty list writes
 		// only the count.

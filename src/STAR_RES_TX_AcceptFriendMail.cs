@@ -39,7 +39,7 @@ public sealed class STAR_RES_TX_AcceptFriendMail : IMessage
 		int num = 0;
 		if (!this.bSubMessageFlag)
 		{
-			num += Translator.Serializer.GetIntLength((int)nMsgID);
+			num += Translator.Serializer.GetIntLength(nMsgID);
 		}
 		num += Translator.Serializer.GetMessageLength(this.acceptedMail);
 		return num;
@@ -49,7 +49,7 @@ public sealed class STAR_RES_TX_AcceptFriendMail : IMessage
 	{
 		if (!this.bSubMessageFlag)
 		{
-			stream.Write(System.Net.IPAddress.HostToNetworkOrder((int)nMsgID));
+			stream.Write(System.Net.IPAddress.HostToNetworkOrder(nMsgID));
 		}
 		Translator.Serializer.SaveMessage(stream, this.acceptedMail);
 	}

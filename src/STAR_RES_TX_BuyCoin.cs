@@ -36,7 +36,7 @@ public sealed class STAR_RES_TX_BuyCoin : IMessage
 		int num = 0;
 		if (!this.bSubMessageFlag)
 		{
-			num += Translator.Serializer.GetIntLength((int)nMsgID);
+			num += Translator.Serializer.GetIntLength(nMsgID);
 		}
 		num += Translator.Serializer.GetStringLength(this.productId, "utf-8");
 		return num;
@@ -46,7 +46,7 @@ public sealed class STAR_RES_TX_BuyCoin : IMessage
 	{
 		if (!this.bSubMessageFlag)
 		{
-			stream.Write(System.Net.IPAddress.HostToNetworkOrder((int)nMsgID));
+			stream.Write(System.Net.IPAddress.HostToNetworkOrder(nMsgID));
 		}
 		Translator.Serializer.SaveString(stream, this.productId, "utf-8");
 	}

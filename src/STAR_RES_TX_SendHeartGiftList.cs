@@ -37,7 +37,7 @@ public sealed class STAR_RES_TX_SendHeartGiftList : IMessage
 		int num = 0;
 		if (!this.bSubMessageFlag)
 		{
-			num += Translator.Serializer.GetIntLength((int)nMsgID);
+			num += Translator.Serializer.GetIntLength(nMsgID);
 		}
 		num += 4;
 		List<String>.Enumerator enumerator = this.friendNoList.GetEnumerator();
@@ -53,7 +53,7 @@ public sealed class STAR_RES_TX_SendHeartGiftList : IMessage
 	{
 		if (!this.bSubMessageFlag)
 		{
-			stream.Write(System.Net.IPAddress.HostToNetworkOrder((int)nMsgID));
+			stream.Write(System.Net.IPAddress.HostToNetworkOrder(nMsgID));
 		}
 		// The big-endian count is followed by each string in list order.
 		stream.Write(System.Net.IPAddress.HostToNetworkOrder(this.friendNoList.Count));

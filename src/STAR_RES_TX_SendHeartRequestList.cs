@@ -38,7 +38,7 @@ public sealed class STAR_RES_TX_SendHeartRequestList : IMessage
 		int num = 0;
 		if (!this.bSubMessageFlag)
 		{
-			num += Translator.Serializer.GetIntLength((int)nMsgID);
+			num += Translator.Serializer.GetIntLength(nMsgID);
 		}
 		num += 4;
 		List<String>.Enumerator enumerator = this.friendNoList.GetEnumerator();
@@ -54,7 +54,7 @@ public sealed class STAR_RES_TX_SendHeartRequestList : IMessage
 	{
 		if (!this.bSubMessageFlag)
 		{
-			stream.Write(System.Net.IPAddress.HostToNetworkOrder((int)nMsgID));
+			stream.Write(System.Net.IPAddress.HostToNetworkOrder(nMsgID));
 		}
 		// The count precedes the elements, and Load depends on this order.
 		stream.Write(System.Net.IPAddress.HostToNetworkOrder(this.friendNoList.Count));
