@@ -1183,15 +1183,15 @@ public class MapInfoTool : MonoBehaviour
                     // Normal and other modes write start 1, Event writes the controller's offset,
                     // and Bonus writes no "start".
                     case GameMode.Normal:
-                        data["start"] = (int)1;
+                        data["start"] = 1;
                         break;
                     case GameMode.Bonus:
                         break;
                     case GameMode.Event:
-                        data["start"] = (int)((uiController != null) ? uiController.GetEventOffset() : 0);
+                        data["start"] = (uiController != null) ? uiController.GetEventOffset() : 0;
                         break;
                     default:
-                        data["start"] = (int)1;
+                        data["start"] = 1;
                         break;
                 }
                 var lvsData = new List<object>();

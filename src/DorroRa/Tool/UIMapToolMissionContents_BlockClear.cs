@@ -23,7 +23,7 @@ namespace DorroRa.Tool
         {
             base.Refresh();
 
-            BlockClear bc = Scoreboard.instance.GetMission<BlockClear>() as BlockClear;
+            BlockClear bc = Scoreboard.instance.GetMission<BlockClear>();
             if (bc == null)
                 return;
 
@@ -112,7 +112,7 @@ namespace DorroRa.Tool
             // If every field is 0, nothing is written and the mission keeps its previous targets.
             if (list.Count > 0)
             {
-                BlockClear bc = Scoreboard.instance.GetMission<BlockClear>() as BlockClear;
+                BlockClear bc = Scoreboard.instance.GetMission<BlockClear>();
                 if (bc != null)
                 {
                     bc.Read(list);

@@ -22,7 +22,7 @@ namespace DorroRa.Tool
         {
             base.Refresh();
 
-            EggClear ec = Scoreboard.instance.GetMission<EggClear>() as EggClear;
+            EggClear ec = Scoreboard.instance.GetMission<EggClear>();
             if (ec == null)
             {
                 Logger.Log("ec is null");
@@ -101,7 +101,7 @@ namespace DorroRa.Tool
             Logger.Log("Count = " + list.Count);
             if (list.Count > 0)
             {
-                EggClear ec = Scoreboard.instance.GetMission<EggClear>() as EggClear;
+                EggClear ec = Scoreboard.instance.GetMission<EggClear>();
                 if (ec != null)
                 {
                     ec.Read(list);

@@ -23,7 +23,7 @@ namespace DorroRa.Tool
         {
             base.Refresh();
 
-            HyperClear hc = Scoreboard.instance.GetMission<HyperClear>() as HyperClear;
+            HyperClear hc = Scoreboard.instance.GetMission<HyperClear>();
             if (hc == null)
                 return;
 
@@ -152,7 +152,7 @@ namespace DorroRa.Tool
             // An all-zero form writes nothing and the previous targets remain.
             if (list.Count > 0)
             {
-                HyperClear hc = Scoreboard.instance.GetMission<HyperClear>() as HyperClear;
+                HyperClear hc = Scoreboard.instance.GetMission<HyperClear>();
                 if (hc != null)
                 {
                     hc.Read(list);

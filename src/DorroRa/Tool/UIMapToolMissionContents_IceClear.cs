@@ -24,7 +24,7 @@ namespace DorroRa.Tool
         protected override void OnSubmitMission()
         {
             base.OnSubmitMission();
-            IceClear ic = Scoreboard.instance.GetMission<IceClear>() as IceClear;
+            IceClear ic = Scoreboard.instance.GetMission<IceClear>();
             if (ic != null)
             {
                 ic.SetUI();

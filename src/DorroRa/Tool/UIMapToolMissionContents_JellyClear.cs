@@ -24,7 +24,7 @@ namespace DorroRa.Tool
         protected override void OnSubmitMission()
         {
             base.OnSubmitMission();
-            JellyClear jc = Scoreboard.instance.GetMission<JellyClear>() as JellyClear;
+            JellyClear jc = Scoreboard.instance.GetMission<JellyClear>();
             if (jc != null)
             {
                 jc.SetUI();

@@ -24,7 +24,7 @@ namespace DorroRa.Tool
         {
             base.Refresh();
 
-            JewelryClear jc = Scoreboard.instance.GetMission<JewelryClear>() as JewelryClear;
+            JewelryClear jc = Scoreboard.instance.GetMission<JewelryClear>();
             if (jc == null)
             {
                 return;
@@ -67,7 +67,7 @@ namespace DorroRa.Tool
             // 0 is applied.
             dic.Add("total", input);
 
-            JewelryClear jc = Scoreboard.instance.GetMission<JewelryClear>() as JewelryClear;
+            JewelryClear jc = Scoreboard.instance.GetMission<JewelryClear>();
             if (jc != null)
             {
                 jc.Read(dic);

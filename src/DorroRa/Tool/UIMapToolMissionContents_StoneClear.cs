@@ -24,7 +24,7 @@ namespace DorroRa.Tool
         protected override void OnSubmitMission()
         {
             base.OnSubmitMission();
-            StoneClear sc = Scoreboard.instance.GetMission<StoneClear>() as StoneClear;
+            StoneClear sc = Scoreboard.instance.GetMission<StoneClear>();
             if (sc != null)
             {
                 sc.SetUI();

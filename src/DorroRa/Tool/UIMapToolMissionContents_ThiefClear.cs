@@ -23,7 +23,7 @@ namespace DorroRa.Tool
         {
             base.Refresh();
 
-            ThiefClear tc = Scoreboard.instance.GetMission<ThiefClear>() as ThiefClear;
+            ThiefClear tc = Scoreboard.instance.GetMission<ThiefClear>();
             if (tc == null)
                 return;
 
@@ -131,7 +131,7 @@ namespace DorroRa.Tool
             // Nothing is written when every field is 0, so old targets stay on the mission.
             if (list.Count > 0)
             {
-                ThiefClear hc = Scoreboard.instance.GetMission<ThiefClear>() as ThiefClear;
+                ThiefClear hc = Scoreboard.instance.GetMission<ThiefClear>();
                 if (hc != null)
                 {
                     hc.Read(list);

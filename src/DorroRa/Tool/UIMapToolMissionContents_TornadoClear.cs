@@ -24,7 +24,7 @@ namespace DorroRa.Tool
         {
             base.Refresh();
 
-            TornadoClear tc = Scoreboard.instance.GetMission<TornadoClear>() as TornadoClear;
+            TornadoClear tc = Scoreboard.instance.GetMission<TornadoClear>();
             if (tc == null)
                 return;
 
@@ -61,7 +61,7 @@ namespace DorroRa.Tool
             // with no upper limit.
             dic.Add("total", input);
 
-            TornadoClear tc = Scoreboard.instance.GetMission<TornadoClear>() as TornadoClear;
+            TornadoClear tc = Scoreboard.instance.GetMission<TornadoClear>();
             if (tc != null)
             {
                 tc.Read(dic);
