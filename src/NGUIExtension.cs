@@ -25,7 +25,7 @@ public static class NGUIExtension
     {
         prop.Subscribe(v =>
         {
-            target.text = ((object)v).ToString();
+            target.text = v.ToString();
 
             if (onAction != null)
             {

@@ -320,7 +320,7 @@ public abstract class SceneHandler : SceneBase
 				// Time until the current heart is done, plus one full charge for each heart still
 				// missing after it. Example: MAX 5 with 2 hearts held gives remaining + 2 ×
 				// HeartChargeMilliSeconds.
-				remainMSec += Mathf.Max(0, (CommonDefine.MAX_HEART_COUNT - itemCount - 1) * (int)Times.HeartChargeMilliSeconds);
+				remainMSec += Mathf.Max(0, (CommonDefine.MAX_HEART_COUNT - itemCount - 1) * Times.HeartChargeMilliSeconds);
 
 				string[] languageKey = new string[] { "system_push_heartfull_1", "system_push_heartfull_2", "system_push_heartfull_3", "system_push_heartfull_4" };
 				// Random.Range with ints excludes its upper bound, so 4 picks one of the four

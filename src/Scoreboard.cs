@@ -86,7 +86,7 @@ public class Scoreboard : MonoBehaviour {
             }
         }
 
-        return (T)null;
+        return null;
     }
 
     public bool HasMission(MissionType missionType) {

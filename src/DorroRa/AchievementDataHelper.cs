@@ -60,13 +60,13 @@ namespace DorroRa
 		public static int GetCurrentValue(int achievementId)
 		{
 			var reward = GetAchievementReward(achievementId);
-			return reward == null ? 0 : (int)reward.current;
+			return reward == null ? 0 : reward.current;
 		}
 
 		public static int GetGoalValue(int achievementId)
 		{
 			var reward = GetAchievementReward(achievementId);
-			return reward == null ? 0 : (int)reward.goal;
+			return reward == null ? 0 : reward.goal;
 		}
 
 		public static bool IsAchieved(int achievementId)

@@ -9,7 +9,7 @@ namespace Momo
 
 				public static short GetItemCategory(int itemId)
 				{
-						return (short)((int)(itemId) / 10000);
+						return (short)(itemId / 10000);
 				}
 
 				public static Texture2D LoadItemIconTexture(DorroRa.ItemId itemId)

@@ -1653,7 +1653,7 @@ namespace Momo
            _playingPopupAnimation.gameObject.SetActive(true);
             _playingPopupAnimation.Play();
             // About half the combos add the win dance and half the lose dance.
-            PlayMomo(momoAniType, (MomoAnimationType)(UnityEngine.Random.Range(0, 100) < 50 ? MomoAnimationType.Dance_Pop_Win : MomoAnimationType.Dance_Pop_Lose));
+            PlayMomo(momoAniType, UnityEngine.Random.Range(0, 100) < 50 ? MomoAnimationType.Dance_Pop_Win : MomoAnimationType.Dance_Pop_Lose);
 
             yield return new WaitForSeconds(_playingPopupAnimation.clip.length);
 

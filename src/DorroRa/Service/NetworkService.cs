@@ -788,7 +788,7 @@ namespace DorroRa.Service
 						ProductSeq = 0,
 						View = true,
 						PackageItemList = c.packageItemList.Select(i =>
-							new DorroRa.Data.Item((ItemId)i.itemId, (int)i.itemCount)).ToList(),
+							new DorroRa.Data.Item((ItemId)i.itemId, i.itemCount)).ToList(),
 					}
 					).ToList()
 			};

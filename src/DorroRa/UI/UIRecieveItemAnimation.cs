@@ -24,7 +24,7 @@ namespace DorroRa.UI
             {
                 // The true flag includes inactive children, which is needed because this object
                 // was just hidden. The icons are looked up once and cached.
-                itemIcons = this.gameObject.GetComponentsInChildren<UIItemIcon>(true) as UIItemIcon[];
+                itemIcons = this.gameObject.GetComponentsInChildren<UIItemIcon>(true);
             }
             if (itemIcons != null)
             {
