@@ -545,7 +545,7 @@ public class Scoreboard : MonoBehaviour {
             if(transport != null) {
                 BuffInfo buff_4 = transport.buffInfos.FirstOrDefault();
                 // Only this buff id, taken from the first buff, sets the ratio.
-                if(buff_4 != null && buff_4.id == 400001) {
+                if(buff_4 != null && buff_4.id == (int)BuffId.ScoreUp) {
                     transportBonusRatio = buff_4.ability;
                 }
             }

@@ -332,7 +332,7 @@ namespace DorroRa
 			{
 				// Buff 400001 stores a fraction, so it is scaled to a percent: 0.15 becomes 15.
 				// Casting truncates, and float error can land one below.
-				if (buffInfo.id == 400001)
+				if (buffInfo.id == (int)BuffId.ScoreUp)
 				{
 					float buffAblity = buffInfo.ability * 100;
 					return (int)buffAblity;
