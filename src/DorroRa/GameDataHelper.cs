@@ -267,9 +267,9 @@ namespace DorroRa
 		{
 			switch (s.type)
 			{
-			case 124001: return StageContinueGoods.Move5;
-			case 123001: return StageContinueGoods.MixBall;
-			case 122001:
+			case (int)ItemId.BoosterMoveUp: return StageContinueGoods.Move5;
+			case (int)ItemId.BoosterLineBomb: return StageContinueGoods.MixBall;
+			case (int)ItemId.BoosterRainbow:
 				{
 					if (Mathf.RoundToInt(s.get_value(0)) == 1)
 						return StageContinueGoods.RainbowBall;

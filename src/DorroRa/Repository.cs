@@ -662,7 +662,7 @@ namespace DorroRa
 					this.heart_extra_data_value.HeartUpdated = value.GetEpochMilliseconds ();
 					foreach (var i in this.items)
 					{
-						if (i.type == 110001)
+						if (i.type == (int)ItemId.Heart)
 						{
 							i.on_revision();
 						}
@@ -724,7 +724,7 @@ namespace DorroRa
 
 					foreach (var i in this.items)
 					{
-						if (i.type == 101001)
+						if (i.type == (int)ItemId.StarPoint)
 						{
 							i.on_revision();
 						}
