@@ -429,7 +429,7 @@ namespace DorroRa
 		{
 			// Stage numbers below 10001 are treated as not bonus and give an empty sequence. This
 			// is an iterator, so nothing runs until it is enumerated.
-			if(stageNo < 10001)
+			if(stageNo < MapManager.BONUS_MIN_LEVEL)
 				yield break;
 
 			var stageId = StageDataHelper.StageNoToStageId(stageNo);
