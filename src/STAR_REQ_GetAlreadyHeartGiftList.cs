@@ -30,12 +30,12 @@ public sealed class STAR_REQ_GetAlreadyHeartGiftList : IMessage
 	/// </summary>
 	override public int GetLength()
 	{
-		int num = 0;
+		int nLength = 0;
 		if (!this.bSubMessageFlag)
 		{
-			num += Translator.Serializer.GetIntLength(nMsgID);
+			nLength += Translator.Serializer.GetIntLength(nMsgID);
 		}
-		return num;
+		return nLength;
 	}
 
 	override public void Save(System.IO.BinaryWriter stream)
@@ -51,11 +51,11 @@ public sealed class STAR_REQ_GetAlreadyHeartGiftList : IMessage
 	/// </summary>
 	override public void Load(System.IO.BinaryReader stream)
 	{
-		int num;
+		int nID;
 		if (!this.bSubMessageFlag)
 		{
-			num = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
-			if (num != nMsgID)
+			nID = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
+			if (nID != nMsgID)
 			{
 				throw new XDRException("STAR_REQ_GetAlreadyHeartGiftList.Load() - Invalid message identifier");
 			}

@@ -39,13 +39,13 @@ public sealed class STAR_REQ_TX_AcceptFriendMail : IMessage
 	/// </summary>
 	override public int GetLength()
 	{
-		int num = 0;
+		int nLength = 0;
 		if (!this.bSubMessageFlag)
 		{
-			num += Translator.Serializer.GetIntLength(nMsgID);
+			nLength += Translator.Serializer.GetIntLength(nMsgID);
 		}
-		num += Translator.Serializer.GetLongLength(this.mailSeq);
-		return num;
+		nLength += Translator.Serializer.GetLongLength(this.mailSeq);
+		return nLength;
 	}
 
 	override public void Save(System.IO.BinaryWriter stream)
@@ -63,11 +63,11 @@ public sealed class STAR_REQ_TX_AcceptFriendMail : IMessage
 	/// </summary>
 	override public void Load(System.IO.BinaryReader stream)
 	{
-		int num;
+		int nID;
 		if (!this.bSubMessageFlag)
 		{
-			num = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
-			if (num != nMsgID)
+			nID = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
+			if (nID != nMsgID)
 			{
 				throw new XDRException("STAR_REQ_TX_AcceptFriendMail.Load() - Invalid message identifier");
 			}

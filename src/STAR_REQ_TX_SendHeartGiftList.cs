@@ -36,19 +36,19 @@ public sealed class STAR_REQ_TX_SendHeartGiftList : IMessage
 	/// </summary>
 	override public int GetLength()
 	{
-		int num = 0;
+		int nLength = 0;
 		if (!this.bSubMessageFlag)
 		{
-			num += Translator.Serializer.GetIntLength(nMsgID);
+			nLength += Translator.Serializer.GetIntLength(nMsgID);
 		}
-		num += 4;
+		nLength += 4;
 		List<String>.Enumerator enumerator = this.friendNoList.GetEnumerator();
 		while (enumerator.MoveNext())
 		{
 			String current = enumerator.Current;
-			num += Translator.Serializer.GetStringLength(current, "utf-8");
+			nLength += Translator.Serializer.GetStringLength(current, "utf-8");
 		}
-		return num;
+		return nLength;
 	}
 
 	override public void Save(System.IO.BinaryWriter stream)
@@ -71,8 +71,8 @@ public sealed class STAR_REQ_TX_SendHeartGiftList : IMessage
 	{
 		if (!this.bSubMessageFlag)
 		{
-			int num = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
-			if (num != nMsgID)
+			int nID = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
+			if (nID != nMsgID)
 			{
 				throw new XDRException("STAR_REQ_TX_SendHeartGiftList.Load() - Invalid message identifier");
 			}
@@ -80,8 +80,8 @@ public sealed class STAR_REQ_TX_SendHeartGiftList : IMessage
 		// Previous contents are discarded before reading.
 		this.friendNoList.Clear();
 		// A non-positive count reads no strings.
-		int num2 = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
-		for (int i = 0; i < num2; i++)
+		int nCount = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
+		for (int i = 0; i < nCount; i++)
 		{
 			String item = Translator.Serializer.LoadString(stream, "utf-8");
 			this.friendNoList.Add(item);

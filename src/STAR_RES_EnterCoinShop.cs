@@ -38,27 +38,27 @@ public sealed class STAR_RES_EnterCoinShop : IMessage
 	/// </summary>
 	override public int GetLength()
 	{
-		int num = 0;
+		int nLength = 0;
 		if (!this.bSubMessageFlag)
 		{
-			num += Translator.Serializer.GetIntLength(nMsgID);
+			nLength += Translator.Serializer.GetIntLength(nMsgID);
 		}
-		num += 4;
+		nLength += 4;
 		List<STAR_ST_CoinProduct>.Enumerator enumerator = this.coinProductList.GetEnumerator();
 		while (enumerator.MoveNext())
 		{
 			STAR_ST_CoinProduct current = enumerator.Current;
-			num += Translator.Serializer.GetMessageLength(current);
+			nLength += Translator.Serializer.GetMessageLength(current);
 		}
 		// This second 4 is the count for the package list.
-		num += 4;
+		nLength += 4;
 		List<STAR_ST_CoinPackageProduct>.Enumerator enumerator2 = this.coinPackageProductList.GetEnumerator();
 		while (enumerator2.MoveNext())
 		{
 			STAR_ST_CoinPackageProduct current2 = enumerator2.Current;
-			num += Translator.Serializer.GetMessageLength(current2);
+			nLength += Translator.Serializer.GetMessageLength(current2);
 		}
-		return num;
+		return nLength;
 	}
 
 	override public void Save(System.IO.BinaryWriter stream)
@@ -88,8 +88,8 @@ public sealed class STAR_RES_EnterCoinShop : IMessage
 	{
 		if (!this.bSubMessageFlag)
 		{
-			int num = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
-			if (num != nMsgID)
+			int nID = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
+			if (nID != nMsgID)
 			{
 				throw new XDRException("STAR_RES_EnterCoinShop.Load() - Invalid message identifier");
 			}
@@ -97,23 +97,23 @@ public sealed class STAR_RES_EnterCoinShop : IMessage
 		// Each list is cleared just before its own count is read, so stale items never mix with
 		// new ones.
 		this.coinProductList.Clear();
-		int num2 = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
-		for (int i = 0; i < num2; i++)
+		int nCoinCount = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
+		for (int i = 0; i < nCoinCount; i++)
 		{
 			// A new object per element keeps list entries from sharing state.
-			STAR_ST_CoinProduct sTAR_ST_CoinProduct = new STAR_ST_CoinProduct();
-			Translator.Serializer.LoadMessage(stream, sTAR_ST_CoinProduct);
-			this.coinProductList.Add(sTAR_ST_CoinProduct);
+			STAR_ST_CoinProduct coinProduct = new STAR_ST_CoinProduct();
+			Translator.Serializer.LoadMessage(stream, coinProduct);
+			this.coinProductList.Add(coinProduct);
 		}
 		this.coinPackageProductList.Clear();
 		// The package count is read only after every coin product, so a short coin list misaligns
 		// everything that follows it.
-		int num3 = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
-		for (int j = 0; j < num3; j++)
+		int nPackageCount = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
+		for (int j = 0; j < nPackageCount; j++)
 		{
-			STAR_ST_CoinPackageProduct sTAR_ST_CoinPackageProduct = new STAR_ST_CoinPackageProduct();
-			Translator.Serializer.LoadMessage(stream, sTAR_ST_CoinPackageProduct);
-			this.coinPackageProductList.Add(sTAR_ST_CoinPackageProduct);
+			STAR_ST_CoinPackageProduct packageProduct = new STAR_ST_CoinPackageProduct();
+			Translator.Serializer.LoadMessage(stream, packageProduct);
+			this.coinPackageProductList.Add(packageProduct);
 		}
 	}
 

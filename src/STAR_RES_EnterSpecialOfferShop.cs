@@ -35,19 +35,19 @@ public sealed class STAR_RES_EnterSpecialOfferShop : IMessage
 	/// </summary>
 	override public int GetLength()
 	{
-		int num = 0;
+		int nLength = 0;
 		if (!this.bSubMessageFlag)
 		{
-			num += Translator.Serializer.GetIntLength(nMsgID);
+			nLength += Translator.Serializer.GetIntLength(nMsgID);
 		}
-		num += 4;
+		nLength += 4;
 		List<STAR_ST_SpecialOfferProduct>.Enumerator enumerator = this.packageProductList.GetEnumerator();
 		while (enumerator.MoveNext())
 		{
 			STAR_ST_SpecialOfferProduct current = enumerator.Current;
-			num += Translator.Serializer.GetMessageLength(current);
+			nLength += Translator.Serializer.GetMessageLength(current);
 		}
-		return num;
+		return nLength;
 	}
 
 	override public void Save(System.IO.BinaryWriter stream)
@@ -71,21 +71,21 @@ public sealed class STAR_RES_EnterSpecialOfferShop : IMessage
 	{
 		if (!this.bSubMessageFlag)
 		{
-			int num = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
-			if (num != nMsgID)
+			int nID = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
+			if (nID != nMsgID)
 			{
 				throw new XDRException("STAR_RES_EnterSpecialOfferShop.Load() - Invalid message identifier");
 			}
 		}
 		// The list is cleared before decoding so that reuse does not keep old products.
 		this.packageProductList.Clear();
-		int num2 = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
-		for (int i = 0; i < num2; i++)
+		int nCount = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
+		for (int i = 0; i < nCount; i++)
 		{
 			// A fresh object for each element, filled in place by LoadMessage.
-			STAR_ST_SpecialOfferProduct sTAR_ST_SpecialOfferProduct = new STAR_ST_SpecialOfferProduct();
-			Translator.Serializer.LoadMessage(stream, sTAR_ST_SpecialOfferProduct);
-			this.packageProductList.Add(sTAR_ST_SpecialOfferProduct);
+			STAR_ST_SpecialOfferProduct product = new STAR_ST_SpecialOfferProduct();
+			Translator.Serializer.LoadMessage(stream, product);
+			this.packageProductList.Add(product);
 		}
 	}
 

@@ -34,20 +34,20 @@ public sealed class STAR_RES_GetAlreadyHeartRequestList : IMessage
 	/// </summary>
 	override public int GetLength()
 	{
-		int num = 0;
+		int nLength = 0;
 		if (!this.bSubMessageFlag)
 		{
-			num += Translator.Serializer.GetIntLength(nMsgID);
+			nLength += Translator.Serializer.GetIntLength(nMsgID);
 		}
 		// For example, two strings add 4 for the count plus each string's serialized length.
-		num += 4;
+		nLength += 4;
 		List<String>.Enumerator enumerator = this.friendNoList.GetEnumerator();
 		while (enumerator.MoveNext())
 		{
 			String current = enumerator.Current;
-			num += Translator.Serializer.GetStringLength(current, "utf-8");
+			nLength += Translator.Serializer.GetStringLength(current, "utf-8");
 		}
-		return num;
+		return nLength;
 	}
 
 	override public void Save(System.IO.BinaryWriter stream)
@@ -71,8 +71,8 @@ public sealed class STAR_RES_GetAlreadyHeartRequestList : IMessage
 	{
 		if (!this.bSubMessageFlag)
 		{
-			int num = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
-			if (num != nMsgID)
+			int nID = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
+			if (nID != nMsgID)
 			{
 				throw new XDRException("STAR_RES_GetAlreadyHeartRequestList.Load() - Invalid message identifier");
 			}
@@ -80,8 +80,8 @@ public sealed class STAR_RES_GetAlreadyHeartRequestList : IMessage
 		// Load clears the list first so that reusing this object does not append to old entries.
 		this.friendNoList.Clear();
 		// A zero or negative count leaves the list empty.
-		int num2 = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
-		for (int i = 0; i < num2; i++)
+		int nCount = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
+		for (int i = 0; i < nCount; i++)
 		{
 			String item = Translator.Serializer.LoadString(stream, "utf-8");
 			this.friendNoList.Add(item);

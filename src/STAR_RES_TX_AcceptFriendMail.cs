@@ -36,13 +36,13 @@ public sealed class STAR_RES_TX_AcceptFriendMail : IMessage
 	/// </summary>
 	override public int GetLength()
 	{
-		int num = 0;
+		int nLength = 0;
 		if (!this.bSubMessageFlag)
 		{
-			num += Translator.Serializer.GetIntLength(nMsgID);
+			nLength += Translator.Serializer.GetIntLength(nMsgID);
 		}
-		num += Translator.Serializer.GetMessageLength(this.acceptedMail);
-		return num;
+		nLength += Translator.Serializer.GetMessageLength(this.acceptedMail);
+		return nLength;
 	}
 
 	override public void Save(System.IO.BinaryWriter stream)
@@ -59,11 +59,11 @@ public sealed class STAR_RES_TX_AcceptFriendMail : IMessage
 	/// </summary>
 	override public void Load(System.IO.BinaryReader stream)
 	{
-		int num;
+		int nID;
 		if (!this.bSubMessageFlag)
 		{
-			num = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
-			if (num != nMsgID)
+			nID = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
+			if (nID != nMsgID)
 			{
 				throw new XDRException("STAR_RES_TX_AcceptFriendMail.Load() - Invalid message identifier");
 			}

@@ -35,19 +35,19 @@ public sealed class STAR_RES_TX_SendHeartRequestList : IMessage
 	/// </summary>
 	override public int GetLength()
 	{
-		int num = 0;
+		int nLength = 0;
 		if (!this.bSubMessageFlag)
 		{
-			num += Translator.Serializer.GetIntLength(nMsgID);
+			nLength += Translator.Serializer.GetIntLength(nMsgID);
 		}
-		num += 4;
+		nLength += 4;
 		List<String>.Enumerator enumerator = this.friendNoList.GetEnumerator();
 		while (enumerator.MoveNext())
 		{
 			String current = enumerator.Current;
-			num += Translator.Serializer.GetStringLength(current, "utf-8");
+			nLength += Translator.Serializer.GetStringLength(current, "utf-8");
 		}
-		return num;
+		return nLength;
 	}
 
 	override public void Save(System.IO.BinaryWriter stream)
@@ -70,8 +70,8 @@ public sealed class STAR_RES_TX_SendHeartRequestList : IMessage
 	{
 		if (!this.bSubMessageFlag)
 		{
-			int num = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
-			if (num != nMsgID)
+			int nID = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
+			if (nID != nMsgID)
 			{
 				throw new XDRException("STAR_RES_TX_SendHeartRequestList.Load() - Invalid message identifier");
 			}
@@ -79,8 +79,8 @@ public sealed class STAR_RES_TX_SendHeartRequestList : IMessage
 		// Existing entries are dropped before decoding.
 		this.friendNoList.Clear();
 		// A negative count yields an empty list rather than an error.
-		int num2 = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
-		for (int i = 0; i < num2; i++)
+		int nCount = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
+		for (int i = 0; i < nCount; i++)
 		{
 			String item = Translator.Serializer.LoadString(stream, "utf-8");
 			this.friendNoList.Add(item);
