@@ -15,34 +15,34 @@ public struct UniWebViewMessage
 	{
 		this = default(UniWebViewMessage);
 		this.rawMessage = rawMessage;
-		string[] array = rawMessage.Split(new string[1] { "://" }, System.StringSplitOptions.None);
+		string[] parts = rawMessage.Split(new string[1] { "://" }, System.StringSplitOptions.None);
 		// Input without "://" leaves scheme, path and args null, so callers must check before
 		// using them.
-		if (array.Length >= 2)
+		if (parts.Length >= 2)
 		{
-			scheme = array[0];
-			string text = string.Empty;
+			scheme = parts[0];
+			string rest = string.Empty;
 			// Later "://" pieces are joined back with no separator, so any extra "://" inside the
 			// rest is dropped.
-			for (int i = 1; i < array.Length; i++)
+			for (int i = 1; i < parts.Length; i++)
 			{
-				text += array[i];
+				rest += parts[i];
 			}
-			string[] array2 = text.Split('?');
+			string[] pathAndQuery = rest.Split('?');
 			// Trailing slashes are trimmed, so "move/" and "move" give the same path.
-			path = array2[0].TrimEnd('/');
+			path = pathAndQuery[0].TrimEnd('/');
 			args = new Dictionary<string, string>();
-			if (array2.Length > 1)
+			if (pathAndQuery.Length > 1)
 			{
-				string[] array3 = array2[1].Split('&');
-				foreach (string text2 in array3)
+				string[] pairs = pathAndQuery[1].Split('&');
+				foreach (string pair in pairs)
 				{
 					// A pair without '=' is skipped. A repeated key keeps its last value. Only the
 					// value is URL-unescaped, not the key.
-					string[] array4 = text2.Split('=');
-					if (array4.Length > 1)
+					string[] keyValue = pair.Split('=');
+					if (keyValue.Length > 1)
 					{
-						args[array4[0]] = WWW.UnEscapeURL(array4[1]);
+						args[keyValue[0]] = WWW.UnEscapeURL(keyValue[1]);
 					}
 				}
 			}
