@@ -543,10 +543,10 @@ public class Scoreboard : MonoBehaviour {
         if(UserManager.IsAvailableUserData) {
             TransportInfo transport = Singleton<UserManager>.Instance.GetMountTransportData().ToTransportInfo();
             if(transport != null) {
-                BuffInfo buff_4 = transport.buffInfos.FirstOrDefault();
+                BuffInfo buff = transport.buffInfos.FirstOrDefault();
                 // Only this buff id, taken from the first buff, sets the ratio.
-                if(buff_4 != null && buff_4.id == (int)BuffId.ScoreUp) {
-                    transportBonusRatio = buff_4.ability;
+                if(buff != null && buff.id == (int)BuffId.ScoreUp) {
+                    transportBonusRatio = buff.ability;
                 }
             }
         }
