@@ -724,8 +724,7 @@ public class MapInfoTool : MonoBehaviour
             if (jsondata.TryGetValue("index", out val))
             {
                 // The cast expects the JSON reader to return integers as long.
-                var indextemp = (int)((long)val);
-                mapinfo.mapIndex = indextemp;
+                mapinfo.mapIndex = (int)((long)val);
             }
             if (jsondata.TryGetValue("version", out val))
             {
@@ -780,8 +779,7 @@ public class MapInfoTool : MonoBehaviour
 
         if (jsondata.TryGetValue("index", out val))
         {
-            var indextemp = (int)((long)val);
-            mapinfo.mapIndex = indextemp;
+            mapinfo.mapIndex = (int)((long)val);
         }
         if (jsondata.TryGetValue("version", out val))
         {
