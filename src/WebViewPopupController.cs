@@ -17,7 +17,6 @@ public class WebViewPopupController : PopupController
 
 	public void SetWebView(WebViewWrapper webView)
 	{
-		// NDHD-28342
 		// buttonSafeArea를 처리할 수 있는 가장 정확한 방법
 		// 팝업의 최하단 지점의 좌표를 구한다.
 		var cam = NGUITools.FindCameraForLayer(gameObject.layer);

@@ -26,7 +26,7 @@ namespace DorroRa.UI
 		private bool isRewardCoin = false;
 
 		// when: 2019.07.10
-		// what: TW-71 팝업에 아이템이 많을 시에 손보기 어려움
+		// what: 팝업에 아이템이 많을 시에 손보기 어려움
 		// where: 리워드 이펙트 보안
 		// how: 스크롤뷰 넣기
 		private UIScrollView scrollview;
