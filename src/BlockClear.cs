@@ -160,10 +160,9 @@ public class BlockClear : Mission
         _objectives = new List<Objective>();
         // Each entry holds "threshold" and "category". The JSON parser gives whole numbers as
         // long, hence the cast through long.
-        foreach (Dictionary<string, object> val in clearObjective)
+        foreach (Dictionary<string, object> objInfo in clearObjective)
         {
             var objective = new Objective();
-            var objInfo = val as Dictionary<string, object>;
             int threshold = (int)(long)objInfo["threshold"];
             string category = (string)objInfo["category"];
 

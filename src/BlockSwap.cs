@@ -65,8 +65,7 @@ public class BlockSwap : Mission
         var swapObjective = collection as List<object>;
         sets = new List<Set>();
         // Each entry has a "categories" list of HyperCategory names and a whole-number "count".
-        foreach (Dictionary<string, object> text in swapObjective) {
-            var objInfo = text as Dictionary<string, object>;
+        foreach (Dictionary<string, object> objInfo in swapObjective) {
             var types = (List<object>)objInfo["categories"];
 
             var set = new Set();

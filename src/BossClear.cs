@@ -118,10 +118,9 @@ public class BossClear : Mission
         }
 
         _objectives = new List<Objective>();
-        foreach (Dictionary<string, object> val in clearObjective)
+        foreach (Dictionary<string, object> objInfo in clearObjective)
         {
             var objective = new Objective();
-            var objInfo = val as Dictionary<string, object>;
             // threshold becomes the target, and progress always starts at 0 on load.
             objective.initCount = (int)(long)objInfo["threshold"];
 

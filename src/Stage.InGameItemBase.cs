@@ -41,7 +41,7 @@ public partial class Stage : MonoBehaviour
 			}
 			GameObject go = (GameObject)stage.flyweights.Acquire(this.ItemEffectPrefabPath());
 
-			this._itemEffectObject = go as GameObject;
+			this._itemEffectObject = go;
 			if (this._itemEffectObject != null)
 			{
 				itemEffectObject = this._itemEffectObject.GetComponent<DorroRa.InGame.StageItemEffectObject>();
