@@ -492,7 +492,7 @@ public partial class Stage : MonoBehaviour
             BaseHold b5 = null;
             BaseHold b6 = null;
 
-            for (int i = 0, loop = Mathf.Max(9, Stage.MAX_BASE_HEIGHT); i < loop; i++)
+            for (int i = 0, loop = Mathf.Max(Stage.MAX_BASE_WIDTH, Stage.MAX_BASE_HEIGHT); i < loop; i++)
             {
                 var list = new List<BaseHold>();
                 breakEventList.Enqueue(list);

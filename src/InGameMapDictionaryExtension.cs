@@ -154,8 +154,8 @@ public static class InGameMapDictionaryExtension {
       List<Vector2> colorTileList = new List<Vector2>();
       // Starts from every playable cell of the 9×11 grid. Even columns skip row 0, odd columns
       // skip rows 0 and 1, and row 10 is skipped everywhere. That leaves 5×9 + 4×8 = 77 cells.
-      for (int x = 0; x < 9; ++x) {
-        for (int y = 0; y < 11; ++y) {
+      for (int x = 0; x < Stage.MAX_BASE_WIDTH; ++x) {
+        for (int y = 0; y < Stage.MAX_BASE_HEIGHT; ++y) {
           bool peairNumberColumn = x % 2 == 1;
 
           if (!peairNumberColumn && y == 0)
@@ -178,7 +178,7 @@ public static class InGameMapDictionaryExtension {
         int holdY = ((int)(long)hold["y"]);
 
         // Holds outside the 9×11 grid count toward nothing.
-        if (holdX >= 9 || holdY >= 11) {
+        if (holdX >= Stage.MAX_BASE_WIDTH || holdY >= Stage.MAX_BASE_HEIGHT) {
           continue;
         }
 

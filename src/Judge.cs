@@ -284,7 +284,7 @@ public partial class Stage : MonoBehaviour
 
         void CheckBaseHoldSequence(bool ignoreJewel)
         {
-            for (int x = 0; x < 9; x++)
+            for (int x = 0; x < Stage.MAX_BASE_WIDTH; x++)
             {
                 for (int y = 0; y < Stage.MAX_BASE_HEIGHT; y++)
                 {

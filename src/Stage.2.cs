@@ -34,7 +34,7 @@ public partial class Stage : MonoBehaviour
         }
 
         // The board is always 9 columns by MAX_BASE_HEIGHT rows, indexed [column][row].
-        this._baseholds = new BaseHold[9][];
+        this._baseholds = new BaseHold[MAX_BASE_WIDTH][];
         for (var i = 0; i < this._baseholds.Length; i++)
         {
             this._baseholds[i] = new BaseHold[MAX_BASE_HEIGHT];

@@ -93,7 +93,7 @@ public partial class Stage : MonoBehaviour
 
             // Only the upper bounds are checked, so the x coordinate must be below 9 and y below
             // MAX_BASE_HEIGHT; a negative coordinate still reaches the indexer.
-            if (coordx < 9 && coordy < Stage.MAX_BASE_HEIGHT)
+            if (coordx < Stage.MAX_BASE_WIDTH && coordy < Stage.MAX_BASE_HEIGHT)
             {
                 _baseholds[coordx][coordy].Read(bh);
             }

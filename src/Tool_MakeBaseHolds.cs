@@ -35,10 +35,10 @@ public class Tool_MakeBaseHolds : MonoBehaviour {
 		}
 
 		_baseholds = null;
-		_baseholds = new BaseHold[9][];
+		_baseholds = new BaseHold[Stage.MAX_BASE_WIDTH][];
 
 		for( int x = 0; x < _baseholds.Length; x++ ){
-			_baseholds[x] = new BaseHold[11];
+			_baseholds[x] = new BaseHold[Stage.MAX_BASE_HEIGHT];
 
 			for( int y = 0; y < _baseholds[x].Length; y++ ){
 				_baseholds[x][y] = Object.Instantiate(baseHoldPrefab) as BaseHold;
@@ -66,5 +66,5 @@ public class Tool_MakeBaseHolds : MonoBehaviour {
 	/// Length must be at least the 9 columns created above, since each column is parented to
 	/// _line[x].
 	/// </summary>
-	GameObject[] _line = new GameObject[9];
+	GameObject[] _line = new GameObject[Stage.MAX_BASE_WIDTH];
 }
