@@ -319,7 +319,7 @@ public class Jewel : StageObject
         if (hyperJewelImage != null)
             hyperJewelImage.Hide(true, this);
 
-        float x = (clippingBaseHold.transform.position.x - base.transform.position.x) / 65.96f;
+        float x = (clippingBaseHold.transform.position.x - base.transform.position.x) / Stage.BASE_DIS_X;
         float y = 0;
         // Holds whose baseState has any bit of 0xF00 set, or Passage, shift the vertical clip
         // offset by one more unit.

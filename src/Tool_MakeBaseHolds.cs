@@ -52,10 +52,10 @@ public class Tool_MakeBaseHolds : MonoBehaviour {
 					odd =true;
 				}
 				if( odd ){
-				    _baseholds[x][y].transform.localPosition = new Vector3(x * 65.96f, y * 76.63f - (76.63f * 0.5f));
+				    _baseholds[x][y].transform.localPosition = new Vector3(x * Stage.BASE_DIS_X, y * Stage.BASE_DIS_Y - Stage.BASE_DIS_Y_HALF);
 					_baseholds[x][y].isOdd = true;
 				}else{
-				    _baseholds[x][y].transform.localPosition = new Vector3(x * 65.96f, y * 76.63f);
+				    _baseholds[x][y].transform.localPosition = new Vector3(x * Stage.BASE_DIS_X, y * Stage.BASE_DIS_Y);
 					_baseholds[x][y].isOdd = false;
 				}
 			}

@@ -181,7 +181,7 @@ namespace DorroRa.InGame
 		{
 			Vector3 position = target.position;
 			// Lifts by 76.63 units per catchedHight; with the default 1 that is 76.63 up.
-			position.y += 76.63f * catchedHight;
+			position.y += Stage.BASE_DIS_Y * catchedHight;
 			if (jewel != null && jewel.basehold != null)
 			{
 				// Restores the original order first so the effect layer is applied on a clean
@@ -198,7 +198,7 @@ namespace DorroRa.InGame
 				Vector3 vector = to;
 				// The carry stays at lift height; the drop tween then lowers the jewel to the
 				// exact spot.
-				vector.y += 76.63f * catchedHight;
+				vector.y += Stage.BASE_DIS_Y * catchedHight;
 				LeanTween.move(target.gameObject, vector, duration).setEase(LeanTweenType.easeInOutQuart).setOnUpdateVector3(delegate(Vector3 pos)
 				{
 					laserEffect.TargetPosition = pos;
