@@ -12,15 +12,15 @@ public partial class Stage : UnityEngine.MonoBehaviour
 			// combo is always reset.
 			if (!s.isPartyTime && Scoreboard.instance.isApplyScore)
 			{
-				if (combo >= 7)
+				if (combo >= ConstantValues.CommonDefine.comboCount_Lv3)
 				{
 					s.NotifyCombo(Combo.Excellent);
 				}
-				else if (combo >= 5)
+				else if (combo >= ConstantValues.CommonDefine.comboCount_Lv2)
 				{
 					s.NotifyCombo(Combo.Great);
 				}
-				else if (combo >= 3)
+				else if (combo >= ConstantValues.CommonDefine.comboCount_Lv1)
 				{
 					s.NotifyCombo(Combo.Good);
 				}

@@ -234,7 +234,7 @@ public partial class Stage : MonoBehaviour
         /// </summary>
         void SaveSequence(ref Sequence sequence)
         {
-            if (sequence.Count < 3)
+            if (sequence.Count < MIN_MATCH)
             {
                 sequence.Clear();
                 return;
@@ -340,7 +340,7 @@ public partial class Stage : MonoBehaviour
 
         void SaveBaseHoldSequence(ref BaseHoldSequence sequence)
         {
-            if (sequence.Count < 3)
+            if (sequence.Count < MIN_MATCH)
             {
                 sequence.Clear();
                 return;
