@@ -254,7 +254,7 @@ public partial class Stage : MonoBehaviour
 	}
 
 	// The handlers LinkSoundEvent registers, made once.
-	private System.Action<NotiCenter.eNotification, object[]> cfl, cfm, cfn;
+	private System.Action<NotiCenter.eNotification, object[]> noMatchHandler, refreshBlocksSound, swapRollBackSound;
 
 	private void LinkSoundEvent()
 	{
@@ -270,14 +270,14 @@ public partial class Stage : MonoBehaviour
 		NotiCenter.Instance.RegisterReceiver(NotiCenter.eNotification.OnChangedRemainTurn, OnChangedRemainTurn);
 		// Each cached delegate is created once and reused, so the same delegate instance is passed
 		// on every registration.
-		NotiCenter.Instance.RegisterReceiver(NotiCenter.eNotification.OnNoMatch, (cfl != null) ? cfl : (cfl = delegate
+		NotiCenter.Instance.RegisterReceiver(NotiCenter.eNotification.OnNoMatch, (noMatchHandler != null) ? noMatchHandler : (noMatchHandler = delegate
 		{
 		}));
-		NotiCenter.Instance.RegisterReceiver(NotiCenter.eNotification.OnRefreshBlocks, (cfm != null) ? cfm : (cfm = delegate
+		NotiCenter.Instance.RegisterReceiver(NotiCenter.eNotification.OnRefreshBlocks, (refreshBlocksSound != null) ? refreshBlocksSound : (refreshBlocksSound = delegate
 		{
 			AudioController.Play(AudioNames.InGame.ShuffleAfterNoMatch);
 		}));
-		NotiCenter.Instance.RegisterReceiver(NotiCenter.eNotification.OnBlockSwapRollBack, (cfn != null) ? cfn : (cfn = delegate
+		NotiCenter.Instance.RegisterReceiver(NotiCenter.eNotification.OnBlockSwapRollBack, (swapRollBackSound != null) ? swapRollBackSound : (swapRollBackSound = delegate
 		{
 			AudioController.Play(AudioNames.InGame.Return);
 		}));
