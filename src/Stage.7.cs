@@ -18,24 +18,24 @@ public partial class Stage : MonoBehaviour
 	/// </summary>
 	private tk2dSprite GetOverrayColoredBlock(BaseHold baseHold)
 	{
-		tk2dSprite tk2dSprite = null;
+		tk2dSprite overlay = null;
 		if (!(baseHold.jewel != null))
 		{
-			return tk2dSprite;
+			return overlay;
 		}
-		tk2dSprite = baseHold.GetOverrayColoredBlock(baseHold.jewel.sprite.transform);
-		if (tk2dSprite != null)
+		overlay = baseHold.GetOverrayColoredBlock(baseHold.jewel.sprite.transform);
+		if (overlay != null)
 		{
-			tk2dSprite.SetSpriteFromJewel(baseHold.jewel);
+			overlay.SetSpriteFromJewel(baseHold.jewel);
 		}
 		// When the jewel is animating, the overlay's animator is synced to it so both frames stay
 		// aligned.
-		if (tk2dSprite != null && baseHold.jewel.spriteAnimator.Playing)
+		if (overlay != null && baseHold.jewel.spriteAnimator.Playing)
 		{
-			tk2dSpriteAnimator component = tk2dSprite.gameObject.GetComponent<tk2dSpriteAnimator>();
-			component.PlaySync(baseHold.jewel.spriteAnimator);
+			tk2dSpriteAnimator animator = overlay.gameObject.GetComponent<tk2dSpriteAnimator>();
+			animator.PlaySync(baseHold.jewel.spriteAnimator);
 		}
-		return tk2dSprite;
+		return overlay;
 	}
 
 	/// <summary>
@@ -44,7 +44,7 @@ public partial class Stage : MonoBehaviour
 	/// </summary>
 	public void AttachHintEffect(BaseHold baseHold, BaseHold swapHold = null)
 	{
-		tk2dSprite tk2dSprite = null;
+		tk2dSprite overlay = null;
 		int originalSortingOrder = 0;
 		System.Action cancelObserving = null;
 		// Safe to run more than once: the notification receivers are cancelled on the first run
@@ -87,16 +87,16 @@ public partial class Stage : MonoBehaviour
 		{
 			if (swapHold.jewel != null)
 			{
-				tk2dSprite = GetOverrayColoredBlock(swapHold);
+				overlay = GetOverrayColoredBlock(swapHold);
 				originalSortingOrder = swapHold.jewel.sprite.SortingOrder;
 				// The swapping jewel is raised to the effect layer while it plays the hint, and
 				// onStopHint puts back the order saved just above.
 				swapHold.jewel.SetSpriteOrder(SpriteSortingOrder.Block.Effect);
-				swapHold.jewel.PlayHint(baseHold.transform.position, tk2dSprite, onStopHint);
-				if (tk2dSprite != null)
+				swapHold.jewel.PlayHint(baseHold.transform.position, overlay, onStopHint);
+				if (overlay != null)
 				{
 					// One above the jewel so the overlay draws on top of it.
-					tk2dSprite.SortingOrder = swapHold.jewel.sprite.SortingOrder + 1;
+					overlay.SortingOrder = swapHold.jewel.sprite.SortingOrder + 1;
 				}
 			}
 			else
@@ -108,12 +108,12 @@ public partial class Stage : MonoBehaviour
 		}
 		else if (baseHold.jewel != null)
 		{
-			tk2dSprite = GetOverrayColoredBlock(baseHold);
+			overlay = GetOverrayColoredBlock(baseHold);
 			originalSortingOrder = baseHold.jewel.sprite.SortingOrder;
-			baseHold.jewel.PlayHint(baseHold.jewel.Pivot.position, tk2dSprite, onStopHint);
-			if (tk2dSprite != null)
+			baseHold.jewel.PlayHint(baseHold.jewel.Pivot.position, overlay, onStopHint);
+			if (overlay != null)
 			{
-				tk2dSprite.SortingOrder = baseHold.jewel.sprite.SortingOrder + 1;
+				overlay.SortingOrder = baseHold.jewel.sprite.SortingOrder + 1;
 			}
 		}
 		else

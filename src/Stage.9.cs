@@ -166,8 +166,8 @@ public partial class Stage : MonoBehaviour
 			flyingBlockObject.transform.localScale = Vector3.one;
 			// Flight speed scales with the target row: posY 0 gives 0.4 + 0.6 * 1 = 1.0, posY 11
 			// gives 0.4 + 0.6 * 0 = 0.4, so speed falls linearly as posY goes from 0 to 11.
-			float num = 1f - to.posY / 11f;
-			float speed = 0.4f + 0.6f * num;
+			float rowFactor = 1f - to.posY / 11f;
+			float speed = 0.4f + 0.6f * rowFactor;
 			MomoEffectBase flyingObj = flyingBlockObject.GetComponent<MomoEffectBase>();
 			// The trail effect returns itself to the pool when its own playback ends; the movement
 			// callback below only stops it.
@@ -512,14 +512,14 @@ public partial class Stage : MonoBehaviour
 				// One target is gathered per flying block, four in total; targets is indexed in
 				// step with flyingBlocks.
 				CollectBlocksToRemove(stage, ref targets, flyingBlocks.Count);
-				int num = 0;
+				int targetIndex = 0;
 				arraivedBlockCount = 0;
 				using (List<MomoEffectBase>.Enumerator enumerator = flyingBlocks.GetEnumerator())
 				{
 					while (enumerator.MoveNext())
 					{
 						MomoEffectBase flyingBlock = enumerator.Current;
-						FlyToTarget(stage, targets[num], flyingBlock, delegate(BaseHold target)
+						FlyToTarget(stage, targets[targetIndex], flyingBlock, delegate(BaseHold target)
 						{
 							flyingBlock.Stop();
 							arraivedBlockCount++;
@@ -527,7 +527,7 @@ public partial class Stage : MonoBehaviour
 							// arrivals rather than order.
 							isComplete = (arraivedBlockCount >= flyingBlocks.Count);
 						});
-						num++;
+						targetIndex++;
 					}
 				}
 				basehold.UnloadJewel();
@@ -553,41 +553,41 @@ public partial class Stage : MonoBehaviour
 
 		private void PlayBurstEffect(Stage s, Transform pos)
 		{
-			GameObject gameObject = (GameObject)s.flyweights.Acquire(Momo.PrefabNames.Effect.eff_skillblock_dart_P_dart);
-			MomoEffectBase component = gameObject.GetComponent<MomoEffectBase>();
-			component.transform.SetPositionAndRotation(pos.position, pos.rotation);
-			component.Play(delegate
+			GameObject effectObject = (GameObject)s.flyweights.Acquire(Momo.PrefabNames.Effect.eff_skillblock_dart_P_dart);
+			MomoEffectBase effect = effectObject.GetComponent<MomoEffectBase>();
+			effect.transform.SetPositionAndRotation(pos.position, pos.rotation);
+			effect.Play(delegate
 			{
-				s.flyweights.Release(gameObject);
+				s.flyweights.Release(effectObject);
 			});
 		}
 
 		protected override int GetBreakNeighbors(HashSet<BaseHold> targets, Jewel hyperJewel, bool drawingTile)
 		{
-			int num = 0;
+			int markedCount = 0;
 			markingHolders.Clear();
 			if (hyperJewel != null && hyperJewel.basehold != null)
 			{
 				BaseHold[] array = hyperJewel.basehold.CollectNeighbors();
-				foreach (BaseHold item in array)
+				foreach (BaseHold neighbor in array)
 				{
-					if (item != null && item.isMap)
+					if (neighbor != null && neighbor.isMap)
 					{
 						// The color-tile flag is only ever raised here, never cleared, so an
 						// earlier true survives.
-						item.CheckedColorTile |= drawingTile;
-						item.TargetBallTargetedBlock = true;
+						neighbor.CheckedColorTile |= drawingTile;
+						neighbor.TargetBallTargetedBlock = true;
 						// HashSet.Add returns false for duplicates, so each neighbour is marked
 						// and counted once.
-						if (targets.Add(item))
+						if (targets.Add(neighbor))
 						{
-							markingHolders.Add(item);
-							num++;
+							markingHolders.Add(neighbor);
+							markedCount++;
 						}
 					}
 				}
 			}
-			return num;
+			return markedCount;
 		}
 	}
 
@@ -661,12 +661,12 @@ public partial class Stage : MonoBehaviour
 			// are skipped, and with useItem no neighbour is recorded.
 			if (!(target == null) && !target.IsPared && !target.IsAlreadyDamaged())
 			{
-				BaseHold[] array = target.CollectNeighbors();
-				for (int i = 0; i < array.Length; i++)
+				BaseHold[] neighbors = target.CollectNeighbors();
+				for (int i = 0; i < neighbors.Length; i++)
 				{
-					if (!(array[i] == null) && !useItem && array[i].NotifiedNeighborBlockDamage())
+					if (!(neighbors[i] == null) && !useItem && neighbors[i].NotifiedNeighborBlockDamage())
 					{
-						stage.AddDamagedBlockThisMatch(array[i].IDbyCoord);
+						stage.AddDamagedBlockThisMatch(neighbors[i].IDbyCoord);
 					}
 				}
 			}
@@ -753,7 +753,7 @@ public partial class Stage : MonoBehaviour
 		/// </summary>
 		protected float BurstTargets(Stage stage, BaseHold[] baseHoldsToBreak, bool drawingTile, bool useItem = false, Action oncomplete = null, bool disableDamagePropagation = true)
 		{
-			float num = 0f;
+			float chainDelay = 0f;
 			breakableHyperizeList.Clear();
 			breakableList.Clear();
 			breakableJewelList.Clear();
@@ -783,7 +783,7 @@ public partial class Stage : MonoBehaviour
 				while (enumerator2.MoveNext())
 				{
 					BaseHold baseHold = enumerator2.Current;
-					DelegationWorker.DriveCoroutineWaitForSeconds(num, delegate
+					DelegationWorker.DriveCoroutineWaitForSeconds(chainDelay, delegate
 					{
 						// A special piece already consumed by the time its turn comes is skipped.
 						if (!(baseHold == null) && !(baseHold.jewel == null) && !baseHold.jewel.breakIHyper)
@@ -793,10 +793,10 @@ public partial class Stage : MonoBehaviour
 							baseHold.HideBaseHoldMark(0.25f);
 						}
 					});
-					num += _chainBangDelayOfHyperBlock;
+					chainDelay += _chainBangDelayOfHyperBlock;
 				}
 			}
-			DelegationWorker.DriveCoroutineWaitForSeconds(num, delegate
+			DelegationWorker.DriveCoroutineWaitForSeconds(chainDelay, delegate
 			{
 				foreach (BaseHold breakableJewel in breakableJewelList)
 				{
@@ -816,7 +816,7 @@ public partial class Stage : MonoBehaviour
 					oncomplete();
 				}
 			});
-			return num;
+			return chainDelay;
 		}
 
 		protected void DamagedToNeighborsLava(BaseHold burstBlock, bool useItem)
@@ -825,12 +825,12 @@ public partial class Stage : MonoBehaviour
 			{
 				return;
 			}
-			BaseHold[] array = burstBlock.CollectNeighbors();
-			if (array.IsNullOrEmpty())
+			BaseHold[] neighbors = burstBlock.CollectNeighbors();
+			if (neighbors.IsNullOrEmpty())
 			{
 				return;
 			}
-			foreach (BaseHold baseHold in array)
+			foreach (BaseHold baseHold in neighbors)
 			{
 				if (!(baseHold == null) && baseHold.fixtureCategory == FixtureCategory.Honey)
 				{
@@ -846,12 +846,12 @@ public partial class Stage : MonoBehaviour
 			{
 				return;
 			}
-			BaseHold[] array = burstBlock.CollectNeighbors();
-			if (array.IsNullOrEmpty())
+			BaseHold[] neighbors = burstBlock.CollectNeighbors();
+			if (neighbors.IsNullOrEmpty())
 			{
 				return;
 			}
-			foreach (BaseHold baseHold in array)
+			foreach (BaseHold baseHold in neighbors)
 			{
 				if (!(baseHold == null) && baseHold.fixtureCategory == FixtureCategory.Honey)
 				{
