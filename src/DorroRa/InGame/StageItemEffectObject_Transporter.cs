@@ -62,23 +62,23 @@ namespace DorroRa.InGame
 			}
 			SortingGunPositionList(target);
 			// Here target is the midpoint, so this is the direction from it to the first jewel,
-			// and vector2 is its perpendicular in the xy plane.
-			Vector3 vector = (firstTarget.transform.position - target).normalized;
-			Vector3 vector2 = new Vector3(0f - vector.y, vector.x);
+			// and perpendicular is at right angles to it in the xy plane.
+			Vector3 toFirstTarget = (firstTarget.transform.position - target).normalized;
+			Vector3 perpendicular = new Vector3(0f - toFirstTarget.y, toFirstTarget.x);
 			foreach (ObjectPosition rayGunPosition in rayGunPositionList)
 			{
-				float num = Vector3.Dot(vector2, (rayGunPosition.position - center).normalized);
-				Logger.Log(num);
+				float alignment = Vector3.Dot(perpendicular, (rayGunPosition.position - center).normalized);
+				Logger.Log(alignment);
 				// Only the size of the dot product counts, so either side of the swap line
 				// qualifies.
-				if (num < 0f)
+				if (alignment < 0f)
 				{
-					num *= -1f;
+					alignment *= -1f;
 				}
 				// Picks the farthest position whose direction from the center is at least 0.4
 				// aligned with the perpendicular, so the gun sits beside the pair rather than
 				// along its line; else the farthest one.
-				if (num <= 1f && num >= 0.4f)
+				if (alignment <= 1f && alignment >= 0.4f)
 				{
 					return rayGunPosition;
 				}
@@ -195,11 +195,11 @@ namespace DorroRa.InGame
 				laserEffect.TargetPosition = pos;
 			}, delegate
 			{
-				Vector3 vector = to;
+				Vector3 lifted = to;
 				// The carry stays at lift height; the drop tween then lowers the jewel to the
 				// exact spot.
-				vector.y += Stage.BASE_DIS_Y * catchedHight;
-				LeanTween.move(target.gameObject, vector, duration).setEase(LeanTweenType.easeInOutQuart).setOnUpdateVector3(delegate(Vector3 pos)
+				lifted.y += Stage.BASE_DIS_Y * catchedHight;
+				LeanTween.move(target.gameObject, lifted, duration).setEase(LeanTweenType.easeInOutQuart).setOnUpdateVector3(delegate(Vector3 pos)
 				{
 					laserEffect.TargetPosition = pos;
 				})
