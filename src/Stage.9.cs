@@ -568,8 +568,7 @@ public partial class Stage : MonoBehaviour
 			markingHolders.Clear();
 			if (hyperJewel != null && hyperJewel.basehold != null)
 			{
-				BaseHold[] array = hyperJewel.basehold.CollectNeighbors();
-				foreach (BaseHold neighbor in array)
+				foreach (BaseHold neighbor in hyperJewel.basehold.CollectNeighbors())
 				{
 					if (neighbor != null && neighbor.isMap)
 					{
@@ -882,8 +881,7 @@ public partial class Stage : MonoBehaviour
 			UnloadTiming += Time.deltaTime;
 			DelegationWorker.DriveCoroutineWaitForSeconds(UnloadTiming, delegate
 			{
-				BaseHold[] array = blocksToBurst;
-				foreach (BaseHold baseHold in array)
+				foreach (BaseHold baseHold in blocksToBurst)
 				{
 					if (!(baseHold == null))
 					{

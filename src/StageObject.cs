@@ -483,8 +483,7 @@ public class StageObject : MonoBehaviour
 	public MomoEffectBase PlayMomoEffect(GameObject prefab, Action<MomoEffectBase> onSetting = null, Action onComplete = null)
 	{
 		GameObject effectObj = _stage.CreateFlyweightObject(prefab, transform.position);
-		MomoEffectBase momoEffectBase = _PlayMomoEffect(effectObj, onSetting, onComplete);
-		return momoEffectBase;
+		return _PlayMomoEffect(effectObj, onSetting, onComplete);
 	}
 
 	public MomoEffectBase PlayMomoEffect(string prefabName, Action<MomoEffectBase> onSetting = null, Action onComplete = null)
@@ -495,8 +494,7 @@ public class StageObject : MonoBehaviour
 	public MomoEffectBase PlayMomoEffect(string prefabName, Vector3 position, Action<MomoEffectBase> onSetting = null, Action onComplete = null)
 	{
 		GameObject effectObj = _stage.CreateFlyweightObject(prefabName, position);
-		MomoEffectBase momoEffectBase = _PlayMomoEffect(effectObj, onSetting, onComplete);
-		return momoEffectBase;
+		return _PlayMomoEffect(effectObj, onSetting, onComplete);
 	}
 
 	private MomoEffectBase _PlayMomoEffect(GameObject effectObj, Action<MomoEffectBase> onSetting = null, Action onComplete = null)
