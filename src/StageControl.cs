@@ -874,7 +874,7 @@ public class StageControl : MonoBehaviour
 			for (var i = 0; i < selectedJewels.Count; i++)
 			{
 				// The loop index pairs each hold with the matching boostTypeList entry.
-				if (selectedJewels == null)	break;	// 혼합볼 장착한다음 블럭 해제 때문에 selectedJewels가 null이 될수가 있다.(IPMM-165)
+				if (selectedJewels == null)	break;	// 혼합볼 장착한다음 블럭 해제 때문에 selectedJewels가 null이 될수가 있다.
 				baseholds.Add(selectedJewels[i].basehold);
 			}
 
@@ -910,7 +910,7 @@ public class StageControl : MonoBehaviour
 			List<HyperCategory> boostTypeList = new List<HyperCategory>();
 			for (var i = 0; i < selectedJewels.Count; i++)
 			{
-				if (selectedJewels == null)	break;	// 혼합볼 장착한다음 블럭 해제 때문에 selectedJewels가 null이 될수가 있다.(IPMM-165)
+				if (selectedJewels == null)	break;	// 혼합볼 장착한다음 블럭 해제 때문에 selectedJewels가 null이 될수가 있다.
 				baseholds.Add(selectedJewels[i].basehold);
 				boostTypeList.Add(HyperCategory.I);
 			}
@@ -945,7 +945,7 @@ public class StageControl : MonoBehaviour
 			List<BaseHold> baseholds = new List<BaseHold>();
 			for (var i = 0; i < selectedJewels.Count; i++)
 			{
-				if (selectedJewels == null)	break;	// 혼합볼 장착한다음 블럭 해제 때문에 selectedJewels가 null이 될수가 있다.(IPMM-165)
+				if (selectedJewels == null)	break;	// 혼합볼 장착한다음 블럭 해제 때문에 selectedJewels가 null이 될수가 있다.
 				baseholds.Add(selectedJewels[i].basehold);
 			}
 
@@ -990,7 +990,7 @@ public class StageControl : MonoBehaviour
 			List<BaseHold> baseholds = new List<BaseHold>();
 			for (var i = 0; i < selectedJewels.Count; i++)
 			{
-				if (selectedJewels == null)	break;	// 혼합볼 장착한다음 블럭 해제 때문에 selectedJewels가 null이 될수가 있다.(IPMM-165)
+				if (selectedJewels == null)	break;	// 혼합볼 장착한다음 블럭 해제 때문에 selectedJewels가 null이 될수가 있다.
 				baseholds.Add(selectedJewels[i].basehold);
 			}
 
@@ -1142,7 +1142,7 @@ public class StageControl : MonoBehaviour
 							// Every other id lands Momo after MomoIn.
 							if ( Singleton<UserManager>.Instance.userData.MountTransportId != 140000 )
 							{
-								// [SUPPORT-3036] Skill 적용되었을 때 Sound Effect 추가
+								// Skill 적용되었을 때 Sound Effect 추가
 								AudioController.Play ("SFX_Skill_Start_2");
 
 								stageControl.InGameUI.InGameUIAnimation.MomoIn(() =>

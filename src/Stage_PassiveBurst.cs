@@ -226,7 +226,7 @@ public partial class Stage : MonoBehaviour
 		}
 	}
 
-	//#10206 : 레인보우 블럭 폭발.
+	// 레인보우 블럭 폭발.
 	public class RainbowBurst : BurstToNotifyNeighbor
 	{
 		private Stage _stage;
@@ -506,8 +506,8 @@ public partial class Stage : MonoBehaviour
 				{
 					baseHold.SpecialBlockTargetedBlock = true;
 
-                    //#19296. broken? 전에 이웃한 Lava부터 파괴시키는건 문제가 되므로, burst 할 때 파괴시킨다. : 레인보우, 콤비
-                    //#19241. 이미 태권 용사나 메가 미뇬으로 격파된 용암은 이웃한 용암 파괴 체크 하지 않음 : 레인보우, 콤비.
+                    // broken? 전에 이웃한 Lava부터 파괴시키는건 문제가 되므로, burst 할 때 파괴시킨다. : 레인보우, 콤비
+                    // 이미 태권 용사나 메가 미뇬으로 격파된 용암은 이웃한 용암 파괴 체크 하지 않음 : 레인보우, 콤비.
                     DamagedToNeighborsLava(baseHold, false);
 
                     if (baseHold.isJewelBreakable && baseHold.IsHyper)
@@ -563,7 +563,7 @@ public partial class Stage : MonoBehaviour
                                     //태권 용사, 메가 미뇬 대박에서 레인보우 소환 시 폭발 대상 목록에 투사된 블록까지 포함하여 파괴되는 버그 수정.
                                     BurstTarget(stage, baseHold, drawingTile);
                                     
-									// #19031. 깨지는 레인보우에 1차 이펙트가 처리되지 않는 문제 수정.	
+									// 깨지는 레인보우에 1차 이펙트가 처리되지 않는 문제 수정.	
 									NotifyBlockDamagedToNeighbors(stage, baseHold);
 									baseHold.InitSpecialTargeted();
 									baseHold.HideBaseHoldMark(0.25f);
@@ -831,7 +831,7 @@ public partial class Stage : MonoBehaviour
 			}
 			else
 			{
-			    //#3025 중첩된 폭발이 발생했을 때 이미 폭발한 위치에서 폭발이 발생하지 않게 조정.
+			    // 중첩된 폭발이 발생했을 때 이미 폭발한 위치에서 폭발이 발생하지 않게 조정.
                 if (false == stage.ContainsDamagedBlockThisMatch(baseHoldOnRocket.IDbyCoord))
                 { 
 	                if (baseHoldOnRocket.HasJewel())
@@ -1063,7 +1063,7 @@ public partial class Stage : MonoBehaviour
         }
 	}
 
-	// #9626 블록 폭발 시 한꺼번에 폭발시키지 않고, 블록 폭발 스킬블록 터지는 시간 만큼 시간차를 두고 폭발 시킨다.
+	// 블록 폭발 시 한꺼번에 폭발시키지 않고, 블록 폭발 스킬블록 터지는 시간 만큼 시간차를 두고 폭발 시킨다.
 	private partial class SkillRay : IPassive
 	{
 		private Stage linkedStage;
