@@ -231,17 +231,17 @@ public class UserData
     public int GetItemUnLockLevel(ItemId id) {
         switch (id) {
         case ItemId.InGameRayGun:
-            return 9;
+            return ConstantValues.CommonDefine.ItemUnLockLevel_RayGun;
         case ItemId.InGameMagicBomb:
-            return 17;
+            return ConstantValues.CommonDefine.ItemUnLockLevel_MagicBomb;
         case ItemId.InGameTransporter:
-            return 22;
+            return ConstantValues.CommonDefine.ItemUnLockLevel_Transporter;
         case ItemId.BoosterLineStar:
-            return 13;
+            return ConstantValues.CommonDefine.ItemUnLockLevel_BoosterLineStar;
         case ItemId.BoosterBombStar:
-            return 20;
+            return ConstantValues.CommonDefine.ItemUnLockLevel_BoosterBombStar;
         case ItemId.BoosterRainbow:
-            return 25;
+            return ConstantValues.CommonDefine.ItemUnLockLevel_BoosterRainbow;
         default:
             return 0;
         }
