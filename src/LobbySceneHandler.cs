@@ -1805,7 +1805,7 @@ public class LobbySceneHandler : SceneHandler
 
         RefreshLobby(refreshSuccess => {
             synchronizingOfflinePlay = false;
-            onFinish(refreshSuccess);
+            onFinish?.Invoke(refreshSuccess);
         }, isCheckedLobby);
     }
 
