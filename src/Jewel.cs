@@ -279,7 +279,7 @@ public class Jewel : StageObject
         if (sprite == null) return;
         // Returns at once when the sprite already matches the request, so the hyper image and bomb
         // parts are toggled only on a real change.
-        if (sprite.gameObject.activeSelf == hide) return;
+        if (sprite.gameObject.activeSelf != hide) return;
         sprite.gameObject.SetActive(!hide);
 
         if (hyperJewelImage == null)
@@ -319,7 +319,7 @@ public class Jewel : StageObject
         if (hyperJewelImage != null)
             hyperJewelImage.Hide(true, this);
 
-        float x = (clippingBaseHold.transform.position.x - base.transform.position.x) / 65.96f;
+        float x = (clippingBaseHold.transform.position.x - base.transform.position.x) / Stage.BASE_DIS_X;
         float y = 0;
         // Holds whose baseState has any bit of 0xF00 set, or Passage, shift the vertical clip
         // offset by one more unit.

@@ -391,6 +391,10 @@ public class MapInfoTool : MonoBehaviour
         InitGameMap();
         _lstGameMap.RemoveAt(index);
         SyncListToScrollItem();
+        for (int k = index; k < _lstGameMap.Count; k++)
+        {
+            _lstGameMap[k].isChanged = true;
+        }
 
         _dragPanelForStage.RemoveAt(index);
         int count = _lstGameMap.Count;
@@ -446,6 +450,10 @@ public class MapInfoTool : MonoBehaviour
         // Count and Insert stays in range. Example: with 5 maps, moving index 1 to 10 clamps dest
         // to 4, and the map lands last.
         _lstGameMap.Insert(dest, temp);
+        for (int k = System.Math.Min(index, dest); k <= System.Math.Max(index, dest); k++)
+        {
+            _lstGameMap[k].isChanged = true;
+        }
         UpdateMapList();
 
         if (dest >= 0)
@@ -716,8 +724,7 @@ public class MapInfoTool : MonoBehaviour
             if (jsondata.TryGetValue("index", out val))
             {
                 // The cast expects the JSON reader to return integers as long.
-                var indextemp = (int)((long)val);
-                mapinfo.mapIndex = indextemp;
+                mapinfo.mapIndex = (int)((long)val);
             }
             if (jsondata.TryGetValue("version", out val))
             {
@@ -772,8 +779,7 @@ public class MapInfoTool : MonoBehaviour
 
         if (jsondata.TryGetValue("index", out val))
         {
-            var indextemp = (int)((long)val);
-            mapinfo.mapIndex = indextemp;
+            mapinfo.mapIndex = (int)((long)val);
         }
         if (jsondata.TryGetValue("version", out val))
         {
@@ -1104,7 +1110,7 @@ public class MapInfoTool : MonoBehaviour
                 }
                 else
                 {
-                    valueText = string.Empty;
+                    valueText = ",,,";
                 }
 
 
@@ -1114,7 +1120,7 @@ public class MapInfoTool : MonoBehaviour
                 }
                 else
                 {
-                    titleList.Add((j + 1) + "," + valueText);
+                    titleList.Add((j + 1) + new string(',', 4 * (i - 1)) + "," + valueText);
                 }
             }
         }
@@ -1175,15 +1181,15 @@ public class MapInfoTool : MonoBehaviour
                     // Normal and other modes write start 1, Event writes the controller's offset,
                     // and Bonus writes no "start".
                     case GameMode.Normal:
-                        data["start"] = (int)1;
+                        data["start"] = 1;
                         break;
                     case GameMode.Bonus:
                         break;
                     case GameMode.Event:
-                        data["start"] = (int)((uiController != null) ? uiController.GetEventOffset() : 0);
+                        data["start"] = (uiController != null) ? uiController.GetEventOffset() : 0;
                         break;
                     default:
-                        data["start"] = (int)1;
+                        data["start"] = 1;
                         break;
                 }
                 var lvsData = new List<object>();

@@ -36,20 +36,20 @@ public sealed class STAR_RES_TX_AcceptFriendMail : IMessage
 	/// </summary>
 	override public int GetLength()
 	{
-		int num = 0;
+		int nLength = 0;
 		if (!this.bSubMessageFlag)
 		{
-			num += Translator.Serializer.GetIntLength((int)nMsgID);
+			nLength += Translator.Serializer.GetIntLength(nMsgID);
 		}
-		num += Translator.Serializer.GetMessageLength(this.acceptedMail);
-		return num;
+		nLength += Translator.Serializer.GetMessageLength(this.acceptedMail);
+		return nLength;
 	}
 
 	override public void Save(System.IO.BinaryWriter stream)
 	{
 		if (!this.bSubMessageFlag)
 		{
-			stream.Write(System.Net.IPAddress.HostToNetworkOrder((int)nMsgID));
+			stream.Write(System.Net.IPAddress.HostToNetworkOrder(nMsgID));
 		}
 		Translator.Serializer.SaveMessage(stream, this.acceptedMail);
 	}
@@ -59,11 +59,11 @@ public sealed class STAR_RES_TX_AcceptFriendMail : IMessage
 	/// </summary>
 	override public void Load(System.IO.BinaryReader stream)
 	{
-		int num;
+		int nID;
 		if (!this.bSubMessageFlag)
 		{
-			num = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
-			if (num != nMsgID)
+			nID = System.Net.IPAddress.NetworkToHostOrder(stream.ReadInt32());
+			if (nID != nMsgID)
 			{
 				throw new XDRException("STAR_RES_TX_AcceptFriendMail.Load() - Invalid message identifier");
 			}

@@ -35,10 +35,10 @@ public class Tool_MakeBaseHolds : MonoBehaviour {
 		}
 
 		_baseholds = null;
-		_baseholds = new BaseHold[9][];
+		_baseholds = new BaseHold[Stage.MAX_BASE_WIDTH][];
 
 		for( int x = 0; x < _baseholds.Length; x++ ){
-			_baseholds[x] = new BaseHold[11];
+			_baseholds[x] = new BaseHold[Stage.MAX_BASE_HEIGHT];
 
 			for( int y = 0; y < _baseholds[x].Length; y++ ){
 				_baseholds[x][y] = Object.Instantiate(baseHoldPrefab) as BaseHold;
@@ -52,10 +52,10 @@ public class Tool_MakeBaseHolds : MonoBehaviour {
 					odd =true;
 				}
 				if( odd ){
-				    _baseholds[x][y].transform.localPosition = new Vector3(x * 65.96f, y * 76.63f - (76.63f * 0.5f));
+				    _baseholds[x][y].transform.localPosition = new Vector3(x * Stage.BASE_DIS_X, y * Stage.BASE_DIS_Y - Stage.BASE_DIS_Y_HALF);
 					_baseholds[x][y].isOdd = true;
 				}else{
-				    _baseholds[x][y].transform.localPosition = new Vector3(x * 65.96f, y * 76.63f);
+				    _baseholds[x][y].transform.localPosition = new Vector3(x * Stage.BASE_DIS_X, y * Stage.BASE_DIS_Y);
 					_baseholds[x][y].isOdd = false;
 				}
 			}
@@ -66,5 +66,5 @@ public class Tool_MakeBaseHolds : MonoBehaviour {
 	/// Length must be at least the 9 columns created above, since each column is parented to
 	/// _line[x].
 	/// </summary>
-	GameObject[] _line = new GameObject[9];
+	GameObject[] _line = new GameObject[Stage.MAX_BASE_WIDTH];
 }

@@ -46,12 +46,11 @@ namespace DorroRa
 				var nStmt = descriptor.condition.FirstOrDefault();
 				if (nStmt != null)
 				{
-					// Both ints come from value 0, so the second and third entries are always
-					// equal.
+					// The ints come from values 0 and 1 of the first condition.
 					return System.Tuple.Create<AchievementConditionType, int, int>(
 						(AchievementConditionType)nStmt.type,
 						Mathf.RoundToInt(nStmt.get_value(0)),
-						Mathf.RoundToInt(nStmt.get_value(0)));
+						Mathf.RoundToInt(nStmt.get_value(1)));
 				}
 			}
 
@@ -61,13 +60,13 @@ namespace DorroRa
 		public static int GetCurrentValue(int achievementId)
 		{
 			var reward = GetAchievementReward(achievementId);
-			return reward == null ? 0 : (int)reward.current;
+			return reward == null ? 0 : reward.current;
 		}
 
 		public static int GetGoalValue(int achievementId)
 		{
 			var reward = GetAchievementReward(achievementId);
-			return reward == null ? 0 : (int)reward.goal;
+			return reward == null ? 0 : reward.goal;
 		}
 
 		public static bool IsAchieved(int achievementId)

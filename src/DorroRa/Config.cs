@@ -261,6 +261,7 @@ namespace DorroRa
                 }
 
                 var things = col.FindAll();
+                this.Clear();
                 foreach (var thing in things)
                 {
                     // The key is read by reflection because T is not constrained to Thing; T must
@@ -860,6 +861,7 @@ namespace DorroRa
                         }
 
                         var statements = col.FindAll();
+                        Game.Initial._records.Clear();
                         foreach (var thing in statements)
                         {
                             var type = thing.GetType();

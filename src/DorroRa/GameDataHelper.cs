@@ -43,7 +43,7 @@ namespace DorroRa
 			Logger.Log($"Check daily bonus reward timestamp\nLast Reward Received Time(UTC): {lastRewardReceivedUtcTime}, Current Time(UTC): {nowUtcTime}");
 			
 			// 년도 계산은, timestamp 대신 DateTime 을 쓰고 있어서 윤초 같은 문제는 없다고 보고 그대로 진행
-			var yearsElpasedInDays = Mathf.Max(0, nowUtcTime.Year - lastRewardReceivedUtcTime.Year) * 365;
+			var yearsElpasedInDays = Mathf.Max(0, (new DateTime(nowUtcTime.Year, 1, 1) - new DateTime(lastRewardReceivedUtcTime.Year, 1, 1)).Days);
 			var lastDayOfYear = lastRewardReceivedUtcTime.DayOfYear;
 			var currentDayOfYear = nowUtcTime.DayOfYear;
 			// Counts calendar-day boundaries in UTC, not 24-hour periods, so 23:59 to 00:01 is 1
@@ -64,7 +64,7 @@ namespace DorroRa
 			Logger.Log($"Check elapsed days timestamp\nLast Reward Received Time(UTC): {lastRewardReceivedUtcTime}, Current Time(UTC): {nowUtcTime}");
 			
 			// 년도 계산은, timestamp 대신 DateTime 을 쓰고 있어서 윤초 같은 문제는 없다고 보고 그대로 진행
-			var yearsElpasedInDays = Mathf.Max(0, nowUtcTime.Year - lastRewardReceivedUtcTime.Year) * 365;
+			var yearsElpasedInDays = Mathf.Max(0, (new DateTime(nowUtcTime.Year, 1, 1) - new DateTime(lastRewardReceivedUtcTime.Year, 1, 1)).Days);
 			var lastDayOfYear = lastRewardReceivedUtcTime.DayOfYear;
 			var currentDayOfYear = nowUtcTime.DayOfYear;
 			var elapsedDaysFromLastReward = currentDayOfYear - lastDayOfYear + yearsElpasedInDays;
@@ -267,9 +267,9 @@ namespace DorroRa
 		{
 			switch (s.type)
 			{
-			case 124001: return StageContinueGoods.Move5;
-			case 123001: return StageContinueGoods.MixBall;
-			case 122001:
+			case (int)ItemId.BoosterMoveUp: return StageContinueGoods.Move5;
+			case (int)ItemId.BoosterLineBomb: return StageContinueGoods.MixBall;
+			case (int)ItemId.BoosterRainbow:
 				{
 					if (Mathf.RoundToInt(s.get_value(0)) == 1)
 						return StageContinueGoods.RainbowBall;
@@ -332,7 +332,7 @@ namespace DorroRa
 			{
 				// Buff 400001 stores a fraction, so it is scaled to a percent: 0.15 becomes 15.
 				// Casting truncates, and float error can land one below.
-				if (buffInfo.id == 400001)
+				if (buffInfo.id == (int)BuffId.ScoreUp)
 				{
 					float buffAblity = buffInfo.ability * 100;
 					return (int)buffAblity;
@@ -429,7 +429,7 @@ namespace DorroRa
 		{
 			// Stage numbers below 10001 are treated as not bonus and give an empty sequence. This
 			// is an iterator, so nothing runs until it is enumerated.
-			if(stageNo < 10001)
+			if(stageNo < MapManager.BONUS_MIN_LEVEL)
 				yield break;
 
 			var stageId = StageDataHelper.StageNoToStageId(stageNo);

@@ -89,8 +89,8 @@ namespace Game.Tests
 		{
 			EngineHost.Reset();
 			EngineHost.DataPath = Path.Combine(root, "data");
-			var unused = Singleton<DatabaseService>.Instance;
-			var facade = Singleton<MPServiceFacade>.Instance;
+			_ = Singleton<DatabaseService>.Instance;
+			_ = Singleton<MPServiceFacade>.Instance;
 			EngineHost.Step();
 			Singleton<UserManager>.Instance.InitializeUserManager();
 			Assert.True(InGameTests.Wait(MPServiceFacade.Game.Request("InitUserData", new Login { UserID = "diary", LoginType = LoginType.Guest })).IsSuccess);
@@ -124,6 +124,45 @@ namespace Game.Tests
 			Assert.Null(popup);
 			Assert.False(bound);
 			Assert.False(manager.ActivatedPopup);
+		}
+
+		// Closing the account selection with X answers None and opens no confirm popup.
+		[Fact]
+		public void AccountSelectionClosedWithXAnswersNone()
+		{
+			EngineHost.ResourcesRoot = null; // the build's resources
+			Player.Scenes.Register();
+			PopupManager.Instance.Initialize();
+			var profile = new DorroRa.Data.UserProfile { stageNo = 3, coinCount = 100, repoItemId = 140001 };
+			var choice = AccountSelectionPopupController.OpenPopup(profile, profile);
+			EngineHost.Step();
+
+			UICamera.HostClick(GameObject.Find("AccountMappingPopup/XButton"));
+			EngineHost.Step();
+
+			Assert.False(PopupManager.Instance.IsOpenedPopup("AccountMappingConfirmPopup"));
+			Assert.Equal(AccountSelectionPopupController.eSelectionAccount.None, InGameTests.Wait(choice));
+		}
+
+		// A postcard shown, closed and shown again still has its texts (the console's showPostcard opens it so).
+		[Fact]
+		public void APostcardShownTwiceKeepsItsTexts()
+		{
+			EngineHost.ResourcesRoot = null; // the build's resources
+			Player.Scenes.Register();
+			PopupManager.Instance.Initialize();
+			_ = Singleton<DatabaseService>.Instance;
+			EngineHost.Step();
+			Config.Game.load(null);
+			var postcard = Config.Game.PostcardTable.list[0];
+			var count = postcard.texts.Count;
+			for (int i = 0; i < 2; i++)
+			{
+				var popup = PopupManager.Instance.OpenPopup<PostcardPopupController>("PostcardTextTypePopupController", p => p.Bind(postcard), null, null, "Prefabs/UI/Popup/");
+				EngineHost.Step();
+				popup.OnClosePopup();
+			}
+			Assert.Equal(count, postcard.texts.Count);
 		}
 
 		// Each lobby tutorial that the game's code starts has a script that its controller loads and reads.

@@ -61,8 +61,8 @@ namespace Game.Tests
 			// A new process: the repository's revision contexts start empty, as on a device.
 			Repository.revision_context.Clear();
 			EngineHost.DataPath = dataPath;
-			var unused = Singleton<DatabaseService>.Instance;
-			var facade = Singleton<MPServiceFacade>.Instance;
+			_ = Singleton<DatabaseService>.Instance;
+			_ = Singleton<MPServiceFacade>.Instance;
 			EngineHost.Step();
 			EngineHost.Step();
 			// As the intro scene does before it logs in.
@@ -142,6 +142,23 @@ namespace Game.Tests
 			Assert.True(GuestLogin().IsSuccess);
 			var heart = Newtonsoft.Json.Linq.JObject.Parse(ServerState())["Users"][MPServiceFacade.Platform.UserID]["Items"]["Records"]["110001"]["Data"];
 			Assert.Equal(hearts - 2, (int)heart["itemFreeCount"] + (int)heart["itemChargeCount"]);
+		}
+
+		// A later config replaces the tables: a shop goods record it no longer holds is gone.
+		[Fact]
+		public void AGoodsRecordLeftOutOfALaterConfigIsGone()
+		{
+			Boot();
+			var config = Newtonsoft.Json.Linq.JObject.Parse(Resources.Load<TextAsset>("GameData/config").text);
+			var shop = (Newtonsoft.Json.Linq.JArray)config["shop"];
+			var gone = (int)shop[shop.Count - 1]["type"];
+			Config.load(config.ToString());
+			shop[shop.Count - 1].Remove();
+
+			Config.load(config.ToString());
+
+			Assert.Null(Config.Game.GoodsTable.find(gone));
+			Config.load(Resources.Load<TextAsset>("GameData/config").text);
 		}
 
 		[Fact]
@@ -231,6 +248,23 @@ namespace Game.Tests
 			Assert.True(result.IsSuccess, result.Code.ToString());
 			Assert.Equal(before + 50, GameService.Inventory[ItemId.Coin].Count);
 			Assert.Empty(GameService.MailBox.List);
+		}
+
+		[Fact]
+		public void AGiftMailAcceptedTwiceAddsItsItemsOnce()
+		{
+			Boot();
+			Assert.True(GuestLogin().IsSuccess);
+			using (var http = new HttpClient())
+				http.PostAsync(serverUrl.Substring(0, serverUrl.IndexOf("/v1_0/")) + "/admin/giftMail?userNo=" + MPServiceFacade.Platform.UserID + "&itemId=100001&freeCount=50", null).Result.EnsureSuccessStatusCode();
+			Assert.True(Wait(MPServiceFacade.Instance.Request("syncMailList", "{}")).IsSuccess);
+			var accept = new ReceiveMail { Guid = Assert.Single(GameService.MailBox.List).id };
+			var before = GameService.Inventory[ItemId.Coin].Count;
+
+			Assert.True(Wait(MPServiceFacade.Instance.Request("receiveMail", accept)).IsSuccess);
+			Assert.False(Wait(MPServiceFacade.Instance.Request("receiveMail", accept)).IsSuccess);
+
+			Assert.Equal(before + 50, GameService.Inventory[ItemId.Coin].Count);
 		}
 	}
 }

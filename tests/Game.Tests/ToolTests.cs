@@ -39,7 +39,7 @@ namespace Game.Tests
 		[Fact]
 		public void MapEditorSavesMapAndReadsItBack()
 		{
-			var tool = OpenMapTool();
+			OpenMapTool();
 			Click("Btn_AddMap");
 			UIInput.HostType(GameObject.Find("_inputNickName"), "Tiny");
 			Click("SettingTab");
@@ -48,7 +48,7 @@ namespace Game.Tests
 			Assert.True(File.Exists(Path.Combine(root, "data", "InGameMapData", "mapdata_1.txt")));
 
 			Start();
-			tool = OpenMapTool();
+			var tool = OpenMapTool();
 			Click("_loadButton");
 
 			Assert.Equal("Tiny", tool._titleLabel.text);
@@ -76,6 +76,27 @@ namespace Game.Tests
 			var condition = (Dictionary<string, object>)((Dictionary<string, object>)map["stage"])["clearCondition"];
 			Assert.Equal(new object[] { 100L, 200L, 300L }, (List<object>)condition["scores"]);
 			Assert.Equal(new[] { "GoalScore", "IceClear" }, ((Dictionary<string, object>)condition["missions"]).Keys);
+		}
+
+		// A map removed from the middle takes its file along: the later maps each move up a file.
+		[Fact]
+		public void RemovedMapsFileGoesAndLaterMapsMoveUp()
+		{
+			OpenMapTool();
+			var device = new Device();
+			foreach (var line in new[] { "click Btn_AddMap", "click Btn_AddMap", "click Btn_AddMap", "click Btn_AddMap",
+				"type _inputNickName#1 A", "type _inputNickName#2 B", "type _inputNickName#3 C", "type _inputNickName#4 D", "click _saveButton" })
+				device.Run(line);
+			Start();
+			OpenMapTool();
+			Click("_loadButton");
+			device.Run("click Btn_RemoveMap#2");
+			Click("_saveButton");
+
+			var files = Directory.GetFiles(Path.Combine(root, "data", "InGameMapData"), "mapdata_*.txt");
+			Array.Sort(files);
+			Assert.Equal(new[] { "A", "C", "D" }, Array.ConvertAll(files, f =>
+				(string)DorroRa.Util.JSON.FromJson<Dictionary<string, object>>(File.ReadAllText(f))["nick"]));
 		}
 
 		static MapInfoTool OpenMapTool()
@@ -145,6 +166,18 @@ namespace Game.Tests
 			Assert.True(chapters.GetChapterInfoData(1, out var first));
 			Assert.True(chapters.GetChapterInfoData(2, out var second));
 			Assert.Equal(("Candy Desert", "Dream Meadow"), (first.ChapterTitle, second.ChapterTitle));
+		}
+
+		// The lobby map's save keeps a decoration where the editor put it.
+		[Fact]
+		public void ASavedDecorationKeepsItsPosition()
+		{
+			var chapter = new ChapterInfoData(1);
+			chapter.DecoDataList.Add(new DecoInfoData { Position = new Vector3(12.34f, -5.67f, 0f) });
+
+			var read = new ChapterInfoData((Dictionary<string, object>)chapter.WriteChapter()).DecoDataList[0].Position;
+
+			Assert.Equal((12.34f, -5.67f), (read.x, read.y));
 		}
 
 		[Fact]

@@ -1,103 +1,174 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
-using Newtonsoft.Json;
 using UniRx;
-using UnityEngine;
 
 namespace DorroRa.Service
 {
-	/// <summary>
-	/// Result of a game server request. Contents holds JSON text, or null when the request failed
-	/// or returned nothing.
-	/// </summary>
-	public struct MPServiceResult
-	{
-		public MPServiceResultCode Code;
-		public string Contents;
-		public int GamebaseErrorCode;
+    // MARK: Public classes
 
-		public bool IsSuccess { get { return Code.IsSuccess(); } }
+    public class MPService<T> : IMPService
+        where T : class, new()
+    {
+        /// <summary>
+        /// One handler object serves every handler method of this service, so state set by one
+        /// handler is visible to the handlers run after it.
+        /// </summary>
+        private T handlerInstance;
+        private Dictionary<string, List<PriorityMethodInfo>> handlers;
+        private Subject<KeyValuePair<string, MPServiceResult>> requestSubject;
 
-		public T GetContents<T>()
-		{
-			// A list (the friends' numbers) has no JsonUtility form: it travels as a JSON array.
-			return typeof(System.Collections.IList).IsAssignableFrom(typeof(T)) ? JsonConvert.DeserializeObject<T>(Contents) : JsonUtility.FromJson<T>(Contents);
-		}
+        public MPService()
+        {
+            this.handlerInstance = new T();
 
-		/// <summary>
-		/// The error code defaults to 999 when the caller gives none.
-		/// </summary>
-		public static MPServiceResult Fail(MPServiceResultCode result, int gamebaseErrorCode = 999)
-		{
-			return new MPServiceResult {Code = result, Contents = null, GamebaseErrorCode = gamebaseErrorCode};
-		}
+            this.handlers = new Dictionary<string, List<PriorityMethodInfo>>();
+            // GetMethods returns public methods only, including inherited ones, so a non-public
+            // method with the attribute is never registered.
+            var methods = typeof(T).GetMethods();
+            foreach (var method in methods)
+            {
+                // A method carrying several attributes is registered once per attribute, possibly
+                // under several service names.
+                var attributes = method.GetCustomAttributes<ServiceHandlerAttribute>();
+                foreach (var attr in attributes)
+                {
+                    List<PriorityMethodInfo> methodInfoList = null;
+                    if (this.handlers.ContainsKey(attr.ServiceName))
+                    {
+                        methodInfoList = this.handlers[attr.ServiceName];
+                    }
+                    else
+                    {
+                        methodInfoList = new List<PriorityMethodInfo>();
+                        this.handlers.Add(attr.ServiceName, methodInfoList);
+                    }
 
-		public static MPServiceResult Success()
-		{
-			return new MPServiceResult {Code = MPServiceResultCode.Success, Contents = null};
-		}
+                    methodInfoList.Add(new PriorityMethodInfo
+                    {
+                        Priority = attr.Priority,
+                        Method = method,
+                        ShowLoading = attr.ShowLoading
+                    });
+                }
+            }
 
-		public static MPServiceResult Success(string contents)
-		{
-			return new MPServiceResult {Code = MPServiceResultCode.Success, Contents = contents};
-		}
+            var priorityComparer = new PriorityMethodInfoComparer();
+            foreach (var methodInfoList in this.handlers.Values)
+            {
+                // List.Sort is not stable, so handlers with equal priority run in no guaranteed
+                // order.
+                methodInfoList.Sort(priorityComparer);
+            }
 
-		/// <summary>
-		/// The object is turned into JSON with JsonUtility, so only fields that JsonUtility can
-		/// serialize end up in Contents; a list becomes a JSON array.
-		/// </summary>
-		public static MPServiceResult Success(object contents)
-		{
-			return new MPServiceResult {Code = MPServiceResultCode.Success,
-				Contents = contents is System.Collections.IList ? JsonConvert.SerializeObject(contents) : JsonUtility.ToJson(contents)
-			};
-		}
-	}
+            this.requestSubject = new Subject<KeyValuePair<string, MPServiceResult>>();
+        }
 
-	public static class MPServiceExtensions
-	{
-		public static bool IsSuccess(this MPServiceResultCode result)
-		{
-			return result == MPServiceResultCode.Success;
-		}
+        private class PriorityMethodInfoComparer : IComparer<PriorityMethodInfo>
+        {
+            public int Compare(PriorityMethodInfo x, PriorityMethodInfo y)
+            {
+                // Ascending order: a handler with priority 1 runs before one with priority 5.
+                return x.Priority.CompareTo(y.Priority);
+            }
+        }
 
-		public static async Task<MPServiceResult> Request<T>(this IMPService service, string serviceName, T obj)
-		{
-			return await service.Request(serviceName, JsonUtility.ToJson(obj));
-		}
+        // ReSharper disable once InconsistentNaming
+        protected delegate Task<MPServiceResult> HandlerDelegate(string json);
 
-		/// <summary>A request without contents sends an empty JSON object.</summary>
-		public static Task<MPServiceResult> Request(this IMPService service, string serviceName)
-		{
-			return service.Request(serviceName, "{}");
-		}
+        private struct PriorityMethodInfo
+        {
+            public int Priority { get; set; }
+            public MethodInfo Method { get; set; }
+            public bool ShowLoading { get; set; }
+        }
 
-		/// <summary>
-		/// The string is taken as a service name. This returns the GameService stream of results
-		/// for that name.
-		/// </summary>
-		public static IObservable<MPServiceResult> AsObservable(this string serviceName)
-		{
-			return Singleton<GameService>.Instance.ObserveRequest(serviceName);
-		}
+        // MARK: Protected functions
 
-		public static IObservable<string> WhenSucceeded(this IObservable<MPServiceResult> observable)
-		{
-			return observable.Where(r => r.IsSuccess).Select(r => r.Contents);
-		}
+        protected virtual async Task<MPServiceResult> InvokeHandler(string serviceName, string json)
+        {
+            if (this.handlers.ContainsKey(serviceName) == false)
+            {
+                // An unknown service name returns a failure without reporting progress, starting
+                // loading or calling any handler.
+                return MPServiceResult.Fail(MPServiceResultCode.NoHandler, 999);
+            }
 
-		/// <summary>
-		/// Each successful result is parsed from JSON into T with JsonUtility. Empty Contents are
-		/// still passed to the parser.
-		/// </summary>
-		public static IObservable<T> WhenSucceeded<T>(this IObservable<MPServiceResult> observable)
-		{
-			return observable.Where(r => r.IsSuccess).Select(r => r.GetContents<T>());
-		}
-		
-		public static IObservable<MPServiceResultCode> WhenFailed(this IObservable<MPServiceResult> observable)
-		{
-			return observable.Where(r => !r.IsSuccess).Select(r => r.Code);
-		}
-	}
+            var result = MPServiceResult.Success();
+            var param = new object[] {json};
+            var isLoadingStarted = false;
+            var methodInfoList = this.handlers[serviceName];
+            // Progress is reported as completed out of total, starting at zero, e.g. 0/3, then 1/3
+            // after the first handler.
+            MPServiceCallback.Progress?.Invoke(0, methodInfoList.Count, serviceName);
+            try
+            {
+                for (var i = 0; i < methodInfoList.Count; ++i)
+                {
+                    var methodInfo = methodInfoList[i];
+                    // Loading starts at the first handler that asks for it and is finished only once,
+                    // after the loop.
+                    if (methodInfo.ShowLoading && isLoadingStarted == false)
+                    {
+                        HSPController.Instance.StartLoading();
+                        isLoadingStarted = true;
+                    }
+
+                    // Each handler must return Task<MPServiceResult>; the cast throws otherwise, and
+                    // an exception here still finishes loading before it propagates.
+                    result = await (Task<MPServiceResult>) methodInfo.Method.Invoke(this.handlerInstance, param);
+                    MPServiceCallback.Progress?.Invoke(i + 1, methodInfoList.Count, serviceName);
+
+                    // The first failing handler stops the chain and its result is returned; otherwise
+                    // the last handler's result is returned.
+                    if (result.IsSuccess == false)
+                    {
+                        break;
+                    }
+                }
+            }
+            finally
+            {
+                if (isLoadingStarted)
+                {
+                    HSPController.Instance.FinishLoading(false);
+                }
+            }
+
+            return result;
+        }
+
+        // MARK: Public functions
+
+        public async virtual Task<MPServiceResult> Request(string serviceName, string contentsJson)
+        {
+            var ret = await this.InvokeHandler(serviceName, contentsJson);
+
+            if (ret.IsSuccess)
+            {
+                Logger.Log($"<b>[{typeof(T).Name}] {serviceName} - <color=cyan>Succeeded</color></b>\n" +
+                           $"{contentsJson} => <color=cyan>{ret.Contents}</color>");
+            }
+            else
+            {
+                Logger.Log($"<b>[{typeof(T).Name}] {serviceName} - <color=red>Failed : {ret.Code} </color></b>\n" +
+                           $"{contentsJson} => <color=red>{ret.Contents}</color>");
+            }
+
+            // Every request is published, whatever its service name or outcome.
+            this.requestSubject.OnNext(new KeyValuePair<string, MPServiceResult>(serviceName, ret));
+
+            return ret;
+        }
+
+        public virtual IObservable<MPServiceResult> ObserveRequest(string serviceName)
+        {
+            // Observers receive only results of requests made under the given service name.
+            return this.requestSubject
+                .Where(pair => pair.Key == serviceName)
+                .Select(pair => pair.Value);
+        }
+    }
 }

@@ -24,7 +24,7 @@ namespace DorroRa.Tool
         {
             base.Refresh();
 
-            TornadoClear tc = Scoreboard.instance.GetMission<TornadoClear>() as TornadoClear;
+            TornadoClear tc = Scoreboard.instance.GetMission<TornadoClear>();
             if (tc == null)
                 return;
 
@@ -51,8 +51,8 @@ namespace DorroRa.Tool
             string text = string.Empty;
 
             text = inputList[0].value;
-            // No empty check here: the field must hold a number or Convert.ToInt32 throws.
-            input = System.Convert.ToInt32(text);
+            // Empty or non-numeric text is read as 0.
+            int.TryParse(text, out input);
             input = Mathf.Max(input, 0);
             inputList[0].value = input.ToString();
 
@@ -61,7 +61,7 @@ namespace DorroRa.Tool
             // with no upper limit.
             dic.Add("total", input);
 
-            TornadoClear tc = Scoreboard.instance.GetMission<TornadoClear>() as TornadoClear;
+            TornadoClear tc = Scoreboard.instance.GetMission<TornadoClear>();
             if (tc != null)
             {
                 tc.Read(dic);

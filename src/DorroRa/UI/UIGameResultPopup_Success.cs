@@ -150,7 +150,7 @@ namespace DorroRa.UI
 
                 if (null != SceneController.Common
                     && starPointCount >= maxStarPoint
-                    && Singleton<UserManager>.Instance.userData.CurrentStageNo < 10)
+                    && Singleton<UserManager>.Instance.userData.CurrentStageNo < ConstantValues.CommonDefine.Limited_ShowOpenStarTutorialLevel)
                 {
                     haveStarBoxTutorial = SceneController.Common.TutorialController.IsTutorial(TutorialID.OpenStarChest, TutorialType.ClearStage_InGame);
                 }
@@ -339,7 +339,7 @@ namespace DorroRa.UI
             successPopupObjects.Hide();
 
             // Stage numbers of 10001 and up get the bonus level label.
-            SetLevel(successPopupObjects.LevelLabel, stageLevel, stageLevel >= 10001);
+            SetLevel(successPopupObjects.LevelLabel, stageLevel, stageLevel >= MapManager.BONUS_MIN_LEVEL);
             successPopupObjects.Score.text = Scoreboard.instance.Score.CommaString();
 
             int StarBoxdepth = 1;
@@ -473,7 +473,7 @@ namespace DorroRa.UI
                 // stage, the chapter also moves up by one.
                 int prevStageNo = nextStageNo + 1;
 
-                if (prevStageNo == GameDataHelper.FirstStageNo(prevChapter))
+                if (prevStageNo == GameDataHelper.FirstStageNo(prevChapter + 1))
                 {
                     prevChapter += 1;
                 }

@@ -26,7 +26,7 @@ namespace DorroRa.UI
 		private bool isRewardCoin = false;
 
 		// when: 2019.07.10
-		// what: TW-71 팝업에 아이템이 많을 시에 손보기 어려움
+		// what: 팝업에 아이템이 많을 시에 손보기 어려움
 		// where: 리워드 이펙트 보안
 		// how: 스크롤뷰 넣기
 		private UIScrollView scrollview;
@@ -160,17 +160,19 @@ namespace DorroRa.UI
 
 		private async void ReqAcceptReward(Action onComplete)
 		{
-			// Guards against a second request from repeated presses; it is never reset, so each
-			// instance sends at most one request.
+			// Guards against a second request from repeated presses; it is reset only when a
+			// request fails, so a failed claim can be retried.
 			if (isRequestSent)
 			{
 				return;
 			}
 			isRequestSent = true;
 			var res = await Singleton<GameService>.Instance.Request<AcceptUpdateReward>("AcceptUpdateReward", new AcceptUpdateReward { });
-			// On failure the button stays disabled and the popup stays open.
+			// On failure the button is enabled again so the claim can be retried; the popup stays open.
 			if (!res.IsSuccess)
 			{
+				isRequestSent = false;
+				EnableGetButton(true);
 				return;
 			}
 			OnRewardAnimation(onComplete);
