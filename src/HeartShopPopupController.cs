@@ -21,7 +21,6 @@ public class HeartShopPopupController : PopupController {
 						private HeartShopItem[]	heartShopItemList;
 	[SerializeField] private MPUIButton     askFriendsButton;
 	[SerializeField] private MPUIButton     sendHeartButton;
-						private IDisposable		heartChargeSubscription;
 
 	public override void _Start() {
 		// The slots are looked up once, including inactive ones, because hidden slots must still
@@ -35,8 +34,7 @@ public class HeartShopPopupController : PopupController {
 
 		// Shows FULL once the heart count reaches the cap, whatever the timer says; a countdown at
 		// or below zero is shown as 0.
-		heartChargeSubscription?.Dispose();
-		heartChargeSubscription = GameService.Instance.RemainsHeartChargeObservable.Subscribe(remains => { heartChargeTime.text = GameService.Inventory[ItemId.Heart].Count >= CommonDefine.MAX_HEART_COUNT ? "[i]FULL" : string.Format("[i]{0}", StringHelper.ChargeTimeStringByMinute(remains <= 0 ? 0 : remains)); }).AddTo(this);
+		GameService.Instance.RemainsHeartChargeObservable.Subscribe(remains => { heartChargeTime.text = GameService.Inventory[ItemId.Heart].Count >= CommonDefine.MAX_HEART_COUNT ? "[i]FULL" : string.Format("[i]{0}", StringHelper.ChargeTimeStringByMinute(remains <= 0 ? 0 : remains)); }).AddTo(this);
 
 		base._Start();
 	}
