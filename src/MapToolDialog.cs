@@ -14,14 +14,7 @@ public class MapToolDialog : MonoBehaviour
         _textLabel.text = msg;
 
         // A null ok clears any earlier delegate, so OK only hides the dialog.
-        if (ok != null)
-        {
-            _okDelegate = ok;
-        }
-        else
-        {
-            _okDelegate = null;
-        }
+        _okDelegate = ok;
     }
 
     /// <summary>
