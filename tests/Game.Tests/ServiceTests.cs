@@ -248,22 +248,8 @@ namespace Game.Tests
 			Assert.True(result.IsSuccess, result.Code.ToString());
 			Assert.Equal(before + 50, GameService.Inventory[ItemId.Coin].Count);
 			Assert.Empty(GameService.MailBox.List);
-		}
-
-		[Fact]
-		public void AGiftMailAcceptedTwiceAddsItsItemsOnce()
-		{
-			Boot();
-			Assert.True(GuestLogin().IsSuccess);
-			using (var http = new HttpClient())
-				http.PostAsync(serverUrl.Substring(0, serverUrl.IndexOf("/v1_0/")) + "/admin/giftMail?userNo=" + MPServiceFacade.Platform.UserID + "&itemId=100001&freeCount=50", null).Result.EnsureSuccessStatusCode();
-			Assert.True(Wait(MPServiceFacade.Instance.Request("syncMailList", "{}")).IsSuccess);
-			var accept = new ReceiveMail { Guid = Assert.Single(GameService.MailBox.List).id };
-			var before = GameService.Inventory[ItemId.Coin].Count;
-
-			Assert.True(Wait(MPServiceFacade.Instance.Request("receiveMail", accept)).IsSuccess);
-			Assert.False(Wait(MPServiceFacade.Instance.Request("receiveMail", accept)).IsSuccess);
-
+			// Accepted again, it is refused and adds nothing.
+			Assert.False(Wait(MPServiceFacade.Instance.Request("receiveMail", new ReceiveMail { Guid = mail.id })).IsSuccess);
 			Assert.Equal(before + 50, GameService.Inventory[ItemId.Coin].Count);
 		}
 	}
