@@ -349,6 +349,10 @@ namespace Game.Tests
 					jewel["hyperCategory"] = (long)cell["x"] == 0 ? "BoomBall" : "FourVrt";
 				}
 			Play(map);
+			// The two specials clear the whole board; refills that make no line or square make no new special.
+			for (int x = 0; x < Board.Length; x++)
+				foreach (var color in x == 1 ? new[] { G, W, G, W } : new[] { Y, Bl, Y, Bl })
+					stage.ReserveBlockColor(x, color);
 
 			Drag(0, 1, 1, 1);
 
