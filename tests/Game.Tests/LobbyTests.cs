@@ -134,6 +134,7 @@ namespace Game.Tests
 			Player.Scenes.Register();
 			PopupManager.Instance.Initialize();
 			var profile = new DorroRa.Data.UserProfile { stageNo = 3, coinCount = 100, repoItemId = 140001 };
+			EngineHost.Step(); // opened from the main loop, whose frames resume the await as in the game
 			var choice = AccountSelectionPopupController.OpenPopup(profile, profile);
 			EngineHost.Step();
 
