@@ -65,16 +65,12 @@ public class AccountSelectionPopupController : PopupController
 							confirmPopup.Bind(currProfile, () => taskCompletion.SetResult(selection));
 							break;
 					}
-					
-					// Closes the selection popup after the confirm popup is shown; the confirm
-					// popup's OK also tries to close it, but only if it is still open.
-					mappingPopup.OnClosePopup();
 				}, null, null, "Prefabs/UI/Popup/");
 			});
         }, null, null, "Prefabs/UI/Popup/");
         
-		// Completes on confirm, or with None when closed with X; cancelling the confirm popup
-		// never sets a result, so this await stays pending.
+		// Completes on confirm (whose OK closes both popups), or with None when closed with X;
+		// cancelling the confirm popup returns to the selection popup, still open.
 		return await taskCompletion.Task;
 	}
     

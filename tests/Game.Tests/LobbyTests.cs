@@ -145,6 +145,30 @@ namespace Game.Tests
 			Assert.Equal(AccountSelectionPopupController.eSelectionAccount.None, InGameTests.Wait(choice));
 		}
 
+		// Cancelling the confirm popup goes back to the account selection; its next choice, confirmed, is the answer.
+		[Fact]
+		public void AccountSelectionConfirmCancelledGoesBackToTheSelection()
+		{
+			EngineHost.ResourcesRoot = null; // the build's resources
+			Player.Scenes.Register();
+			PopupManager.Instance.Initialize();
+			var profile = new DorroRa.Data.UserProfile { stageNo = 3, coinCount = 100, repoItemId = 140001 };
+			EngineHost.Step(); // opened from the main loop, whose frames resume the await as in the game
+			var choice = AccountSelectionPopupController.OpenPopup(profile, profile);
+			EngineHost.Step();
+
+			UICamera.HostClick(GameObject.Find("AccountMappingPopup/OKButton"));
+			UICamera.HostClick(GameObject.Find("AccountMappingConfirmPopup/noButton"));
+			EngineHost.Step();
+			Assert.True(PopupManager.Instance.IsOpenedPopup("AccountMappingPopup"));
+
+			UICamera.HostClick(GameObject.Find("AccountMappingPopup/CurrentDataInfoBox"));
+			UICamera.HostClick(GameObject.Find("AccountMappingPopup/OKButton"));
+			UICamera.HostClick(GameObject.Find("AccountMappingConfirmPopup/okButton"));
+			Assert.Equal(AccountSelectionPopupController.eSelectionAccount.CurrentData, InGameTests.Wait(choice));
+			Assert.False(PopupManager.Instance.ActivatedPopup);
+		}
+
 		// A postcard shown, closed and shown again still has its texts (the console's showPostcard opens it so).
 		[Fact]
 		public void APostcardShownTwiceKeepsItsTexts()
