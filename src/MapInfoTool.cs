@@ -1202,7 +1202,7 @@ public class MapInfoTool : MonoBehaviour
 
                     if (mapData != null)
                     {
-                        stageData["level"] = stageinfo.mapIndex;
+                        stageData["level"] = stageinfo.mapIndex + 1;
                         // The indexers throw if a map lacks "turn" or "maxCategory". That
                         // exception is not an IOException and is not caught below.
                         stageData["turn"] = mapData["turn"];

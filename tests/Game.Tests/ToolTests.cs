@@ -46,6 +46,8 @@ namespace Game.Tests
 			UIInput.HostType(GameObject.Find("_inputPlayTurn"), "20");
 			Click("_saveButton");
 			Assert.True(File.Exists(Path.Combine(root, "data", "InGameMapData", "mapdata_1.txt")));
+			// The maps' summary numbers the levels from 1, as the map files.
+			Assert.Contains("{\"level\":1,\"turn\":20", File.ReadAllText(Path.Combine(root, "data", "InGameMapData", "UnifiedMapInfo.txt")));
 
 			Start();
 			var tool = OpenMapTool();
