@@ -109,7 +109,7 @@ public class BottomMenuController : PopupController
 
     /// <summary>
     /// Opens the popup on the settings tab. Lobby heart refresh is locked and touch control
-    /// disabled until OnClosePopup reverses the touch state.
+    /// disabled until OnClosePopup releases both.
     /// </summary>
     public void Bind(List<int> reservedNewEventSeqList)
     {
@@ -142,7 +142,7 @@ public class BottomMenuController : PopupController
     /// </summary>
     public override void OnClosePopup()
     {
-        SceneController.Lobby.LockToRefreshHeart = true;
+        SceneController.Lobby.LockToRefreshHeart = false;
 
         lastActivateToggle = UIToggle.GetActiveToggle((int)ToggleGroup.BottomMenuButton);
         if (lastActivateToggle != null)
