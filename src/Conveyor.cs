@@ -173,6 +173,7 @@ public class Conveyor : MonoBehaviour
         }
 
         dirBasehold = _basehold.GetDirection(dir);
+        dirConveyor = dirBasehold ? dirBasehold.GetComponentInChildren<Conveyor>(true) : null;
         if (dirConveyor == null)
         {
             Logger.Log("Failed placing conveyor.");
@@ -257,6 +258,7 @@ public class Conveyor : MonoBehaviour
                     break;
                 }
                 cellPath.Add(bh);
+                bh = bh.GetComponentInChildren<Conveyor>(true).GetPrevBaseHold();
             }
         }
 
@@ -271,6 +273,7 @@ public class Conveyor : MonoBehaviour
                     break;
                 }
                 cellPath.Add(bh);
+                bh = bh.GetComponentInChildren<Conveyor>(true).GetNextBaseHold();
             }
         }
         // finally, clear cellpath
