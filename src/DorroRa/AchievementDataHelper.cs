@@ -77,9 +77,10 @@ namespace DorroRa
 
 		public static bool IsRewardReceived(int achievementId)
 		{
-			// Throws when there is no context or no record. Counts as received only when every
+			// False when there is no context or no record. Counts as received only when every
 			// rewarded transport is owned, and true if the reward list is empty.
-			var result = GetAchievementReward(achievementId).descriptor().car_reward.All(GameDataHelper.HasTransport);
+			var reward = GetAchievementReward(achievementId);
+			var result = reward != null && reward.descriptor().car_reward.All(GameDataHelper.HasTransport);
 
 			return result;
 		}
