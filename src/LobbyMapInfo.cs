@@ -36,16 +36,16 @@ public class LobbyMapInfo : MonoBehaviour
     private DecoUIObject _uiObject;
 
     /// <summary>
-    /// Sets the toggle with notify on before storing the object, so OnSelectToggle may run against
-    /// the previously shown object.
+    /// Sets the toggle to the object's selection without notify, so OnSelectToggle changes no
+    /// selection; only a touch on the toggle does.
     /// </summary>
     public void UpdateLobbyMapInfo(DecoUIObject uiObject)
     {
         if (Singleton<LobbyMapController>.Instance.IsSelectObject(uiObject)) {
-            _tgBackground.Set(true, true);
+            _tgBackground.Set(true, false);
         }
         else {
-            _tgBackground.Set(false, true);
+            _tgBackground.Set(false, false);
         }
 
         _uiObject = uiObject;
