@@ -197,17 +197,15 @@ public class StageObjectAttachment : MonoBehaviour
     }
 
     /// <summary>
-    /// Keyed by GameObject instance ID, inactive children included. Dictionary.Add throws if an ID
-    /// is already in the table.
+    /// Keyed by GameObject instance ID, inactive children included; each call starts a new table.
     /// </summary>
     public void SaveDrawingOrders()
     {
+        _spriteDrawingOrderTable.Clear();
         tk2dSprite[] sprites = gameObject.GetComponentsInChildren<tk2dSprite>(true);
 
         if (sprites.IsNullOrEmpty() == false)
         {
-            _spriteDrawingOrderTable.Clear();
-
             for (int i = 0; i < sprites.Length; i++)
             {
                 tk2dSprite sprite = sprites[i];
