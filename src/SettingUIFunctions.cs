@@ -297,8 +297,10 @@ public static partial class SettingUIFunctions
 
 	public static void SetDevicePlatformButtonLabel(this UILabel target)
 	{
-		if (Application.platform == RuntimePlatform.Android &&
-			HSPController.Platform.IsLoggedIn(LoginType.Google))
+		if ((Application.platform == RuntimePlatform.Android &&
+			HSPController.Platform.IsLoggedIn(LoginType.Google)) ||
+			(Application.platform == RuntimePlatform.IPhonePlayer &&
+			HSPController.Platform.IsLoggedIn(LoginType.GameCenter)))
 		{
 			target.text = Localization.Get("button_logout");
 		}
