@@ -46,10 +46,10 @@ public class LobbyMapInfo_Constellation : MonoBehaviour {
 	public void UpdateLobbyMapInfo(LargerStarObject starObject)
     {
         if (Singleton<ConstellationMapController>.Instance.IsSelectObject(starObject)) {
-            _tgStar.Set(true, true);
+            _tgStar.Set(true, false);
 		}
         else {
-            _tgStar.Set(false, true);
+            _tgStar.Set(false, false);
 		}
 
 		this.starObject = starObject;

@@ -144,6 +144,27 @@ namespace Game.Tests
 			Assert.Equal(15, first._starDataList.Count);
 		}
 
+		// A star selected in the constellation editor stays selected when its row scrolls on to other stars.
+		[Fact]
+		public void ConstellationStarStaysSelectedWhenItsRowScrollsOn()
+		{
+			UnityEngine.SceneManagement.SceneManager.LoadScene("LobbyMapTool");
+			EngineHost.Step();
+			EngineHost.Step();
+			Click("ConstellationButton");
+			Click("1/Button to Load");
+			var controller = Singleton<ConstellationMapController>.Instance;
+			var star = controller.starController.LargerStarObjects[0];
+
+			Click("Star0/_tgStar");
+			Assert.True(controller.IsSelectObject(star));
+			// As a drag up the list by four rows: its first rows wrap round to the stars after the last shown.
+			GameObject.Find("InfoScrollView").GetComponent<UIScrollView>().MoveRelative(new Vector3(0f, 240f, 0f));
+			Assert.Equal("6", GameObject.Find("Star0/_ipStagePos").GetComponent<UIInput>().value);
+
+			Assert.True(controller.IsSelectObject(star));
+		}
+
 		[Fact]
 		public void LobbyMapEditorSavesMovedPlanetForTheLobby()
 		{
