@@ -126,9 +126,8 @@ namespace Game.Tests
 			Assert.False(manager.ActivatedPopup);
 		}
 
-		// Closing the account selection with X answers None and opens no confirm popup.
-		[Fact]
-		public void AccountSelectionClosedWithXAnswersNone()
+		// Opens the account selection (as the console's showDataSelection does), one profile for both data.
+		static System.Threading.Tasks.Task<AccountSelectionPopupController.eSelectionAccount> OpenAccountSelection()
 		{
 			EngineHost.ResourcesRoot = null; // the build's resources
 			Player.Scenes.Register();
@@ -137,6 +136,14 @@ namespace Game.Tests
 			EngineHost.Step(); // opened from the main loop, whose frames resume the await as in the game
 			var choice = AccountSelectionPopupController.OpenPopup(profile, profile);
 			EngineHost.Step();
+			return choice;
+		}
+
+		// Closing the account selection with X answers None and opens no confirm popup.
+		[Fact]
+		public void AccountSelectionClosedWithXAnswersNone()
+		{
+			var choice = OpenAccountSelection();
 
 			UICamera.HostClick(GameObject.Find("AccountMappingPopup/XButton"));
 			EngineHost.Step();
@@ -149,13 +156,7 @@ namespace Game.Tests
 		[Fact]
 		public void AccountSelectionConfirmCancelledGoesBackToTheSelection()
 		{
-			EngineHost.ResourcesRoot = null; // the build's resources
-			Player.Scenes.Register();
-			PopupManager.Instance.Initialize();
-			var profile = new DorroRa.Data.UserProfile { stageNo = 3, coinCount = 100, repoItemId = 140001 };
-			EngineHost.Step(); // opened from the main loop, whose frames resume the await as in the game
-			var choice = AccountSelectionPopupController.OpenPopup(profile, profile);
-			EngineHost.Step();
+			var choice = OpenAccountSelection();
 
 			UICamera.HostClick(GameObject.Find("AccountMappingPopup/OKButton"));
 			UICamera.HostClick(GameObject.Find("AccountMappingConfirmPopup/noButton"));
