@@ -136,6 +136,9 @@ namespace Game.Tests
 			var hearts = GameService.Inventory[ItemId.Heart].Count;
 			// As the console or the heart shop changes the hearts, saved at the frame's end; the player quits before a sync.
 			Assert.True(Wait(MPServiceFacade.Game.Request("AddItem", new ItemChange { Item = new DorroRa.Data.Item(ItemId.Heart, -2) })).IsSuccess);
+			// The refill timer starts, as a stage's start sets it when it takes the hearts below the cap (a new player's is
+			// unset, so the next half-second tick would refill them before the next login's sync, and the test failed so).
+			GameDataHelper.GetActiveContext().last_heart_updated = DateTime.Now;
 			EngineHost.Step();
 
 			Boot();
